@@ -1,0 +1,9 @@
+using System.ServiceModel;
+
+using MapPoint;
+
+using PELLERIX.Maps;
+
+namespace GARVATRO
+{
+}

@@ -1,0 +1,280 @@
+//-----------------------------------------------------------------------------
+using System;
+using System.Resources;
+using System.Runtime.CompilerServices;
+
+using PELLERIX.BinaryPCL;
+using PELLERIX.DAL;
+//-----------------------------------------------------------------------------
+
+namespace GARVATRO.Database
+{
+    public class Common
+    {
+        //---------------------------------------------------------------------
+        public static bool StringToBool(string str)
+        {
+            int _intVal = 0;
+            if (int.TryParse(str, out _intVal))
+                return _intVal != 0;
+            if ((str.ToLower() == "true") || (str == "1"))
+                return true;
+
+            return false;
+        }
+        //---------------------------------------------------------------------
+        public static string EMPTY_PASSWORD = "emptyPassword";
+        public static UInt16 BinaryExportVersion = 10007; // wichtig: nur 2 stellen Hauptversion, 3 stellen Unterversion
+        //---------------------------------------------------------------------
+        public enum BinaryExportTypes : int
+        {
+            betUser = 0,
+            betUserDetail = 1,
+            betUserTrainingSettings = 2,
+            betUserZone = 3,
+            betUserWeight = 4,
+
+            betTraining = 5,
+            betTrainingDetail = 6,
+            betTrainingData = 7,
+            betTrainingIPN = 8,
+            betTrainingContinue = 9,
+            betTrainingCoolDown = 10,
+
+            betSyncUser = 11,
+            betSyncUserList = 12,
+            betSyncTraining = 13,
+            betSyncTrainingList = 14,
+            betSyncTrack = 15,
+            betSyncTrackList = 16,
+            betSyncStorage = 17,
+            betSyncStorageList = 18
+        };
+        //---------------------------------------------------------------------
+        public enum BinaryExportTrainingData : int
+        {
+            betdPower = 0x0001,
+            betdRPM = 0x0002,
+            betdGrade = 0x0004,
+            betdGear = 0x0008,
+            betdPulsePercent = 0x0010,
+            betdPosition = 0x0020,
+
+            betdAutoPower = 0x0040,
+            betdRower = 0x0080,
+
+            betdPulseArea = 0x0800,
+            betdMaxPulse = 0x1000,
+            betdRPMArea = 0x2000,
+            betdRangeType = 0x4000,
+            betdShadow = 0x8000
+        };
+        //---------------------------------------------------------------------
+        public enum ValueKey : int
+        {
+            vkCameraView = -1,
+            vkDeviceStatus = -2,
+            vkName = 1,
+            vkTime = 2,
+            vkDistance = 3,
+            vkPower = 4,
+            vkSpeed = 5,
+            vkEnergy = 6,
+            vkRPM = 7,
+            vkPulse = 8,
+            vkPitch = 9,
+            vkGear = 10,
+            vkStrokes = 11,
+            vkAvPower = 12,
+            vkMaxPower = 13,
+            vkPulsePercent = 14,
+            vkPlacement = 15,
+            vkAutoGearPower = 17,
+            vkHeight = 18,
+            vkCurrentTime = 19,
+            vkCurrentPower = 20,
+            vkHeightUp = 21,
+            vkCurrentSpeed = 22,
+            vkCurrentPitch = 23,
+            vkStrokesPerMinute = 24,
+            vkBrakeLevel = 25,
+            vkRLVSpeed = 26,
+
+            // immer am ende halten
+            vkLastDummy = 27
+        }
+        //---------------------------------------------------------------------
+        public enum EnergyUnit : int
+        {
+            euJ = 0,
+            euKCal = 1
+        }
+        //---------------------------------------------------------------------
+        public enum SpeedUnit : int
+        {
+            suRoutePerHour = 0,
+            suMinutePerRoute = 1,
+            suSecondsPerRoute = 2
+        }
+        //---------------------------------------------------------------------
+        public enum RouteUnit : int
+        {
+            ruKM = 0,
+            ruMeilen = 1
+        }
+        //---------------------------------------------------------------------        
+        public enum CourseType : int
+        {
+            ctUnknown = -1,
+            ctFitness = 1,
+            ctHeightProfile = 2,
+            ctRunning = 3,
+            ctPulse = 4,
+            ctSport = 5,
+            ctWalking = 6,
+            ctPowerDistance = 7,
+            ctSpeedDistance = 8,
+            ctOnline = 10,
+            ctCoaching = 11,
+            ctHeightProfile2 = 12,
+            ctVideoTour = 13,
+            ctBrakeLevel = 14,
+            ctRouteNetwork = 15
+        };
+        //---------------------------------------------------------------------
+        public enum ElementType : int
+        {
+            etUnknown = 0,
+            etUserStatus = 1,
+            etTraining = 2,
+            etTrainingStatus = 3,
+            etTrainingOverview = 4,
+            etWin2D = 5,
+            etWin3D = 6,
+            etWinVE = 7,
+            etTrainingUsers = 8,
+            etWinBingMaps = 9,
+            etMiniMap = 10,
+            etVideoOverlay = 11,
+            etMapOverlay = 12,
+            etUsername = 13,
+            etCameraName = 14,
+            etClock = 15,
+            etCompass = 16
+        }
+        //---------------------------------------------------------------------
+        public enum ExecuteMode : int
+        {
+            emNormal = 1,
+            emStudioMode = 2,
+            emOnlineMode = 3,
+            emOnlineStudioMode = 4
+        };
+        //---------------------------------------------------------------------
+        public enum ViewMode : int
+        {
+            vmUnknown = 0,
+            vmNormalTraining = 1,
+            vmAnimationTraining = 2,
+            vmOnlineTraining = 3,
+
+            vmNormalTrainingV2 = 11,
+            vmAnimationTrainingV2 = 12,
+            vmOnlineTrainingV2 = 13,
+
+            vmNormalTrainingV3 = 21,
+            vmAnimationTrainingV3 = 22,
+            vmOnlineTrainingV3 = 23,
+
+            vmFullscreen = 24
+        };
+        //---------------------------------------------------------------------
+        public enum TourConceptMode : int
+        {
+            tcmUnknown = 0,
+            tcmNormal = 1,
+            tcmLite = 2,
+            tcmDemo = 3,
+            tcmLiteDemo = 4,
+            tcmLiteBeta = 5
+        };
+        //---------------------------------------------------------------------
+        public enum GearSet : int
+        {
+            gsNotSet = -1,
+            gsRennrad = 0,
+            gsTourenrad = 1,
+            gsMTB = 2,
+            gsRacer2014 = 3
+        };
+        //---------------------------------------------------------------------
+        public enum RangeTypes : int
+        {
+            rtNone = 0,
+            rtTunnel = 1,
+            rtHill = 2,
+            rtSprint = 3,
+            rtWarmUp = 4,
+            rtCoolDown = 5,
+            rtRecover = 6
+        }
+        //---------------------------------------------------------------------
+        public enum BridgeMode : int
+        {
+            bridge_out = 0,
+            bridge_in = 1,
+            bridge_edge = 2,
+            bridge_edge_left = 3,
+            bridge_edge_right = 4
+        }
+        //---------------------------------------------------------------------
+        public enum UserGender : int
+        {
+            ugFemale = 0,
+            ugMale = 1
+        }
+        //---------------------------------------------------------------------
+        public enum MemorySlot : int
+        {
+            msGuest = 0,
+            msP1 = 1,
+            msP2 = 2,
+            msP3 = 3,
+            msP4 = 4
+        }
+        //---------------------------------------------------------------------
+        public enum FTPTrainingTypes : int
+        {
+            ttNone = 0,
+            ttSteadyState = 1,
+            ttVO2Max = 2
+        }
+        //---------------------------------------------------------------------
+        public enum SportTypeEnum : int
+        {
+            stNone = 0,
+            stLow = 1,
+            stMid = 2,
+            stHigh = 3,
+            stVeryHigh = 4
+        }
+        //---------------------------------------------------------------------
+        public enum PWCResultMode : int
+        {
+            rm130 = 0,
+            rm150 = 1,
+            rm170 = 2,
+            rmAusbelastung = 3
+        }
+        //---------------------------------------------------------------------
+        public enum PulseType : int
+        {
+            ptByNone = 0,
+            ptByPower = 1,
+            ptBySpeed = 2,
+            ptByBrakeLevel = 3
+        }
+        //---------------------------------------------------------------------
+    }
+}
+//-----------------------------------------------------------------------------
