@@ -65,8 +65,13 @@ namespace PELLERIX.InstallerUX
             // PushFrame runs a nested message loop and blocks here until a button handler sets
             // Continue to false. The dialog is then closed and the stored code is returned.
             dispFrame = new DispatcherFrame(true);
+            // Closing the window with its close button ends the loop too; the code stays as it was.
+            dialog.Closed += delegate { dispFrame.Continue = false; };
             Dispatcher.PushFrame(dispFrame);
-            dialog.Close();
+            if (dialog.IsVisible)
+            {
+                dialog.Close();
+            }
             return result;
         }
 

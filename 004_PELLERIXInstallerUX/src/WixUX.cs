@@ -10,6 +10,9 @@ using System.Windows.Input;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using System.Windows.Threading;
 
+// Burn loads the class named here as the bootstrapper application.
+[assembly: BootstrapperApplication(typeof(PELLERIX.InstallerUX.WixUX))]
+
 namespace PELLERIX.InstallerUX
 {
     public enum InstallationState
@@ -137,6 +140,7 @@ namespace PELLERIX.InstallerUX
         protected override void Run()
         {
             Model = new Model(this);
+            Dispatcher.CurrentDispatcher.UnhandledException += Current_DispatcherUnhandledException;
             // In Embedded mode the language is not chosen and the thread cultures are left
             // unchanged.
             if (Model.Command.Display != Display.Embedded)
