@@ -738,7 +738,7 @@ namespace PELLERIX.Chart
                                 catch (Exception e)
                 {
                     // Any failure while drawing is only traced, so a partial drawing can remain.
-                    Trace.WriteLine("MultiBarSeries::Refresh() -> " + e.Message + "\r\n" + e.StackTrace);
+                    System.Diagnostics.Trace.WriteLine("MultiBarSeries::Refresh() -> " + e.Message + "\r\n" + e.StackTrace);
                 }
                 finally
                 {

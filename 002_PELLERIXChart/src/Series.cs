@@ -212,7 +212,7 @@ namespace PELLERIX.Chart
             }
             catch (Exception E)
             {
-                Trace.WriteLine("Series::getValue() -> " + E.Message + "\r\n" + E.StackTrace);
+                System.Diagnostics.Trace.WriteLine("Series::getValue() -> " + E.Message + "\r\n" + E.StackTrace);
             }
 
             return 0;

@@ -282,7 +282,7 @@ namespace PELLERIX.Chart
 					{
 						// Any layout failure, such as a negative caption width when the band is
 						// under 10 px wide, is traced and both elements leave the canvas.
-						Trace.WriteLine( "Strip::Refresh() -> " + exc.Message + "\r\n" + exc.StackTrace );
+						System.Diagnostics.Trace.WriteLine( "Strip::Refresh() -> " + exc.Message + "\r\n" + exc.StackTrace );
 						if (chartCanvas.Children.Contains( strip ))
 						{
 							chartCanvas.Children.Remove( strip );

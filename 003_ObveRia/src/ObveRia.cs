@@ -367,7 +367,7 @@ namespace ObveRia
 
 		public static void setIndentLevel(int level)
 		{
-			NativeModule.TracerSetIndentSize(level);
+			NativeModule.TracerSetIndentLevel(level);
 		}
 
 		public static int getIndentLevel()

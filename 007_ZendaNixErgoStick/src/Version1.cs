@@ -1,6 +1,5 @@
 using PELLERIX.Common;
 using PELLERIX.DAL;
-using System.Data.SqlClient;
 using System.IO.Compression;
 
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 
-using WMGeo = Microsoft.MapPoint.Geometry;
 using WMScene = Microsoft.MapPoint.Rendering3D.Scene;
 using WMUtility = Microsoft.MapPoint.Rendering3D.Utility;
 using WMRender = Microsoft.MapPoint.Rendering3D;

@@ -70,6 +70,32 @@ namespace GARVATRO.Database
             betdShadow = 0x8000
         };
         //---------------------------------------------------------------------
+        // bits of the training data mask, by position (the values of BinaryExportTrainingData)
+        public const uint Bit_00000000_00000001 = (uint)BinaryExportTrainingData.betdPower;
+        public const uint Bit_00000000_00000010 = (uint)BinaryExportTrainingData.betdRPM;
+        public const uint Bit_00000000_00000100 = (uint)BinaryExportTrainingData.betdGrade;
+        public const uint Bit_00000000_00001000 = (uint)BinaryExportTrainingData.betdGear;
+        public const uint Bit_00000000_00010000 = (uint)BinaryExportTrainingData.betdPulsePercent;
+        public const uint Bit_00000000_00100000 = (uint)BinaryExportTrainingData.betdPosition;
+        public const uint Bit_00000000_01000000 = (uint)BinaryExportTrainingData.betdAutoPower;
+        public const uint Bit_00000000_10000000 = (uint)BinaryExportTrainingData.betdRower;
+        public const uint Bit_00001000_00000000 = (uint)BinaryExportTrainingData.betdPulseArea;
+        public const uint Bit_00010000_00000000 = (uint)BinaryExportTrainingData.betdMaxPulse;
+        public const uint Bit_00100000_00000000 = (uint)BinaryExportTrainingData.betdRPMArea;
+        public const uint Bit_01000000_00000000 = (uint)BinaryExportTrainingData.betdRangeType;
+        public const uint Bit_10000000_00000000 = (uint)BinaryExportTrainingData.betdShadow;
+        //---------------------------------------------------------------------
+        public static class BinaryMsgType
+        {
+            public const short mtTrainingPointData = (short)BinaryExportTypes.betTrainingData;
+        }
+        //---------------------------------------------------------------------
+        public enum BinaryMessageType : short
+        {
+            UserTrainingSettings = (short)BinaryExportTypes.betUserTrainingSettings,
+            UserWeight = (short)BinaryExportTypes.betUserWeight
+        }
+        //---------------------------------------------------------------------
         public enum ValueKey : int
         {
             vkCameraView = -1,
@@ -275,6 +301,22 @@ namespace GARVATRO.Database
             ptByBrakeLevel = 3
         }
         //---------------------------------------------------------------------
+    }
+    //---------------------------------------------------------------------
+    public enum GARVATROBinaryCmds : short
+    {
+        CMD_DB_USER_ZONE = (short)Common.BinaryExportTypes.betUserZone
+    }
+    //---------------------------------------------------------------------
+    // range types of course and training points (the values of Common.RangeTypes)
+    public enum TrainLengthType : int
+    {
+        MainPhase = (int)Common.RangeTypes.rtNone,
+        HillEval = (int)Common.RangeTypes.rtHill,
+        SprintEval = (int)Common.RangeTypes.rtSprint,
+        WarmUp = (int)Common.RangeTypes.rtWarmUp,
+        CoolDown = (int)Common.RangeTypes.rtCoolDown,
+        Recover = (int)Common.RangeTypes.rtRecover
     }
 }
 //-----------------------------------------------------------------------------

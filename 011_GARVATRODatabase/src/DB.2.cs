@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Concurrent;
 using PELLERIX.DAL;
-using Common;
+using static GARVATRO.Database.Common;
 using WMGeo;
 
 namespace GARVATRO.Database
@@ -436,7 +436,7 @@ namespace GARVATRO.Database
                     selectSql += "RecoveryAvailable, RecoveryStartPulse, RecoveryEndPulse, ";
                     selectSql += "RecoveryDifference, RecoveryNote, realisticCalculation, PowerFactor, ";
                     selectSql += "UseGeoCoord, GearSet, UseAutoPower, RaceDatabaseID, StartPosition, ";
-                    selectSql += "TargetPosition, WithIPN, SoftwareVersion, UploadedToElterioFit, DeviceKI, ";
+                    selectSql += "TargetPosition, WithIPN, SoftwareVersion, UploadedToTalvaTix, DeviceKI, ";
                     selectSql += "DeviceCA, CreatedUTC, DeviceSN, DeviceVE, GUID, SyncVersion, Strokes, ";
                     selectSql += "FunctionalThresholdPower,FunctionalThresholdPowerTest,RLVSpeedFactor, ";
                     selectSql += "HeadwindDirection,HeadwindSpeed,RouteStartPointID,RouteEndPointID FROM Training WHERE PID = ?";
@@ -508,7 +508,7 @@ namespace GARVATRO.Database
                     selectSql += "RecoveryAvailable, RecoveryStartPulse, RecoveryEndPulse, ";
                     selectSql += "RecoveryDifference, RecoveryNote, realisticCalculation, PowerFactor, ";
                     selectSql += "UseGeoCoord, GearSet, UseAutoPower, RaceDatabaseID, StartPosition, ";
-                    selectSql += "TargetPosition, WithIPN, SoftwareVersion, UploadedToElterioFit, DeviceKI, ";
+                    selectSql += "TargetPosition, WithIPN, SoftwareVersion, UploadedToTalvaTix, DeviceKI, ";
                     selectSql += "DeviceCA, CreatedUTC, DeviceSN, DeviceVE, GUID, SyncVersion, Strokes, ";
                     selectSql += "FunctionalThresholdPower,FunctionalThresholdPowerTest,RLVSpeedFactor, ";
                     selectSql += "HeadwindDirection,HeadwindSpeed,RouteStartPointID,RouteEndPointID FROM Training WHERE PID = ? AND SyncVersion <= 0";

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using PELLERIX.DAL;
 using WMGeo;
-using PELLERIX.Common;
 
 namespace GARVATRO.Database
 {

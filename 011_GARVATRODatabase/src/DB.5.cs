@@ -66,7 +66,7 @@ namespace GARVATRO.Database
                     dbSQL += "GearSet INTEGER, UseAutoGear INTEGER, MaxAutoGearPower INTEGER, StatusBarInTraining INTEGER, ";
                     dbSQL += "LimitPowerCross INTEGER, realisticCalculationCross INTEGER, PowerFactorCross INTEGER, MinLimitPowerCross INTEGER, ";
                     dbSQL += "UseAutoGearCross INTEGER, MaxAutoGearPowerCross INTEGER, MaxPulse INTEGER, SpeedUnit INTEGER, WeightInputReminder INTEGER, ";
-                    dbSQL += "SportType INTEGER, IdlePulse INTEGER, KettFitUsername TEXT, KettFitPassword TEXT, ExternalKey TEXT, AliasName TEXT, SyncUser INTEGER, ";
+                    dbSQL += "SportType INTEGER, IdlePulse INTEGER, TalvaTixUsername TEXT, TalvaTixPassword TEXT, ExternalKey TEXT, AliasName TEXT, SyncUser INTEGER, ";
                     dbSQL += "HeartRateDevice TEXT, IsImportedUser INTEGER, FunctionalThresholdPowerErgo INTEGER,FunctionalThresholdPowerCross INTEGER,FunctionalThresholdPowerRower INTEGER, PortalPassword2 TEXT, ";
                     dbSQL += "SpeedUnitCross INTEGER,SpeedUnitTreadmill INTEGER,SpeedUnitRower INTEGER, ImageData BLOB DEFAULT NULL, ";
                     // These columns take -1 when an insert leaves them out, rather than NULL. Code
@@ -96,7 +96,7 @@ namespace GARVATRO.Database
                     dbSQL += "RecoveryDifference INTEGER, RecoveryNote REAL, realisticCalculation INTEGER, PowerFactor INTEGER, ";
                     dbSQL += "UseGeoCoord INTEGER, GearSet INTEGER, UseAutoPower INTEGER, RaceDatabaseID INTEGER, ";
                     dbSQL += "StartPosition REAL DEFAULT -1, TargetPosition REAL DEFAULT -1, WithIPN INTEGER DEFAULT 0, SoftwareVersion INTEGER DEFAULT 1000, ";
-                    dbSQL += "UploadedToKettFit INTEGER DEFAULT 0, DeviceKI TEXT DEFAULT '', DeviceCA TEXT DEFAULT '', CreatedUTC TEXT, DeviceSN TEXT DEFAULT '', ";
+                    dbSQL += "UploadedToTalvaTix INTEGER DEFAULT 0, DeviceKI TEXT DEFAULT '', DeviceCA TEXT DEFAULT '', CreatedUTC TEXT, DeviceSN TEXT DEFAULT '', ";
                     dbSQL += "DeviceVE INTEGER DEFAULT 0, FunctionalThresholdPower INTEGER DEFAULT 0, FunctionalThresholdPowerTest INTEGER DEFAULT 0, RLVSpeedFactor REAL DEFAULT 1.0, ";
                     dbSQL += "HeadwindDirection REAL DEFAULT -1, HeadwindSpeed REAL DEFAULT -1, RouteStartPointID INTEGER DEFAULT -1,RouteEndPointID INTEGER DEFAULT -1 ";
                     dbSQL += ");";

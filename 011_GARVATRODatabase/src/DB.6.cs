@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using WMGeoPCL;
 using PELLERIX.DAL;
 using PELLERIX.CommonPCL;
 using System.Collections.Concurrent;
@@ -736,15 +735,6 @@ namespace GARVATRO.Database
             }
         }
 
-        #region Helper
-        //Reference to Library Platform
-        public static IPlatform Platform
-        {
-            get { return _platform; }
-            set { _platform = value; }
-        }
-        #endregion       
-       
         #region Background Worker Thread
 
         /// <summary>
@@ -867,12 +857,12 @@ namespace GARVATRO.Database
                 if (cycleMS < 500 && !mustWork)
                 {
                     // Pause bis zu 500ms wenn nicht gearbeitet werden muss
-                    _platform.Sleep((int)(500 - cycleMS));
+                    Platform.Sleep((int)(500 - cycleMS));
                 }
                 else
                 {
                     // kurze Pause nach einem Worker-Zyklus
-                    _platform.Sleep(50);
+                    Platform.Sleep(50);
                 }
             }
 

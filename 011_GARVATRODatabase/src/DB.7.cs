@@ -94,7 +94,7 @@ namespace GARVATRO.Database
 				if (!ds.IsDBNull(44)) training.FunctionalThresholdPowerTest = ds.GetIntField(44) == 1;
 				if (!ds.IsDBNull(45)) training.RLVSpeedFactor = ds.GetDoubleField(45);
 				if (!ds.IsDBNull(46)) training.HeadwindDirection = ds.GetDoubleField(46);
-				if (!ds.IsDBNull(47)) training.HeadwindDirection = ds.GetDoubleField(47);
+				if (!ds.IsDBNull(47)) training.HeadwindSpeed = ds.GetDoubleField(47);
 				if (!ds.IsDBNull(48)) training.RouteStartPointID = ds.GetIntField(48);
 				if (!ds.IsDBNull(49)) training.RouteEndPointID = ds.GetIntField(49);
 				retVal = true;
@@ -234,8 +234,6 @@ namespace GARVATRO.Database
 
 	public static int SOFTWARE_VERSION = 2500;
 
-		private static bool killed = false;
-		private static DB instance = null;
 	}
 
 	/// <summary>
@@ -391,7 +389,7 @@ namespace GARVATRO.Database
 					// Example: averages 100 W and 300 W give (1e8 + 8.1e9) / 2 = 4.1e9, whose
 					// fourth root is about 253 W, above the plain mean of 200 W, so power peaks
 					// weigh more. If no row is returned, equivalentPower stays 0.
-					cmd = _db.Connection.PrepareCommand("SELECT POWER(AVG(wattpowered),0.25) FROM (SELECT POWER(avg_watt,4) as wattpowered FROM (SELECT td.PointInTime, AVG(td_past.Power) as avg_watt FROM TrainingData as td JOIN TrainingData as td_past ON td_past.ID = td.ID AND td_past.PointInTime BETWEEN td.PointInTime - 29 AND td.PointInTime WHERE td.PID = ? GROUP BY td.PointInTime))");
+					cmd = _db.Connection.PrepareCommand("SELECT POWER(AVG(wattpowered),0.25) FROM (SELECT POWER(avg_watt,4) as wattpowered FROM (SELECT td.PointInTime, AVG(td_past.Power) as avg_watt FROM TrainingData as td JOIN TrainingData as td_past ON td_past.PID = td.PID AND td_past.PointInTime BETWEEN td.PointInTime - 29 AND td.PointInTime WHERE td.PID = ? GROUP BY td.PointInTime))");
 					if (cmd != null)
 					{
 						cmd.Reset();

@@ -4,6 +4,19 @@ using System.Collections.Generic;
 namespace GARVATRO.Database
 {
     //---------------------------------------------------------------------    
+    // column type names and default values as DBTableColumn takes them
+    internal static class DBColumnType
+    {
+        public const string INTEGER = "INTEGER";
+        public const string REAL = "REAL";
+        public const string TEXT = "TEXT";
+    }
+    //---------------------------------------------------------------------    
+    internal static class DBConstraint
+    {
+        public const string NULL = "NULL";
+    }
+    //---------------------------------------------------------------------    
     internal class DBTableColumn
     {
         //---------------------------------------------------------------------

@@ -22,7 +22,7 @@ namespace GARVATRO.Database
 		private Int64 fUserID;
 		private string fGUID;
 		private string fName;
-		private GARVATRO.Common.CourseType fType;
+		private Common.CourseType fType;
 		private double fLength;
 		private string fComment1;
 		private string fComment2;
@@ -91,7 +91,7 @@ namespace GARVATRO.Database
 			fCustomizable = false;
 			fhasRLV = false;
 			frlvVideoName = "";
-			fType = GARVATRO.Common.CourseType.ctUnknown;
+			fType = Common.CourseType.ctUnknown;
 
 			minGrade = Double.NaN;
 			maxGrade = Double.NaN;
@@ -112,7 +112,7 @@ namespace GARVATRO.Database
 			fCustomizable = false;
 			fhasRLV = false;
 			frlvVideoName = "";
-			fType = GARVATRO.Common.CourseType.ctUnknown;
+			fType = Common.CourseType.ctUnknown;
 
 			minGrade = Double.NaN;
 			maxGrade = Double.NaN;
@@ -141,7 +141,7 @@ namespace GARVATRO.Database
 			// After the delete, CourseID and the type are cleared so that Valid reports false;
 			// TrackID is kept.
 			fCourseID = 0;
-			fType = GARVATRO.Common.CourseType.ctUnknown;
+			fType = Common.CourseType.ctUnknown;
 		}
 
 		public void getByTrackID(Int64 id)
@@ -177,7 +177,7 @@ namespace GARVATRO.Database
 		public Int64 UserID { get { return fUserID; } set { fUserID = value; } }
 		public string GUID { get { return fGUID; } set { fGUID = value; } }
 		public string Name { get { return fName; } set { fName = value; } }
-        public GARVATRO.Common.CourseType CourseType { get { return fType; } set { fType = value; } }
+        public Common.CourseType CourseType { get { return fType; } set { fType = value; } }
 		public double Length { get { return fLength; } set { fLength = value; } }
 		public string Comment1 { get { return fComment1; } set { fComment1 = value; } }
 		public string Comment2 { get { return fComment2; } set { fComment2 = value; } }
@@ -213,7 +213,7 @@ namespace GARVATRO.Database
 		private bool valid()
 		{
 			// A track needs both a positive TrackID and a known course type to be valid.
-			if (fTrackID <= 0 || fType == GARVATRO.Common.CourseType.ctUnknown)
+			if (fTrackID <= 0 || fType == Common.CourseType.ctUnknown)
 				return false;
 			return true;
 		}

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PELLERIX.Binary;
-using PELLERIX.Data;
 
 namespace GARVATRO.Database
 {

@@ -472,7 +472,7 @@ namespace GARVATRO.Database {
                             SoftwareVersion = reader.ReadElementContentAsInt();
                             break;
                         case "UploadedToKettFit":
-                            UploadedToKettFit = Common.StringToBool(reader.ReadElementContentAsString());
+                            UploadedToTalvaTix = Common.StringToBool(reader.ReadElementContentAsString());
                             break;
                         case "DeviceKI":
                             DeviceKI = reader.ReadElementContentAsString();
@@ -1082,7 +1082,7 @@ namespace GARVATRO.Database {
 
         // KettFit properties
         public int SoftwareVersion { get { return _softwareVersion; } set { _softwareVersion = value; } }
-        public bool UploadedToKettFit { get { return fuploadedToKettFit; } set { fuploadedToKettFit = value; } }
+        public bool UploadedToTalvaTix { get { return fuploadedToKettFit; } set { fuploadedToKettFit = value; } }
         public string DeviceKI { get { return fdeviceKI; } set { fdeviceKI = value; } }
         public string DeviceCA { get { return fdeviceCA; } set { fdeviceCA = value; } }
         public string DeviceSN { get { return fdeviceSN; } set { fdeviceSN = value; } }
@@ -1268,7 +1268,7 @@ namespace GARVATRO.Database {
                 query += "RecoveryDifference = ?, RecoveryNote = ?, realisticCalculation = ?, ";
                 query += "PowerFactor = ?, UseGeoCoord = ?, GearSet = ?, ";
                 query += "UseAutoPower = ?, RaceDatabaseID = ?, StartPosition = ?, ";
-                query += "TargetPosition = ?, WithIPN = ?, SoftwareVersion = ?, UploadedToKettFit = ?, ";
+                query += "TargetPosition = ?, WithIPN = ?, SoftwareVersion = ?, UploadedToTalvaTix = ?, ";
                 query += "DeviceKI = ?, DeviceCA = ?, CreatedUTC = ?, DeviceSN = ?, DeviceVE = ?, GUID = ?, ";
                 query += "SyncVersion = ?, Strokes = ?, FunctionalThresholdPower = ?, FunctionalThresholdPowerTest = ?, RLVSpeedFactor = ?, ";
                 query += "HeadwindDirection = ?, HeadwindSpeed = ?, RouteStartPointID = ?, RouteEndPointID = ? ";
@@ -1571,7 +1571,7 @@ namespace GARVATRO.Database {
             cols.Add(new DBTableColumn("TargetPosition", "REAL", "-1", false, true));
             cols.Add(new DBTableColumn("WithIPN", "INTEGER", "0", false, true));
             cols.Add(new DBTableColumn("SoftwareVersion", "INTEGER", "1000", false, true));
-            cols.Add(new DBTableColumn("UploadedToKettFit", "INTEGER", "0", false, true));
+            cols.Add(new DBTableColumn("UploadedToTalvaTix", "INTEGER", "0", false, true));
             cols.Add(new DBTableColumn("DeviceKI", "TEXT", "''", false, true));
             cols.Add(new DBTableColumn("DeviceCA", "TEXT", "''", false, true));
             cols.Add(new DBTableColumn("CreatedUTC", "TEXT", "NULL", false, true));

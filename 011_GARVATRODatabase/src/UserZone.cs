@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Globalization;
 using System.Xml;
 using PELLERIX.BinaryPCL;
-using WMGeoPCL;
 
 
 namespace GARVATRO.Database {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
-using PELLERIX.Chart.DX.MathX;
 using System.Windows.Controls;
 using PELLERIX.Chart.DX.Elements2D;
 using System.Reflection;

@@ -3,7 +3,6 @@ namespace PELLERIX.Chart.DX
     using System;
     using System.Collections.ObjectModel;
     using System.Collections.Specialized;
-    using HelixToolkit.Wpf.SharpDX;
 
     using SharpDX;
     using System.Windows.Media.Media3D;

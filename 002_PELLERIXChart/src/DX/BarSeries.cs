@@ -5,13 +5,8 @@ using System.Windows.Input;
 using PELLERIX.Chart.DX.Elements2D;
 using PELLERIX.Chart.DX.Model.Scene2D.Chart;
 using System.Reflection;
-using PELLERIX.Chart.DX.Filled;
 using PELLERIX.Chart.DX.Model.Scene2D;
-using PELLERIX.Chart.Helix;
-using HelixToolkit.Wpf.SharpDX;
 using Media = System.Windows.Media;
-using PELLERIX.Chart.Helix.RenderCore;
-using PELLERIX.Chart.DX.Lines;
 
 namespace PELLERIX.Chart.DX
 {

@@ -9,11 +9,9 @@ using System.Text;
 using System.Windows.Media.Effects;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Markup;
-using PELLERIX.Chart.DX_WPF;
 using PELLERIX.Chart.DX.Elements2D;
 using PELLERIX.Chart.DX.Model.Scene2D;
 using PELLERIX.Chart.DX.Model.Scene2D.Chart;
-using PELLERIX.Chart.DX.MathX;
 
 namespace PELLERIX.Chart.DX
 {

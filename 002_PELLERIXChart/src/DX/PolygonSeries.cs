@@ -3,11 +3,8 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Collections;
-using PELLERIX.Chart.DX.MathX;
-using PELLERIX.Chart.DX.Elements2D.ChartObjects;
 using SharpDX.Direct2D1;
 using PELLERIX.Chart.DX.Model.Scene2D.Chart;
-using PELLERIX.Chart.DX_WPF;
 using PELLERIX.Chart.DX.Model.Scene2D;
 
 namespace PELLERIX.Chart.DX

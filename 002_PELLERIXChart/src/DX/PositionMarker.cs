@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using PELLERIX.Chart.DX.Model.Common;
 using PELLERIX.Chart.DX.Model.Scene2D;
 
 using SharpDX.Direct3D11;
@@ -11,7 +10,7 @@ using System.IO;
 using System.Windows.Input;
 using WIC = SharpDX.WIC;
 using D2D = SharpDX.Direct2D1;
-using PELLERIX.Chart.DX.UIAdapter;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace PELLERIX.Chart.DX
 {

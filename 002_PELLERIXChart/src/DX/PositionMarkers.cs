@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using PELLERIX.Chart.DX.Model.Common;
 using PELLERIX.Chart.DX.Model.Scene2D;
 
 using SharpDX.Direct3D11;
@@ -14,8 +13,8 @@ using System.IO;
 using System.Windows.Input;
 using WIC = SharpDX.WIC;
 using D2D = SharpDX.Direct2D1;
-using PELLERIX.Chart.DX.UIAdapter;
 using System.Collections.Specialized;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace PELLERIX.Chart.DX
 {

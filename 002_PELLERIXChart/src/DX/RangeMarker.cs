@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PELLERIX.Chart.DX.Model.Common;
 using PELLERIX.Chart.DX.Model.Scene2D;
 using SharpDX.Direct3D11;
 using PELLERIX.Chart.DX.Model.Scene2D.Chart;
@@ -8,6 +7,7 @@ using PELLERIX.Chart.DX.Extensions;
 using System.Windows.Input;
 using WIC = SharpDX.WIC;
 using D2D = SharpDX.Direct2D1;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace PELLERIX.Chart.DX
 {

@@ -1,4 +1,3 @@
-using HelixToolkit.Wpf.SharpDX;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -284,7 +283,7 @@ namespace PELLERIX.Chart.DX
 			}
 			catch(Exception e)
 			{
-				Trace.WriteLine("Series::getValue() -> " + e.Message + "\r\n" + e.StackTrace);
+				System.Diagnostics.Trace.WriteLine("Series::getValue() -> " + e.Message + "\r\n" + e.StackTrace);
 			}
 			return 0;
 		}

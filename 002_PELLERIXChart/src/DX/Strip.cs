@@ -4,6 +4,7 @@ using System.Windows.Input;
 using PELLERIX.Chart.DX.Extensions;
 using PELLERIX.Chart.DX.Model.Scene2D;
 using PELLERIX.Chart.DX.Model.Scene2D.Chart;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace PELLERIX.Chart.DX
 {

@@ -1,7 +1,6 @@
 using SharpDX;
 using SharpDX.Direct2D1;
 using PELLERIX.Chart.DX;
-using PELLERIX.Chart.DX.Canvas;
 using PELLERIX.Chart.DX.Extensions;
 using PELLERIX.Chart.DX.Model.Scene2D;
 using PELLERIX.Chart.DX.Model.Scene2D.Chart;

@@ -31,6 +31,11 @@ namespace PELLERIX.DAL
     /// </summary>
     public class SQLiteConnection : SQLConnection
     {
+        static SQLiteConnection()
+        {
+            Batteries_V2.Init(); // SQLitePCLRaw 2.x: the native provider is set once before first use
+        }
+
         public SQLiteConnection()
         {
             db = null;
@@ -127,7 +132,7 @@ namespace PELLERIX.DAL
                 }
                 else
                 {
-                    lastErrorMessage = raw.sqlite3_errmsg(db);
+                    lastErrorMessage = raw.sqlite3_errmsg(db).utf8_to_string();
                     if (DisableExceptions == false)
                         throw new SQLiteException(lastError, lastErrorMessage);
                 }
@@ -179,7 +184,7 @@ namespace PELLERIX.DAL
                 }
                 else
                 {
-                    lastErrorMessage = raw.sqlite3_errmsg(db);
+                    lastErrorMessage = raw.sqlite3_errmsg(db).utf8_to_string();
                     if (DisableExceptions == false)
                         throw new SQLiteException(lastError, lastErrorMessage);
 
@@ -195,7 +200,7 @@ namespace PELLERIX.DAL
                 sqlite3_stmt stm = null;
                 lastError = raw.sqlite3_prepare_v2(db, query, out stm);
                 if (lastError != raw.SQLITE_OK)
-                    lastErrorMessage = raw.sqlite3_errmsg(db);
+                    lastErrorMessage = raw.sqlite3_errmsg(db).utf8_to_string();
                 // An empty or comment-only query prepares with OK but no statement, and also takes
                 // the failure path.
                 if ((lastError == raw.SQLITE_OK) && (stm != null))
@@ -221,7 +226,7 @@ namespace PELLERIX.DAL
                 sqlite3_stmt stm = null;
                 lastError = raw.sqlite3_prepare_v2(db, query, out stm);
                 if (lastError != raw.SQLITE_OK)
-                    lastErrorMessage = raw.sqlite3_errmsg(db);
+                    lastErrorMessage = raw.sqlite3_errmsg(db).utf8_to_string();
                 if ((lastError == raw.SQLITE_OK) && (stm != null))
                 {
                     return new SQLitePreparedCommand(this, stm, query);
@@ -302,7 +307,7 @@ namespace PELLERIX.DAL
             // ?1.
             GetConnection().lastError = raw.sqlite3_bind_int(fstatement, index + 1, value);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -318,7 +323,7 @@ namespace PELLERIX.DAL
         {
             GetConnection().lastError = raw.sqlite3_bind_int64(fstatement, index + 1, value);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -336,7 +341,7 @@ namespace PELLERIX.DAL
             // GetUInt64Field casts back, so the value round-trips.
             GetConnection().lastError = raw.sqlite3_bind_int64(fstatement, index + 1, (Int64)value);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -352,7 +357,7 @@ namespace PELLERIX.DAL
         {
             GetConnection().lastError = raw.sqlite3_bind_double(fstatement, index + 1, value);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -368,7 +373,7 @@ namespace PELLERIX.DAL
         {
             GetConnection().lastError = raw.sqlite3_bind_double(fstatement, index + 1, value);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -384,7 +389,7 @@ namespace PELLERIX.DAL
         {
             GetConnection().lastError = raw.sqlite3_bind_text(fstatement, index + 1, value);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -400,7 +405,7 @@ namespace PELLERIX.DAL
         {
             GetConnection().lastError = raw.sqlite3_bind_blob(fstatement, index + 1, value);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -416,7 +421,7 @@ namespace PELLERIX.DAL
         {
             GetConnection().lastError = raw.sqlite3_bind_null(fstatement, index + 1);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if (GetConnection().lastError == raw.SQLITE_OK)
                 return true;
@@ -438,7 +443,7 @@ namespace PELLERIX.DAL
             GetConnection().lastError = raw.sqlite3_step(fstatement);
 
             if ((GetConnection().lastError != raw.SQLITE_OK) && (GetConnection().lastError != raw.SQLITE_ROW) && (GetConnection().lastError != raw.SQLITE_DONE))
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             // Only OK and DONE are success: a statement that yields a row returns false or throws
             // here, so row-producing statements belong in ExecuteWR.
@@ -470,7 +475,7 @@ namespace PELLERIX.DAL
         {
             GetConnection().lastError = raw.sqlite3_reset(fstatement);
             if (GetConnection().lastError != raw.SQLITE_OK)
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
             if ((GetConnection().lastError == raw.SQLITE_OK) || (GetConnection().lastError == raw.SQLITE_CORRUPT))
                 return true;
@@ -525,7 +530,7 @@ namespace PELLERIX.DAL
             }
             GetConnection().lastError = raw.sqlite3_step(statement);
             if ((GetConnection().lastError != raw.SQLITE_OK) && (GetConnection().lastError != raw.SQLITE_ROW) && (GetConnection().lastError != raw.SQLITE_DONE))
-                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db);
+                GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
             currentRowNum++;
             if ((GetConnection().lastError == raw.SQLITE_OK) || (GetConnection().lastError == raw.SQLITE_ROW))
                 return true;
@@ -543,7 +548,7 @@ namespace PELLERIX.DAL
 
         public override string ColumnName(int index)
         {
-            return raw.sqlite3_column_name(statement, index);
+            return raw.sqlite3_column_name(statement, index).utf8_to_string();
         }
 
         /// <summary>
@@ -590,12 +595,12 @@ namespace PELLERIX.DAL
 
         public override string GetTextField(int index)
         {
-            return raw.sqlite3_column_text(statement, index);
+            return raw.sqlite3_column_text(statement, index).utf8_to_string();
         }
 
         public override byte[] GetBlobField(int index)
         {
-            return raw.sqlite3_column_blob(statement, index);
+            return raw.sqlite3_column_blob(statement, index).ToArray();
         }
 
         public override int GetBlobFieldSize(int index)

@@ -15,7 +15,6 @@ using Resource = SharpDX.Direct2D1.Resource;
 using StrokeStyle = SharpDX.Direct2D1.StrokeStyle;
 using TextLayout = SharpDX.DirectWrite.TextLayout;
 
-using PELLERIX.Chart.Chart;
 
 namespace PELLERIX.Chart.DX.Core2D
 {
@@ -219,7 +218,7 @@ namespace PELLERIX.Chart.DX.Core2D
                 {
                     // Failures are only traced, not rethrown, so a bad string or size never breaks
                     // layout measuring.
-                    Trace.WriteLine($"TextRenderCore2DBase::TextSize('{text ?? ""}', ({availSize.Width.ToString("F1")}|{availSize.Height.ToString("F1")})): {err.Message}");
+                    System.Diagnostics.Trace.WriteLine($"TextRenderCore2DBase::TextSize('{text ?? ""}', ({availSize.Width.ToString("F1")}|{availSize.Height.ToString("F1")})): {err.Message}");
                 }
                 finally
                 {

@@ -14,7 +14,6 @@ using Resource = SharpDX.Direct2D1.Resource;
 using StrokeStyle = SharpDX.Direct2D1.StrokeStyle;
 using TextLayout = SharpDX.DirectWrite.TextLayout;
 
-using PELLERIX.Chart.Chart;
 
 namespace PELLERIX.Chart.DX.Core2D.Chart
 {

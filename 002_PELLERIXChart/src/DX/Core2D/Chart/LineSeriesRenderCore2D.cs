@@ -9,7 +9,6 @@ using DW = SharpDX.DirectWrite;
 using SharpDX.DXGI;
 using Font = SharpDX.DirectWrite.Font;
 using TextAlignment = SharpDX.DirectWrite.TextAlignment;
-using PELLERIX.Chart.Model;
 
 namespace PELLERIX.Chart.DX.Core2D.Chart
 {

@@ -9,7 +9,6 @@ using SharpDX.DXGI;
 using Font = SharpDX.DirectWrite.Font;
 using TextAlignment = SharpDX.DirectWrite.TextAlignment;
 using SWM = System.Windows.Media;
-using PELLERIX.Chart.Model;
 
 namespace PELLERIX.Chart.DX.Core2D.Chart
 {

@@ -4,6 +4,7 @@ using SharpDX.DirectWrite;
 using SharpDX.Mathematics.Interop;
 using System;
 using PELLERIX.Chart.DX.Model.Scene2D;
+using Orientation = PELLERIX.Chart.DX.Model.Scene2D.Orientation;
 
 namespace PELLERIX.Chart.DX.Core2D.Chart
 {

@@ -50,7 +50,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
                     end++;
                 }
 
-                if (item.Orientation == Model.Scene2D.Orientation.Vertical)
+                if (item.Orientation == System.Windows.Controls.Orientation.Vertical)
                 {
                     if (model.YAxis != null)
                     {

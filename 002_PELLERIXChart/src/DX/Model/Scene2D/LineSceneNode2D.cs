@@ -4,12 +4,9 @@ using System.Linq;
 using SharpDX;
 using SharpDX.Direct2D1;
 
-using PELLERIX.Chart.Helix.RenderCore;
-using HelixToolkit.Wpf.SharpDX.Core2D;
-using HelixToolkit.Wpf.SharpDX.Model.Scene2D;
-using HelixToolkit.Wpf.SharpDX;
+using PELLERIX.Chart.DX.Core2D;
 
-namespace PELLERIX.Chart.Helix.SceneNode
+namespace PELLERIX.Chart.DX.Model.Scene2D
 {
     /// <summary>
     /// Node for a single line segment between Point1 and Point2, drawn by LineRenderCore2D.

@@ -1,6 +1,4 @@
-using HelixToolkit.Wpf.SharpDX;
-using HelixToolkit.Wpf.SharpDX.Core2D;
-using HelixToolkit.Wpf.SharpDX.Model.Scene2D;
+using PELLERIX.Chart.DX.Core2D;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -8,7 +6,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 
-namespace PELLERIX.Chart.Helix.SceneNode
+namespace PELLERIX.Chart.DX.Model.Scene2D
 {
     /// <summary>
     /// Draws a polyline through <see cref="Points"/>.

@@ -1,5 +1,3 @@
-using HelixToolkit.Wpf.SharpDX.Model;
-using HelixToolkit.Wpf.SharpDX.Shaders;
 using SharpDX;
 using System.Windows;
 using System.Windows.Media;
@@ -12,9 +10,7 @@ using D2D = SharpDX.Direct2D1;
 using drawing = System.Drawing;
 using Point = System.Windows.Point;
 
-using HelixToolkit.Wpf.SharpDX;
-using HelixToolkit.Wpf.SharpDX.Core2D;
-namespace PELLERIX.Chart.Helix.RenderCore
+namespace PELLERIX.Chart.DX.Core2D
 {
     /// <summary>
     /// Renders one straight segment between Point1 and Point2 in the surface's own coordinates;

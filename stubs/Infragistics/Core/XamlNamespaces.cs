@@ -1,0 +1,13 @@
+// Stand-in for the Infragistics WPF controls 18.1 (not served): the XAML namespace the
+// program's screens use for the controls (prefix "ig"). The DataPresenter namespace is mapped in
+// DataPresenter/XamDataGrid.cs.
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics")]
+[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls")]
+[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Charts")]
+[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Menus")]
+[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Editors")]
+[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Schedules")]
+[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.DragDrop")]
+[assembly: XmlnsPrefix("http://schemas.infragistics.com/xaml", "ig")]
