@@ -25,6 +25,11 @@ namespace GARVATRO.BingView
         /// the life of the process.
         /// </summary>
         private static List<string> errorTiles = new List<string>();
+        /// <summary>
+        /// Scheme and host the elevation tiles are downloaded from ("/tiles/d" + quad key + ".elv" is
+        /// appended); tests point it at a server on 127.0.0.1.
+        /// </summary>
+        public static string TileServerURL = "http://ecn.t0.tiles.virtualearth.net";
 
         private ElevationData()
         {
@@ -277,7 +282,7 @@ namespace GARVATRO.BingView
                 return demTileCache[quadKey];
             }
             Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile = null;
-            MemoryStream tileData = this.DownloadTile("http://ecn.t0.tiles.virtualearth.net/tiles/d" + quadKey + ".elv?g=243&n=z");
+            MemoryStream tileData = this.DownloadTile(TileServerURL + "/tiles/d" + quadKey + ".elv?g=243&n=z");
             if (tileData != null)
             {
                 tile = DemCodec.Decompress(tileData);

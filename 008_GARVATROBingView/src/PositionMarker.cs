@@ -185,6 +185,30 @@ namespace GARVATRO.BingView
         #endregion
         #region Constructor / Dispose
         /// <summary>
+        /// Both billboards start at startPosition, and the marker registers with the world engine so
+        /// that LocationChanged sets it onto the ground.
+        /// </summary>
+        public PositionMarker(Host host, LatLonAlt startPosition, Microsoft.MapPoint.Binding.BindingsSource source)
+            : base(source)
+        {
+            fhost = host;
+            position = startPosition;
+            changed = false;
+            icon = new BillboardGraphicsObject();
+            icon2 = new BillboardGraphicsObject();
+            foreach (BillboardGraphicsObject b in new[] { icon, icon2 })
+            {
+                b.AlphaEnabled = true;
+                b.ZBufferEnabled = true;
+                b.Animation = false;
+                b.Position = startPosition.GetVector();
+                b.FaceCamera = FaceCamera.Y;
+                b.ProjectionEnabled = true;
+            }
+            fhost.WorldEngine.AddLocationListener(this);
+        }
+
+        /// <summary>
         /// Releases the icons before the base dispose, which runs even if releasing fails.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

@@ -53,6 +53,29 @@ namespace GARVATRO.BingView
     private int lastSubdomain;
 
     /// <summary>
+    /// baseUrlMask takes the quad tile name as {0} and the subdomain number as {1}; one download
+    /// worker runs per subdomain. The workers are started after the array is filled, since each
+    /// looks itself up in it.
+    /// </summary>
+    public QuadDataSource(Host host, string baseUrlMask, int maxSubdomain)
+    {
+      this.fhost = host;
+      this.fbaseUrlMask = baseUrlMask;
+      this.fmaxSubdomain = maxSubdomain;
+      this.lastSubdomain = 0;
+      this.entity = new Entity();
+      this.requests = new List<TileRequestData>();
+      this.cache = new Dictionary<string, Bitmap>();
+      this.mutexRequests = new Mutex();
+      this.mutexCache = new Mutex();
+      this.worker = new Thread[maxSubdomain];
+      for (int i = 0; i < maxSubdomain; ++i)
+        this.worker[i] = new Thread(new ParameterizedThreadStart(this.loader));
+      for (int i = 0; i < maxSubdomain; ++i)
+        this.worker[i].Start(i);
+    }
+
+    /// <summary>
     /// Aborts every worker, then polls every 10 ms until each reports Aborted or Stopped, so the
     /// collections are not disposed while a worker may still touch them.
     /// </summary>

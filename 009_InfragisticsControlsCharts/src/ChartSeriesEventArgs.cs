@@ -1,5 +1,6 @@
 namespace Infragistics.Controls.Charts
 {
+	using System.Runtime.CompilerServices;
 	using System.Windows;
 
 

@@ -14,7 +14,7 @@ namespace Infragistics.Controls.Charts
 	/// <summary>
 	/// Represents an x-axis where the values along the scale are DateTimes.
 	/// </summary>
-	public class TimeXAxis : TimeAxisBase, ITimeRangeSelectorAxis
+	public class TimeXAxis : TimeAxisBase, ITimeRangeSelectorAxis, ISortingAxis
 	{
 		private const string BreaksPropertyName = "Breaks";
 		private TimeAxisBreakCollection _Breaks;

@@ -332,6 +332,8 @@ namespace GARVATRO.Database {
             }
 
             if (WithIPN) {
+                // As in toBinary, the stored result is written, not an unloaded one.
+                loadIPN();
                 writer.WriteStartElement("IPN");
                 IPN.toXml(writer);
                 writer.WriteEndElement();

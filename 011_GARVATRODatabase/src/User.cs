@@ -602,7 +602,10 @@ namespace GARVATRO.Database
                                         if (tr1.NodeType == XmlNodeType.CDATA || tr1.NodeType == XmlNodeType.Text)
                                         {
                                             cDataFound = true;
-                                            string cData = "<Training>" + tr1.Value + "</Training>";
+                                            // toXml writes each training as a document, so its XML declaration
+                                            // is dropped before the text is wrapped.
+                                            string cValue = tr1.Value.StartsWith("<?xml") ? tr1.Value.Substring(tr1.Value.IndexOf("?>") + 2) : tr1.Value;
+                                            string cData = "<Training>" + cValue + "</Training>";
                                             MemoryStream ms1 = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(cData));
 
                                             XmlReader tr2 = XmlReader.Create(ms1);

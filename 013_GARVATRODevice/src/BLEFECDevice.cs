@@ -1,5 +1,4 @@
 using System;
-using GARVATRO.Device.ANT.Heartrate;
 using GARVATRO.Device.ANT;
 using GARVATRO.Device.ANT.FEC;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using GARVATRO.Device;
-using Common;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO.Device
 {
@@ -147,7 +147,7 @@ namespace GARVATRO.Device
                         bool foundDeviceinformation = false;
                         
                         DeviceFactory.Instance.emitCommunicationLog("", _portAddress, true, "Init BLE Device");
-                        _bleDevice = DeviceFactory.ConnectionInterfaces.CreateBLEDevice(_portAddress);
+                        _bleDevice = DeviceFactory.ConnectionInterfaces.CreateBLEDevice((ulong)_portAddress);
                         if (_bleDevice != null )
                         {
                             foreach (var serviceDevice in _bleDevice.GattServices)
@@ -180,30 +180,30 @@ namespace GARVATRO.Device
                                             // The handler is attached only after addNotification
                                             // succeeds, so a failed subscription leaves no handler
                                             // behind.
-                                            doWork = doWork && _elnerioDevice.RPMCharacteristic.addNotification();
+                                            doWork = doWork && _elnerioDevice.RPMCharacteristic.AddNotification();
                                             if (doWork) _elnerioDevice.RPMCharacteristic.Notification += RPMNotification;
-                                            doWork = doWork && _elnerioDevice.PowerCharacteristic.addNotification();
+                                            doWork = doWork && _elnerioDevice.PowerCharacteristic.AddNotification();
                                             if (doWork) _elnerioDevice.PowerCharacteristic.Notification += PowerNotification;
-                                            doWork = doWork && _elnerioDevice.CurrentPowerCharacteristic.addNotification();
+                                            doWork = doWork && _elnerioDevice.CurrentPowerCharacteristic.AddNotification();
                                             if (doWork) _elnerioDevice.CurrentPowerCharacteristic.Notification += CurrentPowerNotification;
                                         }
                                         if (IsTreadmill)
                                         {
-                                            doWork = doWork && _elnerioDevice.SpeedCharacteristic.addNotification();
+                                            doWork = doWork && _elnerioDevice.SpeedCharacteristic.AddNotification();
                                             if (doWork) _elnerioDevice.SpeedCharacteristic.Notification += SpeedCharacteristic_Notification;
-                                            doWork = doWork && _elnerioDevice.CurrentSpeedCharacteristic.addNotification();
+                                            doWork = doWork && _elnerioDevice.CurrentSpeedCharacteristic.AddNotification();
                                             if (doWork) _elnerioDevice.CurrentSpeedCharacteristic.Notification += CurrentSpeedCharacteristic_Notification;
-                                            doWork = doWork && _elnerioDevice.InclineCharacteristic.addNotification();
+                                            doWork = doWork && _elnerioDevice.InclineCharacteristic.AddNotification();
                                             if (doWork) _elnerioDevice.InclineCharacteristic.Notification += InclineCharacteristic_Notification;
-                                            doWork = doWork && _elnerioDevice.CurrentInclineCharacteristic.addNotification();
+                                            doWork = doWork && _elnerioDevice.CurrentInclineCharacteristic.AddNotification();
                                             if (doWork) _elnerioDevice.CurrentInclineCharacteristic.Notification += CurrentInclineCharacteristic_Notification;
                                         }
                                         // Status flags and buttons are subscribed for every
                                         // machine type. The treadmill integration depends on the
                                         // status flags.
-                                        doWork = doWork && _elnerioDevice.StatusFlagsCharacteristic.addNotification();
+                                        doWork = doWork && _elnerioDevice.StatusFlagsCharacteristic.AddNotification();
                                         if (doWork) _elnerioDevice.StatusFlagsCharacteristic.Notification += StatusFlagsNotification;
-                                        doWork = doWork && _elnerioDevice.ButtonsCharacteristic.addNotification();
+                                        doWork = doWork && _elnerioDevice.ButtonsCharacteristic.AddNotification();
                                         if (doWork) _elnerioDevice.ButtonsCharacteristic.Notification += ButtonsNotification;
                                         
                                         if (!doWork)
@@ -228,7 +228,7 @@ namespace GARVATRO.Device
                                 {
                                     DeviceFactory.Instance.emitCommunicationLog("", _portAddress, true, "Found FEC service");
                                     _fecDevice = new BLEFECDevice(serviceDevice);
-                                    if (_fecDevice.DataInCharacteristic.addNotification())
+                                    if (_fecDevice.DataInCharacteristic.AddNotification())
                                     {
                                         _fecDevice.DataInCharacteristic.Notification += DataInCharacteristic_Notification;
                                     }
@@ -288,7 +288,7 @@ namespace GARVATRO.Device
                                         var c = _hrDevice.GetCharacteristic(DeviceFactory.ConnectionInterfaces.ConvertShortIdToUuid(0x2a37));
                                         if (c != null)
                                         {
-                                            if (c.addNotification()) c.Notification += HeartRateNotification;
+                                            if (c.AddNotification()) c.Notification += HeartRateNotification;
                                             else
                                             {
                                                 DeviceFactory.Instance.emitCommunicationLog("", _portAddress, true, "  HR service: write or notification error");
@@ -825,7 +825,7 @@ namespace GARVATRO.Device
         {
             var list = new List<BTDevice>();
 
-            foreach (var device in await DeviceFactory.ConnectionInterfaces.GetBluetoothSmartELNERIODevicesAsync())
+            foreach (var device in await DeviceFactory.ConnectionInterfaces.GetBluetoothSmartFitnessDevicesAsync())
             {
                 var dev = new BTDevice();
                 dev.IsBTSmartDevice = true;

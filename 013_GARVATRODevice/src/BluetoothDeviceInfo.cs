@@ -8,7 +8,7 @@ namespace GARVATRO.Device
         /// <summary>
         /// Bluetooth device address
         /// </summary>
-        public long BluetoothAddress { get; set; }
+        public ulong BluetoothAddress { get; set; }
 
         /// <summary>
         /// Device ID

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using DeviceFactory;
+using static GARVATRO.Device.DeviceFactory;
 
 namespace GARVATRO.Device
 {
@@ -174,28 +174,28 @@ namespace GARVATRO.Device
         /// </summary>
         public static List<string> getSerialPorts()
         {
-            return DeviceFactory.ConnectionInterfaces.getSerialPorts();
+            return DeviceFactory.ConnectionInterfaces.GetSerialPorts();
         }
         /// <summary>
         /// returns a list of all BTport names
         /// </summary>
         public static List<string> getBTSerialPorts()
         {
-            return DeviceFactory.ConnectionInterfaces.getBTSerialPorts();
+            return DeviceFactory.ConnectionInterfaces.GetBTSerialPorts();
         }
         /// <summary>
         /// return a list with all detected COM port numbers
         /// </summary>
         public static List<int> getSerialPortNumbers()
         {
-            return DeviceFactory.ConnectionInterfaces.getSerialPortNumbers();
+            return DeviceFactory.ConnectionInterfaces.GetSerialPortNumbers();
         }
         /// <summary>
         /// Liefert den Portnamen für eine BluetoothAdresse
         /// </summary>
         public static List<string> getBlueToothPort(long btAddr)
         {
-            return DeviceFactory.ConnectionInterfaces.getBlueToothPort(btAddr);
+            return DeviceFactory.ConnectionInterfaces.GetBlueToothPort((ulong)btAddr);
         }
         /// <summary>
         /// returns a list of discover bluetoot devices
@@ -206,7 +206,7 @@ namespace GARVATRO.Device
             // independent list that keeps only the address, name and smart flag.
             List<BTDevice> result = new List<BTDevice>();
 
-            List<BluetoothDeviceInfo> dev = DeviceFactory.ConnectionInterfaces.GetBluetoothDevices();
+            List<BluetoothDeviceInfo> dev = DeviceFactory.ConnectionInterfaces.GetBluetoothDevicesAsync().Result;
             foreach (BluetoothDeviceInfo d in dev)
             {
                 BTDevice di = new BTDevice();
@@ -214,7 +214,7 @@ namespace GARVATRO.Device
                 di.Name = d.Name;
                 // The Bluetooth address is used as the port address, so it can be passed to
                 // getBlueToothPort.
-                di.PortAddress = d.BluetoothAddress;
+                di.PortAddress = (long)d.BluetoothAddress;
                 result.Add(di);
             }
             return result;

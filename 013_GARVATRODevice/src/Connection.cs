@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using GARVATRO.DataClasses;
 using GARVATRO.DeviceList;
-using GARVATRO.GlobalDatabasePCL;
-using GARVATRO.Interfaces;
-using PELLERIX.Binary;
-using PELLERIX.Common;
 
 namespace GARVATRO.Device
 {

@@ -1,5 +1,4 @@
 using GARVATRO;
-using PELLERIX.Common;
 
 namespace GARVATRO.Device
 {

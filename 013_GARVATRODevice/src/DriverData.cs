@@ -1,7 +1,6 @@
 using System;
 using GARVATRO.Database;
 using System.Collections.Concurrent;
-using GARVATRO.CommPort;
 using Common = GARVATRO.Device.Common;
 using DeviceDisplayType = GARVATRO.Device.Common.DeviceDisplayType;
 

@@ -1333,7 +1333,7 @@ namespace GARVATRO.Device
                 }
                 else if (DeviceFactory.DeviceList.Devices[index].Features.DeviceCoursesBinaryFormat)
                 {
-                    if (DeviceFactory.DeviceList.getClassByName(DeviceFactory.DeviceList.Devices[index].ClassName).DeviceTypeEnum == GARVATRO.Common.DeviceType.dtTrainer)
+                    if (DeviceFactory.DeviceList.getClassByName(DeviceFactory.DeviceList.Devices[index].ClassName).DeviceTypeEnum == Common.DeviceType.dtTrainer)
                     {
                         ret = TypeKursDaten.TKD_TRAINER;
                     }

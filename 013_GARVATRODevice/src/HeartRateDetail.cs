@@ -88,7 +88,7 @@ namespace GARVATRO.Device {
 					lastCall = DateTime.UtcNow;
 
 					if ((DeviceType == HeartRateDeviceType.BluetoothSmart)) {
-						hrDevice = DeviceFactory.ConnectionInterfaces.CreateBLEDevice(Convert.ToInt64(_id));
+						hrDevice = DeviceFactory.ConnectionInterfaces.CreateBLEDevice(Convert.ToUInt64(_id));
 						// Reads the Heart Rate, Device Information and Battery services. The Heart
 						// Rate service is kept open for notifications, and the others are disposed
 						// after being read.
@@ -100,7 +100,7 @@ namespace GARVATRO.Device {
 										if (c.Uuid == DeviceFactory.ConnectionInterfaces.ConvertShortIdToUuid(0x2A37)) {
 											// If subscribing to the measurement fails, the service
 											// is dropped and state 1 retries later.
-											if (!c.addNotification()) {
+											if (!c.AddNotification()) {
 												bErr = true;
 											}
 											else {

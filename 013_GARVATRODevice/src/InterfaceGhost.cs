@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GARVATRO.Database;
-using GARVATRO.Common;
 using GARVATRO.Device;
 
 namespace GARVATRO.Device
@@ -379,7 +378,7 @@ namespace GARVATRO.Device
                                 g.setActPitch(p.Grade);
                                 // For a rowing machine, the recorded BrakeLevel stands in for
                                 // power. All other types use the recorded Power.
-                                g.setActPower(g.getType() == GARVATRO.Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
+                                g.setActPower(g.getType() == Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
                                 g.setActSpeed(p.Speed);
                                 // Distance and energy are reported relative to the start offsets
                                 // and scaled by 1000. For example, a point Distance of 2.35 with a
@@ -389,7 +388,7 @@ namespace GARVATRO.Device
                                 DeviceFactory.Instance.setHeightDistance(g.getHandle(), p.Distance - g.getTrainingStartDistance() );
                                 g.setJoule((p.Energy - g.getTrainingStartEnergy()) * 1000d);
                                 g.setMaxPower(p.MaxPower);
-                                g.setPower(g.getType() == GARVATRO.Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
+                                g.setPower(g.getType() == Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
                                 g.setPulse(p.Pulse);
                                 g.setRPM(p.RPM);
                                 g.setSPM(p.StrokesPerMinute);
@@ -439,7 +438,7 @@ namespace GARVATRO.Device
             return false;
         }
         // General Info
-        public override int getInfo(int Handle, GARVATRO.Common.GeraeteHandleInfoType iTGH_InfoNr)
+        public override int getInfo(int Handle, GeraeteHandleInfoType iTGH_InfoNr)
         { 
 
             blockThread();
@@ -529,7 +528,7 @@ namespace GARVATRO.Device
                     GhostDevice g = devices[i];
                     switch(g.getType())
                     {
-                        case GARVATRO.Common.DeviceType.dtErgoMeter:
+                        case Common.DeviceType.dtErgoMeter:
                             switch (iTDG_InfoNr)
                             {
                                 case TrainingsDataType.TDG_ActPitch:
@@ -591,7 +590,7 @@ namespace GARVATRO.Device
                                     break;
                             }
                             break;
-                        case GARVATRO.Common.DeviceType.dtLaufband:
+                        case Common.DeviceType.dtLaufband:
                             switch (iTDG_InfoNr)
                             {
                                 case TrainingsDataType.TDG_ActPitch:
@@ -653,7 +652,7 @@ namespace GARVATRO.Device
                                     break;
                             }
                             break;
-                        case GARVATRO.Common.DeviceType.dtPitchCrossTrainer:
+                        case Common.DeviceType.dtPitchCrossTrainer:
                             // crosstrainer
                             switch (iTDG_InfoNr)
                             {
@@ -716,7 +715,7 @@ namespace GARVATRO.Device
                                     break;
                             }
                             break;
-                        case GARVATRO.Common.DeviceType.dtRuderGeraet:
+                        case Common.DeviceType.dtRuderGeraet:
                             switch (iTDG_InfoNr)
                             {
                                 case TrainingsDataType.TDG_ActPitch:
@@ -821,7 +820,7 @@ namespace GARVATRO.Device
                             // Distance is truncated downward: a treadmill reports whole tens, and
                             // every other type whole hundreds. For example, 1857 gives 1850 on a
                             // treadmill and 1800 otherwise.
-                            if (d.getType() == GARVATRO.Common.DeviceType.dtLaufband)
+                            if (d.getType() == Common.DeviceType.dtLaufband)
                             {
                                 retVal = (int)(d.getDist() / 10) * 10d;
                             }
@@ -898,7 +897,7 @@ namespace GARVATRO.Device
                     GhostDevice g = devices[i];
                     switch (g.getType())
                     {
-                        case GARVATRO.Common.DeviceType.dtErgoMeter:
+                        case Common.DeviceType.dtErgoMeter:
                             switch (iTGS_InfoNr)
                             {
                                 case TrainingsSetDataType.TDS_Dist:
@@ -927,7 +926,7 @@ namespace GARVATRO.Device
                                     break;
                             }
                             break;
-                        case GARVATRO.Common.DeviceType.dtLaufband:
+                        case Common.DeviceType.dtLaufband:
                             switch (iTGS_InfoNr)
                             {
                                 case TrainingsSetDataType.TDS_Dist:
@@ -956,7 +955,7 @@ namespace GARVATRO.Device
                                     break;
                             }
                             break;
-                        case GARVATRO.Common.DeviceType.dtRuderGeraet:
+                        case Common.DeviceType.dtRuderGeraet:
                             switch (iTGS_InfoNr)
                             {
                                 case TrainingsSetDataType.TDS_Dist:
@@ -985,7 +984,7 @@ namespace GARVATRO.Device
                                     break;
                             }
                             break;
-                        case GARVATRO.Common.DeviceType.dtPitchCrossTrainer:
+                        case Common.DeviceType.dtPitchCrossTrainer:
                             switch (iTGS_InfoNr)
                             {
                                 case TrainingsSetDataType.TDS_Dist:
@@ -1178,7 +1177,7 @@ namespace GARVATRO.Device
             // one just assigned, before the counter is advanced.
             blockThread();
             GhostDevice g = new GhostDevice();
-            g.setType((GARVATRO.Common.DeviceType)((int)getTrainerInfoID(id, TrainerInfoType.TIT_DeviceType)));
+            g.setType((Common.DeviceType)((int)getTrainerInfoID(id, TrainerInfoType.TIT_DeviceType)));
             g.setDeviceID(id);
             g.setHandle(nextHandle);
             g.setTrainingData(tdata);
@@ -1342,13 +1341,13 @@ namespace GARVATRO.Device
                             g.setSpeed(p.Speed);
                             g.setPitch(p.Grade);
                             g.setActPitch(p.Grade);
-                            g.setActPower(g.getType() == GARVATRO.Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
+                            g.setActPower(g.getType() == Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
                             g.setActSpeed(p.Speed);
                             g.setDist((p.Distance - g.getTrainingStartDistance()) * 1000d);
                             DeviceFactory.Instance.setHeightDistance(g.getHandle(), p.Distance - g.getTrainingStartDistance());
                             g.setJoule((p.Energy -g.getTrainingStartEnergy()) * 1000d);
                             g.setMaxPower(p.MaxPower);
-                            g.setPower(g.getType() == GARVATRO.Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
+                            g.setPower(g.getType() == Common.DeviceType.dtRuderGeraet ? p.BrakeLevel : p.Power);
                             g.setPulse(p.Pulse);
                             g.setRPM(p.RPM);
                             g.setSPM(p.StrokesPerMinute);
@@ -1425,7 +1424,7 @@ namespace GARVATRO.Device
         /// </summary>
         private class GhostDevice
         {
-            protected GARVATRO.Common.DeviceType ftype;
+            protected Common.DeviceType ftype;
             protected int fdeviceID;
             protected int fhandle;
 
@@ -1483,7 +1482,7 @@ namespace GARVATRO.Device
 
             public GhostDevice()
             {
-                ftype = GARVATRO.Common.DeviceType.dtBase;
+                ftype = Common.DeviceType.dtBase;
                 fhandle = 0;
                 fdeviceID = 0;
                 fstartdist = 0;
@@ -1524,7 +1523,7 @@ namespace GARVATRO.Device
 
             // Getter and setters
             #region setter and getters
-            public void setType(GARVATRO.Common.DeviceType type)
+            public void setType(Common.DeviceType type)
             {
                 ftype = type;
             }
@@ -1540,7 +1539,7 @@ namespace GARVATRO.Device
             {
                 return fdeviceID;
             }
-            public GARVATRO.Common.DeviceType getType()
+            public Common.DeviceType getType()
             {
                 return ftype;
             }

@@ -1,9 +1,7 @@
 namespace GARVATRO.Device
 {
     using GARVATRO.DeviceList;
-    using GARVATRO.Platform;
     using System;
-    using PELLERIX.Common;
     using GARVATRO.Device.ANT;
     using GARVATRO.ZalvevexIF;
 

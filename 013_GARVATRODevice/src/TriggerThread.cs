@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using PELLERIX.Common;
 
 namespace GARVATRO.Device
 {
@@ -178,7 +177,7 @@ namespace GARVATRO.Device
                                         // dtLaufband gets divVal 1, so a held key repeats every
                                         // pass instead of every 4th.
                                         int divVal = 4;
-                                        if (DeviceFactory.Instance.devTypeByHandle(handle) == GARVATRO.Common.DeviceType.dtLaufband)
+                                        if (DeviceFactory.Instance.devTypeByHandle(handle) == Common.DeviceType.dtLaufband)
                                         {
                                             divVal = 1;
                                         }

@@ -21,12 +21,12 @@ namespace Microsoft.MapPoint.Rendering3D
         private GraphicsEngine3D graphicsEngine = GraphicsEngine3D.Instance;
         private readonly WorldMemoryDataSource worldMemoryDataSource = new WorldMemoryDataSource();
 
-        /// <summary>A host with no control, e.g. for plug-ins and actors used without a window.</summary>
-        public Host() : this(null) { }
+        // Held as object, so that a host without a control never loads the Windows Forms types.
+        private object control;
 
-        internal Host(GlobeControl control)
+        /// <summary>A host with no control, e.g. for plug-ins and actors used without a window.</summary>
+        public Host()
         {
-            Control = control;
             Camera = new Camera();
             CameraControllers = new CameraControllerCollection(this);
             RenderEngine = new RenderEngine(this);
@@ -34,7 +34,12 @@ namespace Microsoft.MapPoint.Rendering3D
             Navigation = new Navigation(this);
         }
 
-        public GlobeControl Control { get; }
+        internal Host(GlobeControl control) : this()
+        {
+            this.control = control;
+        }
+
+        public GlobeControl Control { get { return (GlobeControl)control; } }
         public bool Ready { get; internal set; }
         public Camera Camera { get; }
         public RenderEngine RenderEngine { get; }

@@ -77,7 +77,7 @@ namespace Stubs.Portal
             thread.Start();
         }
 
-        /// <summary>Address for one portal, e.g. Url("syncportal.asmx").</summary>
+        /// <summary>Address for one portal, e.g. Address("syncportal.asmx").</summary>
         public System.ServiceModel.EndpointAddress Address(string path)
         {
             return new System.ServiceModel.EndpointAddress(BaseAddress + path);

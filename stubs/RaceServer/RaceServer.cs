@@ -171,19 +171,37 @@ namespace Stubs.RaceServer
             return m;
         }
 
+        /// <summary>The message with magic and length, as sent; BinMsgIO.getBuffer may be called only once per message.</summary>
+        private static byte[] Frame(BinMsgIO m)
+        {
+            byte[] buf;
+            int len = m.getBuffer(out buf, true);
+            return buf.Take(len).ToArray();
+        }
+
         private static void Send(Connection c, BinMsgIO m)
+        {
+            Send(c, Frame(m));
+        }
+
+        private static void Send(Connection c, byte[] frame)
         {
             if (c == null)
                 return;
-            byte[] buf;
-            int len = m.getBuffer(out buf, true);
             try
             {
-                c.Stream.Write(buf, 0, len);
+                c.Stream.Write(frame, 0, frame.Length);
             }
             catch (Exception)
             {
             }
+        }
+
+        private static void SendAll(IEnumerable<Connection> to, BinMsgIO m)
+        {
+            byte[] frame = Frame(m);
+            foreach (Connection c in to.ToList())
+                Send(c, frame);
         }
 
         private static void Error(Connection c, short code, string detail)
@@ -200,9 +218,7 @@ namespace Stubs.RaceServer
 
         private static void ToMembers(GameRace r, BinMsgIO m, Connection except = null)
         {
-            foreach (Member mb in r.Members)
-                if (mb.Conn != null && mb.Conn != except)
-                    Send(mb.Conn, m);
+            SendAll(r.Members.Where(mb => mb.Conn != null && mb.Conn != except).Select(mb => mb.Conn), m);
         }
 
         private static string PasswordHash(string user, string password)
@@ -288,8 +304,7 @@ namespace Stubs.RaceServer
                     if (c.Race != null)
                         ToMembers(c.Race, m);
                     else
-                        foreach (Connection x in LoggedIn().Where(x => x.Race == null))
-                            Send(x, m);
+                        SendAll(LoggedIn().Where(x => x.Race == null), m);
                     break;
                 }
                 case 49:
@@ -378,8 +393,7 @@ namespace Stubs.RaceServer
             nu.writeInt64Value(-1);
             nu.writeStringValue("");
             nu.writeStringValue("");
-            foreach (Connection x in LoggedIn().Where(x => x != c))
-                Send(x, nu);
+            SendAll(LoggedIn().Where(x => x != c), nu);
         }
 
         private static void UserList(Connection c, List<Connection> users)
@@ -499,8 +513,7 @@ namespace Stubs.RaceServer
             BinMsgIO created = New(6);
             created.writeIntValue(r.ID);
             Send(c, created);
-            foreach (Connection x in LoggedIn().Where(x => x != c))
-                Send(x, RaceLine(41, r));
+            SendAll(LoggedIn().Where(x => x != c), RaceLine(41, r));
             Join(c, r.ID, r.Password);
         }
 
@@ -571,8 +584,7 @@ namespace Stubs.RaceServer
                 races.Remove(r);
                 BinMsgIO deleted = New(43);
                 deleted.writeIntValue(r.ID);
-                foreach (Connection x in LoggedIn())
-                    Send(x, deleted);
+                SendAll(LoggedIn(), deleted);
             }
         }
 
@@ -596,8 +608,7 @@ namespace Stubs.RaceServer
                 }
                 BinMsgIO del = New(42);
                 del.writeInt64Value(c.User.ID);
-                foreach (Connection x in LoggedIn())
-                    Send(x, del);
+                SendAll(LoggedIn(), del);
             }
             c.Tcp.Close();
         }

@@ -39,6 +39,8 @@ using PELLERIX.Common;
 using PELLERIX.Common.Attachable;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using Helper = PELLERIX.Common.Helper;
+using Vector3D = Microsoft.MapPoint.Geometry.VectorMath.Vector3D;
 
 namespace BingViewWPF
 {
@@ -116,7 +118,7 @@ namespace BingViewWPF
 
         private Globe globeControl;
 
-        private MapStyleEnum currentMapStyle = MapStyleEnum.ROAD;
+        private MapStyleEnum currentMapStyle = MapStyleEnum.msRoadMap;
 
         private RenderQuality _Quality = RenderQuality.rqLow;
 
@@ -198,11 +200,11 @@ namespace BingViewWPF
             this.compassActor = null;
             this.windActor = null;
             this.linePlugin = null;
-            this.lineEditMode = LineEditModeEnum.NORMAL;
+            this.lineEditMode = LineEditModeEnum.lemNone;
             this.drivers = new Dictionary<Int64, Driver>();
             this.DriverCount = 0;
-            this.curWeather = WeatherEnum.OFF;
-            this.curCameraMode = CameraModeEnum.NORMAL;
+            this.curWeather = WeatherEnum.wClear;
+            this.curCameraMode = CameraModeEnum.cmNormal;
             this.showBuildings = true;
             this.showTrees = true;
             this.useAnisotropicFiltering = true;
@@ -519,7 +521,7 @@ namespace BingViewWPF
         public void SetCustomMapStyle(String url)
         {
             _CustomUrl = url;
-            this.currentMapStyle = MapStyleEnum.CUSTOM_1;
+            this.currentMapStyle = MapStyleEnum.msCustom;
             if (threadDispatcher != null)
                 threadDispatcher.BeginInvoke(new Action(_setCustomMapStyle), DispatcherPriority.Normal, null);
         }
@@ -567,7 +569,7 @@ namespace BingViewWPF
             DataSourceLayerData ds = null;
             switch (value)
             {
-                case MapStyleEnum.ROAD:
+                case MapStyleEnum.msRoadMap:
                     if (!useProxy)
                     {
                         ds = new DataSourceLayerData("Texture", "Texture", RoadMapDataSourceUri, DataSourceUsage.Imagery);
@@ -579,7 +581,7 @@ namespace BingViewWPF
                     }
                     break;
 
-                case MapStyleEnum.AERIAL:
+                case MapStyleEnum.msAerialMap:
                     if (!useProxy)
                     {
                         ds = new DataSourceLayerData("Texture", "Texture", AerialMapDataSourceUri, DataSourceUsage.Imagery);
@@ -591,7 +593,7 @@ namespace BingViewWPF
                     }
                     break;
 
-                case MapStyleEnum.HYBRID:
+                case MapStyleEnum.msHybridMap:
                     if (!useProxy)
                     {
                         ds = new DataSourceLayerData("Texture", "Texture", HybridMapDataSourceUri, DataSourceUsage.Imagery);
@@ -603,7 +605,7 @@ namespace BingViewWPF
                     }
                     break;
 
-                case MapStyleEnum.CUSTOM_2:
+                case MapStyleEnum.msCustomAerialMap:
                     ds = new DataSourceLayerData("Texture", "Texture", new QuadDataSource(globeControl.Host, "http://ecn.t{1}.tiles.virtualearth.net/tiles/a{0}.jpeg?g=15384", 4), DataSourceUsage.Imagery);
                     break;
             }
@@ -815,7 +817,7 @@ namespace BingViewWPF
 
             globeControl.Host.WorldEngine.BaseCopyrightText = "© " + DateTime.Now.Year.ToString() + " Microsoft Corporation";            
 
-            if (curWeather != WeatherEnum.OFF)
+            if (curWeather != WeatherEnum.wClear)
                 Weather = curWeather;
 
                        
@@ -2419,9 +2421,9 @@ namespace BingViewWPF
                 // thread, that call runs only after this method returns, and it makes driveCamera
                 // current again.
                 if (isEgo)
-                    this.CameraMode = CameraModeEnum.EGOPERSPECTIVE;
+                    this.CameraMode = CameraModeEnum.cmRaceEgo;
                 else
-                    this.CameraMode = CameraModeEnum.PERSPECTIVE;
+                    this.CameraMode = CameraModeEnum.cmRaceHeli;
 
                 CameraController.OverviewMode = false;
                 CameraController.Angle = angle;
@@ -3174,22 +3176,22 @@ namespace BingViewWPF
             globeControl.Host.WorldEngine.Environment.Weather.Clear();
             switch (curWeather)
             {
-                case WeatherEnum.OFF:
+                case WeatherEnum.wClear:
                     break;
-                case WeatherEnum.PERTLY_CLOUDY:
+                case WeatherEnum.wFairWeather:
                     WeatherLayer weatherLayer = new WeatherLayer(new CloudLayer(CloudType.Scattered6, 0.3f, 2000f), CloudLayerLevel.Low, DateTime.Now);
                     WeatherPoint p = new WeatherPoint(LatLon.Empty, weatherLayer);
                     globeControl.Host.WorldEngine.Environment.Weather.AddPoint(p);                 
                     break;
-                case WeatherEnum.CLOUDY:
+                case WeatherEnum.wOvercast:
                     WeatherPoint weatherPoint = new WeatherPoint(LatLon.Empty, new WeatherLayer(new CloudLayer(CloudType.Scattered2, 1f, 1500f), CloudLayerLevel.Low, DateTime.Now));
                     globeControl.Host.WorldEngine.Environment.Weather.AddPoint(weatherPoint);          
                     break;
-                case WeatherEnum.RAIN:
+                case WeatherEnum.wStormyWeather:
                     WeatherPoint weatherPoint2 = new WeatherPoint(LatLon.Empty, new WeatherLayer(new CloudLayer(CloudType.Layers2, 1f, 2000f), CloudLayerLevel.Low, DateTime.Now));
                     globeControl.Host.WorldEngine.Environment.Weather.AddPoint(weatherPoint2);                   
                     break;
-                case WeatherEnum.OVERCAST:
+                case WeatherEnum.wDualLayer:
                     WeatherPoint weatherPoint3 = new WeatherPoint(LatLon.Empty, new WeatherLayer(new CloudLayer(CloudType.Scattered6, 0.2f, 600f), CloudLayerLevel.Low, DateTime.Now));
                     WeatherPoint weatherPoint4 = new WeatherPoint(LatLon.Empty, new WeatherLayer(new CloudLayer(CloudType.WispyHigh3, 0.8f, 2800f), CloudLayerLevel.High, DateTime.Now));
                     globeControl.Host.WorldEngine.Environment.Weather.AddPoint(weatherPoint3);
@@ -3255,9 +3257,9 @@ namespace BingViewWPF
                 customMapStyle = value;                
                 // Reassigning CUSTOM_1 goes through the MapStyle setter, which queues
                 // _UpdateMapStyle and raises PropertyChanged.
-                if (MapStyle == MapStyleEnum.CUSTOM_1)
+                if (MapStyle == MapStyleEnum.msCustom)
                 {
-                    MapStyle = MapStyleEnum.CUSTOM_1;
+                    MapStyle = MapStyleEnum.msCustom;
                 }
             }
         }
@@ -3288,15 +3290,15 @@ namespace BingViewWPF
         {
             switch (curCameraMode)
             {
-                case CameraModeEnum.NORMAL:
+                case CameraModeEnum.cmNormal:
                     globeControl.Host.CameraControllers.Current = globeControl.Host.CameraControllers.Default;
                     break;
 
-                case CameraModeEnum.PERSPECTIVE:
+                case CameraModeEnum.cmRaceHeli:
                     globeControl.Host.CameraControllers.Current = driveCamera;
                     break;
 
-                case CameraModeEnum.EGOPERSPECTIVE:
+                case CameraModeEnum.cmRaceEgo:
                     globeControl.Host.CameraControllers.Current = driveCamera;
                     break;
             }

@@ -1,10 +1,9 @@
 namespace EvvoVan.Race {
 
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.9032.0")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.elnerioworldtours.net/RacePortal/")]
-    public enum RaceType {
-        GroupRace = 2,
-        GroupGoalRace = 3,
+    // values of RaceObject.RaceType (2: group race, 3: group goal race)
+    public static class RaceType {
+        public const int GroupRace = 2;
+        public const int GroupGoalRace = 3;
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.9032.0")]
@@ -660,7 +659,7 @@ namespace EvvoVan.Race {
 
         private float headwindSpeedField;
 
-        private RaceType raceTypeField;
+        private int raceTypeField;
 
         [System.Xml.Serialization.XmlElementAttribute(Order=0)]
         public long ID {
@@ -837,7 +836,7 @@ namespace EvvoVan.Race {
         }
 
         [System.Xml.Serialization.XmlElementAttribute(Order=29)]
-        public RaceType RaceType {
+        public int RaceType {
             get { return this.raceTypeField; }
             set { this.raceTypeField = value; this.RaisePropertyChanged("RaceType"); }
         }

@@ -71,6 +71,7 @@ namespace GARVATRO.ZalvevexIF {
         Lowest = 12,
         No = 0,
         Display = 25,
+        LittleBit = Lowest,
         NotSet = -1
     }
 

@@ -580,7 +580,7 @@ namespace GARVATRO.ZalvevexIF
                             // Bluetooth is always tried first. A serial port from the list is
                             // tried only when the Bluetooth open fails, and the whole block is
                             // skipped if no Bluetooth port object can be created.
-                            btPort = DeviceFactory.ConnectionInterfaces.CreateBTPort(_portAddress);
+                            btPort = DeviceFactory.ConnectionInterfaces.CreateBTPort((ulong)_portAddress);
                             if (btPort != null)
                             {
                                 List<string> ports = Common.getBlueToothPort(_portAddress);
@@ -1888,7 +1888,7 @@ namespace GARVATRO.ZalvevexIF
                         setDisplayLevel(DisplayLevelElements.Button2, DisplayBrightness.High);
                         setDisplayLevel(DisplayLevelElements.Button3, DisplayBrightness.Display);
                     }
-                    else if ((keys & (int)KeyMasks.PW) != (nkeys & (int)KeyMasks.PW))
+                    else if ((keys & (int)KeyMasks.Power) != (nkeys & (int)KeyMasks.Power))
                     {
                         _selDisplay = 1;
                         setDisplayLevel(DisplayLevelElements.Button2, DisplayBrightness.Display);
