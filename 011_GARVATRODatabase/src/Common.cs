@@ -165,7 +165,14 @@ namespace GARVATRO.Database
             ctHeightProfile2 = 12,
             ctVideoTour = 13,
             ctBrakeLevel = 14,
-            ctRouteNetwork = 15
+            ctRouteNetwork = 15,
+            // kinds the course library (010) tells apart besides the ones above
+            Gradient = 16, GradientNoEnd = 17, Virtual = 18, Rower = 19, RowerVirtual = 20, FreeRide = 21,
+            Training = 22, Program = 23, CrossInterval = 24, Graviton = 25, PulsePreset = 26, PulseRange = 27,
+            Speed = 28, Watt = 29, ActiveSlideShow = 30, AnimationTourRLV = 31, AnimationTourRLRV = 32,
+            // device program files (ProgramFile)
+            CT_SMART = 33, CT_EXERGAMER_2 = 34, CT_EXERGAMER_2_1 = 35, CT_EXERGAMER_3 = 36, CT_PULSEGAMER = 37,
+            CT_ERGOSTECH = 38, CT_ERGOFIT = 39, CT_ERGOMETER = 40
         };
         //---------------------------------------------------------------------
         public enum ElementType : int

@@ -5,8 +5,8 @@ using System.Xml.Serialization;
 using System.Xml;
 using System.ServiceModel;
 using PELLERIX.CommonPCL;
-using GARVATRO.CourseManager.Manager;
-using GARVATRODataModel;
+using GARVATRO.CourseManager;
+using static GARVATRO.DataModel.GARVATRODataModel;
 
 namespace GARVATRO.DataModel
 {
@@ -1342,19 +1342,19 @@ namespace GARVATRO.DataModel
             string temp = "SALT_PLACEHOLDER_" + pw;
             byte[] data = System.Text.Encoding.UTF8.GetBytes (temp);
             byte[] initial = System.Text.Encoding.UTF8.GetBytes ("SYNC_KEY_PLACEHOLDER");
-            NativeImplementation.initCoder("syncpw", initial, initial);
+            Manager.NativeImplementation.initCoder("syncpw", initial, initial);
             byte[] ret = NativeImplementation.encrypt("syncpw", data, 0, data.Length);
             syncPassword = Convert.ToBase64String(ret);
-            NativeImplementation.uninitCoder("syncpw");
+            Manager.NativeImplementation.uninitCoder("syncpw");
         }
 
         public string GetSyncPassword()
         {
             byte[] data = Convert.FromBase64String(syncPassword);
             byte[] initial = System.Text.Encoding.UTF8.GetBytes("SYNC_KEY_PLACEHOLDER");
-            NativeImplementation.initCoder("syncpw", initial, initial);
+            Manager.NativeImplementation.initCoder("syncpw", initial, initial);
             byte[] ret = NativeImplementation.decrypt("syncpw", data, 0, data.Length);
-            NativeImplementation.uninitCoder("syncpw");
+            Manager.NativeImplementation.uninitCoder("syncpw");
             string rt = System.Text.Encoding.UTF8.GetString(ret, 0, ret.Length);
             if (rt.Length > 17)
             {

@@ -1,5 +1,4 @@
 using System;
-using GARVATRO.DevicePCL;
 using PELLERIX.CommonPCL;
 using PELLERIX.BinaryPCL;
 using System.Xml.Serialization;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using PELLERIX.CommonPCL;
-using GARVATRODataModel;
+using static GARVATRO.DataModel.GARVATRODataModel;
 
 namespace GARVATRO.DataModel
 {

@@ -115,7 +115,7 @@ namespace GARVATRO.DataModel
                 // the buffer back.
                 writer.Cryptor = RemoteControl.Cryptor;
                 byte[] buffer = null;
-                writer.getBuffer(ref buffer, false, true);
+                writer.getBuffer(out buffer, false, true);
                 outStream = GARVATRODataModel.Platform.OpenFileForWriting(_target + ".info");
                 outStream.Write(buffer, 0, buffer.Length);
             }

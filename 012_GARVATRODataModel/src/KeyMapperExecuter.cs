@@ -1,11 +1,9 @@
 using System;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO.DataModel
 {
-	public delegate void DeviceControllerEvent(int handle, ControllerKeys key, int state);
-
 	/// <summary>
 	/// One per screen that wants the buttons; only the executer set as the mapper's ActiveObject
 	/// has its symbols pushed to the mapper, and it keeps its own symbol copy so it can be
@@ -112,7 +110,7 @@ namespace GARVATRO.DataModel
 				// held. With handle 0 it is measured from the local start time, otherwise from the
 				// device's recorded press start.
 				if (handleLeft == 0)return DateTime.Now.Ticks - startLeft;
-				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleLeft, PanelKey.Left);
+				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleLeft, PanelKey.pkLeft);
 			}
 		}
 
@@ -121,7 +119,7 @@ namespace GARVATRO.DataModel
 			get 
 			{ 
 				if (handleRight == 0)return DateTime.Now.Ticks - startRight;
-				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleRight, PanelKey.Right);
+				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleRight, PanelKey.pkRight);
 
 			}
 		}
@@ -131,7 +129,7 @@ namespace GARVATRO.DataModel
 			get 
 			{ 
 				if (handleDown == 0)return DateTime.Now.Ticks - startDown;
-				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleDown, PanelKey.Down);
+				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleDown, PanelKey.pkDown);
 			}
 		}
 
@@ -140,7 +138,7 @@ namespace GARVATRO.DataModel
 			get 
 			{ 
 				if (handleUp == 0)return DateTime.Now.Ticks - startUp;
-				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleUp, PanelKey.Up);
+				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleUp, PanelKey.pkUp);
 			}
 		}
 
@@ -149,7 +147,7 @@ namespace GARVATRO.DataModel
 			get 
 			{ 
 				if (handlePlus == 0)return DateTime.Now.Ticks - startPlus;
-				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handlePlus, PanelKey.Plus);
+				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handlePlus, PanelKey.pkPlus);
 			}
 		}
 
@@ -158,7 +156,7 @@ namespace GARVATRO.DataModel
 			get 
 			{ 
 				if (handleMinus == 0)return DateTime.Now.Ticks - startMinus;
-				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleMinus, PanelKey.Minus);
+				return DateTime.Now.Ticks - DeviceFactory.Instance.getButtonPressStarts(handleMinus, PanelKey.pkMinus);
 			}
 		}
 

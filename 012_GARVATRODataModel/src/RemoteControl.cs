@@ -6,7 +6,7 @@ using PELLERIX.BinaryPCL;
 using PELLERIX.CommonPCL;
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Device;
 using GARVATRO.OnlineClient;
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using PELLERIX.CommonPCL;
 using PELLERIX.BinaryPCL;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
-using GARVATRO.Database.Common;
+using static GARVATRO.Device.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.OnlineClient;
 
 namespace GARVATRO.DataModel
@@ -20,7 +20,7 @@ namespace GARVATRO.DataModel
             byte[] buff = null;
 
             msg.Cryptor = srv.Cryptor;
-            msg.getBuffer(ref buff, true, srv.Cryptor != null);
+            msg.getBuffer(out buff, true, srv.Cryptor != null);
             msg.Dispose();
 
             foreach (IIPAddress ip in GARVATRODataModel.Platform.GetBroadcastIPAddresses())
@@ -1061,122 +1061,122 @@ namespace GARVATRO.DataModel
 
         public RemoteTrainingValue NameValue
         {
-            get { return GetValue(ValueKey.Name); }
+            get { return GetValue(ValueKey.vkName); }
         }
 
         public RemoteTrainingValue TimeValue
         {
-            get { return GetValue(ValueKey.Time); }
+            get { return GetValue(ValueKey.vkTime); }
         }
 
         public RemoteTrainingValue DistanceValue
         {
-            get { return GetValue(ValueKey.Distance); }
+            get { return GetValue(ValueKey.vkDistance); }
         }
 
         public RemoteTrainingValue PowerValue
         {
-            get { return GetValue(ValueKey.Power); }
+            get { return GetValue(ValueKey.vkPower); }
         }
 
         public RemoteTrainingValue EnergyValue
         {
-            get { return GetValue(ValueKey.Energy); }
+            get { return GetValue(ValueKey.vkEnergy); }
         }
 
         public RemoteTrainingValue RPMValue
         {
-            get { return GetValue(ValueKey.RPM); }
+            get { return GetValue(ValueKey.vkRPM); }
         }
 
         public RemoteTrainingValue PulseValue
         {
-            get { return GetValue(ValueKey.Pulse); }
+            get { return GetValue(ValueKey.vkPulse); }
         }
 
         public RemoteTrainingValue PitchValue
         {
-            get { return GetValue(ValueKey.Pitch); }
+            get { return GetValue(ValueKey.vkPitch); }
         }
 
         public RemoteTrainingValue GearValue
         {
-            get { return GetValue(ValueKey.Gear); }
+            get { return GetValue(ValueKey.vkGear); }
         }
 
         public RemoteTrainingValue StrokesValue
         {
-            get { return GetValue(ValueKey.Strokes); }
+            get { return GetValue(ValueKey.vkStrokes); }
         }
 
         public RemoteTrainingValue AvPowerValue
         {
-            get { return GetValue(ValueKey.AvPower); }
+            get { return GetValue(ValueKey.vkAvPower); }
         }
 
         public RemoteTrainingValue MaxPowerValue
         {
-            get { return GetValue(ValueKey.MaxPower); }
+            get { return GetValue(ValueKey.vkMaxPower); }
         }
 
         public RemoteTrainingValue PulsePercentValue
         {
-            get { return GetValue(ValueKey.PulsePercent); }
+            get { return GetValue(ValueKey.vkPulsePercent); }
         }
 
         public RemoteTrainingValue PlacementValue
         {
-            get { return GetValue(ValueKey.Placement); }
+            get { return GetValue(ValueKey.vkPlacement); }
         }
 
         public RemoteTrainingValue AutoGearPowerValue
         {
-            get { return GetValue(ValueKey.AutoGearPower); }
+            get { return GetValue(ValueKey.vkAutoGearPower); }
         }
 
         public RemoteTrainingValue HeightValue
         {
-            get { return GetValue(ValueKey.Height); }
+            get { return GetValue(ValueKey.vkHeight); }
         }
 
         public RemoteTrainingValue CurrentTimeValue
         {
-            get { return GetValue(ValueKey.CurrentTime); }
+            get { return GetValue(ValueKey.vkCurrentTime); }
         }
 
         public RemoteTrainingValue CurrentPowerValue
         {
-            get { return GetValue(ValueKey.CurrentPower); }
+            get { return GetValue(ValueKey.vkCurrentPower); }
         }
 
         public RemoteTrainingValue HeightUpValue
         {
-            get { return GetValue(ValueKey.HeightUp); }
+            get { return GetValue(ValueKey.vkHeightUp); }
         }
 
         public RemoteTrainingValue CurrentSpeedValue
         {
-            get { return GetValue(ValueKey.CurrentSpeed); }
+            get { return GetValue(ValueKey.vkCurrentSpeed); }
         }
 
         public RemoteTrainingValue CurrentPitchValue
         {
-            get { return GetValue(ValueKey.CurrentPitch); }
+            get { return GetValue(ValueKey.vkCurrentPitch); }
         }
 
         public RemoteTrainingValue StrokesPerMinuteValue
         {
-            get { return GetValue(ValueKey.StrokesPerMinute); }
+            get { return GetValue(ValueKey.vkStrokesPerMinute); }
         }
 
         public RemoteTrainingValue BrakeLevelValue
         {
-            get { return GetValue(ValueKey.BrakeLevel); }
+            get { return GetValue(ValueKey.vkBrakeLevel); }
         }
 
         public RemoteTrainingValue RLVSpeedValue
         {
-            get { return GetValue(ValueKey.RLVSpeed); }
+            get { return GetValue(ValueKey.vkRLVSpeed); }
         }
 
         public long RecievedBytes
@@ -1235,13 +1235,13 @@ namespace GARVATRO.DataModel
                 switch (mt)
                 {
                     case RemoteMessageTypes.mtDiscovery:
+                        string devID = msg.getStringValue();
                         string devName = msg.getStringValue();
-                        string ip = msg.getStringValue();
-                        if (ip == null)
-                            ip = endpoint.Address.DisplayIP;
+                        if (devName == null)
+                            devName = endpoint.Address.DisplayIP;
                         if (onDiscovery != null)
                         {
-                            Helper.CallDelegateOnMainThread(onDiscovery, endpoint, devName, ip);
+                            Helper.CallDelegateOnMainThread(onDiscovery, endpoint, devID, devName);
                         }
                         break;
                     case RemoteMessageTypes.mtConnectError:
@@ -1424,9 +1424,9 @@ namespace GARVATRO.DataModel
 
                             val.Key = key;
                             val.Caption = vMsg.getStringValue();
-                            if ((key == ValueKey.CurrentPitch)
-                                || (key == ValueKey.CurrentPower)
-                                || (key == ValueKey.CurrentSpeed)
+                            if ((key == ValueKey.vkCurrentPitch)
+                                || (key == ValueKey.vkCurrentPower)
+                                || (key == ValueKey.vkCurrentSpeed)
                                 )
                                 val.Visible = false;
                             else
@@ -1454,13 +1454,4 @@ namespace GARVATRO.DataModel
             }
         }
     }
-
-    public delegate void DiscoveryEvent(IIPEndPoint endpoint, string deviceName, string ip);
-    public delegate void ConnectErrorEvent(IIPEndPoint endpoint, string msg);
-    public delegate void AcceptEvent(IIPEndPoint endpoint, string devID);
-    public delegate void RejectEvent(IIPEndPoint endpoint, string devID);
-    public delegate void LoginEvent(IIPEndPoint endpoint, bool sucess);
-    public delegate void LogoutEvent(IIPEndPoint endpoint, bool sucess);
-    public delegate void StatusEvent(IIPEndPoint endpoint);
-    public delegate void ChatEvent(IIPEndPoint endpoint, bool writtenByMe, byte targetType, long targetID, string username, string chatMessage);
 }

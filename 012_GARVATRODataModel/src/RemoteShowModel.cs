@@ -53,7 +53,16 @@ namespace GARVATRO.DataModel
         mtLoginError = 100,
         mtLogoutError = 101,
         mtExecuteMenuError = 102,
-        mtConnectError = 103
+        mtConnectError = 103,
+
+        // the trainer's replies, under the numbers the remote app waits for
+        mtDiscoveryAck = mtDiscovery,
+        mtLoginAccepted = mtLogin,
+        mtLogoutAccepted = mtLogout,
+        mtPong = mtPing,
+        mtNotPaired = mtLoginError,
+        mtNotLoggedIn = mtLogoutError,
+        mtNotAccepted = mtConnectError
     }
 
     /// <summary>

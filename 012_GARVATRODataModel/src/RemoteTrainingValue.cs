@@ -1,4 +1,4 @@
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using PELLERIX.CommonPCL;
 
 namespace GARVATRO.DataModel

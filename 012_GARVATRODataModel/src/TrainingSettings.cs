@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using PELLERIX.CommonPCL;
 
 namespace GARVATRO.DataModel

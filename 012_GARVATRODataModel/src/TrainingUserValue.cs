@@ -1,5 +1,5 @@
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using PELLERIX.CommonPCL;
 
 namespace GARVATRO.DataModel
@@ -131,7 +131,7 @@ namespace GARVATRO.DataModel
             {
                 // The pulse indicator shows only for the pulse value, and only in single-user
                 // mode.
-                if (_parent.Key == ValueKey.Pulse && !_parent.MultiUser)
+                if (_parent.Key == ValueKey.vkPulse && !_parent.MultiUser)
                     return true;
                 else
                     return false;

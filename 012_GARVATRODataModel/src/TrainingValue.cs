@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using PELLERIX.CommonPCL;
 namespace GARVATRO.DataModel
 {
@@ -463,14 +463,14 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				return this._key == ValueKey.TrainingGear;
+				return this._key == ValueKey.vkGear;
 			}
 		}
 		public bool IsNotGear
 		{
 			get
 			{
-				return this._key != ValueKey.TrainingGear;
+				return this._key != ValueKey.vkGear;
 			}
 		}
 		private void DataModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -1,6 +1,5 @@
-using GARVATRO.DataModel.Exceptions;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using System;
 using System.Collections.Generic;
 using PELLERIX.BinaryPCL;
@@ -172,7 +171,7 @@ namespace GARVATRO.DataModel
         {
             byte[] outbuf = null;
             msg.Cryptor = _cryptor;
-            msg.getBuffer(ref outbuf, true, _cryptor != null);
+            msg.getBuffer(out outbuf, true, _cryptor != null);
             foreach (Client client in _clients)
             {
                 try
@@ -196,7 +195,7 @@ namespace GARVATRO.DataModel
         {
             byte[] outbuf = null;
             msg.Cryptor = _cryptor;
-            msg.getBuffer(ref outbuf, true, _cryptor != null);
+            msg.getBuffer(out outbuf, true, _cryptor != null);
             foreach (Client client in _clients)
             {
                 try

@@ -1,5 +1,5 @@
 using GARVATRO.Database;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using WMGeo;
 using PELLERIX.CommonPCL;
 

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using GARVATRO.DataModel.Exceptions;
 using GARVATRO.Database;
 using GARVATRO.Device;
 using GARVATRO.OnlineClient;
 using PELLERIX.CommonPCL;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO.DataModel
 {

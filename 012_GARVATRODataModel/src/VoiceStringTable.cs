@@ -1,5 +1,4 @@
 using System;
-using GARVATRO.DevicePCL;
 using System.Globalization;
 
 namespace GARVATRO.DataModel

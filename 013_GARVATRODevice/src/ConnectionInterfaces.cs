@@ -91,7 +91,6 @@ namespace GARVATRO.Device
         int Write(byte[] msg);
         int WriteWithoutResponse(byte[] msg);
         bool AddNotification();
-        void RemoveNoticiation();
         event BLEGattValueChangedEventHandler Notification;
     }
 
@@ -117,7 +116,7 @@ namespace GARVATRO.Device
     {
         bool Pending { get; }
         bool Connected { get; }
-        ushort DeviceNumber { get; set; }
+        ushort DeviceNumber { get; }
         void Setup();
         event IANT_DataInHandler DataIn;
         bool DataOut(byte[] data);

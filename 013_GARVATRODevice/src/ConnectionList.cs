@@ -292,11 +292,11 @@ namespace GARVATRO.Device
                 stream = DeviceFactory.Platform.OpenFileForReading(ConfigFile);
                 XmlReader reader = XmlReader.Create(stream);
                 reader.ReadToFollowing("Root");
-                while (reader.Read())
+                reader.Read();
+                // ReadElementContentAsString moves on to the next node by itself.
+                while (!reader.EOF)
                 {
-                    if (reader.NodeType != XmlNodeType.Element)
-                        continue;
-                    if (reader.Name == "KnownDevices")
+                    if ((reader.NodeType == XmlNodeType.Element) && (reader.Name == "KnownDevices"))
                     {
                         string[] ids = reader.ReadElementContentAsString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; (i < ids.Length) && (i < iKnownErgo.Length); i++)
@@ -304,21 +304,26 @@ namespace GARVATRO.Device
                             iKnownErgo[i] = Convert.ToInt16(ids[i]);
                         }
                     }
-                    else if (reader.Name.StartsWith("Connection_"))
+                    else if ((reader.NodeType == XmlNodeType.Element) && reader.Name.StartsWith("Connection_"))
                     {
                         Dictionary<string, string> values = new Dictionary<string, string>();
                         XmlReader child = reader.ReadSubtree();
                         child.Read();
-                        while (child.Read())
+                        child.Read();
+                        while (!child.EOF)
                         {
                             if (child.NodeType == XmlNodeType.Element)
-                            {
-                                string name = child.Name;
-                                values[name] = child.ReadElementContentAsString();
-                            }
+                                values[child.Name] = child.ReadElementContentAsString();
+                            else
+                                child.Read();
                         }
                         child.Dispose();
+                        reader.Read();
                         loadConnection(values);
+                    }
+                    else
+                    {
+                        reader.Read();
                     }
                 }
                 reader.Dispose();

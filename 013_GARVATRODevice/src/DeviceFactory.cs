@@ -86,8 +86,12 @@ namespace GARVATRO.Device
         {
             if (instance != null)
             {
+                // The polling pass that runs now is let finish before the ports close.
                 if (instance.triggerThread != null)
+                {
                     instance.triggerThread.Dispose();
+                    instance.triggerThread.WaitForTriggerAndBlock();
+                }
                 if (instance.ergoInt != null)
                 {
                     instance.ergoInt.CloseInterfaces();
@@ -95,6 +99,8 @@ namespace GARVATRO.Device
                 }
                 if (instance.demoInt != null)
                     instance.demoInt.Dispose();
+                if (instance.triggerThread != null)
+                    instance.triggerThread.FreeBlock();
                 instance = null;
             }
         }

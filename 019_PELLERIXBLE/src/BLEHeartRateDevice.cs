@@ -1,4 +1,3 @@
-using System.Windows.Markup;
 
 namespace PELLERIX.BLE
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GARVATRO.Database;
 using WMGeo;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.RLV;
 using PELLERIX.CommonPCL;
 
@@ -521,28 +521,28 @@ namespace GARVATRO.CourseManager
             string[] dirs = fvirtualDirectory.Split('/');
 
 			switch (ftype) {
-			case GARVATRO.Database.Common.CourseType.Fitness:
+			case GARVATRO.Database.Common.CourseType.ctFitness:
 				res = "Fitness";
 				break;
-			case GARVATRO.Database.Common.CourseType.Sport:
+			case GARVATRO.Database.Common.CourseType.ctSport:
 				res = "Sport";
 				break;
-			case GARVATRO.Database.Common.CourseType.Walking:
+			case GARVATRO.Database.Common.CourseType.ctWalking:
 				res = "Walking";
 				break;
-			case GARVATRO.Database.Common.CourseType.Running:
+			case GARVATRO.Database.Common.CourseType.ctRunning:
 				res = "Running";
 				break;
-			case GARVATRO.Database.Common.CourseType.Pulse:
+			case GARVATRO.Database.Common.CourseType.ctPulse:
 				res = "Puls";
 				break;
-            case GARVATRO.Database.Common.CourseType.Distance:
+            case GARVATRO.Database.Common.CourseType.ctHeightProfile:
                 res = "Animation";
                 break;
-			case GARVATRO.Database.Common.CourseType.DistanceVideo:
+			case GARVATRO.Database.Common.CourseType.ctHeightProfile2:
 				res = "Animation";
 				break;
-			case GARVATRO.Database.Common.CourseType.DistanceOverview:
+			case GARVATRO.Database.Common.CourseType.ctRouteNetwork:
 				res = "Animation";
 				break;
 			default:
@@ -1213,11 +1213,11 @@ namespace GARVATRO.CourseManager
 			{
 				// Only these distance and gradient types count as distance courses; every other
 				// type counts as time-based.
-				return ftype != CourseType.Distance &&
+				return ftype != CourseType.ctHeightProfile &&
 					ftype != CourseType.Gradient &&
 					ftype != CourseType.GradientNoEnd &&
-					ftype != CourseType.DistanceVideo &&
-					ftype != CourseType.DistanceOverview;
+					ftype != CourseType.ctHeightProfile2 &&
+					ftype != CourseType.ctRouteNetwork;
 			}
 		}
 
@@ -1235,7 +1235,7 @@ namespace GARVATRO.CourseManager
 			try {
 				// DistanceVideo courses take the length from the stored CourseDistance of the last
 				// point, not from the geometry.
-				if (CourseType == CourseType.DistanceVideo) {
+				if (CourseType == CourseType.ctHeightProfile2) {
 					if (points.Count > 0) {
 						CoursePoint cp = (CoursePoint)points[points.Count - 1];
 						res = cp.CourseDistance;
@@ -1327,7 +1327,7 @@ namespace GARVATRO.CourseManager
 				ch = pointList[0].Height;
 				hup = 0;
 				for (int i = 1; i < pointList.Count; i++) {
-					if (ftype == CourseType.Distance || ftype == CourseType.DistanceVideo || ftype == CourseType.DistanceOverview) {
+					if (ftype == CourseType.ctHeightProfile || ftype == CourseType.ctHeightProfile2 || ftype == CourseType.ctRouteNetwork) {
 						double hdif = pointList[i].Height - ch;
 						if (hdif > 0) {
 							hup += hdif;
@@ -1338,9 +1338,9 @@ namespace GARVATRO.CourseManager
 					// DistanceVideo takes the stored CourseDistance as it is. All other types add
 					// the previous point's StepLength, so a point starts where the previous step
 					// ends: step lengths 60 and 30 give 0, 60 and 90.
-					if (ftype == CourseType.Distance || ftype == CourseType.DistanceOverview) {
+					if (ftype == CourseType.ctHeightProfile || ftype == CourseType.ctRouteNetwork) {
 						dist += (pointList[i].Position2D - pointList[i - 1].Position2D).getNorm();
-					} else if (ftype == CourseType.DistanceVideo) {
+					} else if (ftype == CourseType.ctHeightProfile2) {
 						dist = pointList[i].CourseDistance;
 					} else {
 						dist += pointList[i - 1].StepLength;
@@ -1362,7 +1362,7 @@ namespace GARVATRO.CourseManager
 			pointsMutex.AcquireWriterLock();
 			try {
 				//die Entfernung von der Startposition für jeden Punkt setzen
-				if (CourseType == CourseType.DistanceOverview) {
+				if (CourseType == CourseType.ctRouteNetwork) {
 					foreach (var segment in RouteSegments) {
 						calculateDistances(segment.Points);
 					}
@@ -1395,7 +1395,7 @@ namespace GARVATRO.CourseManager
 		private void calculatePitches() {
 			pointsMutex.AcquireWriterLock();
 			try {
-				if (ftype == CourseType.DistanceOverview) {
+				if (ftype == CourseType.ctRouteNetwork) {
 					foreach (var segment in RouteSegments) {
 						var incl = 0.0;
 						for (int i = 1; i < segment.Points.Count; i++) {
@@ -1425,7 +1425,7 @@ namespace GARVATRO.CourseManager
 					}
 				}
 
-				if (ftype == CourseType.Distance || ftype == CourseType.DistanceVideo || ftype == CourseType.DistanceOverview) {
+				if (ftype == CourseType.ctHeightProfile || ftype == CourseType.ctHeightProfile2 || ftype == CourseType.ctRouteNetwork) {
 					if (points.Count > 1) {
 						double incl = 0.0;
 						for (int i = 1; i < points.Count; i++) {
@@ -1478,7 +1478,7 @@ namespace GARVATRO.CourseManager
 		private void calculateRLVSpeed() {
 			pointsMutex.AcquireWriterLock();
 			try {
-				if (ftype == CourseType.Distance || ftype == CourseType.DistanceVideo) {
+				if (ftype == CourseType.ctHeightProfile || ftype == CourseType.ctHeightProfile2) {
 					if (HasRLV) {
 						for (int i = 0; i < points.Count; i++) {
 							var cp = points[i];
@@ -1510,9 +1510,9 @@ namespace GARVATRO.CourseManager
 				// Distance-type courses measure ranges only at the points themselves. Time and
 				// gradient courses also add the step length, so a range ends where the last step
 				// ends.
-				bool diskrete = ftype == CourseType.Distance ||
-					ftype == CourseType.DistanceVideo ||
-					ftype == CourseType.DistanceOverview;
+				bool diskrete = ftype == CourseType.ctHeightProfile ||
+					ftype == CourseType.ctHeightProfile2 ||
+					ftype == CourseType.ctRouteNetwork;
 				for (int i = 0; i < points.Count; i++) {
 					if (cr != null) {
 						// A change of RangeType closes the current range. The same point can then
@@ -1616,7 +1616,7 @@ namespace GARVATRO.CourseManager
 			try {
 				// Overview courses span every routing segment, not just the chosen route in
 				// points.
-				if (CourseType == CourseType.DistanceOverview) {
+				if (CourseType == CourseType.ctRouteNetwork) {
 					if (RouteSegments.Count > 0 && RouteSegments[0].Points.Count > 0) {
 						res = new Box2D(RouteSegments[0].Points[0].Position2D, RouteSegments[0].Points[0].Position2D);
 						foreach (var segment in RouteSegments) {
@@ -1660,7 +1660,7 @@ namespace GARVATRO.CourseManager
             var res = new Box2D();
 			pointsMutex.AcquireReaderLock();
 			try {
-				if (CourseType == CourseType.DistanceOverview) {
+				if (CourseType == CourseType.ctRouteNetwork) {
 					if (RouteSegments.Count > 0 && RouteSegments[0].Points.Count > 0) {
 						res = new Box2D(RouteSegments[0].Points[0].GeoPosition, RouteSegments[0].Points[0].GeoPosition);
 						foreach (var segment in RouteSegments) {
@@ -2584,7 +2584,7 @@ namespace GARVATRO.CourseManager
 		public int getPathIndex(double distance) {
 			// Distance and DistanceVideo courses always return -1, so the power, speed, pitch,
 			// pulse and brake changes below have no effect on them.
-			if (CourseType != CourseType.Distance && CourseType != CourseType.DistanceVideo) {
+			if (CourseType != CourseType.ctHeightProfile && CourseType != CourseType.ctHeightProfile2) {
 				double acDist = 0;
 				int index = -1;
 				pointsMutex.AcquireReaderLock();
@@ -3598,7 +3598,8 @@ namespace GARVATRO.CourseManager
 			this.ffilename = "";
 			this.fcomment1 = "";
 			this.fcomment2 = "";
-			ftype = CourseType.Distance;
+			this.fvirtualDirectory = "";
+			ftype = CourseType.ctHeightProfile;
 			this.fURLToVideo = "";
 			fCountry = "";
 			this.fnoEnd = false;
@@ -3682,7 +3683,7 @@ namespace GARVATRO.CourseManager
 		/// </summary>
 		public void initRouting() {
 			// Routing only works for DistanceOverview courses; other types leave _route unchanged.
-			if (CourseType == CourseType.DistanceOverview) {
+			if (CourseType == CourseType.ctRouteNetwork) {
 				if (_route == null) {
 					_route = new Route();
 				}
@@ -3720,7 +3721,7 @@ namespace GARVATRO.CourseManager
 		/// Berechnung des Pfades und Anpassung der Wegpunkte anhande der Ergebnisse.
 		/// </summary>
 		public void calculateRoute(int start, int end) {
-			if (CourseType == CourseType.DistanceOverview) {
+			if (CourseType == CourseType.ctRouteNetwork) {
 				if (_route == null) {
 					initRouting();
 				}

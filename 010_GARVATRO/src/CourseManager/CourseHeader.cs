@@ -1,6 +1,6 @@
 using System;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using WMGeo;
 
 namespace GARVATRO.CourseManager 
@@ -303,7 +303,7 @@ namespace GARVATRO.CourseManager
 			get
 			{
 				// These animation types have no simulated driver.
-				return this.type == CourseType.AnimationTourVideo ||
+				return this.type == CourseType.ctVideoTour ||
 					this.type == CourseType.AnimationTourRLV ||
 					this.type == CourseType.AnimationTourRLRV ||
 					this.type == CourseType.ActiveSlideShow;

@@ -2,7 +2,7 @@ namespace GARVATRO.CourseManager
 {
     using System;
     using WMGeo;
-    using GARVATRO.Database.Common;
+    using static GARVATRO.Database.Common;
 
     /// <summary>
     /// Value type, so assigning or passing a CoursePoint copies every field; each measured value
@@ -627,7 +627,7 @@ namespace GARVATRO.CourseManager
             this.brakeLevel = 0;
             this.stepLengthSet = false;
             this.stepLength = 0.0;
-            this.bridgemode = BridgeMode.DontSet;
+            this.bridgemode = BridgeMode.bridge_out;
 
             this.rangeType = 0;
             _minRPM = 0;

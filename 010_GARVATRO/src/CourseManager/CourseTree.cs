@@ -4,7 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 
 using WMGeo;
 
@@ -199,14 +199,14 @@ namespace GARVATRO.CourseManager
 
             // This constructor builds only the portal tree for Tour or RowerVirtual; any other
             // type, or no database, leaves both lists empty.
-            if ((ctype == CourseType.RowerVirtual || ctype == CourseType.Tour) && DB.Instance != null)
+            if ((ctype == CourseType.RowerVirtual || ctype == CourseType.ctHeightProfile) && DB.Instance != null)
             {
                 _users = DB.Instance.getAllUsers();
                 User user = new User();  user.getUser(userID);
 
                 CourseTreeFolder root = new CourseTreeFolder(this, null, CtypeToString(ctype), "/");  bool isrlv = false;
                 // RowerVirtual is shown as Tour items, and only portal tracks with RLV match it.
-                if (ctype == CourseType.RowerVirtual) { isrlv = true;  ctype = CourseType.Tour; }
+                if (ctype == CourseType.RowerVirtual) { isrlv = true;  ctype = CourseType.ctHeightProfile; }
                 if (onlineCourses != null)
                 {
                     CourseTreeFolder topl = new CourseTreeFolder(this, root, Manager.COURSE_PORTAL, "portal");
@@ -295,7 +295,7 @@ namespace GARVATRO.CourseManager
             CourseTreeItem sel = null;
 
             #region iPcP
-            if (ctype == CourseType.Coaching)
+            if (ctype == CourseType.ctCoaching)
             {
                 // Coaching courses are built only from the latest IPN test. Without one, the tree
                 // has just an empty root folder.
@@ -359,7 +359,7 @@ namespace GARVATRO.CourseManager
                 Boolean rlv = false;
 
                 // RowerVirtual is treated as Tour, limited to headers that have RLV.
-                if (ctype == CourseType.RowerVirtual) { rlv = true; ctype = CourseType.Tour; }
+                if (ctype == CourseType.RowerVirtual) { rlv = true; ctype = CourseType.ctHeightProfile; }
                 List<CourseHeader> headers = Manager.Instance.getCourses(ctype, ptype);
 
                 CourseTreeFolder admin;
@@ -367,8 +367,8 @@ namespace GARVATRO.CourseManager
                 {
                     foreach (CourseHeader h in headers)
                         if (!h.CourseObj.FixTargetPulse)  /* Scenario: No TrainingPrograms Here! */
-                            if (ptype != PulseType.WithWatt || h.CourseObj.AllPointsWithWatt)
-                                if (ptype != PulseType.WithSpeed || h.CourseObj.AllPointsWithSpeed)
+                            if (ptype != PulseType.ptByPower || h.CourseObj.AllPointsWithWatt)
+                                if (ptype != PulseType.ptBySpeed || h.CourseObj.AllPointsWithSpeed)
                                 {
                                     loadContinuable(h, user);
                                     loadTrainingCount(h, user);
@@ -470,7 +470,7 @@ namespace GARVATRO.CourseManager
                     // Portal tracks are added here only for Tour and Rower, and only when
                     // inclOnline is set. They are not added to the flat list, so search does not
                     // find them.
-                    if ((ctype == CourseType.Tour) || (ctype == CourseType.Rower))
+                    if ((ctype == CourseType.ctHeightProfile) || (ctype == CourseType.Rower))
                     {
                         if (onlineCourses != null)
                         {
@@ -848,7 +848,7 @@ namespace GARVATRO.CourseManager
                         // For these program-like types, resuming is based on elapsed time; for
                         // tours it is not.
                         course.ContinueBaseIsTime = course.CourseType == CourseType.Program ||
-                            course.CourseType == CourseType.Coaching || course.CourseType == CourseType.CrossInterval ||
+                            course.CourseType == CourseType.ctCoaching || course.CourseType == CourseType.CrossInterval ||
                             course.CourseType == CourseType.Training || course.CourseType == CourseType.PulsePreset ||
                             course.CourseType == CourseType.Speed || course.CourseType == CourseType.Graviton;
 
@@ -866,7 +866,7 @@ namespace GARVATRO.CourseManager
         {
             int cnt = 0, cown = 0;
             if (_users != null)
-            if ((course.CourseType == CourseType.Tour)  ||  (course.CourseType == CourseType.Rower))
+            if ((course.CourseType == CourseType.ctHeightProfile)  ||  (course.CourseType == CourseType.Rower))
             if (_users.Count > 0)
             {
                 foreach (User u in _users)
@@ -888,7 +888,7 @@ namespace GARVATRO.CourseManager
         {
             switch (ctype)
             {
-                case CourseType.Coaching: return Manager.COURSETYPE_COACHING;
+                case CourseType.ctCoaching: return Manager.COURSETYPE_COACHING;
 
                 case CourseType.CrossInterval: case CourseType.Graviton: case CourseType.Program: case CourseType.PulsePreset:
                 case CourseType.Speed: case CourseType.PulseRange:
@@ -896,7 +896,7 @@ namespace GARVATRO.CourseManager
 
                 case CourseType.Training: return Manager.COURSETYPE_TESTS;
 
-                case CourseType.Tour: case CourseType.Virtual: case CourseType.Rower: case CourseType.RowerVirtual:
+                case CourseType.ctHeightProfile: case CourseType.Virtual: case CourseType.Rower: case CourseType.RowerVirtual:
                 case CourseType.FreeRide: return Manager.COURSETYPE_TOURS;
             }
             // Unlisted types get an empty root name.

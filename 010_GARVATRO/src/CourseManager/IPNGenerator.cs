@@ -1103,7 +1103,7 @@ namespace GARVATRO.CourseManager
             Course newCourse = new Course();
 
             newCourse.IsIPNCourse = true;
-			newCourse.CourseType = GARVATRO.Database.Common.CourseType.IPN;
+			newCourse.CourseType = GARVATRO.Database.Common.CourseType.ctCoaching;
 			newCourse.Customizable = false;
 
 			switch (cat)

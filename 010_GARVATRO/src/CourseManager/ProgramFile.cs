@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 
 namespace GARVATRO.CourseManager
 {
@@ -38,9 +38,9 @@ namespace GARVATRO.CourseManager
 
             try
             {
-                // Lets the reader detect a byte order mark, falling back to UTF-8, while Save
-                // writes windows-1250.
-                r = new StreamReader(Manager.Platform.OpenFileForReading(filepath), true);
+                // Lets the reader detect a byte order mark, falling back to windows-1250, which
+                // Save writes.
+                r = new StreamReader(Manager.Platform.OpenFileForReading(filepath), CodePagesEncodingProvider.Instance.GetEncoding("windows-1250"), true);
 
                 bool dataStarted = false;
                 
@@ -141,7 +141,7 @@ namespace GARVATRO.CourseManager
 
                 // CourseType must be read before the first data row; rows parsed while it is still
                 // unknown add an empty step.
-                return Header.CourseType != CourseType.CT_UNK;
+                return Header.CourseType != CourseType.ctUnknown;
             }
             catch (Exception e)
             {
@@ -167,7 +167,7 @@ namespace GARVATRO.CourseManager
 
             try
             {
-                w = new StreamWriter(Manager.Platform.OpenFileForWriting(filepath), Encoding.GetEncoding("windows-1250"));
+                w = new StreamWriter(Manager.Platform.OpenFileForWriting(filepath), CodePagesEncodingProvider.Instance.GetEncoding("windows-1250"));
                 // Fixed CRLF line endings make the file the same on every platform.
                 w.NewLine = "\r\n";
 

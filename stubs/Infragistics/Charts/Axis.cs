@@ -64,8 +64,8 @@ namespace Infragistics.Controls.Charts
             Minimum = minimum;
             Maximum = maximum;
         }
-        public double Minimum { get; private set; }
-        public double Maximum { get; private set; }
+        public double Minimum { get; }
+        public double Maximum { get; }
     }
 
     public class AxisRangeChangedEventArgs : EventArgs
@@ -77,10 +77,10 @@ namespace Infragistics.Controls.Charts
             OldMaximumValue = oldMaximumValue;
             MaximumValue = maximumValue;
         }
-        public double OldMinimumValue { get; private set; }
-        public double MinimumValue { get; private set; }
-        public double OldMaximumValue { get; private set; }
-        public double MaximumValue { get; private set; }
+        public double OldMinimumValue { get; }
+        public double MinimumValue { get; }
+        public double OldMaximumValue { get; }
+        public double MaximumValue { get; }
     }
 
     public delegate void AxisRangeChangedEventHandler(object sender, AxisRangeChangedEventArgs e);
@@ -138,7 +138,7 @@ namespace Infragistics.Controls.Charts
     internal class NumericAxisRenderer
     {
         public NumericAxisRenderer(AxisLabelManager labelManager) { LabelManager = labelManager; }
-        internal AxisLabelManager LabelManager { get; private set; }
+        internal AxisLabelManager LabelManager { get; }
 
         protected virtual object GetLabel(AxisRenderingParametersBase renderingParams, double unscaledValue, int index, double interval)
         {
@@ -208,10 +208,10 @@ namespace Infragistics.Controls.Charts
         internal Rect GetContentViewport() { return ViewportRect; }
 
         internal AxisRenderingContext View { get { return view; } }
-        internal AxisLabelPanelBase LabelPanel { get; private set; }
-        internal List<double> MajorLinePositions { get; private set; }
-        internal List<object> LabelDataContext { get; private set; }
-        internal List<LabelPosition> LabelPositions { get; private set; }
+        internal AxisLabelPanelBase LabelPanel { get; }
+        internal List<double> MajorLinePositions { get; }
+        internal List<object> LabelDataContext { get; }
+        internal List<LabelPosition> LabelPositions { get; }
 
         /// <summary>The series of the chart that use this axis.</summary>
         internal IEnumerable<Series> DirectSeries()

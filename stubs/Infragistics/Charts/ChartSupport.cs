@@ -19,8 +19,8 @@ namespace Infragistics
             Clip = clip;
             IsClosed = isClosed;
         }
-        public Rect Clip { get; private set; }
-        public bool IsClosed { get; private set; }
+        internal Rect Clip { get; }
+        internal bool IsClosed { get; }
         public IList<Point> Target { get; set; }
         public void Add(Point point)
         {

@@ -35,7 +35,7 @@ namespace Infragistics.Controls.Charts.DataAdapters
         public IEnumerable ItemsSource { get; set; }
         public DataSeriesType SuggestedSeries { get; set; }
         public DataSeriesAxisType SuggestedSecondaryAxis { get; set; }
-        public List<DataSeriesMemberPathHint> MemberPathHints { get; private set; }
+        public List<DataSeriesMemberPathHint> MemberPathHints { get; }
 
         public DataSeriesMemberPathHint FindMatchingHint(DataSeriesIntent intent)
         {
@@ -58,8 +58,8 @@ namespace Infragistics.Controls.Charts.DataAdapters
             Rules = new List<IDataSeriesAdapterRule>();
         }
         public IEnumerable ItemsSource { get; set; }
-        public List<IDataSeriesAdapterRule> Rules { get; private set; }
-        public List<DataSeries> DataSeries { get; private set; }
+        public List<IDataSeriesAdapterRule> Rules { get; }
+        public List<DataSeries> DataSeries { get; }
     }
 }
 
@@ -96,7 +96,7 @@ namespace Infragistics.Controls.Charts
             implementation.Attach(dataChart);
         }
 
-        internal XYChart Implementation { get; private set; }
+        internal XYChart Implementation { get; }
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
 
         /// <summary>Takes over a changed implementation property; the stand-in's wrapper mirrors none.</summary>
@@ -120,7 +120,7 @@ namespace Infragistics.Controls.Charts
         }
 
         public XamDataChart DataChart { get; private set; }
-        public DataAdapter DataAdapter { get; private set; }
+        public DataAdapter DataAdapter { get; }
         public BrushCollection TrendLineBrushes { get; set; }
         public TrendLineType TrendLineType { get; set; }
         public double TrendLineThickness { get; set; } = 1.5;

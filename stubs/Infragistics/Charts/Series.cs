@@ -77,7 +77,7 @@ namespace Infragistics.Controls.Charts
             }
         }
 
-        internal SeriesInteractionManagerStandIn SeriesInteractionManager { get; private set; }
+        internal SeriesInteractionManagerStandIn SeriesInteractionManager { get; }
 
         internal SeriesView View
         {
@@ -147,8 +147,14 @@ namespace Infragistics.Controls.Charts
             return source == null || memberPath == null ? null : source.RegisterIntColumn(memberPath);
         }
 
-        /// <summary>Renders the series again; the stand-in's views show nothing.</summary>
-        public void RenderSeries(bool animate) { RenderSeriesOverride(animate); }
+        /// <summary>Renders the series again: its axes take up the data's range; the stand-in's views show nothing.</summary>
+        public void RenderSeries(bool animate)
+        {
+            XamDataChart chart = Chart;
+            if (chart != null)
+                foreach (Axis axis in chart.Axes.Where(UsesAxis).ToList()) axis.UpdateRangeOverride();
+            RenderSeriesOverride(animate);
+        }
 
         protected internal virtual void RenderSeriesOverride(bool animate) { }
 
@@ -210,7 +216,7 @@ namespace Infragistics.Controls.Charts
         private bool hasOwnRects;
 
         public SeriesView(Series model) { Model = model; }
-        internal Series Model { get; private set; }
+        internal Series Model { get; }
 
         internal void SetViewInfo(Rect windowRect, Rect viewportRect)
         {
@@ -399,6 +405,29 @@ namespace Infragistics.Controls.Charts
         internal override AxisRange GetRange(Axis axis) { return axis == Axis ? new AxisRange(Value, Value) : null; }
     }
 
+    /// <summary>A layer over the chart's other series (highlight, tooltip, crosshair); it moves to the pointer in TransitionDuration.</summary>
+    public abstract class AnnotationLayer : Series
+    {
+        public static readonly DependencyProperty UseInterpolationProperty = DependencyProperty.Register(
+            "UseInterpolation", typeof(bool), typeof(AnnotationLayer), new PropertyMetadata(false));
+        public static readonly DependencyProperty TransitionDurationProperty = DependencyProperty.Register(
+            "TransitionDuration", typeof(TimeSpan), typeof(AnnotationLayer), new PropertyMetadata(TimeSpan.Zero));
+
+        public bool UseInterpolation { get { return (bool)GetValue(UseInterpolationProperty); } set { SetValue(UseInterpolationProperty, value); } }
+        public TimeSpan TransitionDuration { get { return (TimeSpan)GetValue(TransitionDurationProperty); } set { SetValue(TransitionDurationProperty, value); } }
+    }
+
+    public class CategoryItemHighlightLayer : AnnotationLayer
+    {
+        public static readonly DependencyProperty MarkerTemplateProperty = DependencyProperty.Register(
+            "MarkerTemplate", typeof(DataTemplate), typeof(CategoryItemHighlightLayer), new PropertyMetadata(null));
+        public DataTemplate MarkerTemplate { get { return (DataTemplate)GetValue(MarkerTemplateProperty); } set { SetValue(MarkerTemplateProperty, value); } }
+    }
+
+    public class ItemToolTipLayer : AnnotationLayer { }
+
+    public class CrosshairLayer : AnnotationLayer { }
+
     /// <summary>Series of shapes (point lists) read from ShapeMemberPath.</summary>
     public abstract class ShapeSeriesBase : Series
     {
@@ -452,9 +481,28 @@ namespace Infragistics.Controls.Charts
         }
     }
 
+    public enum LabelsPosition { None, Center, InsideEnd, OutsideEnd, BestFit }
+
     /// <summary>The pie chart: slices of ItemsSource by ValueMemberPath, coloured from Brushes.</summary>
     public class XamPieChart : Control
     {
+        public static readonly DependencyProperty ValueMemberPathProperty = DependencyProperty.Register(
+            "ValueMemberPath", typeof(string), typeof(XamPieChart), new PropertyMetadata(null));
+        public static readonly DependencyProperty LabelMemberPathProperty = DependencyProperty.Register(
+            "LabelMemberPath", typeof(string), typeof(XamPieChart), new PropertyMetadata(null));
+        public static readonly DependencyProperty LabelsPositionProperty = DependencyProperty.Register(
+            "LabelsPosition", typeof(LabelsPosition), typeof(XamPieChart), new PropertyMetadata(LabelsPosition.Center));
+        public static readonly DependencyProperty LabelExtentProperty = DependencyProperty.Register(
+            "LabelExtent", typeof(double), typeof(XamPieChart), new PropertyMetadata(10.0));
+        public static readonly DependencyProperty OthersCategoryThresholdProperty = DependencyProperty.Register(
+            "OthersCategoryThreshold", typeof(double), typeof(XamPieChart), new PropertyMetadata(3.0));
+
+        public string ValueMemberPath { get { return (string)GetValue(ValueMemberPathProperty); } set { SetValue(ValueMemberPathProperty, value); } }
+        public string LabelMemberPath { get { return (string)GetValue(LabelMemberPathProperty); } set { SetValue(LabelMemberPathProperty, value); } }
+        public LabelsPosition LabelsPosition { get { return (LabelsPosition)GetValue(LabelsPositionProperty); } set { SetValue(LabelsPositionProperty, value); } }
+        public double LabelExtent { get { return (double)GetValue(LabelExtentProperty); } set { SetValue(LabelExtentProperty, value); } }
+        public double OthersCategoryThreshold { get { return (double)GetValue(OthersCategoryThresholdProperty); } set { SetValue(OthersCategoryThresholdProperty, value); } }
+
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(XamPieChart), new PropertyMetadata(null));
         public static readonly DependencyProperty BrushesProperty = DependencyProperty.Register(

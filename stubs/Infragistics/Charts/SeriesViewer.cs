@@ -4,7 +4,6 @@
 // moves over it with series present, and draws nothing.
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -26,11 +25,10 @@ namespace Infragistics.Controls
 
         protected SeriesViewer()
         {
-            Series = new SeriesCollection();
-            Series.CollectionChanged += Series_CollectionChanged;
+            Series = new SeriesCollection { Owner = this };
         }
 
-        public SeriesCollection Series { get; private set; }
+        public SeriesCollection Series { get; }
         public Rect WindowRect { get { return (Rect)GetValue(WindowRectProperty); } set { SetValue(WindowRectProperty, value); } }
         public Legend Legend { get { return (Legend)GetValue(LegendProperty); } set { SetValue(LegendProperty, value); } }
         public Brush PlotAreaBackground { get { return (Brush)GetValue(PlotAreaBackgroundProperty); } set { SetValue(PlotAreaBackgroundProperty, value); } }
@@ -46,19 +44,13 @@ namespace Infragistics.Controls
 
         internal void InvalidatePanels() { }
 
+        /// <summary>Series and axes are logical children, so their bindings find the chart's names and data context.</summary>
+        internal void Adopt(FrameworkElement child) { if (child.Parent == null) AddLogicalChild(child); }
+        internal void Release(FrameworkElement child) { if (child.Parent == this) RemoveLogicalChild(child); }
+
         public event EventHandler<ChartMouseEventArgs> SeriesMouseEnter;
         public event EventHandler<ChartMouseEventArgs> SeriesMouseLeave;
         public event EventHandler<ChartMouseEventArgs> SeriesMouseMove;
-
-        private void Series_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.OldItems != null)
-                foreach (Series s in e.OldItems) s.SeriesViewer = null;
-            if (e.NewItems != null)
-                foreach (Series s in e.NewItems) s.SeriesViewer = this;
-            if (e.Action == NotifyCollectionChangedAction.Reset)
-                overSeries = null;
-        }
 
         private Series overSeries;
 
@@ -81,14 +73,14 @@ namespace Infragistics.Controls
 
         private void ChangeOverSeries(Series series, MouseEventArgs e)
         {
-            if (overSeries != null) Raise(SeriesMouseLeave, overSeries, e);
+            if (overSeries != null && overSeries.SeriesViewer == this) Raise(SeriesMouseLeave, overSeries, e);
             overSeries = series;
             if (series != null) Raise(SeriesMouseEnter, series, e);
         }
 
         private void Raise(EventHandler<ChartMouseEventArgs> handler, Series series, MouseEventArgs e)
         {
-            if (handler != null) handler(this, new ChartMouseEventArgs(series, null, e));
+            if (handler != null) handler(this, new ChartMouseEventArgs(series, e));
         }
     }
 }
@@ -98,19 +90,53 @@ namespace Infragistics.Controls.Charts
     public class ChartMouseEventArgs : EventArgs
     {
         private readonly MouseEventArgs mouse;
-        internal ChartMouseEventArgs(Series series, object item, MouseEventArgs mouse)
+        internal ChartMouseEventArgs(Series series, MouseEventArgs mouse)
         {
             Series = series;
-            Item = item;
             this.mouse = mouse;
         }
-        public Series Series { get; private set; }
-        public object Item { get; private set; }
+        public Series Series { get; }
         public Point GetPosition(UIElement relativeTo) { return mouse.GetPosition(relativeTo); }
     }
 
-    public class SeriesCollection : ObservableCollection<Series> { }
+    /// <summary>The chart's series; a series added gets the chart as its SeriesViewer and is rendered.</summary>
+    public class SeriesCollection : ObservableCollection<Series>
+    {
+        internal SeriesViewer Owner { get; set; }
 
+        protected override void InsertItem(int index, Series item)
+        {
+            base.InsertItem(index, item);
+            Owner.Adopt(item);
+            item.SeriesViewer = Owner;
+            item.RenderSeries(false);
+        }
+
+        protected override void SetItem(int index, Series item)
+        {
+            Owner.Release(this[index]);
+            this[index].SeriesViewer = null;
+            base.SetItem(index, item);
+            Owner.Adopt(item);
+            item.SeriesViewer = Owner;
+            item.RenderSeries(false);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            Owner.Release(this[index]);
+            this[index].SeriesViewer = null;
+            base.RemoveItem(index);
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (Series s in this) { Owner.Release(s); s.SeriesViewer = null; }
+            base.ClearItems();
+        }
+    }
+
+    /// <summary>The chart's axes; an axis added gets the chart as its SeriesViewer.</summary>
     public class AxisCollection : ObservableCollection<Axis>
     {
         internal SeriesViewer Owner { get; set; }
@@ -118,25 +144,29 @@ namespace Infragistics.Controls.Charts
         protected override void InsertItem(int index, Axis item)
         {
             base.InsertItem(index, item);
+            Owner.Adopt(item);
             item.SeriesViewer = Owner;
         }
 
         protected override void SetItem(int index, Axis item)
         {
+            Owner.Release(this[index]);
             this[index].SeriesViewer = null;
             base.SetItem(index, item);
+            Owner.Adopt(item);
             item.SeriesViewer = Owner;
         }
 
         protected override void RemoveItem(int index)
         {
+            Owner.Release(this[index]);
             this[index].SeriesViewer = null;
             base.RemoveItem(index);
         }
 
         protected override void ClearItems()
         {
-            foreach (Axis a in this) a.SeriesViewer = null;
+            foreach (Axis a in this) { Owner.Release(a); a.SeriesViewer = null; }
             base.ClearItems();
         }
     }
@@ -155,7 +185,7 @@ namespace Infragistics.Controls.Charts
             Axes = new AxisCollection { Owner = this };
         }
 
-        public AxisCollection Axes { get; private set; }
+        public AxisCollection Axes { get; }
         public bool HorizontalZoomable { get { return (bool)GetValue(HorizontalZoomableProperty); } set { SetValue(HorizontalZoomableProperty, value); } }
         public bool VerticalZoomable { get { return (bool)GetValue(VerticalZoomableProperty); } set { SetValue(VerticalZoomableProperty, value); } }
         public bool AnimateSeriesWhenAxisRangeChanges { get { return (bool)GetValue(AnimateSeriesWhenAxisRangeChangesProperty); } set { SetValue(AnimateSeriesWhenAxisRangeChangesProperty, value); } }

@@ -16,7 +16,7 @@ namespace Infragistics.Controls
     public class ZoomChangeEventArgs : EventArgs
     {
         public ZoomChangeEventArgs(Range newRange) { NewRange = newRange; }
-        public Range NewRange { get; private set; }
+        public Range NewRange { get; }
     }
 
     public class XamZoombar : Control

@@ -20,9 +20,9 @@ namespace Infragistics
             Position = position;
             Count = count;
         }
-        public FastItemsSourceEventAction Action { get; private set; }
-        public int Position { get; private set; }
-        public int Count { get; private set; }
+        public FastItemsSourceEventAction Action { get; }
+        public int Position { get; }
+        public int Count { get; }
         public string PropertyName { get; set; }
     }
 
@@ -63,7 +63,7 @@ namespace Infragistics
             PropertyName = propertyName;
             this.read = read;
         }
-        public string PropertyName { get; private set; }
+        public string PropertyName { get; }
         public T Minimum { get; private set; }
         public T Maximum { get; private set; }
         public object GetItem(int index) { return this[index]; }
@@ -86,7 +86,7 @@ namespace Infragistics
     }
 
     /// <summary>The items of a chart's data source with the columns registered on them.</summary>
-    internal class FastItemsSource : IFastItemsSource
+    internal class FastItemsSource : IFastItemsSource, IGetItemAtIndex
     {
         private readonly IEnumerable source;
         private readonly List<object> items = new List<object>();
@@ -102,6 +102,7 @@ namespace Infragistics
 
         public int Count { get { return items.Count; } }
         public object this[int index] { get { return items[index]; } }
+        public object GetItem(int index) { return items[index]; }
         public event EventHandler<FastItemsSourceEventArgs> Event;
 
         public IFastItemColumn<double> RegisterDoubleColumn(string memberPath)

@@ -11,11 +11,7 @@ using System.Reflection;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
 using Infragistics.Windows.DataPresenter.Events;
-
-[assembly: XmlnsDefinition("http://infragistics.com/DataPresenter", "Infragistics.Windows.DataPresenter")]
-[assembly: XmlnsPrefix("http://infragistics.com/DataPresenter", "igDP")]
 
 namespace Infragistics.Windows.DataPresenter
 {
@@ -33,23 +29,16 @@ namespace Infragistics.Windows.DataPresenter
 
     public enum SummaryPosition { Default, Left, Center, Right, UseSummaryPositionField }
 
-    public abstract class SummaryCalculator
+    /// <summary>How a summary is computed over a field's values.</summary>
+    public class SummaryCalculator
     {
-        public static SummaryCalculator Sum { get; } = new NamedSummaryCalculator("Sum");
-        public static SummaryCalculator Count { get; } = new NamedSummaryCalculator("Count");
-        public abstract string Name { get; }
-
-        private sealed class NamedSummaryCalculator : SummaryCalculator
-        {
-            private readonly string name;
-            public NamedSummaryCalculator(string name) { this.name = name; }
-            public override string Name { get { return name; } }
-        }
+        private SummaryCalculator() { }
+        public static SummaryCalculator Sum { get; } = new SummaryCalculator();
+        public static SummaryCalculator Count { get; } = new SummaryCalculator();
     }
 
     public class SummaryDefinition : DependencyObject
     {
-        public string Key { get; set; }
         public string SourceFieldName { get; set; }
         public SummaryCalculator Calculator { get; set; }
         public string StringFormat { get; set; }
@@ -105,7 +94,6 @@ namespace Infragistics.Windows.DataPresenter
         public object Label { get { return GetValue(LabelProperty); } set { SetValue(LabelProperty, value); } }
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
         public double Width { get; set; } = double.NaN;
-        public FieldSettings Settings { get; set; }
         /// <summary>Unbound fields take no value from the data item.</summary>
         internal virtual bool IsBound { get { return true; } }
     }
@@ -128,11 +116,9 @@ namespace Infragistics.Windows.DataPresenter
             SortedFields = new FieldSortDescriptionCollection();
             SummaryDefinitions = new SummaryDefinitionCollection();
         }
-        public FieldCollection Fields { get; private set; }
-        public FieldSortDescriptionCollection SortedFields { get; private set; }
-        public SummaryDefinitionCollection SummaryDefinitions { get; private set; }
-        public FieldLayoutSettings Settings { get; set; }
-        public object Key { get; set; }
+        public FieldCollection Fields { get; }
+        public FieldSortDescriptionCollection SortedFields { get; }
+        public SummaryDefinitionCollection SummaryDefinitions { get; }
         internal bool IsInitialized { get; set; }
     }
 
@@ -144,7 +130,6 @@ namespace Infragistics.Windows.DataPresenter
         private bool isExpanded;
         internal DataPresenterBase Owner { get; set; }
         public FieldLayout FieldLayout { get; internal set; }
-        public int Index { get; internal set; }
         public bool IsSelected
         {
             get { return isSelected; }
@@ -177,8 +162,8 @@ namespace Infragistics.Windows.DataPresenter
             FieldLayout = layout;
             Cells = new CellCollection(this);
         }
-        public object DataItem { get; private set; }
-        public CellCollection Cells { get; private set; }
+        public object DataItem { get; }
+        public CellCollection Cells { get; }
 
         /// <summary>Reads the bound field's value from the data item again.</summary>
         public void RefreshCellValue(Field field)
@@ -191,7 +176,6 @@ namespace Infragistics.Windows.DataPresenter
     public class GroupByRecord : Record
     {
         public Field GroupByField { get; internal set; }
-        public object Value { get; internal set; }
     }
 
     public class Cell : INotifyPropertyChanged
@@ -204,8 +188,8 @@ namespace Infragistics.Windows.DataPresenter
             Field = field;
             ReadFromDataItem();
         }
-        public DataRecord Record { get; private set; }
-        public Field Field { get; private set; }
+        public DataRecord Record { get; }
+        public Field Field { get; }
         public object Value
         {
             get { return value; }
@@ -279,7 +263,7 @@ namespace Infragistics.Windows.DataPresenter
                 return c;
             }
         }
-        public int Count { get { return record.FieldLayout == null ? 0 : record.FieldLayout.Fields.Count; } }
+        internal IEnumerable<Cell> Created { get { return cells.Values; } }
         public IEnumerator<Cell> GetEnumerator()
         {
             if (record.FieldLayout == null) yield break;
@@ -303,8 +287,8 @@ namespace Infragistics.Windows.DataPresenter
             Records = new SelectedRecordCollection();
             Cells = new SelectedCellCollection();
         }
-        public SelectedRecordCollection Records { get; private set; }
-        public SelectedCellCollection Cells { get; private set; }
+        public SelectedRecordCollection Records { get; }
+        public SelectedCellCollection Cells { get; }
     }
 
     /// <summary>The element that shows one record; the program styles it and reads its Record.</summary>
@@ -341,11 +325,11 @@ namespace Infragistics.Windows.DataPresenter
         }
 
         public IEnumerable DataSource { get { return (IEnumerable)GetValue(DataSourceProperty); } set { SetValue(DataSourceProperty, value); } }
-        public FieldLayoutCollection FieldLayouts { get; private set; }
+        public FieldLayoutCollection FieldLayouts { get; }
         public FieldLayoutSettings FieldLayoutSettings { get; set; }
         public FieldSettings FieldSettings { get; set; }
-        public RecordCollection Records { get; private set; }
-        public SelectedItemHolder SelectedItems { get; private set; }
+        public RecordCollection Records { get; }
+        public SelectedItemHolder SelectedItems { get; }
         public Record ActiveRecord
         {
             get { return activeRecord; }
@@ -460,11 +444,10 @@ namespace Infragistics.Windows.DataPresenter
             activeCell = null;
             IEnumerable source = DataSource;
             if (source == null) return;
-            int index = 0;
             foreach (object item in source)
             {
                 FieldLayout layout = LayoutFor(item);
-                DataRecord r = new DataRecord(item, layout) { Owner = this, Index = index++ };
+                DataRecord r = new DataRecord(item, layout) { Owner = this };
                 records.Add(r);
                 EventHandler<InitializeRecordEventArgs> h = InitializeRecord;
                 if (h != null) h(this, new InitializeRecordEventArgs(r));
@@ -526,7 +509,7 @@ namespace Infragistics.Windows.DataPresenter
             selectionSync = true;
             foreach (Record r in records) r.IsSelected = SelectedItems.Records.Contains(r);
             foreach (DataRecord r in records.OfType<DataRecord>())
-                foreach (Cell c in r.Cells) c.IsSelected = SelectedItems.Cells.Contains(c);
+                foreach (Cell c in r.Cells.Created) c.IsSelected = SelectedItems.Cells.Contains(c);
             selectionSync = false;
             EventHandler<SelectedItemsChangedEventArgs> h = SelectedItemsChanged;
             if (h != null) h(this, new SelectedItemsChangedEventArgs());
@@ -541,13 +524,13 @@ namespace Infragistics.Windows.DataPresenter.Events
     public class FieldLayoutInitializedEventArgs : EventArgs
     {
         public FieldLayoutInitializedEventArgs(FieldLayout fieldLayout) { FieldLayout = fieldLayout; }
-        public FieldLayout FieldLayout { get; private set; }
+        public FieldLayout FieldLayout { get; }
     }
 
     public class InitializeRecordEventArgs : EventArgs
     {
         public InitializeRecordEventArgs(Record record) { Record = record; }
-        public Record Record { get; private set; }
+        public Record Record { get; }
     }
 
     public class SelectedItemsChangedEventArgs : EventArgs { }
@@ -555,7 +538,7 @@ namespace Infragistics.Windows.DataPresenter.Events
     public class RecordsDeletingEventArgs : CancelEventArgs
     {
         public RecordsDeletingEventArgs(IList<Record> records) { Records = new System.Collections.ObjectModel.ReadOnlyCollection<Record>(records); }
-        public System.Collections.ObjectModel.ReadOnlyCollection<Record> Records { get; private set; }
+        public System.Collections.ObjectModel.ReadOnlyCollection<Record> Records { get; }
     }
 
     public class RecordsDeletedEventArgs : EventArgs { }

@@ -21,9 +21,9 @@ namespace Infragistics.DragDrop
             this.mouse = mouse;
         }
         private readonly MouseEventArgs mouse;
-        public UIElement DragSource { get; private set; }
-        public UIElement DropTarget { get; private set; }
-        public object Data { get; private set; }
+        public UIElement DragSource { get; }
+        public UIElement DropTarget { get; }
+        public object Data { get; }
         public Point GetPosition(IInputElement relativeTo) { return mouse != null ? mouse.GetPosition(relativeTo) : Mouse.GetPosition(relativeTo); }
     }
 
@@ -50,7 +50,7 @@ namespace Infragistics.DragDrop
         {
             OperationType = operationType;
         }
-        public OperationType? OperationType { get; private set; }
+        public OperationType? OperationType { get; }
     }
 
     public class DropTarget : DependencyObject

@@ -8,16 +8,7 @@ using System.Windows.Controls;
 
 namespace Infragistics.Controls.Editors
 {
-    public class ThumbValueChangedEventArgs<T> : EventArgs
-    {
-        public ThumbValueChangedEventArgs(T oldValue, T newValue)
-        {
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-        public T OldValue { get; private set; }
-        public T NewValue { get; private set; }
-    }
+    public class ThumbValueChangedEventArgs<T> : EventArgs { }
 
     /// <summary>A one-thumb slider over [MinValue, MaxValue]; every change of Value raises ThumbValueChanged.</summary>
     public class XamNumericSlider : Control
@@ -33,7 +24,7 @@ namespace Infragistics.Controls.Editors
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             "Value", typeof(double), typeof(XamNumericSlider),
             new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
-                (d, e) => ((XamNumericSlider)d).OnValueChanged((double)e.OldValue, (double)e.NewValue)));
+                (d, e) => ((XamNumericSlider)d).OnValueChanged()));
 
         public double MinValue { get { return (double)GetValue(MinValueProperty); } set { SetValue(MinValueProperty, value); } }
         public double MaxValue { get { return (double)GetValue(MaxValueProperty); } set { SetValue(MaxValueProperty, value); } }
@@ -43,10 +34,10 @@ namespace Infragistics.Controls.Editors
 
         public event EventHandler<ThumbValueChangedEventArgs<double>> ThumbValueChanged;
 
-        private void OnValueChanged(double oldValue, double newValue)
+        private void OnValueChanged()
         {
             EventHandler<ThumbValueChangedEventArgs<double>> h = ThumbValueChanged;
-            if (h != null) h(this, new ThumbValueChangedEventArgs<double>(oldValue, newValue));
+            if (h != null) h(this, new ThumbValueChangedEventArgs<double>());
         }
     }
 
@@ -81,6 +72,6 @@ namespace Infragistics.Controls.Editors
     public class SelectedColorChangedEventArgs : EventArgs
     {
         public SelectedColorChangedEventArgs(System.Windows.Media.Color? newColor) { NewColor = newColor; }
-        public System.Windows.Media.Color? NewColor { get; private set; }
+        public System.Windows.Media.Color? NewColor { get; }
     }
 }

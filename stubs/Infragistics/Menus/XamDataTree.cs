@@ -45,7 +45,7 @@ namespace Infragistics.Controls.Menus
     public class XamDataTreeNodesManager
     {
         internal XamDataTreeNodesManager(XamDataTreeNode parentNode) { ParentNode = parentNode; }
-        public XamDataTreeNode ParentNode { get; private set; }
+        public XamDataTreeNode ParentNode { get; }
     }
 
     public class XamDataTreeNodesCollection : ReadOnlyObservableCollection<XamDataTreeNode>
@@ -68,12 +68,12 @@ namespace Infragistics.Controls.Menus
             Nodes = new XamDataTreeNodesCollection(nodes);
         }
 
-        internal XamDataTree Tree { get; private set; }
+        internal XamDataTree Tree { get; }
         internal ObservableCollection<XamDataTreeNode> ChildList { get { return nodes; } }
-        public object Data { get; private set; }
-        public XamDataTreeNodesManager Manager { get; private set; }
-        internal NodeLayout NodeLayout { get; private set; }
-        public XamDataTreeNodesCollection Nodes { get; private set; }
+        public object Data { get; }
+        public XamDataTreeNodesManager Manager { get; }
+        internal NodeLayout NodeLayout { get; }
+        public XamDataTreeNodesCollection Nodes { get; }
         public bool IsMouseOver { get; internal set; }
 
         public bool IsExpanded
@@ -113,7 +113,7 @@ namespace Infragistics.Controls.Menus
     public class InitializeNodeEventArgs : EventArgs
     {
         public InitializeNodeEventArgs(XamDataTreeNode node) { Node = node; }
-        public XamDataTreeNode Node { get; private set; }
+        public XamDataTreeNode Node { get; }
     }
 
     public class NodeSelectionEventArgs : EventArgs
@@ -150,8 +150,8 @@ namespace Infragistics.Controls.Menus
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
         public CheckBoxSettings CheckBoxSettings { get { return (CheckBoxSettings)GetValue(CheckBoxSettingsProperty); } set { SetValue(CheckBoxSettingsProperty, value); } }
         public XamDataTreeNode ActiveNode { get { return (XamDataTreeNode)GetValue(ActiveNodeProperty); } set { SetValue(ActiveNodeProperty, value); } }
-        public NodeLayoutCollection GlobalNodeLayouts { get; private set; }
-        public XamDataTreeNodesCollection Nodes { get; private set; }
+        public NodeLayoutCollection GlobalNodeLayouts { get; }
+        public XamDataTreeNodesCollection Nodes { get; }
 
         public event EventHandler<InitializeNodeEventArgs> InitializeNode;
         public event EventHandler<NodeSelectionEventArgs> SelectedNodesCollectionChanged;

@@ -23,7 +23,7 @@ namespace Infragistics.Windows.Reporting
     public class EmbeddedVisualReportSection : ReportSection
     {
         public EmbeddedVisualReportSection(Visual sourceVisual) { SourceVisual = sourceVisual; }
-        public Visual SourceVisual { get; private set; }
+        public Visual SourceVisual { get; }
     }
 
     public class ReportSectionCollection : Collection<ReportSection> { }
@@ -35,8 +35,8 @@ namespace Infragistics.Windows.Reporting
             ReportSettings = new ReportSettings();
             Sections = new ReportSectionCollection();
         }
-        public ReportSettings ReportSettings { get; private set; }
-        public ReportSectionCollection Sections { get; private set; }
+        public ReportSettings ReportSettings { get; }
+        public ReportSectionCollection Sections { get; }
 
         public void Print(bool showPrintDialog, bool showProgressDialog) { }
     }

@@ -67,7 +67,7 @@ namespace Infragistics.Controls.Schedules
     public class ActivityDialogDisplayingEventArgs : CancelEventArgs
     {
         public ActivityDialogDisplayingEventArgs(ActivityBase activity) { Activity = activity; }
-        public ActivityBase Activity { get; private set; }
+        public ActivityBase Activity { get; }
     }
 
     public class ScheduleHeaderClickEventArgs : EventArgs { }
@@ -107,9 +107,12 @@ namespace Infragistics.Controls.Schedules
         public ScheduleDataConnectorBase DataConnector { get { return (ScheduleDataConnectorBase)GetValue(DataConnectorProperty); } set { SetValue(DataConnectorProperty, value); } }
         public Office2010ColorScheme ColorScheme { get { return (Office2010ColorScheme)GetValue(ColorSchemeProperty); } set { SetValue(ColorSchemeProperty, value); } }
         public string CurrentUserId { get { return (string)GetValue(CurrentUserIdProperty); } set { SetValue(CurrentUserIdProperty, value); } }
-        public CalendarGroupCollection CalendarGroups { get; private set; }
+        public CalendarGroupCollection CalendarGroups { get; }
 
+        // Raised by the activity dialog, which the stand-in never shows.
+#pragma warning disable CS0067
         public event EventHandler<ActivityDialogDisplayingEventArgs> ActivityDialogDisplaying;
+#pragma warning restore CS0067
     }
 
     public abstract class ScheduleControlBase : Control

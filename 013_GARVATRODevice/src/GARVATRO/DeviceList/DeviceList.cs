@@ -109,18 +109,9 @@ namespace GARVATRO.DeviceList
         public List<Device> Devices = new List<Device>();
         public List<Device> ExcludedDevices = new List<Device>();
         public List<DeviceClass> DeviceClasses = new List<DeviceClass>();
-        public List<DeviceKeyboard> Keyboards = new List<DeviceKeyboard>();
-
-        public DeviceList()
-        {
-        }
+        private List<DeviceKeyboard> Keyboards = new List<DeviceKeyboard>();
 
         public DeviceList(Stream stream)
-        {
-            load(stream);
-        }
-
-        public void load(Stream stream)
         {
             StreamReader reader = new StreamReader(stream);
             string section = null;

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using GARVATRO.BingView;
+using Microsoft.MapPoint.Geometry.Geometry2;
+using Microsoft.MapPoint.Rendering3D;
+using Microsoft.MapPoint.Rendering3D.Utility;
+using Xunit;
+using MPVector3D = Microsoft.MapPoint.Geometry.VectorMath.Vector3D;
+
+namespace GARVATRO.Tests
+{
+    /// <summary>
+    /// Elevation tile server on 127.0.0.1 for ElevationData. A tile is 257 x 257 samples in the
+    /// stand-in codec's layout; sample (row, col) is offset + row + 2 * col, the offset being 100
+    /// unless set per quad key. A quad key listed in NoTile is answered with X-VE-Tile-Info: no-tile.
+    /// </summary>
+    public sealed class ElevationTileServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Thread thread;
+        public readonly List<string> Requests = new List<string>();
+        public readonly Dictionary<string, int> Offsets = new Dictionary<string, int>();
+        public readonly HashSet<string> NoTile = new HashSet<string>();
+
+        public ElevationTileServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port;
+            listener.Prefixes.Add(Url + "/");
+            listener.Start();
+            thread = new Thread(Serve) { IsBackground = true };
+            thread.Start();
+            ElevationData.TileServerURL = Url;
+        }
+
+        public string Url { get; }
+
+        public int RequestCount(string quadKey)
+        {
+            lock (Requests)
+                return Requests.FindAll(r => r == quadKey).Count;
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = listener.GetContext(); }
+                catch (Exception) { return; }
+                string path = ctx.Request.Url.AbsolutePath;
+                string key = path.StartsWith("/tiles/d") && path.EndsWith(".elv") ? path.Substring(8, path.Length - 12) : null;
+                lock (Requests)
+                    Requests.Add(key);
+                byte[] body = new byte[0];
+                if (key == null)
+                    ctx.Response.StatusCode = 404;
+                else if (NoTile.Contains(key))
+                    ctx.Response.Headers["X-VE-Tile-Info"] = "no-tile";
+                else
+                {
+                    int offset;
+                    if (!Offsets.TryGetValue(key, out offset))
+                        offset = 100;
+                    var ms = new MemoryStream();
+                    var w = new BinaryWriter(ms);
+                    w.Write(257);
+                    w.Write(257);
+                    for (int row = 0; row < 257; row++)
+                        for (int col = 0; col < 257; col++)
+                            w.Write((short)(offset + row + 2 * col));
+                    body = ms.ToArray();
+                }
+                ctx.Response.ContentLength64 = body.Length;
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+            listener.Close();
+        }
+    }
+
+    /// <summary>ElevationData: tiles downloaded by quad key from 127.0.0.1, decoded and interpolated.</summary>
+    public class BingViewElevationTests : IClassFixture<ElevationTileServer>
+    {
+        private readonly ElevationTileServer server;
+
+        public BingViewElevationTests(ElevationTileServer server)
+        {
+            this.server = server;
+        }
+
+        private static LatLon Centre(string quadKey)
+        {
+            return new TileId(quadKey).GetCenterLatLong();
+        }
+
+        /// <summary>A point lying fraction of a pixel west of the tile's east border, at the tile's middle row.</summary>
+        private static LatLon NearEastBorder(string quadKey, double fraction)
+        {
+            Box2 box = new TileId(quadKey).GetLatLongBoundingBox();
+            double east = box.MaxCoordinate.X;
+            double lon = east - fraction * (east - box.MinCoordinate.X) / 256.0;
+            return LatLon.CreateUsingDegrees(Centre(quadKey).LatitudeDegrees, lon);
+        }
+
+        [Fact]
+        public void HeightAtTileCentreIsDecodedFromTheServedTile()
+        {
+            double? h = ElevationData.Instance.getHeightValue(Centre("120203012312"), 12);
+
+            // Sample (128, 128) of a tile with offset 100: 100 + 128 + 256.
+            Assert.Equal(484.0, h.Value, 6);
+            Assert.Equal(1, server.RequestCount("120203012312"));
+        }
+
+        [Fact]
+        public void RequestedTileIsNamedByTheQuadKeyOfThePoint()
+        {
+            // Latitude -55, longitude -22.5 lies in tile x 3, y 5 of level 3, whose quad key is 213.
+            ElevationData.Instance.getHeightValue(LatLon.CreateUsingDegrees(-55.0, -22.5), 3);
+
+            Assert.Equal(1, server.RequestCount("213"));
+        }
+
+        [Fact]
+        public void PointAtTileBorderIsInterpolatedWithTheNeighbourTile()
+        {
+            // 0.3 pixel west of the border between 1202030123120 and its east neighbour
+            // 1202030123121: that neighbour holds the point, the west tile gives the
+            // samples left of it (column 256, offset 100), the neighbour column 0 (offset 1000).
+            server.Offsets["1202030123121"] = 1000;
+
+            double? h = ElevationData.Instance.getHeightValue(NearEastBorder("1202030123120", 0.3), 13);
+
+            Assert.Equal(0.3 * (100 + 128 + 512) + 0.7 * (1000 + 128), h.Value, 3);
+            Assert.Equal(1, server.RequestCount("1202030123120"));
+            Assert.Equal(1, server.RequestCount("1202030123121"));
+        }
+
+        [Fact]
+        public void MissingNeighbourTileCountsAsZero()
+        {
+            server.NoTile.Add("12020301231220");
+            server.Offsets["12020301231221"] = 1000;
+
+            double? h = ElevationData.Instance.getHeightValue(NearEastBorder("12020301231220", 0.3), 14);
+
+            Assert.Equal(0.7 * (1000 + 128), h.Value, 3);
+        }
+
+        [Fact]
+        public void NoTileAnswerGivesNoHeightAndIsNotAskedForAgain()
+        {
+            server.NoTile.Add("12020301231");
+
+            double? first = ElevationData.Instance.getHeightValue(Centre("12020301231"), 11);
+            double? second = ElevationData.Instance.getHeightValue(Centre("12020301231"), 11);
+
+            Assert.Null(first);
+            Assert.Null(second);
+            Assert.Equal(1, server.RequestCount("12020301231"));
+        }
+
+        [Fact]
+        public void HeightValuesKeepTheOrderWithNullWhereNoTileExists()
+        {
+            server.NoTile.Add("120203011");
+
+            List<double?> heights = ElevationData.Instance.getHeightValues(new List<LatLon> { Centre("120203012"), Centre("120203011"), Centre("120203013") }, 9);
+
+            Assert.Equal(3, heights.Count);
+            Assert.Equal(484.0, heights[0].Value, 6);
+            Assert.Null(heights[1]);
+            Assert.Equal(484.0, heights[2].Value, 6);
+        }
+    }
+}
