@@ -829,8 +829,8 @@ namespace GARVATRO.Device
             {
                 var dev = new BTDevice();
                 dev.IsBTSmartDevice = true;
-                dev.Name = dev.Name;
-                dev.PortAddress = dev.PortAddress;
+                dev.Name = device.Name;
+                dev.PortAddress = (long)device.BluetoothAddress;
                 list.Add(dev);
             }
             return list;

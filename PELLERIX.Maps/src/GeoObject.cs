@@ -15,8 +15,10 @@ namespace PELLERIX.Maps
     {
         private string _name = "";
         private bool _visible = true;
-        private Brush _stroke;
-        private Brush _fill;
+        // the brushes are kept as object, so the geometry (copies, snapshots) runs without the
+        // drawing assemblies; only the Stroke and Fill accessors touch them
+        private object _stroke;
+        private object _fill;
         private double _strokeThickness;
 
         protected GeoObject()
@@ -45,7 +47,7 @@ namespace PELLERIX.Maps
 
         public Brush Stroke
         {
-            get { return _stroke; }
+            get { return (Brush)_stroke; }
             set { _stroke = value; OnPropertyChanged("Stroke"); }
         }
 
@@ -57,7 +59,7 @@ namespace PELLERIX.Maps
 
         public Brush Fill
         {
-            get { return _fill; }
+            get { return (Brush)_fill; }
             set { _fill = value; OnPropertyChanged("Fill"); }
         }
 
@@ -82,6 +84,12 @@ namespace PELLERIX.Maps
             _name = from._name;
             ID = from.ID;
             _visible = from._visible;
+            copyLook(from);
+        }
+
+        /// <summary>Takes over Stroke, Fill and StrokeThickness.</summary>
+        protected void copyLook(GeoObject from)
+        {
             _stroke = from._stroke;
             _fill = from._fill;
             _strokeThickness = from._strokeThickness;

@@ -13,6 +13,8 @@ namespace PELLERIX.Maps
     /// </summary>
     public class LineRange
     {
+        private object _markerColor;
+
         public LineRange()
         {
             Start = -1;
@@ -30,11 +32,19 @@ namespace PELLERIX.Maps
         public int Start { get; set; }
         public int End { get; set; }
         public int Type { get; set; }
-        public Brush MarkerColor { get; set; }
 
-        internal LineRange copy()
+        public Brush MarkerColor
         {
-            return new LineRange(Start, End, Type, MarkerColor);
+            get { return (Brush)_markerColor; }
+            set { _markerColor = value; }
+        }
+
+        /// <summary>A range of the same kind and colour from start to end.</summary>
+        internal LineRange copy(int start, int end)
+        {
+            LineRange r = new LineRange() { Start = start, End = end, Type = Type };
+            r._markerColor = _markerColor;
+            return r;
         }
     }
 
@@ -343,12 +353,12 @@ namespace PELLERIX.Maps
                 {
                     // wholly behind the cut
                     _ranges.RemoveAt(i);
-                    second._ranges.Insert(0, new LineRange(r.Start - index, r.End - index, r.Type, r.MarkerColor));
+                    second._ranges.Insert(0, r.copy(r.Start - index, r.End - index));
                 }
                 else if (r.End > index)
                 {
                     // across the cut: both halves keep their part
-                    second._ranges.Insert(0, new LineRange(0, r.End - index, r.Type, r.MarkerColor));
+                    second._ranges.Insert(0, r.copy(0, r.End - index));
                     r.End = index;
                 }
             }
@@ -379,8 +389,7 @@ namespace PELLERIX.Maps
 
         protected void copyLook(LineObject from)
         {
-            Stroke = from.Stroke;
-            StrokeThickness = from.StrokeThickness;
+            base.copyLook(from);
             UTMZone = from._utmZone;
         }
 
@@ -422,7 +431,7 @@ namespace PELLERIX.Maps
             }
             _ranges = new List<LineRange>(from._ranges.Count);
             foreach (LineRange r in from._ranges)
-                _ranges.Add(r.copy());
+                _ranges.Add(r.copy(r.Start, r.End));
             Legs.Clear();
             foreach (LineLeg leg in from.Legs)
                 Legs.Add(new LineLeg(leg.StartDistance, leg.TargetDistance, leg.Name));

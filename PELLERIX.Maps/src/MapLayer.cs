@@ -14,6 +14,7 @@ namespace PELLERIX.Maps
     {
         private readonly object _lock = new object();
         private Task _metadata;
+        private DateTime _retryAt;
 
         internal MapLayer(string key, bool bing, string urlTemplate, int minZoom, int maxZoom, string copyright)
         {
@@ -38,7 +39,7 @@ namespace PELLERIX.Maps
 
         /// <summary>
         /// Fetches the tile address of a Bing layer once (shared by every caller); a failed fetch
-        /// is tried again on the next call.
+        /// is tried again half a minute later.
         /// </summary>
         internal Task ensureMetadata(string culture, string key)
         {
@@ -46,8 +47,11 @@ namespace PELLERIX.Maps
                 return Task.CompletedTask;
             lock (_lock)
             {
-                if (_metadata == null || _metadata.IsFaulted || _metadata.IsCanceled)
+                if (_metadata == null || ((_metadata.IsFaulted || _metadata.IsCanceled) && DateTime.UtcNow >= _retryAt))
+                {
+                    _retryAt = DateTime.UtcNow.AddSeconds(30);
                     _metadata = loadMetadata(culture, key);
+                }
                 return _metadata;
             }
         }

@@ -159,7 +159,7 @@ namespace PELLERIX.Maps
     /// <summary>A sign: the name written in a box (Fill, Stroke, TextColor) standing on the point.</summary>
     public class SignObject : PointObject
     {
-        private Brush _textColor;
+        private object _textColor;
 
         public SignObject()
             : base(PointType.POI)
@@ -169,7 +169,7 @@ namespace PELLERIX.Maps
 
         public Brush TextColor
         {
-            get { return _textColor; }
+            get { return (Brush)_textColor; }
             set { _textColor = value; OnPropertyChanged("TextColor"); }
         }
 

@@ -205,7 +205,6 @@ namespace PELLERIX.Maps
         {
             LineObject l = new LineObject();
             l.ID = nextSegmentID();
-            l.Stroke = null;
             l.StartPointID = a.ID;
             l.EndPointID = b.ID;
             l.addPoint(PointObject.createWaypointGeo(a.Point, null, l));

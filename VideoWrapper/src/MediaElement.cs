@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -125,25 +126,26 @@ namespace PELLERIX.VideoWrapper.Presentation
             set
             {
                 _rate = value;
-                if (_player == null)
-                    return;
-                if (value <= 0)
+                bool resume = value > 0 && _heldByRate && _state == MediaElementState.Playing;
+                if (value > 0)
+                    _heldByRate = false;
+                run(p =>
                 {
-                    if (_player.IsPlaying)
+                    if (value <= 0)
                     {
-                        _heldByRate = true;
-                        _player.SetPause(true);
+                        if (p.IsPlaying)
+                        {
+                            _heldByRate = true;
+                            p.SetPause(true);
+                        }
                     }
-                }
-                else
-                {
-                    _player.SetRate((float)value);
-                    if (_heldByRate && _state == MediaElementState.Playing)
+                    else
                     {
-                        _heldByRate = false;
-                        _player.SetPause(false);
+                        p.SetRate((float)value);
+                        if (resume)
+                            p.SetPause(false);
                     }
-                }
+                });
             }
         }
 
@@ -151,11 +153,7 @@ namespace PELLERIX.VideoWrapper.Presentation
         public int Volume
         {
             get { return _player != null ? _player.Volume : 0; }
-            set
-            {
-                if (_player != null)
-                    _player.Volume = value;
-            }
+            set { run(p => p.Volume = value); }
         }
 
         /// <summary>ID of the audio track played; null plays no sound.</summary>
@@ -165,8 +163,7 @@ namespace PELLERIX.VideoWrapper.Presentation
             set
             {
                 _audioStream = value;
-                if (_player != null)
-                    _player.SetAudioTrack(value ?? -1);
+                run(p => p.SetAudioTrack(value ?? -1));
             }
         }
 
@@ -204,8 +201,11 @@ namespace PELLERIX.VideoWrapper.Presentation
             }
             set
             {
-                if (_player != null && _media != null && value.HasValue)
-                    _player.Time = (long)value.Value.TotalMilliseconds;
+                if (_media != null && value.HasValue)
+                {
+                    long ms = (long)value.Value.TotalMilliseconds;
+                    run(p => p.Time = ms);
+                }
             }
         }
 
@@ -218,38 +218,68 @@ namespace PELLERIX.VideoWrapper.Presentation
 
         #region Control
 
+        // libvlc's calls go to one worker in the order they were made: some of them (stop) wait
+        // for libvlc's threads, which in turn post to the UI thread
+        private Task _queue = Task.CompletedTask;
+        private readonly object _queueLock = new object();
+
+        private void run(Action<VLC.MediaPlayer> action)
+        {
+            VLC.MediaPlayer p = _player;
+            if (p == null)
+                return;
+            lock (_queueLock)
+            {
+                _queue = _queue.ContinueWith(t =>
+                {
+                    try
+                    {
+                        action(p);
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLine("MediaElement: " + ex.Message);
+                    }
+                }, TaskScheduler.Default);
+            }
+        }
+
         public void Play()
         {
             if (_player == null || _media == null)
                 return;
             _state = MediaElementState.Playing;
             _fpsTimer.Start();
-            if (_rate > 0)
-            {
-                _heldByRate = false;
-                _player.SetRate((float)_rate);
-                if (_player.IsPlaying)
-                    return;
-                if (_player.State == VLC.VLCState.Paused)
-                    _player.SetPause(false);
-                else
-                    _player.Play();
-            }
-            else if (!_player.IsPlaying && _player.State != VLC.VLCState.Paused)
-            {
-                // rate 0: start, so the first picture comes, and hold when it is there
+            double rate = _rate;
+            if (rate <= 0)
                 _heldByRate = true;
-                _player.Play();
-            }
+            else
+                _heldByRate = false;
+            run(p =>
+            {
+                if (rate > 0)
+                {
+                    p.SetRate((float)rate);
+                    if (p.IsPlaying)
+                        return;
+                    if (p.State == VLC.VLCState.Paused)
+                        p.SetPause(false);
+                    else
+                        p.Play();
+                }
+                else if (!p.IsPlaying && p.State != VLC.VLCState.Paused)
+                {
+                    // rate 0: start, so the first picture comes; it is held when playing begins
+                    p.Play();
+                }
+            });
         }
 
         public void Pause()
         {
-            if (_player == null)
-                return;
             _state = MediaElementState.Paused;
             _heldByRate = false;
-            _player.SetPause(true);
+            run(p => p.SetPause(true));
         }
 
         public void Stop()
@@ -257,12 +287,7 @@ namespace PELLERIX.VideoWrapper.Presentation
             _state = MediaElementState.Stopped;
             _heldByRate = false;
             _fpsTimer.Stop();
-            if (_player != null)
-            {
-                VLC.MediaPlayer p = _player;
-                // libvlc's stop waits for its threads, which post to this thread: not here
-                ThreadPool.QueueUserWorkItem(_ => p.Stop());
-            }
+            run(p => p.Stop());
         }
 
         #endregion
@@ -284,8 +309,9 @@ namespace PELLERIX.VideoWrapper.Presentation
                 _opened = false;
                 _length = null;
                 _fps = null;
-                _media = uri.IsFile ? new VLC.Media(vlc, uri.LocalPath, VLC.FromType.FromPath) : new VLC.Media(vlc, uri);
-                _player.Media = _media;
+                VLC.Media m = uri.IsFile ? new VLC.Media(vlc, uri.LocalPath, VLC.FromType.FromPath) : new VLC.Media(vlc, uri);
+                _media = m;
+                run(p => p.Media = m);
             }
             catch (Exception ex)
             {
@@ -299,22 +325,14 @@ namespace PELLERIX.VideoWrapper.Presentation
         {
             if (_media == null)
                 return;
-            VLC.MediaPlayer p = _player;
             VLC.Media m = _media;
             _media = null;
             _opened = false;
-            ThreadPool.QueueUserWorkItem(_ =>
+            run(p =>
             {
-                try
-                {
-                    p.Stop();
-                    p.Media = null;
-                    m.Dispose();
-                }
-                catch (Exception ex)
-                {
-                    Trace.WriteLine("MediaElement::closeMedia: " + ex.Message);
-                }
+                p.Stop();
+                p.Media = null;
+                m.Dispose();
             });
         }
 
@@ -347,7 +365,7 @@ namespace PELLERIX.VideoWrapper.Presentation
             if (_player == null || _media == null)
                 return;
             if (_heldByRate && _rate <= 0)
-                _player.SetPause(true);
+                run(p => p.SetPause(true));
             if (_opened)
                 return;
             _opened = true;

@@ -68,6 +68,12 @@ namespace WMGeo
 			if (p.Y > YMax) YMax = p.Y;
 		}
 
+		public void expand(Box2D b)
+		{
+			expand(new Point2D(b.XMin, b.YMin));
+			expand(new Point2D(b.XMax, b.YMax));
+		}
+
 		public bool contains(Point2D p)
 		{
 			return p.X >= XMin && p.X <= XMax && p.Y >= YMin && p.Y <= YMax;

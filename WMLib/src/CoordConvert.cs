@@ -115,6 +115,12 @@ namespace WMGeo
 			return geoToUTM(geo, zone);
 		}
 
+		/// <summary>Without a zone, the point's own zone.</summary>
+		public static Point2D GeoToUTM(Point2D geo, int? zone)
+		{
+			return geoToUTM(geo, zone ?? getZoneFromGeo(geo));
+		}
+
 		public static Point3D GeoToUTM(Point3D geo, int zone)
 		{
 			return geoToUTM(geo, zone);

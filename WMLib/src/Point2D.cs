@@ -84,6 +84,16 @@ namespace WMGeo
 			return new Point2D(X, Y);
 		}
 
+		public static Vector3D operator -(Point3D a, Point3D b)
+		{
+			return new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+		}
+
+		public static Point3D operator +(Point3D p, Vector3D v)
+		{
+			return new Point3D(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
+		}
+
 		public static bool operator ==(Point3D a, Point3D b)
 		{
 			return a.X == b.X && a.Y == b.Y && a.Z == b.Z;
@@ -179,6 +189,28 @@ namespace WMGeo
 		public override string ToString()
 		{
 			return X.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";" + Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+	}
+
+	/// <summary>
+	/// A direction/difference in space.
+	/// </summary>
+	public struct Vector3D
+	{
+		public Vector3D(double x, double y, double z)
+		{
+			X = x;
+			Y = y;
+			Z = z;
+		}
+
+		public double X { get; set; }
+		public double Y { get; set; }
+		public double Z { get; set; }
+
+		public static Vector3D operator *(Vector3D v, double f)
+		{
+			return new Vector3D(v.X * f, v.Y * f, v.Z * f);
 		}
 	}
 }

@@ -186,4 +186,72 @@ namespace GARVATRO.Tests
             Assert.Equal(484.0, heights[2].Value, 6);
         }
     }
+
+    /// <summary>
+    /// LinePlugIn's route line without its window: loadLine builds the LineActor points on a
+    /// background task, and the height along the line is read from them. (loadGPXFile and
+    /// saveGPXFile show errors in a Windows Forms message box, so they cannot run on Linux.)
+    /// </summary>
+    public class BingViewLineTests
+    {
+        private static MPVector3D Vector(double lat, double lon, double alt)
+        {
+            return LatLonAlt.CreateUsingDegrees(lat, lon, alt).GetVector();
+        }
+
+        private static LineActor Load(LinePlugIn plugin, MPVector3D[] points, bool[] render, double[] distances)
+        {
+            plugin.loadLine(0, points, render, distances, "Route");
+            LineActor actor = plugin.Actors[0];
+            for (int i = 0; i < 500 && actor.Points.Count < points.Length; i++)
+                Thread.Sleep(10);
+            Assert.Equal(points.Length, actor.Points.Count);
+            return actor;
+        }
+
+        [Fact]
+        public void LoadedLineHoldsItsPointsAndUtmDistances()
+        {
+            var plugin = new LinePlugIn(new Host());
+            int updates = 0;
+            plugin.OnUpdated += (s, e) => updates++;
+
+            LineActor actor = Load(plugin, new[] { Vector(47.0, 11.0, 600), Vector(47.0, 11.01, 610), Vector(47.01, 11.01, 620) }, null, null);
+
+            Assert.Equal("Route", actor.Name);
+            Assert.Equal(47.01, actor.Points[2].Position.LatitudeDegrees, 9);
+            Assert.Equal(11.01, actor.Points[2].Position.LongitudeDegrees, 9);
+            Assert.Equal(620.0, actor.Points[2].Position.Altitude, 6);
+            // UTM zone 32 distances: 0.01 degree of longitude at 47 N is about 760 m, 0.01 degree
+            // of latitude about 1112 m.
+            Assert.Equal(0.0, actor.Points[0].DistanceFromStart);
+            Assert.InRange(actor.Points[1].DistanceFromStart, 755.0, 765.0);
+            Assert.InRange(actor.Points[2].DistanceFromStart - actor.Points[1].DistanceFromStart, 1105.0, 1118.0);
+            Assert.Equal(1, updates);
+        }
+
+        [Fact]
+        public void HeightAlongLineInterpolatesBetweenRenderPoints()
+        {
+            var plugin = new LinePlugIn(new Host());
+            // The point at 150 m is no render point and is skipped.
+            Load(plugin, new[] { Vector(47.0, 11.0, 10), Vector(47.0, 11.001, 500), Vector(47.0, 11.002, 30) },
+                new[] { true, false, true }, new[] { 100.0, 150.0, 200.0 });
+
+            Assert.Equal(20.0, plugin.getHeightAt2(0, 150.0), 6);
+            Assert.Equal(20.0, plugin.getHeightAt(150.0), 6);
+        }
+
+        [Fact]
+        public void HeightAlongLineOutsideTheLine()
+        {
+            var plugin = new LinePlugIn(new Host());
+            Assert.True(double.IsNaN(plugin.getHeightAt(10.0)));
+
+            Load(plugin, new[] { Vector(47.0, 11.0, 10), Vector(47.0, 11.001, 30) }, null, new[] { 100.0, 200.0 });
+
+            Assert.True(double.IsNaN(plugin.getHeightAt2(1, 150.0)));
+            Assert.Equal(0.0, plugin.getHeightAt2(0, 250.0));
+        }
+    }
 }

@@ -36,7 +36,6 @@ using Microsoft.MapPoint.StreetLevelGeometry;
 using Microsoft.MapPoint.Utilities;
 using WMGeo;
 using PELLERIX.Common;
-using PELLERIX.Common.Attachable;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Helper = PELLERIX.Common.Helper;
