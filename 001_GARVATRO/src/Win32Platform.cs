@@ -349,7 +349,7 @@ namespace GARVATRO
 		/// <param name="state">execution state flags</param>
 		public void SetThreadExecutionState(uint state)
 		{
-			Helper.SetThreadExecutionState((PELLERIX.Common.EXECUTION_STATE)state);
+			PELLERIX.Common.Helper.SetThreadExecutionState((PELLERIX.Common.EXECUTION_STATE)state);
 		}
 
 		/// <summary>
@@ -369,7 +369,7 @@ namespace GARVATRO
 		/// <param name="parameters">parameters of the delegate</param>
 		public void CallDelegate(System.Delegate delegateToInvoke, object[] parameters)
 		{
-			Helper.callDelegate(delegateToInvoke, parameters);
+			PELLERIX.Common.Helper.callDelegate(delegateToInvoke, parameters);
 		}
 
 		/// <summary>
@@ -389,7 +389,7 @@ namespace GARVATRO
 		/// <param name="parameters">parameters of the delegate</param>
 		public void CallDelegateOnMainThread(System.Delegate delegateToInvoke, object[] parameters)
 		{
-			Helper.callDelegate(delegateToInvoke, parameters);
+			PELLERIX.Common.Helper.callDelegate(delegateToInvoke, parameters);
 		}
 
 		/// <summary>
@@ -649,7 +649,7 @@ namespace GARVATRO
 		/// <param name="state">the state to be passed to the callback</param>
 		/// <param name="dueTime">the due time of the callback in milliseconds</param>
 		/// <param name="period">the callback repetition time in milliseconds</param>
-		public ITimer CreateTimer(PELLERIX.CommonPCL.TimerCallback cb, object state, int dueTime, int period)
+		public PELLERIX.CommonPCL.ITimer CreateTimer(PELLERIX.CommonPCL.TimerCallback cb, object state, int dueTime, int period)
 		{
 			return new Win32Timer(cb, state, dueTime, period);
 		}
@@ -1028,6 +1028,328 @@ namespace GARVATRO
 			{
 				_lines.Enqueue(new MsgLine(line));
 			}
+		}
+	}
+	/// <summary>
+	/// System.Threading.Mutex: reentrant, owned by the thread that waited.
+	/// </summary>
+	public class Win32PlatformMutex : IMutex
+	{
+		Mutex _mutex = new Mutex();
+
+		public bool WaitOne()
+		{
+			return _mutex.WaitOne();
+		}
+
+		public void ReleaseMutex()
+		{
+			_mutex.ReleaseMutex();
+		}
+	}
+
+	/// <summary>
+	/// System.Threading.ReaderWriterLock; a timeout of -1 waits forever.
+	/// </summary>
+	public class Win32PlatformReaderWriterLock : IReaderWriterLock
+	{
+		ReaderWriterLock _lock = new ReaderWriterLock();
+
+		public void AcquireReaderLock(int millisecondsTimeout = -1)
+		{
+			_lock.AcquireReaderLock(millisecondsTimeout);
+		}
+
+		public void AcquireWriterLock(int millisecondsTimeout = -1)
+		{
+			_lock.AcquireWriterLock(millisecondsTimeout);
+		}
+
+		public void ReleaseReaderLock()
+		{
+			_lock.ReleaseReaderLock();
+		}
+
+		public void ReleaseWriterLock()
+		{
+			_lock.ReleaseWriterLock();
+		}
+
+		public void ReleaseLock()
+		{
+			_lock.ReleaseLock();
+		}
+	}
+
+	/// <summary>
+	/// System.Threading.Timer calling the platform callback.
+	/// </summary>
+	public class Win32Timer : PELLERIX.CommonPCL.ITimer
+	{
+		Timer _timer;
+
+		public Win32Timer(PELLERIX.CommonPCL.TimerCallback cb, object state, int dueTime, int period)
+		{
+			_timer = new Timer(new System.Threading.TimerCallback(cb), state, dueTime, period);
+		}
+
+		public bool Change(int dueTime, int period)
+		{
+			return _timer.Change(dueTime, period);
+		}
+
+		public void Dispose()
+		{
+			_timer.Dispose();
+		}
+	}
+
+	public class FileInfo_Win32 : IFileInfo
+	{
+		FileInfo _info;
+
+		public FileInfo_Win32(string name)
+		{
+			_info = new FileInfo(name);
+		}
+
+		public string Name { get { return _info.Name; } }
+		public string FullName { get { return _info.FullName; } }
+		public string DirectoryName { get { return _info.DirectoryName; } }
+		public bool Exists { get { return _info.Exists; } }
+		public long Length { get { return _info.Length; } }
+		public DateTime LastWriteTimeUtc { get { return _info.LastWriteTimeUtc; } }
+	}
+
+	public class DirectoryInfo_Win32 : IDirectoryInfo
+	{
+		DirectoryInfo _info;
+
+		public DirectoryInfo_Win32(string path)
+		{
+			_info = new DirectoryInfo(path);
+		}
+
+		public string Name { get { return _info.Name; } }
+		public string FullName { get { return _info.FullName; } }
+		public bool Exists { get { return _info.Exists; } }
+
+		public IFileInfo[] GetFiles(string searchPattern)
+		{
+			return _info.GetFiles(searchPattern).Select(f => (IFileInfo)new FileInfo_Win32(f.FullName)).ToArray();
+		}
+	}
+
+	public class Win32IPAddress : IIPAddress
+	{
+		public IPAddress address;
+
+		public Win32IPAddress(IPAddress address)
+		{
+			this.address = address;
+		}
+
+		public string DisplayIP
+		{
+			get { return address.ToString(); }
+		}
+
+		public void FromString(string addr)
+		{
+			address = IPAddress.Parse(addr);
+		}
+	}
+
+	public class Win32IPEndPoint : IIPEndPoint
+	{
+		public IPEndPoint endPoint;
+
+		public Win32IPEndPoint(IPAddress address, int port)
+		{
+			endPoint = new IPEndPoint(address, port);
+		}
+
+		public IIPAddress Address
+		{
+			get { return new Win32IPAddress(endPoint.Address); }
+		}
+
+		public int Port
+		{
+			get { return endPoint.Port; }
+		}
+	}
+
+	/// <summary>
+	/// System.Net.Sockets.UdpClient; endpoints are the platform's Win32IPEndPoint.
+	/// </summary>
+	public class Win32UdpClient : IUdpClient
+	{
+		UdpClient _client;
+
+		public Win32UdpClient()
+		{
+			_client = new UdpClient();
+		}
+
+		/// <summary>
+		/// Bound to the given local endpoint.
+		/// </summary>
+		public Win32UdpClient(IPEndPoint localEP)
+		{
+			_client = new UdpClient(localEP);
+		}
+
+		public bool EnableBroadcast
+		{
+			get { return _client.EnableBroadcast; }
+			set { _client.EnableBroadcast = value; }
+		}
+
+		public bool DontFragment
+		{
+			get { return _client.DontFragment; }
+			set { _client.DontFragment = value; }
+		}
+
+		public IAsyncResult BeginReceive(AsyncCallback requestCallback, object state)
+		{
+			return _client.BeginReceive(requestCallback, state);
+		}
+
+		public byte[] EndReceive(IAsyncResult asyncResult, ref IIPEndPoint remoteEP)
+		{
+			IPEndPoint remote = null;
+			byte[] data = _client.EndReceive(asyncResult, ref remote);
+			remoteEP = new Win32IPEndPoint(remote.Address, remote.Port);
+			return data;
+		}
+
+		public IAsyncResult BeginSend(byte[] datagram, int bytes, IIPEndPoint endPoint, AsyncCallback requestCallback, object state)
+		{
+			return _client.BeginSend(datagram, bytes, ((Win32IPEndPoint)endPoint).endPoint, requestCallback, state);
+		}
+
+		public IAsyncResult BeginSend(byte[] datagram, int bytes, AsyncCallback requestCallback, object state)
+		{
+			return _client.BeginSend(datagram, bytes, requestCallback, state);
+		}
+
+		public int EndSend(IAsyncResult asyncResult)
+		{
+			return _client.EndSend(asyncResult);
+		}
+
+		public void Close()
+		{
+			_client.Close();
+		}
+
+		public void Dispose()
+		{
+			_client.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// System.Net.Sockets.TcpClient.
+	/// </summary>
+	public class Win32TcpClient : ITcpClient
+	{
+		TcpClient _client = new TcpClient();
+
+		public IAsyncResult BeginConnect(string host, int port, AsyncCallback requestCallback, object state)
+		{
+			return _client.BeginConnect(host, port, requestCallback, state);
+		}
+
+		public void EndConnect(IAsyncResult asyncResult)
+		{
+			_client.EndConnect(asyncResult);
+		}
+
+		public Stream GetStream()
+		{
+			return _client.GetStream();
+		}
+
+		public void Close()
+		{
+			_client.Close();
+		}
+
+		public void Dispose()
+		{
+			_client.Dispose();
+		}
+	}
+
+	public class VoiceInfo_Win32 : IVoiceInfo
+	{
+		System.Speech.Synthesis.VoiceInfo _info;
+
+		public VoiceInfo_Win32(System.Speech.Synthesis.VoiceInfo info)
+		{
+			_info = info;
+		}
+
+		public string Id { get { return _info.Id; } }
+		public string Name { get { return _info.Name; } }
+		public string Culture { get { return _info.Culture.Name; } }
+	}
+
+	/// <summary>
+	/// Text to speech over System.Speech.
+	/// </summary>
+	public class SpeechSynthesizer_Win32 : ISpeechSynthesizer
+	{
+		System.Speech.Synthesis.SpeechSynthesizer _synth = new System.Speech.Synthesis.SpeechSynthesizer();
+
+		public SpeechSynthesizer_Win32()
+		{
+			_synth.SpeakProgress += (s, e) =>
+			{
+				if (SpeakProgress != null)
+					SpeakProgress(this, new PELLERIX.CommonPCL.SpeakProgressEventArgs(e.CharacterPosition, e.CharacterCount, e.Text));
+			};
+			_synth.SpeakCompleted += (s, e) =>
+			{
+				if (SpeakCompleted != null)
+					SpeakCompleted(this, new PELLERIX.CommonPCL.SpeakCompletedEventArgs(e.Cancelled, e.Error));
+			};
+		}
+
+		public event SpeakProgressDelegate SpeakProgress;
+		public event SpeakCompletedDelegate SpeakCompleted;
+
+		public IVoiceInfo Voice
+		{
+			get { return new VoiceInfo_Win32(_synth.Voice); }
+		}
+
+		public IVoiceInfo[] GetInstalledVoices()
+		{
+			return _synth.GetInstalledVoices().Select(v => (IVoiceInfo)new VoiceInfo_Win32(v.VoiceInfo)).ToArray();
+		}
+
+		public void SelectVoice(string name)
+		{
+			_synth.SelectVoice(name);
+		}
+
+		public void SetOutputToDefaultAudioDevice()
+		{
+			_synth.SetOutputToDefaultAudioDevice();
+		}
+
+		public void SpeakAsync(string text)
+		{
+			_synth.SpeakAsync(text);
+		}
+
+		public void SpeakAsyncCancelAll()
+		{
+			_synth.SpeakAsyncCancelAll();
 		}
 	}
 }

@@ -238,7 +238,11 @@ namespace GARVATRO.Database
             gsRennrad = 0,
             gsTourenrad = 1,
             gsMTB = 2,
-            gsRacer2014 = 3
+            gsRacer2014 = 3,
+            gsMagnetTrainer = 4,
+            gsSwingTrainer = 5,
+            gsSpinbike = 6,
+            gsPROFT400X = 7
         };
         //---------------------------------------------------------------------
         public enum RangeTypes : int

@@ -595,6 +595,17 @@ namespace GARVATRO.DataModel
             }
         }
 
+        /// <summary>
+        /// Host of the online portals (e.g. "http://127.0.0.1:8080/"); empty: the portals' own
+        /// addresses.
+        /// </summary>
+        private string _PortalAddress = "";
+        public string PortalAddress
+        {
+            get { return _PortalAddress; }
+            set { _PortalAddress = value; }
+        }
+
 		private bool _useBetaServer;
 
         private bool _VEDontAskActivation;
@@ -1343,7 +1354,7 @@ namespace GARVATRO.DataModel
             byte[] data = System.Text.Encoding.UTF8.GetBytes (temp);
             byte[] initial = System.Text.Encoding.UTF8.GetBytes ("SYNC_KEY_PLACEHOLDER");
             Manager.NativeImplementation.initCoder("syncpw", initial, initial);
-            byte[] ret = NativeImplementation.encrypt("syncpw", data, 0, data.Length);
+            byte[] ret = Manager.NativeImplementation.encrypt("syncpw", data, 0, data.Length);
             syncPassword = Convert.ToBase64String(ret);
             Manager.NativeImplementation.uninitCoder("syncpw");
         }
@@ -1353,7 +1364,7 @@ namespace GARVATRO.DataModel
             byte[] data = Convert.FromBase64String(syncPassword);
             byte[] initial = System.Text.Encoding.UTF8.GetBytes("SYNC_KEY_PLACEHOLDER");
             Manager.NativeImplementation.initCoder("syncpw", initial, initial);
-            byte[] ret = NativeImplementation.decrypt("syncpw", data, 0, data.Length);
+            byte[] ret = Manager.NativeImplementation.decrypt("syncpw", data, 0, data.Length);
             Manager.NativeImplementation.uninitCoder("syncpw");
             string rt = System.Text.Encoding.UTF8.GetString(ret, 0, ret.Length);
             if (rt.Length > 17)

@@ -460,7 +460,7 @@ namespace GARVATRO.DataModel
                     {
                         byte[] bytes = CourseLoader.unzip(response.Data);
                         Course track = CourseLoader.loadPathFromXMLString(Encoding.UTF8.GetString(bytes, 0, bytes.Length), "SyncService (" + trackGuid + ")");
-                        Manager.Instance.updateUserCourse(track, response.FileDate);
+                        Manager.Instance.UpdateUserCourse(track, response.FileDate);
                         result = +1;
                     }
                     else

@@ -131,27 +131,26 @@ namespace GARVATRO.Device
             if (DeviceInfo.Features.DeviceSpeedTakesPrecedence)
                 return 1; //Use 1 instead of what getgear returns
             int gear = getUsedGear();
-            // By name: GARVATRO.Database.Common.GearSet does not list these gear sets yet.
-            switch (gs.ToString())
+            switch (gs)
             {
-                case "gsMagnetTrainer":
+                case Database.Common.GearSet.gsMagnetTrainer:
                     // Each table holds twenty multipliers indexed by gear minus one, so the used
                     // gear must stay within 1 to 20 or the lookup throws. setUsedGear only accepts
                     // that range and startTraining resets it to 1. In this table gear 13 gives a
                     // factor of 1, gear 1 gives 0.3 and gear 20 gives 1.6.
                     double[] magnetTrainerSpeed = { 0.3, 0.33, 0.364, 0.402, 0.445, 0.495, 0.55, 0.611, 0.674, 0.742, 0.817, 0.9, 1, 1.09, 1.185, 1.28, 1.37, 1.45, 1.53, 1.6 };
                     return magnetTrainerSpeed[gear - 1];    
-                case "gsSwingTrainer":
+                case Database.Common.GearSet.gsSwingTrainer:
                     double[] swingTrainerSpeed;
                     if (DeviceFactory.Instance.EventVersion)
                         swingTrainerSpeed = new double[] { 0.12, 0.18, 0.23, 0.29, 0.34, 0.4, 0.45, 0.51, 0.56, 0.62, 0.67, 0.73, 0.78, 0.84, 0.89, 0.95, 1, 1.08, 1.15, 1.23 };
                     else
                         swingTrainerSpeed = new double[] { 0.15, 0.165, 0.182, 0.205, 0.235, 0.27, 0.31, 0.36, 0.418, 0.49, 0.57, 0.66, 0.77, 0.88, 1, 1.10, 1.20, 1.30, 1.40, 1.50 };
                     return swingTrainerSpeed[gear - 1];    
-                case "gsSpinbike":
+                case Database.Common.GearSet.gsSpinbike:
                     double[] spinbikeSpeed = { 0.4, 0.44, 0.485, 0.535, 0.59, 0.66, 0.74, 0.83, 0.92, 1, 1.08, 1.155, 1.24, 1.33, 1.41, 1.49, 1.58, 1.66, 1.74, 1.8 };
                     return spinbikeSpeed[gear - 1];
-                case "gsPROFT400X":
+                case Database.Common.GearSet.gsPROFT400X:
                     double[] PROFT400X = { 0.609, 0.667, 0.737, 0.778, 0.824, 0.827, 0.875, 0.906, 0.933, 1, 1.008, 1.057, 1.077, 1.119, 1.167, 1.189, 1.268, 1.359, 1.464, 1.585 };
                     return PROFT400X[gear - 1];
 

@@ -3010,8 +3010,10 @@ namespace GARVATRO.Device
                             {
                                 num7 = 0;
                             }
-                            // 0 (index 0) and -127 (index 1) are the markers for no target.
-                            if (((num4 != this.iSollwert[num]) && (this.iSollwert[num] != num7)) || (((this.iSollwertLast[num] != num7) && (this.iSollwert[num] != num7)) && ((num6 != this.iSollwertLast[num]) && (num4 != this.iSollwert[num]))))
+                            // 0 (index 0) and -127 (index 1) are the markers for no target. A
+                            // target still held back by bSWsperre is not sent yet, so the device
+                            // cannot show it and differing is no manual change.
+                            if (!this.bSWsperre[num] && (((num4 != this.iSollwert[num]) && (this.iSollwert[num] != num7)) || (((this.iSollwertLast[num] != num7) && (this.iSollwert[num] != num7)) && ((num6 != this.iSollwertLast[num]) && (num4 != this.iSollwert[num])))))
                             {
                                 if ((this.FWerte[14] == 0) && (num4 != 0))
                                 {

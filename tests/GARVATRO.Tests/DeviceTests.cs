@@ -200,12 +200,11 @@ namespace GARVATRO.Tests
             treadmill.StartBelt();
             Assert.True(WaitFor(() => Updated(dev, () => dev.getCurrentSpeed(false) == 1.0)));
 
+            // speed goes first; the incline set with it follows in the next poll
             dev.setSpeed(8.0);
-            dev.CommitData();
-            Assert.True(WaitFor(() => treadmill.Speed == 80));
             dev.setPitch(5);
             dev.CommitData();
-            Assert.True(WaitFor(() => treadmill.Incline == 5));
+            Assert.True(WaitFor(() => treadmill.Speed == 80 && treadmill.Incline == 5));
             Assert.True(WaitFor(() => Updated(dev, () => dev.getCurrentSpeed(false) == 8.0 && dev.getCurrentPitch() == 5.0)));
             Assert.Equal(8.0, dev.getSpeed());
             Assert.Equal(5.0, dev.getPitch());
