@@ -30,6 +30,62 @@ using System.Net.Security;
 
 namespace GARVATRO {
 	/// <summary>
+	/// The steps of App's constructor that need no window, in the order it runs them.
+	/// </summary>
+	public static class AppStart {
+		/// <summary>
+		/// Hands the platform implementations to every library. Every static Platform must be
+		/// assigned before initializeDataModel, config loading and the database calls that use it.
+		/// </summary>
+		public static void handOverPlatform(PELLERIX.CommonPCL.IPlatform pl) {
+			PELLERIX.CommonPCL.Helper.Platform = pl;
+			// initialize static CourseManger Platform
+			GARVATRO.CourseManager.Manager.SetNativeImplementation(new NativeProvider_Windows());
+			GARVATRO.CourseManager.Manager.Platform = pl;
+			// initialize static GARVATRODataModel Platform
+			GARVATRODataModel.Platform = pl;
+			GARVATRO.DataModel.RemoteControl.Cryptor = new RemoteControlCryptor();
+			// initialize static DB Platform
+			DB.Platform = pl;
+			GARVATRO.Device.DeviceFactory.ConnectionInterfaces = new ConnectionInterfacesImpl();
+			GARVATRO.Device.DeviceFactory.Platform = pl;
+			GARVATRO.TrainingController.Controller.Platform = pl;
+			GARVATRO.OnlineClient.Client.Platform = pl;
+		}
+
+		/// <summary>
+		/// The language of the lang.* marker file in the parent folder. The first file found in
+		/// this order decides, and English is the default.
+		/// </summary>
+		public static string langFileLanguage() {
+			if (File.Exists(@"..\lang.de")) {
+				return "de";
+			}
+			else if (File.Exists(@"..\lang.en")) {
+				return "en";
+			}
+			else if (File.Exists(@"..\lang.fr")) {
+				return "fr";
+			}
+			else if (File.Exists(@"..\lang.it")) {
+				return "it";
+			}
+			else if (File.Exists(@"..\lang.nl")) {
+				return "nl";
+			}
+			else if (File.Exists(@"..\lang.el")) {
+				return "el";
+			}
+			else if (File.Exists(@"..\lang.ru")) {
+				return "ru";
+			}
+			else {
+				return "en";
+			}
+		}
+	}
+
+	/// <summary>
 	/// Interaction logic for App.xaml
 	/// </summary>
 	public partial class App {
@@ -73,19 +129,7 @@ namespace GARVATRO {
 
 			// initialize static PELLERIX.CommonPCL.Helper Platform
 			Win32PlatformImpl pl = new Win32PlatformImpl();
-			PELLERIX.CommonPCL.Helper.Platform = pl;
-			// initialize static CourseManger Platform
-			GARVATRO.CourseManager.Manager.SetNativeImplementation(new NativeProvider_Windows());
-			GARVATRO.CourseManager.Manager.Platform = pl;
-			// initialize static GARVATRODataModel Platform
-			GARVATRODataModel.Platform = pl;
-			GARVATRO.DataModel.RemoteControl.Cryptor = new RemoteControlCryptor();
-			// initialize static DB Platform
-			DB.Platform = pl;
-			GARVATRO.Device.DeviceFactory.ConnectionInterfaces = new ConnectionInterfacesImpl();
-			GARVATRO.Device.DeviceFactory.Platform = pl;
-			GARVATRO.TrainingController.Controller.Platform = pl;
-			GARVATRO.OnlineClient.Client.Platform = pl;
+			AppStart.handOverPlatform(pl);
 			// load DataModel (Config, Configuration)			
 			GARVATRODataModel.ActivateRemoteControl = true;
 			GARVATRO.DataModel.GARVATRODataModel.initializeDataModel(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
@@ -121,30 +165,7 @@ namespace GARVATRO {
 			// and English is the default.
 			if (! Config.Loaded) {
 				// set language according to 'lang'-file
-				if (File.Exists(@"..\lang.de")) {
-					Config.Instance.Language = "de";
-				}
-				else if (File.Exists(@"..\lang.en")) {
-					Config.Instance.Language = "en";
-				}
-				else if (File.Exists(@"..\lang.fr")) {
-					Config.Instance.Language = "fr";
-				}
-				else if (File.Exists(@"..\lang.it")) {
-					Config.Instance.Language = "it";
-				}
-				else if (File.Exists(@"..\lang.nl")) {
-					Config.Instance.Language = "nl";
-				}
-				else if (File.Exists(@"..\lang.el")) {
-					Config.Instance.Language = "el";
-				}
-				else if (File.Exists(@"..\lang.ru")) {
-					Config.Instance.Language = "ru";
-				}
-				else {
-					Config.Instance.Language = "en";
-				}
+				Config.Instance.Language = AppStart.langFileLanguage();
 			}
 			// Whatever language is set must be a valid culture name, otherwise CultureInfo throws
 			// here before the window exists.
@@ -225,7 +246,7 @@ namespace GARVATRO {
 
 		/// <summary>
 		/// Fallback loader for assemblies the runtime cannot find, loading them from embedded
-		/// resources under DLL/ in the KWTres component. A name of the form "X, Version=...,
+		/// resources under DLL/ in the GARVATRORes component. A name of the form "X, Version=...,
 		/// Culture=de" maps to DLL/de/X.dll, and "Culture=neutral" maps to DLL/X.dll. Names
 		/// starting with GARVATRORes are never served here. Any failure, including a name with fewer
 		/// than three comma parts, returns null so the runtime reports the original load error.
@@ -235,7 +256,7 @@ namespace GARVATRO {
 				string[] assInfo = args.Name.Split(',');
 				if (!assInfo[0].StartsWith("GARVATRORes")) {
 					string cult = assInfo[2].Split('=')[1];
-					StreamResourceInfo ssi = Application.GetResourceStream(new Uri("/KWTres;component/DLL/" + (cult == "neutral" ? "" : cult + "/") + assInfo[0] + ".dll", UriKind.Relative));
+					StreamResourceInfo ssi = Application.GetResourceStream(new Uri("/GARVATRORes;component/DLL/" + (cult == "neutral" ? "" : cult + "/") + assInfo[0] + ".dll", UriKind.Relative));
 					if (ssi != null) {
 						Byte[] buffer = null;
 						Stream stream = ssi.Stream;
@@ -353,6 +374,9 @@ namespace GARVATRO {
 				// Others drop the reference so they do not release a mutex they do not own.
 				if (!StartupMutexCreatedNew) {
 					startupMutex = null;
+					// another instance is running: this one ends before it opens the database
+					Application.Current.Shutdown();
+					return;
 				}
 				String configFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ELNERIO\TourConcept\";
 				String globalDataFolder = configFolder;

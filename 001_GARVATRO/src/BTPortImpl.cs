@@ -5,6 +5,7 @@ using InTheHand.Net.Sockets;
 using System.Net.Sockets;
 using InTheHand.Net.Bluetooth;
 using GARVATRO.Device;
+using BluetoothDeviceInfo = InTheHand.Net.Sockets.BluetoothDeviceInfo;
 
 namespace GARVATRO
 {

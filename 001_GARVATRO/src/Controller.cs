@@ -6,7 +6,7 @@ using System.Management;
 using System.Windows;
 using System.Windows.Controls;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.DataModel;
 using WMGeo;
 using PELLERIX.Common;
@@ -1127,7 +1127,7 @@ namespace GARVATRO
                         // The training control is switched before InFullscreen is set and the
                         // window is shown, so bindings updated afterwards already see the
                         // fullscreen layout.
-                        GARVATROModel.Instance.TrainingControl.inFullscreen();
+                        GARVATROModel.Instance.TrainingControl.inFullscreen(true);
                         GARVATROModel.Instance.DataModel.InFullscreen = true;
                         GARVATROModel.Instance.FullScreenWindow.showFullscreen();
                         GARVATROModel.Instance.View.updateBindings();

@@ -209,7 +209,7 @@ namespace GARVATRO
                 imAvatar.Source = wbitmap;
             }
             else
-                imAvatar.Source = new BitmapImage(new Uri("/KWTres;component/res/Places-user-identity-icon_64.png", UriKind.Relative));
+                imAvatar.Source = new BitmapImage(new Uri("/GARVATRORes;component/res/Places-user-identity-icon_64.png", UriKind.Relative));
         }
 
 		/// <summary>

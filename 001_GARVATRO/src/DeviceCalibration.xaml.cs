@@ -384,7 +384,7 @@ namespace GARVATRO
                 var sec = (DateTime.UtcNow - calStarted.Value).TotalSeconds;
             }
 
-            if (sender is ANTDevice d)
+            if (sender is GARVATRO.Device.ANT.ANTDevice d)
             {
                 switch (e.PropertyName)
                 {
@@ -509,7 +509,7 @@ namespace GARVATRO
         {
             if (this.CalibrationCanStart)
             {
-                ANTDevice antDev = this.Device.GetANTDevice();
+                GARVATRO.Device.ANT.ANTDevice antDev = this.Device.GetANTDevice();
                 if (antDev != null)
                 {
                     var cp = new CalibrationPage();
@@ -560,7 +560,7 @@ namespace GARVATRO
         {
             if (this.CalibrationRunning)
             {
-                ANTDevice antDev = this.Device.GetANTDevice();
+                GARVATRO.Device.ANT.ANTDevice antDev = this.Device.GetANTDevice();
                 if (antDev != null)
                 {
                     var cp = new CalibrationPage();

@@ -265,7 +265,7 @@ namespace GARVATRO
                 return;
             // The Checked and Unchecked handlers both read IsChecked.Value. They assume the boxes
             // are two-state, since a null third state would throw here.
-            Model.MiniMapSizeType = (cbMiniMapSquare.IsChecked.Value) ? FullscreenLayoutSizeType.stByLayoutSquared : FullscreenLayoutSizeType.stByValue;
+            Model.MiniMapSizeType = (cbMiniMapSquare.IsChecked.Value) ? FullscreenLayoutSizeType.stByLayoutSquared : FullscreenLayoutSizeType.stByLayout;
         }
 
         private void SbMiniMapWidth_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

@@ -9,16 +9,10 @@ using System.Windows.Controls;
 using Microsoft.MapPoint.Geometry;
 using System.Windows.Media.Animation;
 using System.Net.NetworkInformation;
-using ANT_NET;
 using System.Security.Cryptography;
-using GARVATRO.DatabasePCL;
 using GARVATRO.DataModel;
 using GARVATRO.OnlineClient;
-using GARVATRO.Portal;
 using System.Windows.Threading;
-using PELLERIX.TrainingController;
-using PELLERIX.Device;
-using PELLERIX.Profile;
 using System.Windows.Input;
 
 namespace GARVATRO

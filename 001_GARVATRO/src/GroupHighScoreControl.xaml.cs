@@ -5,7 +5,6 @@ using Infragistics.Windows.DataPresenter;
 using EvvoVan.Group;
 using ANT_Managed_Library;
 using System.ComponentModel;
-using VideoWrapper;
 
 namespace GARVATRO
 {

@@ -2852,23 +2852,23 @@ namespace GARVATRO
                         c2.RoutePoints.Add(p);
                     }
 
-                    foreach (LineObject line in route.RouteSegments)
+                    foreach (LineObject segmentLine in route.RouteSegments)
                     {
                         GARVATRO.CourseManager.CourseSegment segment = new GARVATRO.CourseManager.CourseSegment();
 
-                        segment.ID = line.ID;
-                        segment.StartID = line.StartPointID;
-                        segment.EndID = line.EndPointID;
+                        segment.ID = segmentLine.ID;
+                        segment.StartID = segmentLine.StartPointID;
+                        segment.EndID = segmentLine.EndPointID;
 
                         List<Object> points = new List<Object>();
-                        for (int i = 0; i < line.PointCount; i++)
-                            points.Add(line.getPoint(i));
+                        for (int i = 0; i < segmentLine.PointCount; i++)
+                            points.Add(segmentLine.getPoint(i));
 
                         List<int> rangeIndex = new List<int>();
 
-                        for (int i = 0; i < line.getRangeCount(); i++)
+                        for (int i = 0; i < segmentLine.getRangeCount(); i++)
                         {
-                            LineRange r = line.getRange(i);
+                            LineRange r = segmentLine.getRange(i);
                             if (r.Start > -1 && r.End > -1)
                             {
                                 rangeIndex.Add(r.Start);
@@ -2882,9 +2882,9 @@ namespace GARVATRO
 
                         List<int> importantIndex = new List<int>();
                         int extraPoints = 0;
-                        for (int i = 0; i < line.getRangeCount(); i++)
+                        for (int i = 0; i < segmentLine.getRangeCount(); i++)
                         {
-                            LineRange r = line.getRange(i);
+                            LineRange r = segmentLine.getRange(i);
                             if (r.Start > -1 && r.End > -1)
                             {
                                 r.Start = rangeIndex[extraPoints];
@@ -2934,9 +2934,9 @@ namespace GARVATRO
                             segment.Points.Add(p);
                         }
 
-                        for (int i = 0; i < line.getRangeCount(); i++)
+                        for (int i = 0; i < segmentLine.getRangeCount(); i++)
                         {
-                            LineRange r = line.getRange(i);
+                            LineRange r = segmentLine.getRange(i);
                             if (r.Start > -1 && r.End > -1 && r.Start < r.End)
                             {
                                 if (r.Type == 1)

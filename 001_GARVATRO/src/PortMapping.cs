@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using MapPoint;
-
 using PELLERIX.Maps;
 
 namespace GARVATRO

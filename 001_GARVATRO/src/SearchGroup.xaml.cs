@@ -3,7 +3,6 @@ using GARVATRO.OnlineClient;
 using EvvoVan.Group;
 using System;
 using System.Collections.Generic;
-using EvvoVan.Browser;
 using System.ComponentModel;
 using GARVATRO.Controls;
 

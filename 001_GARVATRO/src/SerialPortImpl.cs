@@ -13,7 +13,7 @@ namespace GARVATRO
 
 		public SerialPortImpl(string portname, int baudrate, Parity parity, int dataBits, StopBits stopBits)
 		{
-            _port = new ObveRia.SerialPort(portname, baudrate, parity, dataBits, stopBits);
+            _port = new ObveRia.SerialPort(portname, baudrate, (ObveRia.SerialPort.ParityEnum)parity, dataBits, (ObveRia.SerialPort.StopBitsEnum)stopBits);
 		}
 		
 		/// <summary>

@@ -72,5 +72,25 @@ namespace GARVATRO {
 
         private void btRender_Click(object sender, RoutedEventArgs e) {
         }
+
+        private void btLogin_Click(object sender, RoutedEventArgs e) {
+            GARVATROModel.Instance.Controller.LoginUser(-1);
+        }
+
+        private void btStudioMode_Click(object sender, RoutedEventArgs e) {
+            GARVATROModel.Instance.Controller.StudioModus();
+        }
+
+        private void btEvaluation_Click(object sender, RoutedEventArgs e) {
+            GARVATROModel.Instance.Controller.MultiUserEvaluation();
+        }
+
+        private void btDevicePrograms_Click(object sender, RoutedEventArgs e) {
+            GARVATROModel.Instance.Controller.CustomizeDevicePrograms();
+        }
+
+        private void btSettings_Click(object sender, RoutedEventArgs e) {
+            GARVATROModel.Instance.Controller.ShowGeneralSettings();
+        }
     }
 }

@@ -3,7 +3,6 @@ using System.Windows.Media;
 using GARVATRO.OnlineClient;
 using EvvoVan.Team;
 using System.Collections.Generic;
-using EvvoVan.Browser;
 using System;
 using System.ComponentModel;
 using System.Windows.Documents;

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PELLERIX.Chart.Axis;
-using PELLERIX.Chart.Data;
 using PELLERIX.Common;
 
 namespace GARVATRO

@@ -1,4 +1,3 @@
-using PELLERIX.Chart.Data;
 
 namespace GARVATRO
 {

@@ -59,7 +59,7 @@ namespace GARVATRO
 		/// </summary>
 		/// <param name="thisPtr">this pointer of the object that uses this interface</param>
 		/// <returns></returns>
-		public IPropertyNotifyBase CreatePropertyNotifyBase(PropertyNotifyBase thisPtr)
+		public IPropertyNotifyBase CreatePropertyNotifyBase(PELLERIX.CommonPCL.PropertyNotifyBase thisPtr)
 		{
 			return new Win32PropertyNotifyBase(thisPtr);
 		}

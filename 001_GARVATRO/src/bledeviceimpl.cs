@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GARVATRO.Device;
-using GARVATRO.CourseManager.Manager;
+using static GARVATRO.CourseManager.Manager;
 using InTheHand.Bluetooth;
 using PELLERIX.Common;
 

@@ -1,6 +1,5 @@
 using System.ServiceModel;
 
-using MapPoint;
 
 using PELLERIX.Maps;
 

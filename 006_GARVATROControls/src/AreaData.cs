@@ -10,13 +10,13 @@ namespace GARVATRO.Controls
     {
         public AreaData()
         {
-            Speed = new PELLERIX.Common.AvMinMax();
-            Power = new PELLERIX.Common.AvMinMax();
-            RPM = new PELLERIX.Common.AvMinMax();
-            Pulse = new PELLERIX.Common.AvMinMax();
-            AvPower = new PELLERIX.Common.AvMinMax();
-            MaxPower = new PELLERIX.Common.AvMinMax();
-            SPM = new PELLERIX.Common.AvMinMax();
+            Speed = new PELLERIX.CommonPCL.AvMinMax();
+            Power = new PELLERIX.CommonPCL.AvMinMax();
+            RPM = new PELLERIX.CommonPCL.AvMinMax();
+            Pulse = new PELLERIX.CommonPCL.AvMinMax();
+            AvPower = new PELLERIX.CommonPCL.AvMinMax();
+            MaxPower = new PELLERIX.CommonPCL.AvMinMax();
+            SPM = new PELLERIX.CommonPCL.AvMinMax();
             // Only Pulse gets an ExcludeValue, 0. The other accumulators keep their defaults.
             Pulse.ExcludeValue = 0;
         }
@@ -28,13 +28,13 @@ namespace GARVATRO.Controls
         public double EndY { get; set; }
         public double EndDistX { get; set; }
 
-        public PELLERIX.Common.AvMinMax Speed { get; set; }
-        public PELLERIX.Common.AvMinMax Power { get; set; }
-        public PELLERIX.Common.AvMinMax RPM { get; set; }
-        public PELLERIX.Common.AvMinMax Pulse { get; set; }
-        public PELLERIX.Common.AvMinMax AvPower { get; set; }
-        public PELLERIX.Common.AvMinMax MaxPower { get; set; }
-        public PELLERIX.Common.AvMinMax SPM { get; set; }
+        public PELLERIX.CommonPCL.AvMinMax Speed { get; set; }
+        public PELLERIX.CommonPCL.AvMinMax Power { get; set; }
+        public PELLERIX.CommonPCL.AvMinMax RPM { get; set; }
+        public PELLERIX.CommonPCL.AvMinMax Pulse { get; set; }
+        public PELLERIX.CommonPCL.AvMinMax AvPower { get; set; }
+        public PELLERIX.CommonPCL.AvMinMax MaxPower { get; set; }
+        public PELLERIX.CommonPCL.AvMinMax SPM { get; set; }
 
         /// <summary>
         /// StartX and EndX are seconds. StartX 90 and EndX 150 give a start of 1:30 and a Duration

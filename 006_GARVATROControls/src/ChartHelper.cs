@@ -13,8 +13,9 @@ using Infragistics;
 using GARVATRO.Database;
 using GARVATRO.DataModel;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using System.Windows.Threading;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -185,13 +186,13 @@ namespace GARVATRO.Controls
             foreach (ChartData cd in _trainings)
             {
                 DeviceType dt = DeviceFactory.DeviceList.devTypeByDevID(cd.Training.DeviceID);
-                if (dt == DeviceType.devt_Cardio)
+                if (dt == DeviceType.dtLaufband)
                 {
                     HasGrade = true;
                     IsLB = true;
                     IsDevWithGrade = true;
                 }
-                else if (dt == DeviceType.devt_Rower)
+                else if (dt == DeviceType.dtRuderGeraet)
                 {
                     HasRower = true;
                 }
@@ -200,7 +201,7 @@ namespace GARVATRO.Controls
                     HasPower = true;
                     HasRPM = true;
                     // A Cyclesoft device is a power device that also reports grade.
-                    if (dt == DeviceType.dev_Cyclesoft)
+                    if (dt == DeviceType.dtPitchCrossTrainer)
                     {
                         HasGrade = true;
                         IsDevWithGrade = true;
@@ -208,11 +209,11 @@ namespace GARVATRO.Controls
                 }
                 // These course types carry a height profile. Gear and auto power are only flagged
                 // for devices other than cardio and rower.
-                if (cd.Training.CourseType == CourseTypes.ct_CourseFromDevCsv || cd.Training.CourseType == CourseTypes.ct_CourseWithGradeFromLiveSpeedAndDistance || cd.Training.CourseType == CourseTypes.ct_VacuumActivate)
+                if (cd.Training.CourseType == CourseTypes.ctHeightProfile || cd.Training.CourseType == CourseTypes.ctHeightProfile2 || cd.Training.CourseType == CourseTypes.ctRouteNetwork)
                 {
                     HasHeight = true;
                     HasGrade = true;
-                    if (dt != DeviceType.devt_Cardio && dt != DeviceType.devt_Rower)
+                    if (dt != DeviceType.dtLaufband && dt != DeviceType.dtRuderGeraet)
                     {
                         HasGear = true;
                         if (cd.Training.UseAutoPower)
@@ -475,7 +476,7 @@ namespace GARVATRO.Controls
                     {
                         if (_bottomAxisCaption != null)
                         {
-                            _bottomAxisCaption.Text = String.Format((String)Resources["DataLabelUnitFormat"], (String)Resources["DataLabel_Distance"], ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.km ? (String)Resources["DataUnit_Distance"] : (String)Resources["DataUnit_Distance_Miles"]);
+                            _bottomAxisCaption.Text = String.Format((String)Resources["DataLabelUnitFormat"], (String)Resources["DataLabel_Distance"], ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM ? (String)Resources["DataUnit_Distance"] : (String)Resources["DataUnit_Distance_Miles"]);
                         }
                     }
 
@@ -714,7 +715,7 @@ namespace GARVATRO.Controls
             string unit = "";
             if (s == "Energy")
             {
-                if (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.EnergyUnit == GARVATRO.Database.Common.EnergyUnit.kJ)
+                if (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.EnergyUnit == GARVATRO.Database.Common.EnergyUnit.euJ)
                 {
                     unit = (String)Resources["DataUnit_Energy"];
                 }
@@ -725,7 +726,7 @@ namespace GARVATRO.Controls
             }
             else if (s == "Distance")
             {
-                if (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.km)
+                if (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM)
                 {
                     unit = (String)Resources["DataUnit_Distance"];
                 }
@@ -736,7 +737,7 @@ namespace GARVATRO.Controls
             }
             else if (s == "Speed" || s == "SpeedAverage")
             {
-                if (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.km)
+                if (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM)
                 {
                     unit = (String)Resources["DataUnit_Speed"];
                 }
@@ -948,7 +949,7 @@ namespace GARVATRO.Controls
                 {
                     if (_bottomAxisCaption != null)
                     {
-                        _bottomAxisCaption.Text = String.Format((String)Resources["DataLabelUnitFormat"], (String)Resources["DataLabel_Distance"], ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.km ? (String)Resources["DataUnit_Distance"] : (String)Resources["DataUnit_Distance_Miles"]);
+                        _bottomAxisCaption.Text = String.Format((String)Resources["DataLabelUnitFormat"], (String)Resources["DataLabel_Distance"], ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM ? (String)Resources["DataUnit_Distance"] : (String)Resources["DataUnit_Distance_Miles"]);
                     }
                 }
 
@@ -1103,7 +1104,7 @@ namespace GARVATRO.Controls
                 {
                     if (_leftAxisCaption != null)
                     {
-                        _leftAxisCaption.Text = String.Format((String)Resources["DataLabelUnitFormat"], (String)Resources["DataLabel_Distance"], ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.km ? (String)Resources["DataUnit_Distance"] : (String)Resources["DataUnit_Distance_Miles"]);
+                        _leftAxisCaption.Text = String.Format((String)Resources["DataLabelUnitFormat"], (String)Resources["DataLabel_Distance"], ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM ? (String)Resources["DataUnit_Distance"] : (String)Resources["DataUnit_Distance_Miles"]);
                     }
                 }
 

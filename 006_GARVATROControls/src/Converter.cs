@@ -2,6 +2,7 @@ using GARVATRO.Database;
 using System;
 using System.Windows;
 using System.Windows.Data;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -34,7 +35,7 @@ namespace GARVATRO.Controls
                     double D = ControlsModel.Instance.CurrentUser.getDistance(dValue / 1000);
                     // The numeric conversion comes from getDistance. This branch picks only the
                     // unit label.
-                    if (ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.unKilometer)
+                    if (ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM)
                         return D.ToString("F1") + " " + (string)Application.Current.Resources["DataUnit_Distance"];
                     else
                         return D.ToString("F1") + " " + (string)Application.Current.Resources["DataUnit_Distance_Miles"];
@@ -78,7 +79,7 @@ namespace GARVATRO.Controls
                 {
                     // The input is already in kilometers, so it is passed on unscaled.
                     double D = ControlsModel.Instance.CurrentUser.getDistance(dValue);
-                    if (ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.unKilometer)
+                    if (ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM)
                         return D.ToString("F1") + " " + (string)Application.Current.Resources["DataUnit_Distance"];
                     else
                         return D.ToString("F1") + " " + (string)Application.Current.Resources["DataUnit_Distance_Miles"];
@@ -106,15 +107,13 @@ namespace GARVATRO.Controls
                 // Course types not listed here, and any cast failure, give an empty string.
                 switch ((CourseTypes)value)
                 {
-                    case CourseTypes.ctFitness_Bike:
-                    case CourseTypes.ctFitness_Treadmill:
+                    case CourseTypes.ctFitness:
                         return (string)Application.Current.Resources["Import_CourseType_Fitness"];
                     case CourseTypes.ctHeightProfile:
-                    case CourseTypes.ctOutdoor:
-                    case CourseTypes.ctVirtual:
+                    case CourseTypes.ctRouteNetwork:
+                    case CourseTypes.ctHeightProfile2:
                         return (string)Application.Current.Resources["Import_CourseType_HeightProfile"];
-                    case CourseTypes.ctFitness_Running:
-                    case CourseTypes.ctVirtual_Running:
+                    case CourseTypes.ctRunning:
                         return (string)Application.Current.Resources["Import_CourseType_Running"];
                 }
             }

@@ -8,6 +8,7 @@ using GARVATRO.Database;
 using GARVATRO.CourseManager;
 using System.IO;
 using System.Windows.Media.Imaging;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 
 namespace GARVATRO.Controls
@@ -174,17 +175,17 @@ namespace GARVATRO.Controls
                         }
 
                         var c = Item.Item;
-                        if(c.CourseType == CourseTypes.Heartrate)
+                        if(c.CourseType == CourseTypes.ctPulse)
                         {
                             if(pulseImage != null) image = pulseImage;
                         }
-                        else if(c.CourseType == CourseTypes.Power || c.CourseType == CourseTypes.Cycling || c.CourseType == CourseTypes.Treadmill ||
-                            c.CourseType == CourseTypes.Erg || c.CourseType == CourseTypes.Elliptical || c.CourseType == CourseTypes.Personal ||
-                            c.CourseType == CourseTypes.Rowing)
+                        else if(c.CourseType == CourseTypes.ctFitness || c.CourseType == CourseTypes.ctPowerDistance || c.CourseType == CourseTypes.ctSpeedDistance ||
+                            c.CourseType == CourseTypes.ctBrakeLevel || c.CourseType == CourseTypes.Watt || c.CourseType == CourseTypes.Program ||
+                            c.CourseType == CourseTypes.Rower)
                         {
                             if(powerImage != null)image = powerImage;
                         }
-                        else if(c.CourseType == CourseTypes.KPORT || c.CourseType == CourseTypes.GPX || c.CourseType == CourseTypes.Workouts)
+                        else if(c.CourseType == CourseTypes.ctHeightProfile || c.CourseType == CourseTypes.ctRouteNetwork || c.CourseType == CourseTypes.ctHeightProfile2)
                         {
                             // Only these three types choose between the camera and world icons.
                             // Types not listed in any branch get no icon.

@@ -10,6 +10,7 @@ using GARVATRO.Database;
 using System.Collections.Concurrent;
 using WMGeo;
 using System.Linq;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -122,7 +123,7 @@ namespace GARVATRO.Controls
 
                 double containerHeight = height;
                 double containerWidth = width;
-                if ((c.CourseType == GARVATRO.Database.CourseTypes.GPS || c.CourseType == GARVATRO.Database.CourseTypes.Trainer) && !c.NoMap)
+                if ((c.CourseType == CourseTypes.ctHeightProfile || c.CourseType == CourseTypes.ctRouteNetwork) && !c.NoMap)
                 {
                     WMGeo.Box2D boxMerc = c.getBox2DGeo();
                     boxMerc = WMGeo.CoordConvert.GeoToMercator(boxMerc);
@@ -225,7 +226,7 @@ namespace GARVATRO.Controls
 
                     controlCanvas.Children.Add(line);
                 }
-                else if (c.CourseType == GARVATRO.Database.CourseTypes.Festival)
+                else if (c.CourseType == CourseTypes.ctHeightProfile2)
                 {
                     WMGeo.Box2D boxMerc = c.getBox2DGeo();
                     boxMerc = WMGeo.CoordConvert.GeoToMercator(boxMerc);
@@ -327,7 +328,7 @@ namespace GARVATRO.Controls
                     // StepLength is divided by 60, or by 1000 for the distance-based course types.
                     // The result is the length unit the chart is scaled in.
                     double lengthDivisor = 60;
-                    if (c.CourseType == GARVATRO.Database.CourseTypes.WattDistance || c.CourseType == GARVATRO.Database.CourseTypes.InclinationDistance)
+                    if (c.CourseType == CourseTypes.ctPowerDistance || c.CourseType == CourseTypes.ctSpeedDistance)
                         lengthDivisor = 1000;
 
                     if (c.AllPointsWithWatt && !c.AllPointsWithInclination)
@@ -508,16 +509,16 @@ namespace GARVATRO.Controls
                         // is 64 px, otherwise 128 px. It is inset by 10 % of its own size.
                         if (width < 256)
                         {
-                            bitmapLogo.UriSource = new Uri(@"pack://application:,,,/MelbeVikRes;component/res/GARVATROIcon_32.png", UriKind.Absolute);
+                            bitmapLogo.UriSource = new Uri(@"pack://application:,,,/GARVATRORes;component/res/GARVATROIcon_32.png", UriKind.Absolute);
                         }
                         else if (width < 512)
                         {
-                            bitmapLogo.UriSource = new Uri(@"pack://application:,,,/MelbeVikRes;component/res/GARVATROIcon_64.png", UriKind.Absolute);
+                            bitmapLogo.UriSource = new Uri(@"pack://application:,,,/GARVATRORes;component/res/GARVATROIcon_64.png", UriKind.Absolute);
                             iconSize = 64;
                         }
                         else
                         {
-                            bitmapLogo.UriSource = new Uri(@"pack://application:,,,/MelbeVikRes;component/res/GARVATROIcon_128.png", UriKind.Absolute);
+                            bitmapLogo.UriSource = new Uri(@"pack://application:,,,/GARVATRORes;component/res/GARVATROIcon_128.png", UriKind.Absolute);
                             iconSize = 128;
                         }
                         bitmapLogo.EndInit();
@@ -676,7 +677,7 @@ namespace GARVATRO.Controls
                                     tempKey += c.GUID.ToString().ToLower();
                                 else
                                     tempKey += c.CourseID.ToString("X8");
-                                if (c.CourseType == CourseTypes.GPS || c.CourseType == CourseTypes.Trainer || c.CourseType == CourseTypes.Festival)
+                                if (c.CourseType == CourseTypes.ctHeightProfile || c.CourseType == CourseTypes.ctRouteNetwork || c.CourseType == CourseTypes.ctHeightProfile2)
                                     tempKey += "_" + MapTypeString;
                                 tempKey += "_"+((int)ImageSize.Width).ToString()+"x"+((int)ImageSize.Height).ToString()+".png";
                                 var img = MapDB.Instance.getTempFile(tempKey);

@@ -1,6 +1,6 @@
 #region
 
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,12 +15,12 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using GARVATRO.Database;
 using GARVATRO.DataModel;
-using GARVATRO.DataModel.Common;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using Infragistics.Controls.Charts;
 using System.Linq;
 using Infragistics.Controls.Editors;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 #endregion
 
 namespace GARVATRO.Controls
@@ -132,7 +132,7 @@ namespace GARVATRO.Controls
 
             // When no user is logged in, kilometres are assumed, as in the other unit choices in
             // this control.
-            DistanceFilterUnit.Text = " " + (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.Kilometer ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"]);
+            DistanceFilterUnit.Text = " " + (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"]);
 
             // re-create chartHelper
             chartHelper = new ChartHelper(chart, chartStrips, chartData, Application.Current.Resources);
@@ -513,8 +513,8 @@ namespace GARVATRO.Controls
                 lbDataUser.Content = t.Parent.ToString();
                 lbDataDate.Content = t.Created.ToString("dd.MM.yyyy HH:mm:ss");
                 lbDataTime.Content = t.DurationTS.ToString();
-                lbDataDistance.Content = string.Format("{0:F2} {1:S}", ControlsModel.Instance.CurrentUser == null ? t.Distance : ControlsModel.Instance.CurrentUser.getDistance(t.Distance), ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.Kilometer ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"]);
-                lbDataEnergy.Content = string.Format("{0:F2} {1:S}", ControlsModel.Instance.CurrentUser == null ? t.EnergyUse : ControlsModel.Instance.CurrentUser.getEnergy(t.EnergyUse), ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.EnergyUnit == GARVATRO.Database.Common.EnergyUnit.kJoule ? (string)Resources["DataUnit_Energy"] : (string)Resources["DataUnit_Energy_kcal"]);
+                lbDataDistance.Content = string.Format("{0:F2} {1:S}", ControlsModel.Instance.CurrentUser == null ? t.Distance : ControlsModel.Instance.CurrentUser.getDistance(t.Distance), ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"]);
+                lbDataEnergy.Content = string.Format("{0:F2} {1:S}", ControlsModel.Instance.CurrentUser == null ? t.EnergyUse : ControlsModel.Instance.CurrentUser.getEnergy(t.EnergyUse), ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.EnergyUnit == GARVATRO.Database.Common.EnergyUnit.euJ ? (string)Resources["DataUnit_Energy"] : (string)Resources["DataUnit_Energy_kcal"]);
                 lbDataStrokes.Content = string.Format("{0:F0}", t.Strokes);
 
                 if (t.HasRecoveryValues)
@@ -531,7 +531,7 @@ namespace GARVATRO.Controls
                 // fixed set of rows, while every other device shows power, gear and RPM, with
                 // grade and the reality factor depending on course type.
                 DeviceType devType = DeviceFactory.DeviceList.devTypeByDevID(t.DeviceID);
-                if (devType == DeviceType.GARVATRO335)
+                if (devType == DeviceType.dtLaufband)
                 {
                     gridDataAutoPower.Visibility = Visibility.Collapsed;
                     gridDataPower.Visibility = Visibility.Collapsed;
@@ -545,7 +545,7 @@ namespace GARVATRO.Controls
                     gridStrokes.Visibility = Visibility.Collapsed;
                     gridDataBrakeLevel.Visibility = Visibility.Collapsed;
                 }
-                else if (devType == DeviceType.GARVATRO120)
+                else if (devType == DeviceType.dtRuderGeraet)
                 {
                     gridDataAutoPower.Visibility = Visibility.Collapsed;
                     gridDataPower.Visibility = Visibility.Collapsed;
@@ -582,12 +582,12 @@ namespace GARVATRO.Controls
 
                     // Grade is shown for AdvancedEnergyBike devices and for the three tour course
                     // types.
-                    if (devType == DeviceType.AdvancedEnergyBike || t.CourseType == CourseTypes.TourWithAmbientTemperature || t.CourseType == CourseTypes.TourWithDiagramTemperature || t.CourseType == CourseTypes.TourWithSimulation)
+                    if (devType == DeviceType.dtPitchCrossTrainer || t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 || t.CourseType == CourseTypes.ctRouteNetwork)
                         gridDataGrade.Visibility = Visibility.Visible;
                     else
                         gridDataGrade.Visibility = Visibility.Collapsed;
 
-                    if (t.CourseType == CourseTypes.TourWithAmbientTemperature || t.CourseType == CourseTypes.TourWithDiagramTemperature || t.CourseType == CourseTypes.TourWithSimulation)
+                    if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 || t.CourseType == CourseTypes.ctRouteNetwork)
                     {
                         gridReality.Visibility = Visibility.Visible;
                         lbReality.Content = t.RealisticCalculation ? t.PowerFactor.ToString() + " " + (string)Resources["RealityFactorUnit"] : (string)Resources["RealityFactorUnitOff"];
@@ -598,7 +598,7 @@ namespace GARVATRO.Controls
 
                 // Ascent, descent and height exist only for the tour course types, and this check
                 // is independent of the device branch above.
-                if (t.CourseType == CourseTypes.TourWithAmbientTemperature || t.CourseType == CourseTypes.TourWithDiagramTemperature || t.CourseType == CourseTypes.TourWithSimulation)
+                if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 || t.CourseType == CourseTypes.ctRouteNetwork)
                 {
                     gridDataHeight.Visibility = Visibility.Visible;
                     gridHeightDown.Visibility = Visibility.Visible;
@@ -624,7 +624,7 @@ namespace GARVATRO.Controls
                     gridDataPulsePercent.Visibility = Visibility.Collapsed;
                 }
 
-                this.lbSpeedUnit.Content = ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.Kilometer ? (string)Resources["DataUnit_Speed"] : (string)Resources["DataUnit_Speed_Miles"];
+                this.lbSpeedUnit.Content = ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM ? (string)Resources["DataUnit_Speed"] : (string)Resources["DataUnit_Speed_Miles"];
 
                 ChartData.AvMaxMin avMaxMin;
 
@@ -850,7 +850,7 @@ namespace GARVATRO.Controls
                     Children =
                     {
                         new TextBlock{ Text = (secs?(string)Resources["DataLabel_PointInTime"]:(string)Resources["DataLabel_Distance"]) + ": ", FontWeight=FontWeights.Bold},
-                        new TextBlock{ Text = (secs? TimeSpan.FromSeconds((int)valX).ToString() : valX.ToString("F2")) + (secs? "" : " " + (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.Kilometer ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"])) }
+                        new TextBlock{ Text = (secs? TimeSpan.FromSeconds((int)valX).ToString() : valX.ToString("F2")) + (secs? "" : " " + (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"])) }
                     }
                 });
 

@@ -11,7 +11,8 @@ using Infragistics.Controls.Charts;
 using System.Collections.ObjectModel;
 using Infragistics.Windows.Reporting;
 using System.Windows.Media;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -149,33 +150,33 @@ namespace GARVATRO.Controls
 					appointment.End = (training.Created + TimeSpan.FromSeconds(training.Duration)).ToUniversalTime();
 					switch (training.CourseType)
 					{
-						case CourseTypes.HillCourse:
+						case CourseTypes.ctFitness:
 							appointment.Categories = "Fitness";
 							break;
-						case CourseTypes.SportCourse:
+						case CourseTypes.ctSport:
 							appointment.Categories = "Sport";
 							break;
-						case CourseTypes.WalkingCourse:
+						case CourseTypes.ctWalking:
 							appointment.Categories = "Walking";
 							break;
-						case CourseTypes.Race:
+						case CourseTypes.ctRunning:
 							appointment.Categories = "Running";
 							break;
-						case CourseTypes.PuslCourse:
+						case CourseTypes.ctPulse:
 							appointment.Categories = "Pulse";
 							break;
-						case CourseTypes.Animation:
+						case CourseTypes.ctHeightProfile:
 							appointment.Categories = "Animation";
 							break;
 						// Slope and Factor1 share the Animation colour. Course types not listed
 						// here get no category and no colour.
-						case CourseTypes.Slope:
+						case CourseTypes.ctHeightProfile2:
 							appointment.Categories = "Animation";
 							break;
-						case CourseTypes.Factor1:
+						case CourseTypes.ctRouteNetwork:
 							appointment.Categories = "Animation";
 							break;
-						case CourseTypes.OnlineRace:
+						case CourseTypes.ctOnline:
 							appointment.Categories = "Online";
 							break;
 						default:
@@ -285,11 +286,11 @@ namespace GARVATRO.Controls
 						break;
 
 					case "Distance":
-						LeftAxisCaption.Text = string.Format((string)Resources["Trend_YDistance"], ControlsModel.Instance.CurrentUser.RouteUnit == RouteUnit.km ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"]);
+						LeftAxisCaption.Text = string.Format((string)Resources["Trend_YDistance"], ControlsModel.Instance.CurrentUser.RouteUnit == RouteUnit.ruKM ? (string)Resources["DataUnit_Distance"] : (string)Resources["DataUnit_Distance_Miles"]);
 						break;
 
 					case "EnergyUse":
-						LeftAxisCaption.Text = string.Format((string)Resources["Trend_YEnergy"], ControlsModel.Instance.CurrentUser.EnergyUnit == EnergyUnit.kJ ? (string)Resources["DataUnit_Energy"] : (string)Resources["DataUnit_Energy_kcal"]);
+						LeftAxisCaption.Text = string.Format((string)Resources["Trend_YEnergy"], ControlsModel.Instance.CurrentUser.EnergyUnit == EnergyUnit.euJ ? (string)Resources["DataUnit_Energy"] : (string)Resources["DataUnit_Energy_kcal"]);
 						break;
 
 					case "TrainingCount":
@@ -659,7 +660,7 @@ namespace GARVATRO.Controls
 						lineserie.Brush = System.Windows.Media.Brushes.Orange;
 						itemTemplate = new System.Windows.Controls.TextBlock();
 						data = new MultiBinding();
-						data.StringFormat = "{0:yyyy-MM-dd HH:mm}: {1:F1}" + (ControlsModel.Instance.CurrentUser.RouteUnit == RouteUnit.km ? (string)Resources["DataUnit_Speed"] : (string)Resources["DataUnit_Speed_Miles"]);
+						data.StringFormat = "{0:yyyy-MM-dd HH:mm}: {1:F1}" + (ControlsModel.Instance.CurrentUser.RouteUnit == RouteUnit.ruKM ? (string)Resources["DataUnit_Speed"] : (string)Resources["DataUnit_Speed_Miles"]);
 						data.Bindings.Add(new Binding("Item.DT"));
 						data.Bindings.Add(new Binding("Item.Speed"));
 						itemTemplate.SetBinding(System.Windows.Controls.TextBlock.TextProperty, data);

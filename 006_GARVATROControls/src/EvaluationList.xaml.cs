@@ -14,7 +14,8 @@ using GARVATRO.Database;
 using GARVATRO.DataModel;
 using GARVATRO.Device;
 using GARVATRO.DeviceList;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -355,7 +356,7 @@ namespace GARVATRO.Controls
 
             // Kilometres are assumed in multi-user mode, because InitializeRecord then shows the
             // stored distance without conversion.
-            if (isMultiUser || (ControlsModel.Instance.CurrentUser != null && ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.Kilometer))
+            if (isMultiUser || (ControlsModel.Instance.CurrentUser != null && ControlsModel.Instance.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.ruKM))
             {
                 _sum.StringFormat = "{0:F2} " + (string)this.Resources["DataUnit_Distance"];
                 fieldLayout.Fields["Distance"].Label = string.Format((string)this.Resources["DataLabelUnitFormatB"], (string)this.Resources["DataLabel_DistanceB"], (string)this.Resources["DataUnit_DistanceB"]);
@@ -371,7 +372,7 @@ namespace GARVATRO.Controls
 
             _sum = new SummaryDefinition();
             _sum.SourceFieldName = "Energy";
-            if (isMultiUser || (ControlsModel.Instance.CurrentUser != null && ControlsModel.Instance.CurrentUser.EnergyUnit == GARVATRO.Database.Common.EnergyUnit.Kilojoule))
+            if (isMultiUser || (ControlsModel.Instance.CurrentUser != null && ControlsModel.Instance.CurrentUser.EnergyUnit == GARVATRO.Database.Common.EnergyUnit.euJ))
             {
                 _sum.StringFormat = "{0:F0} " + (string)this.Resources["DataUnit_Energy"];
                 fieldLayout.Fields["Energy"].Label = string.Format((string)this.Resources["DataLabelUnitFormatB"], (string)this.Resources["DataLabel_EnergyB"], (string)this.Resources["DataUnit_EnergyB"]);
@@ -451,9 +452,9 @@ namespace GARVATRO.Controls
 
                 // Only these course types get the Animation text, and only for devices whose class
                 // is an ergometer. Every other row gets an empty string.
-                if (_training.CourseType == CourseTypes.ctCalcBySpeed ||
-                    _training.CourseType == CourseTypes.ctDiastanceBasedCourse ||
-                    _training.CourseType == CourseTypes.ctRaceScene)
+                if (_training.CourseType == CourseTypes.ctHeightProfile ||
+                    _training.CourseType == CourseTypes.ctHeightProfile2 ||
+                    _training.CourseType == CourseTypes.ctRouteNetwork)
                 {
                     bool done = false;
                     GARVATRO.DeviceList.Device _device = DeviceFactory.DeviceList.getDeviceByID(_training.DeviceID);
@@ -472,16 +473,16 @@ namespace GARVATRO.Controls
                             {
                                 switch (_training.GearSet)
                                 {
-                                    case GARVATRO.Database.Common.GearSet.Racer:
+                                    case GARVATRO.Database.Common.GearSet.gsRacer2014:
                                         _anim += "; GS: " + (string)this.Resources["GearSet_Racer"];
                                         break;
-                                    case GARVATRO.Database.Common.GearSet.Rennrad:
+                                    case GARVATRO.Database.Common.GearSet.gsRennrad:
                                         _anim += "; GS: " + (string)this.Resources["GearSet_Rennrad"];
                                         break;
-                                    case GARVATRO.Database.Common.GearSet.Tourenrad:
+                                    case GARVATRO.Database.Common.GearSet.gsTourenrad:
                                         _anim += "; GS: " + (string)this.Resources["GearSet_Tourenrad"];
                                         break;
-                                    case GARVATRO.Database.Common.GearSet.MTB:
+                                    case GARVATRO.Database.Common.GearSet.gsMTB:
                                         _anim += "; GS: " + (string)this.Resources["GearSet_MTB"];
                                         break;
                                 }

@@ -8,12 +8,13 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Xml;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.DeviceList;
 using GARVATRO.DataModel;
 using PELLERIX.Common;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -235,8 +236,8 @@ namespace GARVATRO.Controls
           DeviceType devType = DeviceFactory.DeviceList.devTypeByDevID(Trainings[0].DeviceID);
           // Gear and auto power are kept only for gym course types on bike or ERGO_7 devices. Auto
           // power is also removed when the training did not use it.
-          if ((Trainings[0].CourseType == CourseTypes.ctGym || Trainings[0].CourseType == CourseTypes.ctGymVideos || Trainings[0].CourseType == CourseTypes.ctGymExercise)
-            && (devType == DeviceType.DTBike || devType == DeviceType.DTERGO_7))
+          if ((Trainings[0].CourseType == CourseTypes.ctHeightProfile || Trainings[0].CourseType == CourseTypes.ctHeightProfile2 || Trainings[0].CourseType == CourseTypes.ctRouteNetwork)
+            && (devType == DeviceType.dtErgoMeter || devType == DeviceType.dtPitchCrossTrainer))
           {
             if (!(Trainings[0].UseAutoPower))
             {
@@ -251,17 +252,17 @@ namespace GARVATRO.Controls
           
           // Height columns apply only to gym course types. Grade outside gym courses is kept only
           // for IC4 and ERGO_7.
-          if (Trainings[0].CourseType != CourseTypes.ctGym && Trainings[0].CourseType != CourseTypes.ctGymVideos && Trainings[0].CourseType != CourseTypes.ctGymExercise)
+          if (Trainings[0].CourseType != CourseTypes.ctHeightProfile && Trainings[0].CourseType != CourseTypes.ctHeightProfile2 && Trainings[0].CourseType != CourseTypes.ctRouteNetwork)
           {
             removeOption(ExportOptionsEnum.eoHeight);
             removeOption(ExportOptionsEnum.eoHeightUp);
 
-            if (devType != DeviceType.DTIC4 && devType != DeviceType.DTERGO_7)
+            if (devType != DeviceType.dtLaufband && devType != DeviceType.dtPitchCrossTrainer)
             {
               removeOption(ExportOptionsEnum.eoGrade);
             }
           }
-          if (devType == DeviceType.DTIC4)
+          if (devType == DeviceType.dtLaufband)
           {
             removeOption(ExportOptionsEnum.eoPower);
             removeOption(ExportOptionsEnum.eoRPM);
@@ -385,18 +386,18 @@ namespace GARVATRO.Controls
           writer.Write((String)res["Export_CourseType"]);
           switch (courseType)
           {
-            case CourseTypes.ctGeneral: writer.Write((String)res["Export_CourseType_Fitness"]); break;
+            case CourseTypes.ctFitness: writer.Write((String)res["Export_CourseType_Fitness"]); break;
             case CourseTypes.ctSport: writer.Write((String)res["Export_CourseType_Sport"]); break;
             case CourseTypes.ctWalking: writer.Write((String)res["Export_CourseType_Walking"]); break;
             case CourseTypes.ctRunning: writer.Write((String)res["Export_CourseType_Running"]); break;
-            case CourseTypes.ctCooper: writer.Write((String)res["Export_CourseType_Pulse"]); break;
-            case CourseTypes.ctGym:
-            case CourseTypes.ctGymVideos:
-            case CourseTypes.ctGymExercise:
+            case CourseTypes.ctPulse: writer.Write((String)res["Export_CourseType_Pulse"]); break;
+            case CourseTypes.ctHeightProfile:
+            case CourseTypes.ctHeightProfile2:
+            case CourseTypes.ctRouteNetwork:
               switch ((GearSet)t.GearSet)
               {
-                case GearSet.gsRacer: writer.Write((String)res["Export_CourseType_Animation"], (String)res["Export_CourseType_GSRacer"]); break;
-                case GearSet.gsTouring : writer.Write((String)res["Export_CourseType_Animation"], (String)res["Export_CourseType_GSTouring"]); break;
+                case GearSet.gsRennrad: writer.Write((String)res["Export_CourseType_Animation"], (String)res["Export_CourseType_GSRacer"]); break;
+                case GearSet.gsTourenrad : writer.Write((String)res["Export_CourseType_Animation"], (String)res["Export_CourseType_GSTouring"]); break;
                 case GearSet.gsMTB: writer.Write((String)res["Export_CourseType_Animation"],(String)res["Export_CourseType_GSMTB"]); break;
                 case GearSet.gsRacer2014: writer.Write((String)res["Export_CourseType_Animation"], (String)res["Export_CourseType_GSRacer2014"]); break;
                 default: writer.Write((String)res["Export_CourseType_Animation"],""); break;
@@ -410,8 +411,8 @@ namespace GARVATRO.Controls
           writer.WriteLine((String)res["Export_Date"], t.Created.ToString("dd.MM.yyyy HH:mm:ss"));
           // Duration is in seconds. Example: 3725 s gives 1 h, 2 min and 5 s.
           writer.WriteLine((String)res["Export_Duration"], t.Duration / 3600, (t.Duration % 3600) / 60, t.Duration % 60);
-          writer.WriteLine((String)res["Export_Distance"], user.getDistance(t.Distance), user.RouteUnit == RouteUnit.RuMetric ? (String)res["DataUnit_Distance"] : (String)res["DataUnit_Distance_Miles"]);
-          writer.WriteLine((String)res["Export_Energy"], (int)user.getEnergy(t.EnergyUse), user.EnergyUnit == EnergyUnit.EuJoule ? (String)res["DataUnit_Energy"] : (String)res["DataUnit_Energy_kcal"]);
+          writer.WriteLine((String)res["Export_Distance"], user.getDistance(t.Distance), user.RouteUnit == RouteUnit.ruKM ? (String)res["DataUnit_Distance"] : (String)res["DataUnit_Distance_Miles"]);
+          writer.WriteLine((String)res["Export_Energy"], (int)user.getEnergy(t.EnergyUse), user.EnergyUnit == EnergyUnit.euJ ? (String)res["DataUnit_Energy"] : (String)res["DataUnit_Energy_kcal"]);
 
           if (t.HasRecoveryValues)
           {
@@ -545,7 +546,7 @@ namespace GARVATRO.Controls
               if (item < value) value = item;
               min += item;
             }
-            writer.WriteLine((String)res["Export_AvMaxMinSpeed"], user.RouteUnit == RouteUnit.RuMetric ? (String)res["DataUnit_Speed"] : (String)res["DataUnit_Speed_Miles"], user.getSpeed(min/list.Count,true,0), user.getSpeed(max,true,0), user.getSpeed(value,true,0));
+            writer.WriteLine((String)res["Export_AvMaxMinSpeed"], user.RouteUnit == RouteUnit.ruKM ? (String)res["DataUnit_Speed"] : (String)res["DataUnit_Speed_Miles"], user.getSpeed(min/list.Count,true,0), user.getSpeed(max,true,0), user.getSpeed(value,true,0));
           }
           if (isChecked(ExportOptionsEnum.eoGrade))
           {
@@ -592,7 +593,7 @@ namespace GARVATRO.Controls
 
         if (isChecked(ExportOptionsEnum.eoDistance))
         {
-          if (user.RouteUnit == RouteUnit.RuMetric)
+          if (user.RouteUnit == RouteUnit.ruKM)
             writer.Write(string.Format((String)res["Export_TableHeaderDistance"],(String)res["DataUnit_Distance"]));
           else
             writer.Write(string.Format((String)res["Export_TableHeaderDistance"], (String)res["DataUnit_Distance_Miles"]));
@@ -600,7 +601,7 @@ namespace GARVATRO.Controls
 
         if (isChecked(ExportOptionsEnum.eoSpeed))
         {
-          if (user.RouteUnit == RouteUnit.RuMetric)
+          if (user.RouteUnit == RouteUnit.ruKM)
             writer.Write(string.Format((String)res["Export_TableHeaderSpeed"], (String)res["DataUnit_Speed"]));
           else
             writer.Write(string.Format((String)res["Export_TableHeaderSpeed"], (String)res["DataUnit_Speed_Miles"]));
@@ -608,7 +609,7 @@ namespace GARVATRO.Controls
 
         if (isChecked(ExportOptionsEnum.eoEnergy))
         {
-          if (user.EnergyUnit == EnergyUnit.EuJoule)
+          if (user.EnergyUnit == EnergyUnit.euJ)
             writer.Write(string.Format((String)res["Export_TableHeaderEnergy"], (String)res["DataUnit_Energy"]));
           else
             writer.Write(string.Format((String)res["Export_TableHeaderEnergy"], (String)res["DataUnit_Energy_kcal"]));
@@ -781,9 +782,9 @@ namespace GARVATRO.Controls
 
         switch (devType)
         {
-          case DeviceType.DTBike :
-          case DeviceType.DTERGO_7: Helper.addAttribute(document, activity, "Sport", "Biking"); break;
-          case DeviceType.DTIC4: Helper.addAttribute(document, activity, "Sport", "Running"); break;
+          case DeviceType.dtErgoMeter :
+          case DeviceType.dtPitchCrossTrainer: Helper.addAttribute(document, activity, "Sport", "Biking"); break;
+          case DeviceType.dtLaufband: Helper.addAttribute(document, activity, "Sport", "Running"); break;
           default: Helper.addAttribute(document, activity, "Sport", "Other"); break;
         }
 
@@ -806,7 +807,7 @@ namespace GARVATRO.Controls
         Helper.addElement(document, hrmax, ns2, "Value", v2, t.Statistics.Pulse_Max.ToString("F0", nfi));
 
         Helper.addElement(document, lap, ns2, "Intensity", v2, "Active");
-        if (devType == DeviceType.DTBike || devType == DeviceType.DTERGO_7)
+        if (devType == DeviceType.dtErgoMeter || devType == DeviceType.dtPitchCrossTrainer)
         {
           Helper.addElement(document, lap, ns2, "Cadence", v2, t.Statistics.RPM_Avg.ToString("F0", nfi));
         }
@@ -824,7 +825,7 @@ namespace GARVATRO.Controls
           Helper.addElement(document, trackpoint, ns2, "Time", v2, time.ToString("yyyy-MM-ddTHH:mm:ssZ"));
           // Position and altitude are written only for gym course types, whose points carry geo
           // positions.
-          if (t.CourseType == CourseTypes.ctGym || t.CourseType == CourseTypes.ctGymVideos || t.CourseType == CourseTypes.ctGymExercise)
+          if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 || t.CourseType == CourseTypes.ctRouteNetwork)
           {
             XmlElement position = Helper.addElement(document, trackpoint, ns2, "Position", v2);
             Helper.addElement(document, position, ns2, "LatitudeDegrees", v2, d.PositionGeo.Y.ToString("F6", nfi));
@@ -840,7 +841,7 @@ namespace GARVATRO.Controls
             Helper.addElement(document, hr, ns2, "Value", v2, d.Pulse.ToString("F0", nfi));
           }
 
-          if (devType == DeviceType.DTBike || devType == DeviceType.DTERGO_7)
+          if (devType == DeviceType.dtErgoMeter || devType == DeviceType.dtPitchCrossTrainer)
           {
             Helper.addElement(document, trackpoint, ns2, "Cadence", v2, d.RPM.ToString("F0", nfi));
           }
@@ -848,13 +849,13 @@ namespace GARVATRO.Controls
           XmlElement exttrkpt = Helper.addElement(document, trackpoint, ns2, "Extensions", v2);
           XmlElement tpx = Helper.addElement(document, exttrkpt, ns2, "TPX", v2A);
           Helper.addElement(document, tpx, ns2, "Speed", v2A, (d.Speed / 3.6).ToString("F2", nfi));
-          if (devType == DeviceType.DTBike || devType == DeviceType.DTERGO_7)
+          if (devType == DeviceType.dtErgoMeter || devType == DeviceType.dtPitchCrossTrainer)
           {
             Helper.addElement(document, tpx, ns2, "Watts", v2A, d.Power.ToString("F0", nfi));
           }
           // Rowers report averaged power in AvPower, so their Watts extension uses it instead of
           // Power.
-          if(devType==DeviceType.DTTrekThorx)
+          if(devType==DeviceType.dtRuderGeraet)
           {
             Helper.addElement(document, tpx, ns2, "Watts", v2A, d.AvPower.ToString("F0", nfi));
           }
@@ -865,14 +866,14 @@ namespace GARVATRO.Controls
         Helper.addElement(document, lxCadMax, ns2, "MaxBikeCadence", v2A, t.Statistics.RPM_Max.ToString("F0", nfi));
         XmlElement lxAvgVelo = Helper.addElement(document, exts, ns2, "LX", v2A);
         Helper.addElement(document, lxAvgVelo, ns2, "AvgSpeed", v2A, (t.Statistics.Speed_Avg / 3.6).ToString("F2", nfi));//m/s
-        if (devType == DeviceType.DTBike || devType == DeviceType.DTERGO_7)
+        if (devType == DeviceType.dtErgoMeter || devType == DeviceType.dtPitchCrossTrainer)
         {
           XmlElement lxAvgWatt = Helper.addElement(document, exts, ns2, "LX", v2A);
           Helper.addElement(document, lxAvgWatt, ns2, "AvgWatts", v2A,  t.Statistics.Power_Avg.ToString("F0",nfi));
           XmlElement lxMaxWatt = Helper.addElement(document, exts, ns2, "LX", v2A);
           Helper.addElement(document, lxMaxWatt, ns2, "MaxWatts", v2A,  t.Statistics.Power_Max.ToString("F0",nfi));
         }
-        if (devType == DeviceType.DTTrekThorx)
+        if (devType == DeviceType.dtRuderGeraet)
         {
           XmlElement lxAvgWatt = Helper.addElement(document, exts, ns2, "LX", v2A);
           Helper.addElement(document, lxAvgWatt, ns2, "AvgWatts", v2A, t.Statistics.AvPower_Avg.ToString("F0", nfi));
@@ -977,9 +978,9 @@ namespace GARVATRO.Controls
             String.Format(strFormat, // HRM 1.20 - Editor does not accept decimals
             td.Pulse,
             td.Speed * 10.0,
-            (devType == DeviceType.DTTrekThorx) ? td.StrokesPerMinute : td.RPM,
+            (devType == DeviceType.dtRuderGeraet) ? td.StrokesPerMinute : td.RPM,
             td.Height,
-            (devType == DeviceType.DTTrekThorx) ? td.AvPower : td.Power));
+            (devType == DeviceType.dtRuderGeraet) ? td.AvPower : td.Power));
          }
         writer.Close();
         return true;
@@ -1009,14 +1010,14 @@ namespace GARVATRO.Controls
 
         switch (devType)
         {
-          case DeviceType.DTBike:
-          case DeviceType.DTERGO_7:
+          case DeviceType.dtErgoMeter:
+          case DeviceType.dtPitchCrossTrainer:
             sport = Dynastream.Fit.Sport.Cycling;
             break;
-          case DeviceType.DTIC4:
+          case DeviceType.dtLaufband:
             sport = Dynastream.Fit.Sport.Running;
             break;
-          case DeviceType.DTTrekThorx:
+          case DeviceType.dtRuderGeraet:
             sport = Dynastream.Fit.Sport.Rowing;
             break;
 
@@ -1073,7 +1074,7 @@ namespace GARVATRO.Controls
         // 180 gives 1.8 m.
         userProfileMesg = new Dynastream.Fit.UserProfileMesg();
         userProfileMesg.SetAge((byte)t.UserAge);
-        userProfileMesg.SetGender(user.Gender == UserGender.FEMALE ? Dynastream.Fit.Gender.Female : Dynastream.Fit.Gender.Male);
+        userProfileMesg.SetGender(user.Gender == UserGender.ugFemale ? Dynastream.Fit.Gender.Female : Dynastream.Fit.Gender.Male);
         userProfileMesg.SetHeight((float)(user.Height / 100.0));
         userProfileMesg.SetHeightSetting(Dynastream.Fit.DisplayMeasure.Metric);
         userProfileMesg.SetPowerSetting(Dynastream.Fit.DisplayPower.Watts); // Leistung (W/Watts)
@@ -1096,7 +1097,7 @@ namespace GARVATRO.Controls
 		      // Lat_semicircles = Lat_degree * (2^31/180)
 		      // Long_semicircles = Long_degree * (2^31/180)
 
-          if (t.CourseType == CourseTypes.ctGym || t.CourseType == CourseTypes.ctGymVideos)
+          if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2)
           {
             // Degrees are scaled to FIT semicircles using 2^31/180 per degree. Example: 45.0° ×
             // 11930464.7 gives 536870912. The lap positions below use the same factor via
@@ -1158,9 +1159,9 @@ namespace GARVATRO.Controls
           double mark = 0;
           TrainingData lastLap = null;
           Dynastream.Fit.LapMesg lap = null;
-          PELLERIX.Common.AvMinMax speedStats = new PELLERIX.Common.AvMinMax();
-          PELLERIX.Common.AvMinMax cadenceStats = new PELLERIX.Common.AvMinMax();
-          PELLERIX.Common.AvMinMax heartRateStats= new PELLERIX.Common.AvMinMax();
+          PELLERIX.CommonPCL.AvMinMax speedStats = new PELLERIX.CommonPCL.AvMinMax();
+          PELLERIX.CommonPCL.AvMinMax cadenceStats = new PELLERIX.CommonPCL.AvMinMax();
+          PELLERIX.CommonPCL.AvMinMax heartRateStats= new PELLERIX.CommonPCL.AvMinMax();
           // Zero pulse readings are left out of the heart-rate average and maximum. Speed gets no
           // such exclusion, and cadence is filtered by the RPM>0 check below instead.
           heartRateStats.ExcludeValue = 0;
@@ -1196,7 +1197,7 @@ namespace GARVATRO.Controls
               // than two points). A ctGym session tracks height and position at any point count; a
               // ctGymVideos session does so only with three or more points. The same grouping
               // recurs in every lap branch below.
-              if (t.CourseType == CourseTypes.ctGym || t.CourseType == CourseTypes.ctGymVideos && list.Count > 2)
+              if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 && list.Count > 2)
               {
                 ascent = 0;
                 descent = 0;
@@ -1214,7 +1215,7 @@ namespace GARVATRO.Controls
             }
 
             heartRateStats.addValue(d.Pulse);
-            if (t.CourseType == CourseTypes.ctGym || t.CourseType == CourseTypes.ctGymVideos && list.Count > 2)
+            if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 && list.Count > 2)
             {
               double delta = d.Height - lastHeight;
               if (delta > 0)
@@ -1266,7 +1267,7 @@ namespace GARVATRO.Controls
                 lap.SetMaxCadence((byte)System.Math.Round(cadenceStats.Maximum));
               }
 
-              if (t.CourseType == CourseTypes.ctGym || t.CourseType == CourseTypes.ctGymVideos && list.Count > 2)
+              if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 && list.Count > 2)
               {
                 lap.SetStartPositionLat((int)System.Math.Round(lastLap.PositionGeo.Y * (Math.Pow(2, 31) / 180)));
                 lap.SetStartPositionLong((int)System.Math.Round(lastLap.PositionGeo.X * (Math.Pow(2, 31) / 180)));
@@ -1307,7 +1308,7 @@ namespace GARVATRO.Controls
               lap.SetAvgCadence((byte)System.Math.Round(cadenceStats.Average));
               lap.SetMaxCadence((byte)System.Math.Round(cadenceStats.Maximum));
             }
-            if (t.CourseType == CourseTypes.ctGym || t.CourseType == CourseTypes.ctGymVideos && list.Count > 2)
+            if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 && list.Count > 2)
             {
               lap.SetStartPositionLat((int)System.Math.Round(lastLap.PositionGeo.Y * (Math.Pow(2, 31) / 180)));
               lap.SetStartPositionLong((int)System.Math.Round(lastLap.PositionGeo.X * (Math.Pow(2, 31) / 180)));
@@ -1346,7 +1347,7 @@ namespace GARVATRO.Controls
             lap.SetAvgCadence((byte)System.Math.Round(t.Statistics.RPM_Avg));
             lap.SetMaxCadence((byte)System.Math.Round(t.Statistics.RPM_Max));
           }
-          if (t.CourseType == CourseTypes.ctGym || t.CourseType == CourseTypes.ctGymVideos && list.Count > 2)
+          if (t.CourseType == CourseTypes.ctHeightProfile || t.CourseType == CourseTypes.ctHeightProfile2 && list.Count > 2)
           {
             TrainingData startPoint = list[0];
             lap.SetStartPositionLat((int)System.Math.Round(startPoint.PositionGeo.Y * (Math.Pow(2, 31) / 180)));

@@ -13,6 +13,7 @@ using System.Xml;
 using WMGeo;
 using PELLERIX.Common;
 using PELLERIX.Trace;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -376,13 +377,13 @@ namespace GARVATRO.Controls
                 // makes the course a height profile, and an unknown sport falls back to bike
                 // fitness.
                 if (sport == "Biking" && !hasPosition)
-                    training.CourseType = CourseTypes.ctFitness_Bike;
+                    training.CourseType = CourseTypes.ctFitness;
                 else if (sport == "Running" && !hasPosition)
-                    training.CourseType = CourseTypes.ctFitness_Running;
+                    training.CourseType = CourseTypes.ctRunning;
                 else if (hasPosition)
                     training.CourseType = CourseTypes.ctHeightProfile;
                 else
-                    training.CourseType = CourseTypes.ctFitness_Bike;
+                    training.CourseType = CourseTypes.ctFitness;
 
                 // An item is importable only when it produced at least one point. Otherwise it
                 // stays in the list with CanImport unset.
@@ -411,7 +412,7 @@ namespace GARVATRO.Controls
             training.SoftwareVersion = 611;
             FileInfo f = new FileInfo(filename);
             training.Name = f.Name.Substring(0, f.Name.Length - f.Extension.Length);
-            training.CourseType = CourseTypes.ctFitness_Bike;
+            training.CourseType = CourseTypes.ctFitness;
 
             List<TrainingData> arrTrainingData = new List<TrainingData>();
             int file_version = 0;
@@ -644,9 +645,9 @@ namespace GARVATRO.Controls
                 }
                 // The course type starts as a bike fitness course. It can become running here, and
                 // becomes outdoor below if any record carries a position.
-                training.CourseType = CourseTypes.ctFitness_Bike;
+                training.CourseType = CourseTypes.ctFitness;
                 if (sport == Dynastream.Fit.Sport.Running)
-                    training.CourseType = CourseTypes.ctVirtual_Running;
+                    training.CourseType = CourseTypes.ctRunning;
                 DateTime start = session.GetStartTime().GetDateTime();
                 training.CreatedUTC = start;
                 training.Duration = (int)Math.Round(session.GetTotalElapsedTime().Value);
@@ -725,7 +726,7 @@ namespace GARVATRO.Controls
                     }
                 }
                 if (hasPosition)
-                    training.CourseType = CourseTypes.ctOutdoor;
+                    training.CourseType = CourseTypes.ctHeightProfile;
 
                 if (arrTrainingData.Count > 0)
                 {

@@ -327,13 +327,13 @@ namespace GARVATRO.Controls
             switch (icon)
             {
                 case MessageIcon.miError:
-                    bi.UriSource = new Uri("/MelbeVikRes;component/res/Close-icon_64.png", UriKind.Relative);
+                    bi.UriSource = new Uri("/GARVATRORes;component/res/Close-icon_64.png", UriKind.Relative);
                     break;
                 case MessageIcon.miInfo:
-                    bi.UriSource = new Uri("/MelbeVikRes;component/res/Info-icon_64.png", UriKind.Relative);
+                    bi.UriSource = new Uri("/GARVATRORes;component/res/Info-icon_64.png", UriKind.Relative);
                     break;
                 case MessageIcon.miQuestion:
-                    bi.UriSource = new Uri("/MelbeVikRes;component/res/Categories-system-help-icon_64.png", UriKind.Relative);
+                    bi.UriSource = new Uri("/GARVATRORes;component/res/Categories-system-help-icon_64.png", UriKind.Relative);
                     break;
             }
             bi.EndInit();

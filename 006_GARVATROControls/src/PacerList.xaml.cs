@@ -12,10 +12,10 @@ using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.DataModel;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 
 
 namespace GARVATRO.Controls
@@ -137,35 +137,35 @@ namespace GARVATRO.Controls
             // The ergometer and running branches read CurrentUser without a null check, so these
             // device types expect a logged-in user. For other device types the header labels keep
             // whatever visibility they had before.
-            if (devType == DeviceType.ERGOMETER)
+            if (devType == DeviceType.dtErgoMeter)
             {
                 this.lbLabelReality.Visibility = this.lbValueReality.Visibility = this.lbLabelGearset.Visibility = this.lbValueGearset.Visibility = System.Windows.Visibility.Visible;
                 this.lbValueReality.Content = ControlsModel.Instance.DataModel.CurrentUser.PowerFactor.ToString() + (string)Resources["RealityFactorUnit"];
                 string s = "";
                 switch (ControlsModel.Instance.DataModel.CurrentUser.GearSet)
                 {
-                    case GearSet.MTB:
+                    case GearSet.gsMTB:
                         s = (string)Resources["GearSet_MTB"];
                         break;
-                    case GearSet.Tourenrad:
+                    case GearSet.gsTourenrad:
                         s = (string)Resources["GearSet_Tourenrad"];
                         break;
-                    case GearSet.Rennrad:
+                    case GearSet.gsRennrad:
                         s = (string)Resources["GearSet_Rennrad"];
                         break;
-                    case GearSet.Racer:
+                    case GearSet.gsRacer2014:
                         s = (string)Resources["GearSet_Racer"];
                         break;
                 }
                 this.lbValueGearset.Content = s;
             }
-            else if (devType == DeviceType.RUNNING)
+            else if (devType == DeviceType.dtPitchCrossTrainer)
             {
                 this.lbLabelReality.Visibility = this.lbValueReality.Visibility = System.Windows.Visibility.Visible;
                 this.lbLabelGearset.Visibility = this.lbValueGearset.Visibility = System.Windows.Visibility.Collapsed;
                 this.lbValueReality.Content = ControlsModel.Instance.DataModel.CurrentUser.PowerFactorCross.ToString() + (string)Resources["RealityFactorUnit"];
             }
-            else if (devType == DeviceType.SMART)
+            else if (devType == DeviceType.dtTrainer)
             {
                 this.lbLabelReality.Visibility = this.lbValueReality.Visibility = this.lbLabelGearset.Visibility = this.lbValueGearset.Visibility = System.Windows.Visibility.Collapsed;
             }
@@ -314,16 +314,16 @@ namespace GARVATRO.Controls
                 string v = "";
                 switch (t.GearSet)
                 {
-                    case GearSet.MTB:
+                    case GearSet.gsMTB:
                         v = (string)Resources["GearSet_MTB"];
                         break;
-                    case GearSet.Tourenrad:
+                    case GearSet.gsTourenrad:
                         v = (string)Resources["GearSet_Tourenrad"];
                         break;
-                    case GearSet.Rennrad:
+                    case GearSet.gsRennrad:
                         v = (string)Resources["GearSet_Rennrad"];
                         break;
-                    case GearSet.Racer:
+                    case GearSet.gsRacer2014:
                         v = (string)Resources["GearSet_Racer"];
                         break;
                 }

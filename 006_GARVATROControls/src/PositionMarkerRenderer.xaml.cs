@@ -256,12 +256,12 @@ namespace GARVATRO.Controls
             // root.
             bool userdesign = false;
             String userDesignPath = Path.Combine(GARVATRO.DataModel.GARVATRODataModel.Instance.DataFolder, "UserDesign\\");
-            if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_TREADMILL && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
+            if (devType == GARVATRO.Device.Common.DeviceType.dtLaufband && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
             {
                 userdesign = true;
                 userDesignPath = Path.Combine(userDesignPath, "Treadmill");
             }
-            else if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_ROWER && GARVATRO.DataModel.Config.Instance.UserDesignRower)
+            else if (devType == GARVATRO.Device.Common.DeviceType.dtRuderGeraet && GARVATRO.DataModel.Config.Instance.UserDesignRower)
             {
                 userdesign = true;
                 userDesignPath = Path.Combine(userDesignPath, "Rower");
@@ -371,12 +371,12 @@ namespace GARVATRO.Controls
 
             bool userdesign = false;
             String userDesignPath = Path.Combine(GARVATRO.DataModel.GARVATRODataModel.Instance.DataFolder, "UserDesign\\");
-            if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_TREADMILL && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
+            if (devType == GARVATRO.Device.Common.DeviceType.dtLaufband && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
             {
                 userdesign = true;
                 userDesignPath = Path.Combine(userDesignPath, "Treadmill");
             }
-            else if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_ROWER && GARVATRO.DataModel.Config.Instance.UserDesignRower)
+            else if (devType == GARVATRO.Device.Common.DeviceType.dtRuderGeraet && GARVATRO.DataModel.Config.Instance.UserDesignRower)
             {
                 userdesign = true;
                 userDesignPath = Path.Combine(userDesignPath, "Rower");
@@ -469,12 +469,12 @@ namespace GARVATRO.Controls
 
             bool userdesign = false;
             String userDesignPath = Path.Combine(GARVATRO.DataModel.GARVATRODataModel.Instance.DataFolder, "UserDesign\\");
-            if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_TREADMILL && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
+            if (devType == GARVATRO.Device.Common.DeviceType.dtLaufband && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
             {
                 userdesign = true;
                 userDesignPath += "Treadmill\\";
             }
-            else if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_ROWER && GARVATRO.DataModel.Config.Instance.UserDesignRower)
+            else if (devType == GARVATRO.Device.Common.DeviceType.dtRuderGeraet && GARVATRO.DataModel.Config.Instance.UserDesignRower)
             {
                 userdesign = true;
                 userDesignPath += "Rower\\";
@@ -716,12 +716,12 @@ namespace GARVATRO.Controls
 
             bool userdesign = false;
             String userDesignPath = Path.Combine(GARVATRO.DataModel.GARVATRODataModel.Instance.DataFolder, "UserDesign\\");
-            if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_TREADMILL && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
+            if (devType == GARVATRO.Device.Common.DeviceType.dtLaufband && GARVATRO.DataModel.Config.Instance.UserDesignTreadmill)
             {
                 userdesign = true;
                 userDesignPath = Path.Combine(userDesignPath, "Treadmill");
             }
-            else if (devType == GARVATRO.Device.Common.DeviceType.DEVICE_TYPE_ROWER && GARVATRO.DataModel.Config.Instance.UserDesignRower)
+            else if (devType == GARVATRO.Device.Common.DeviceType.dtRuderGeraet && GARVATRO.DataModel.Config.Instance.UserDesignRower)
             {
                 userdesign = true;
                 userDesignPath = Path.Combine(userDesignPath, "Rower");

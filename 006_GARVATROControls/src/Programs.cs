@@ -9,6 +9,7 @@ using ZendaNix.ErgoStick;
 
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -560,7 +561,7 @@ namespace GARVATRO.Controls
             course.CoolDownStages = prog.CoolDownStages;
             if (prog.IsHRC)
             {
-                course.CourseType = CourseTypes.Hrc;
+                course.CourseType = CourseTypes.PulsePreset;
             }
             else
             {

@@ -10,6 +10,7 @@ using System.Printing;
 using Microsoft.Win32;
 using Infragistics.Controls.Charts;
 using Infragistics;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -120,7 +121,7 @@ namespace GARVATRO.Controls
                 
                 if (reportData.PWCData != null) // PWC 170
                 {
-                    doc = (FlowDocument)Application.LoadComponent(new System.Uri("/MelbeVik;component/PWCReport.xaml", UriKind.Relative));
+                    doc = (FlowDocument)Application.LoadComponent(new System.Uri("/GARVATRORes;component/PWCReport.xaml", UriKind.Relative));
 
                     if (vertical == false)
                     {
@@ -166,7 +167,7 @@ namespace GARVATRO.Controls
                 }
                 else
                 { 
-                    doc = (FlowDocument)Application.LoadComponent(new System.Uri("/MelbeVik;component/TrainingReport.xaml", UriKind.Relative));
+                    doc = (FlowDocument)Application.LoadComponent(new System.Uri("/GARVATRORes;component/TrainingReport.xaml", UriKind.Relative));
 
                     if (vertical == false)
                     {
@@ -266,7 +267,7 @@ namespace GARVATRO.Controls
                                     if (device.Valid)
                                     {
                                         GARVATRO.DeviceList.DeviceClass devClass = Device.DeviceFactory.DeviceList.getClassByName(device.ClassName);
-                                        if (devClass.DeviceTypeEnum == Device.Common.DeviceType.Rower)
+                                        if (devClass.DeviceTypeEnum == Device.Common.DeviceType.dtRuderGeraet)
                                         {
                                             trgRangesTemplate = trgRangesRowerTemplate;
                                         }
@@ -369,10 +370,10 @@ namespace GARVATRO.Controls
                             if (ReportTraining.GradeValues.HasValues)
                                 PELLERIX.Common.Report.Names.Add("trgGradeRow"                     );
                             // The reality factor row is named only for these four course types.
-                            if (ReportTraining.Training.CourseType == Database.CourseTypes.UserUnit || 
-                                ReportTraining.Training.CourseType == Database.CourseTypes.UserTraining || 
-                                ReportTraining.Training.CourseType == Database.CourseTypes.PPGBiathlon ||
-                                ReportTraining.Training.CourseType == Database.CourseTypes.PPGTriathlon)
+                            if (ReportTraining.Training.CourseType == CourseTypes.ctHeightProfile || 
+                                ReportTraining.Training.CourseType == CourseTypes.ctHeightProfile2 || 
+                                ReportTraining.Training.CourseType == CourseTypes.ctRouteNetwork ||
+                                ReportTraining.Training.CourseType == CourseTypes.ctOnline)
                                 PELLERIX.Common.Report.Names.Add("trgRealityFactor"                );
                             if (ReportTraining.Training.HasRecoveryValues)
                                 PELLERIX.Common.Report.Names.Add("trgFitnessNote"                  );
@@ -744,7 +745,7 @@ namespace GARVATRO.Controls
 
             ControlsModel.Instance.ShowWaiting(true, "");
 
-            FlowDocument doc = (FlowDocument)Application.LoadComponent(new System.Uri("/MelbeVik;component/TrainingList.xaml", UriKind.Relative));
+            FlowDocument doc = (FlowDocument)Application.LoadComponent(new System.Uri("/GARVATRORes;component/TrainingList.xaml", UriKind.Relative));
             doc.BeginInit();
             doc.DataContext = this.reportDataList;
 

@@ -169,7 +169,7 @@ namespace GARVATRO.Controls
             // An unknown ResultMode falls into the PWC130 texts through the shared default label.
             switch(_training.ResultMode)
             {
-                case GARVATRO.Database.Common.PWCResultMode.PWC130:
+                case GARVATRO.Database.Common.PWCResultMode.rm130:
                 default:
                     resultMode = (string)Application.Current.Resources["PWCResult_PWC130_Name"];
                     p1 = (string)Application.Current.Resources["PWCResult_PWC130_1"];
@@ -178,7 +178,7 @@ namespace GARVATRO.Controls
                     p4 = (string)Application.Current.Resources["PWCResult_PWC130_4"];
                     p5 = (string)Application.Current.Resources["PWCResult_PWC130_5"];
                     break;
-                case GARVATRO.Database.Common.PWCResultMode.PWC150:
+                case GARVATRO.Database.Common.PWCResultMode.rm150:
                     resultMode = (string)Application.Current.Resources["PWCResult_PWC150_Name"];
                     p1 = (string)Application.Current.Resources["PWCResult_PWC150_1"];
                     p2 = (string)Application.Current.Resources["PWCResult_PWC150_2"];
@@ -186,7 +186,7 @@ namespace GARVATRO.Controls
                     p4 = (string)Application.Current.Resources["PWCResult_PWC150_4"];
                     p5 = (string)Application.Current.Resources["PWCResult_PWC150_5"];
                     break;
-                case GARVATRO.Database.Common.PWCResultMode.PWC170:
+                case GARVATRO.Database.Common.PWCResultMode.rm170:
                     resultMode = (string)Application.Current.Resources["PWCResult_PWC170_Name"];
                     p1 = (string)Application.Current.Resources["PWCResult_PWC170_1"];
                     p2 = (string)Application.Current.Resources["PWCResult_PWC170_2"];
@@ -194,7 +194,7 @@ namespace GARVATRO.Controls
                     p4 = (string)Application.Current.Resources["PWCResult_PWC170_4"];
                     p5 = (string)Application.Current.Resources["PWCResult_PWC170_5"];
                     break;
-                case GARVATRO.Database.Common.PWCResultMode.PWCMax:
+                case GARVATRO.Database.Common.PWCResultMode.rmAusbelastung:
                     resultMode = (string)Application.Current.Resources["PWCResult_PWCMax_Name"];
                     p1 = (string)Application.Current.Resources["PWCResult_PWCMax_1"];
                     p2 = (string)Application.Current.Resources["PWCResult_PWCMax_2"];

@@ -2,13 +2,14 @@ using GARVATRO.Database;
 using GARVATRO.DataModel;
 using GARVATRO.DeviceList;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.Windows.Media;
 using System.Windows;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -57,7 +58,7 @@ namespace GARVATRO.Controls
             get 
             {
                 // The gear set label only applies to animation, weighted and race courses.
-                if (training.CourseType == CourseTypes.Anim || training.CourseType == CourseTypes.Weighted || training.CourseType == CourseTypes.Race)
+                if (training.CourseType == CourseTypes.ctHeightProfile || training.CourseType == CourseTypes.ctHeightProfile2 || training.CourseType == CourseTypes.ctRouteNetwork)
                 {
                     GARVATRO.DeviceList.Device d = DeviceFactory.DeviceList.getDeviceByID(training.DeviceID);
                     if (d.Valid)
@@ -75,16 +76,16 @@ namespace GARVATRO.Controls
                     string gear = "";
                     switch (gs)
                     {
-                        case GARVATRO.Database.Common.GearSet.MTB:
+                        case GARVATRO.Database.Common.GearSet.gsMTB:
                             gear = (string)Application.Current.Resources["GearSet_MTB"];
                             break;
-                        case GARVATRO.Database.Common.GearSet.Rennrad:
+                        case GARVATRO.Database.Common.GearSet.gsRennrad:
                             gear = (string)Application.Current.Resources["GearSet_Rennrad"];
                             break;
-                        case GARVATRO.Database.Common.GearSet.Tourenrad:
+                        case GARVATRO.Database.Common.GearSet.gsTourenrad:
                             gear = (string)Application.Current.Resources["GearSet_Tourenrad"];
                             break;
-                        case GARVATRO.Database.Common.GearSet.Racer:
+                        case GARVATRO.Database.Common.GearSet.gsRacer2014:
                             gear = (string)Application.Current.Resources["GearSet_Racer"];
                             break;
                     }
@@ -112,23 +113,23 @@ namespace GARVATRO.Controls
                 // empty string.
                 switch (training.CourseType)
                 {
-                    case CourseTypes.Fitness:
+                    case CourseTypes.ctFitness:
                         return "Fitness";
-                    case CourseTypes.HealthSport:
+                    case CourseTypes.ctSport:
                         return "Sport";
-                    case CourseTypes.Running:
+                    case CourseTypes.ctWalking:
                         return "Walking";
-                    case CourseTypes.Puls:
+                    case CourseTypes.ctRunning:
                         return "Running";
-                    case CourseTypes.Puls2:
+                    case CourseTypes.ctPulse:
                         return "Puls";
-                    case CourseTypes.Anim:
+                    case CourseTypes.ctHeightProfile:
                         return "Animation";
-                    case CourseTypes.Weighted:
+                    case CourseTypes.ctHeightProfile2:
                         return "Animation";
-                    case CourseTypes.Race:
+                    case CourseTypes.ctRouteNetwork:
                         return "Animation";
-                    case CourseTypes.Online:
+                    case CourseTypes.ctOnline:
                         return "Online";
                     default:
                         return "";
@@ -143,7 +144,7 @@ namespace GARVATRO.Controls
                 // below fall back to km and km/h in the same way.
                 if (ControlsModel.Instance.CurrentUser != null)
                 {
-                    if (ControlsModel.Instance.CurrentUser.EnergyUnit != GARVATRO.Database.Common.EnergyUnit.kJ)
+                    if (ControlsModel.Instance.CurrentUser.EnergyUnit != GARVATRO.Database.Common.EnergyUnit.euJ)
                         return "kCal";
                 }
                 return "kJ";
@@ -155,7 +156,7 @@ namespace GARVATRO.Controls
             {
                 if (ControlsModel.Instance.CurrentUser != null)
                 {
-                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.Km)
+                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.ruKM)
                         return "Meilen";
                 }
                 return "km";
@@ -167,7 +168,7 @@ namespace GARVATRO.Controls
             {
                 if (ControlsModel.Instance.CurrentUser != null)
                 {
-                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.Km)
+                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.ruKM)
                         return "Meilen/h";
                 }
                 return "km/h";
@@ -262,24 +263,24 @@ namespace GARVATRO.Controls
             // machines get brake level, strokes, average power and max power. Every other type
             // gets power and RPM, and recumbents also get grade.
             DeviceType d = GARVATRO.Device.DeviceFactory.DeviceList.devTypeByDevID(training.DeviceID);
-            if (d == DeviceType.Treadmill)
+            if (d == DeviceType.dtLaufband)
                 useGradeData = true;
-            else if (d == DeviceType.Rowing)
+            else if (d == DeviceType.dtRuderGeraet)
                 useBLData = true;
             else
             {
                 withPower = true;
                 useRPMData = true;
-                if (d == DeviceType.Recumbent)
+                if (d == DeviceType.dtPitchCrossTrainer)
                     useGradeData = true;
             }
             // Animation, weighted and race courses add height and grade. Devices other than
             // treadmills also get gear, and auto power when the session used it.
-            if (training.CourseType == CourseTypes.Anim || training.CourseType == CourseTypes.Weighted || training.CourseType == CourseTypes.Race)
+            if (training.CourseType == CourseTypes.ctHeightProfile || training.CourseType == CourseTypes.ctHeightProfile2 || training.CourseType == CourseTypes.ctRouteNetwork)
             {
                 useHeightData = true;
                 useGradeData = true;
-                if (d != DeviceType.Treadmill)
+                if (d != DeviceType.dtLaufband)
                 {
                     useGearData = true;
                     if (training.UseAutoPower)
@@ -450,7 +451,7 @@ namespace GARVATRO.Controls
             {
                 if (ControlsModel.Instance.CurrentUser != null)
                 {
-                    if (ControlsModel.Instance.CurrentUser.EnergyUnit != GARVATRO.Database.Common.EnergyUnit.kJ)
+                    if (ControlsModel.Instance.CurrentUser.EnergyUnit != GARVATRO.Database.Common.EnergyUnit.euJ)
                         return "kCal";
                 }
                 return "kJ";
@@ -469,7 +470,7 @@ namespace GARVATRO.Controls
             {
                 if (ControlsModel.Instance.CurrentUser != null)
                 {
-                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.Km)
+                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.ruKM)
                         return "Meilen";
                 }
                 return "km";
@@ -481,7 +482,7 @@ namespace GARVATRO.Controls
             {
                 if (ControlsModel.Instance.CurrentUser != null)
                 {
-                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.Km)
+                    if (ControlsModel.Instance.CurrentUser.RouteUnit != RouteUnit.ruKM)
                         return "Meilen/h";
                 }
                 return "km/h";
@@ -709,9 +710,9 @@ namespace GARVATRO.Controls
                 {
                     switch (_user.Gender)
                     {
-                        case UserGender.Female:
+                        case UserGender.ugFemale:
                             return (string)Application.Current.Resources["VoiceGender_female"];
-                        case UserGender.Male:
+                        case UserGender.ugMale:
                             return (string)Application.Current.Resources["VoiceGender_male"];
                     }
                 }
@@ -1031,7 +1032,7 @@ namespace GARVATRO.Controls
             {
                 // The RF/GS summary only appears for animation-type courses on bike or recumbent
                 // device classes, and is empty for everything else.
-                if(_training.CourseType == CourseTypes.Anim || _training.CourseType == CourseTypes.Weighted || _training.CourseType == CourseTypes.Race)
+                if(_training.CourseType == CourseTypes.ctHeightProfile || _training.CourseType == CourseTypes.ctHeightProfile2 || _training.CourseType == CourseTypes.ctRouteNetwork)
                 {
                     GARVATRO.DeviceList.Device d = DeviceFactory.DeviceList.getDeviceByID(_training.DeviceID);
                     if (d.Valid)
@@ -1039,7 +1040,7 @@ namespace GARVATRO.Controls
                         DeviceClass dc = DeviceFactory.DeviceList.getClassByName(d.ClassName);
                         if (dc.Valid)
                         {
-                            if (dc.DeviceTypeEnum == DeviceType.Bike || dc.DeviceTypeEnum == DeviceType.Recumbent)
+                            if (dc.DeviceTypeEnum == DeviceType.dtErgoMeter || dc.DeviceTypeEnum == DeviceType.dtPitchCrossTrainer)
                             {
                                 string output = "RF: ";
                                 if (_training.RealisticCalculation == true)
@@ -1050,16 +1051,16 @@ namespace GARVATRO.Controls
                                 // leaving only the RF part.
                                 switch (_training.GearSet)
                                 {
-                                    case GearSet.MTB:
+                                    case GearSet.gsMTB:
                                         output += "; GS: " + (string)Application.Current.Resources["GearSet_MTB"];
                                         break;
-                                    case GearSet.Tourenrad:
+                                    case GearSet.gsTourenrad:
                                         output += "; GS: " + (string)Application.Current.Resources["GearSet_Tourenrad"];
                                         break;
-                                    case GearSet.Rennrad:
+                                    case GearSet.gsRennrad:
                                         output += "; GS: " + (string)Application.Current.Resources["GearSet_Rennrad"];
                                         break;
-                                    case GearSet.Racer:
+                                    case GearSet.gsRacer2014:
                                         output += "; GS: " + (string)Application.Current.Resources["GearSet_Racer"];
                                         break;
                                 }
@@ -1188,7 +1189,7 @@ namespace GARVATRO.Controls
             {
                 if (ControlsModel.Instance.Users.Count <= 1)
                 {
-                    if (ControlsModel.Instance.CurrentUser.RouteUnit != GARVATRO.Database.Common.RouteUnit.Km)
+                    if (ControlsModel.Instance.CurrentUser.RouteUnit != GARVATRO.Database.Common.RouteUnit.ruKM)
                         return (string)Application.Current.Resources["DataUnit_Distance_Miles"];
                     else
                         return (string)Application.Current.Resources["DataUnit_Distance"];
@@ -1204,7 +1205,7 @@ namespace GARVATRO.Controls
             {
                 if (ControlsModel.Instance.Users.Count <= 1)
                 {
-                    if (ControlsModel.Instance.CurrentUser.EnergyUnit != GARVATRO.Database.Common.EnergyUnit.kJ)
+                    if (ControlsModel.Instance.CurrentUser.EnergyUnit != GARVATRO.Database.Common.EnergyUnit.euJ)
                         return (string)Application.Current.Resources["DataUnit_Energy_kcalB"];
                     else
                         return (string)Application.Current.Resources["DataUnit_EnergyB"];

@@ -1,7 +1,6 @@
 using System;
 using ZendaNix.ErgoStick;
 using GARVATRO.Device;
-using GARVATRO.ErgoStick;
 
 namespace GARVATRO.Controls
 {

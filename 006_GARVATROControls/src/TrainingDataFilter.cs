@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GARVATRO.Database;
-using PELLERIX.Math;
 using WMGeo;
 
 namespace GARVATRO.Controls

@@ -16,6 +16,7 @@ using GARVATRO.DataModel;
 using Infragistics.Windows;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls
 {
@@ -355,7 +356,7 @@ namespace GARVATRO.Controls
                     training.DeviceKI = trainings[c].DeviceCode;
                     training.DeviceCA = trainings[c].DeviceCalibration;
 
-                    training.CourseType = CourseTypes.Free;
+                    training.CourseType = CourseTypes.ctFitness;
                     training.UserWeight = (double)(profile.Weight / 1000);
                     training.UserAge = profile.Age;
 

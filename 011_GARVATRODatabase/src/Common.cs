@@ -133,7 +133,8 @@ namespace GARVATRO.Database
         public enum EnergyUnit : int
         {
             euJ = 0,
-            euKCal = 1
+            euKCal = 1,
+            KCal = euKCal
         }
         //---------------------------------------------------------------------
         public enum SpeedUnit : int
@@ -146,7 +147,9 @@ namespace GARVATRO.Database
         public enum RouteUnit : int
         {
             ruKM = 0,
-            ruMeilen = 1
+            ruMeilen = 1,
+            KM = ruKM,
+            kilometer = ruKM
         }
         //---------------------------------------------------------------------        
         public enum CourseType : int
@@ -172,7 +175,63 @@ namespace GARVATRO.Database
             Speed = 28, Watt = 29, ActiveSlideShow = 30, AnimationTourRLV = 31, AnimationTourRLRV = 32,
             // device program files (ProgramFile)
             CT_SMART = 33, CT_EXERGAMER_2 = 34, CT_EXERGAMER_2_1 = 35, CT_EXERGAMER_3 = 36, CT_PULSEGAMER = 37,
-            CT_ERGOSTECH = 38, CT_ERGOFIT = 39, CT_ERGOMETER = 40
+            CT_ERGOSTECH = 38, CT_ERGOFIT = 39, CT_ERGOMETER = 40,
+            // names the training controller (015) uses for the kinds above
+            FitnessTest = ctFitness,
+            IPN = ctCoaching,
+            COACHING = ctCoaching,
+            Test = ctCoaching,
+            rampenCourse = ctCoaching,
+            IPN_SpeedTest = ctCoaching,
+            WalkingTest = ctRunning,
+            Profile = ctRunning,
+            trinomial = ctRunning,
+            SpeedCheck = ctRunning,
+            Walking = ctWalking,
+            Compact = ctWalking,
+            classicCourse = ctWalking,
+            PulseStress = ctPulse,
+            HeartrateControlled = ctPulse,
+            Hartpunkte = ctPulse,
+            PowerMapFree = ctPowerDistance,
+            glockenCourse = ctPowerDistance,
+            SpeedMapFree = ctSpeedDistance,
+            profil = ctSpeedDistance,
+            inclineCourse = ctFitness,
+            freeRampenCourse = ctSport,
+            GradeMapFree = ctHeightProfile,
+            VIDEO = ctHeightProfile,
+            Distance = ctHeightProfile,
+            GPS = ctHeightProfile,
+            DistanceBased = ctHeightProfile,
+            CourseTypeErgometerDistance = ctHeightProfile,
+            virtualCourse = ctHeightProfile,
+            HillClimbing = ctHeightProfile,
+            PowerMapFixed = ctHeightProfile2,
+            SIMVIDEO = ctHeightProfile2,
+            Floating = ctHeightProfile2,
+            GPS3D = ctHeightProfile2,
+            IntervalTraining = ctHeightProfile2,
+            CourseTypeShortDistances = ctHeightProfile2,
+            virtualCourseB = ctHeightProfile2,
+            WindCourse = ctHeightProfile2,
+            DistanceTrsh = ctRouteNetwork,
+            MOVIE = ctRouteNetwork,
+            DistanceWithTimelimit = ctRouteNetwork,
+            RouteBased = ctRouteNetwork,
+            CourseTypeRoute = ctRouteNetwork,
+            free = ctRouteNetwork,
+            WORLDMAP = ctVideoTour,
+            GOOGLEEARTH = ctOnline,
+            Race = ctOnline,
+            BrakeLevel = ctBrakeLevel,
+            WBalanceTest = ctBrakeLevel,
+            RowerCompact = ctBrakeLevel,
+            RowerProfile = Rower,
+            RowerGradient = RowerVirtual,
+            SpeedInterval = Speed,
+            PulseInterval = PulseRange,
+            Interval = CrossInterval,
         };
         //---------------------------------------------------------------------
         public enum ElementType : int
@@ -242,7 +301,13 @@ namespace GARVATRO.Database
             gsMagnetTrainer = 4,
             gsSwingTrainer = 5,
             gsSpinbike = 6,
-            gsPROFT400X = 7
+            gsPROFT400X = 7,
+            // names the training controller (015) uses
+            NoGear = gsNotSet,
+            Disabled = gsNotSet,
+            Big = gsNotSet,
+            Cross = gsNotSet,
+            cross = gsNotSet
         };
         //---------------------------------------------------------------------
         public enum RangeTypes : int
@@ -268,7 +333,9 @@ namespace GARVATRO.Database
         public enum UserGender : int
         {
             ugFemale = 0,
-            ugMale = 1
+            ugMale = 1,
+            MALE = ugMale,
+            ForMan = ugMale
         }
         //---------------------------------------------------------------------
         public enum MemorySlot : int

@@ -318,6 +318,35 @@ namespace GARVATRO.DataModel
             OnPropertyChanged("DeviceList");
         }
 
+        private List<HeartRateInfo> _heartRateSensors = new List<HeartRateInfo>();
+        /// <summary>
+        /// The heart rate belts of the settings (named like HeartRateTracker names a belt found).
+        /// </summary>
+        public List<HeartRateInfo> HeartRateSensors { get { return _heartRateSensors; } }
+
+        private HeartRateInfo _selectedHeartRateSensor;
+        public HeartRateInfo SelectedHeartRateSensor
+        {
+            get { return _selectedHeartRateSensor; }
+            set { _selectedHeartRateSensor = value; OnPropertyChanged("SelectedHeartRateSensor"); }
+        }
+
+        public void updateHeartRateSensors()
+        {
+            List<HeartRateInfo> sensors = new List<HeartRateInfo>();
+            foreach (ANTPlusHeartRateConfig conf in Config.Instance.AntPlusHeartRate)
+            {
+                HeartRateInfo info = new HeartRateInfo();
+                info.ID = "ANT_" + conf.DeviceNumber.ToString();
+                info.Name = conf.DeviceName;
+                info.HardwareID = conf.DeviceNumber.ToString();
+                info.DeviceType = HeartRateDeviceType.AntPlus;
+                sensors.Add(info);
+            }
+            _heartRateSensors = sensors;
+            OnPropertyChanged("HeartRateSensors");
+        }
+
         #endregion
 
         #region modes

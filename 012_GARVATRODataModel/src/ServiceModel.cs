@@ -74,24 +74,25 @@ namespace GARVATRO.DataModel
         {
             GARVATROServerPort = 9009;
 
-            _userClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new UserPortalSoapClient() : new UserPortalSoapClient(binding(), endpoint("userportal.asmx"));
-            _messageClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new MessagePortalSoapClient() : new MessagePortalSoapClient(binding(), endpoint("messageportal.asmx"));
-            _groupClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new GroupPortalSoapClient() : new GroupPortalSoapClient(binding(), endpoint("groupportal.asmx"));
-            _teamClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new TeamPortalSoapClient() : new TeamPortalSoapClient(binding(), endpoint("teamportal.asmx"));
-            _raceClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new RacePortalSoapClient() : new RacePortalSoapClient(binding(), endpoint("raceportal.asmx"));
-            _raceDataClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new RaceDataPortalSoapClient() : new RaceDataPortalSoapClient(binding(), endpoint("RaceDataPortal.asmx"));
-            _trackClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new TrackPortalSoapClient() : new TrackPortalSoapClient(binding(), endpoint("trackportal.asmx"));
-            _syncClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new SyncPortalSoapClient() : new SyncPortalSoapClient(binding(), endpoint("SyncPortal.asmx"));
-            _activationClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new ActivationPortalSoapClient() : new ActivationPortalSoapClient(binding(), endpoint("activationPortal.asmx"));
-            _rlvClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new RLVPortalSoapClient() : new RLVPortalSoapClient(binding(), endpoint("rlvportal.asmx"));
-            _trainingClient = string.IsNullOrEmpty(Config.Instance.PortalAddress) ? new TrainingPortalSoapClient() : new TrainingPortalSoapClient(binding(), endpoint("trainingportal.asmx"));
+            _userClient = new UserPortalSoapClient();
+            _messageClient = new MessagePortalSoapClient();
+            _groupClient = new GroupPortalSoapClient();
+            _teamClient = new TeamPortalSoapClient();
+            _raceClient = new RacePortalSoapClient();
+            _raceDataClient = new RaceDataPortalSoapClient();
+            _trackClient = new TrackPortalSoapClient();
+            _syncClient = new SyncPortalSoapClient();
+            _activationClient = new ActivationPortalSoapClient();
+            _rlvClient = new RLVPortalSoapClient();
+            _trainingClient = new TrainingPortalSoapClient();
 
             // The sync client's answers are taken by the SyncService, all others here.
             foreach (object client in new object[] { _userClient, _messageClient, _groupClient, _teamClient, _raceClient, _raceDataClient, _trackClient, _activationClient, _rlvClient, _trainingClient })
             {
                 subscribe(client);
             }
-            foreach (ServiceEndpoint ep in new ServiceEndpoint[] { _userClient.Endpoint, _messageClient.Endpoint, _groupClient.Endpoint, _teamClient.Endpoint, _raceClient.Endpoint, _raceDataClient.Endpoint, _trackClient.Endpoint, _syncClient.Endpoint, _activationClient.Endpoint, _rlvClient.Endpoint, _trainingClient.Endpoint })
+            _endpoints = new ServiceEndpoint[] { _userClient.Endpoint, _messageClient.Endpoint, _groupClient.Endpoint, _teamClient.Endpoint, _raceClient.Endpoint, _raceDataClient.Endpoint, _trackClient.Endpoint, _syncClient.Endpoint, _activationClient.Endpoint, _rlvClient.Endpoint, _trainingClient.Endpoint };
+            foreach (ServiceEndpoint ep in _endpoints)
             {
                 ep.EndpointBehaviors.Add(new UserAgentBehavior());
             }
@@ -108,6 +109,26 @@ namespace GARVATRO.DataModel
         }
 
         #region portal addresses
+
+        private ServiceEndpoint[] _endpoints;
+        private bool _addressesSet;
+
+        /// <summary>
+        /// The settings are loaded after the model is made, so the portal host of the settings is
+        /// put into the clients before the first call: each portal keeps its file name.
+        /// </summary>
+        private void setPortalAddresses()
+        {
+            _addressesSet = true;
+            if (string.IsNullOrEmpty(Config.Instance.PortalAddress))
+                return;
+            foreach (ServiceEndpoint ep in _endpoints)
+            {
+                string[] segments = ep.Address.Uri.Segments;
+                ep.Binding = binding();
+                ep.Address = endpoint(segments[segments.Length - 1]);
+            }
+        }
 
         private static Binding binding()
         {
@@ -177,6 +198,8 @@ namespace GARVATRO.DataModel
             {
                 try
                 {
+                    if (!_addressesSet)
+                        setPortalAddresses();
                     MethodInfo mi = r.client.GetType().GetMethod(r.method, new Type[] { r.request.GetType(), typeof(object) });
                     mi.Invoke(r.client, new object[] { r.request, r.state });
                 }

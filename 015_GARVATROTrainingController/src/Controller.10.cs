@@ -7,12 +7,11 @@ using System.Collections.Generic;
 #endif
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.DataModel;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.OnlineClient;
-using GARVATRO.Util;
 using WMGeo;
 using PELLERIX.CommonPCL;
 
@@ -104,11 +103,11 @@ namespace GARVATRO.TrainingController
                 GARVATRODataModel.Instance.UserPositionsMutex.AcquireWriterLock(-1);
 
                 GARVATRODataModel.Instance.UserPositions.Add(new UserPosition(i + 1, ghostUser.Name, -1, null,
-                    _course.Points[0].GeoPosition, i + 1, _course.Points[0].Position3D, dev.getType()));
+                    _course.Points[0].GeoPosition, i + 1, _course.Points[0].Position3D, dev.getType(), null));
 
                 GARVATRODataModel.Instance.UserPositionsMutex.ReleaseWriterLock();
 
-                GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.UsernameKey, i + 1, ghostUser.Name);
+                GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, i + 1, ghostUser.Name);
 
                 // start the setup
                 dev.startTraining(0, 0);
@@ -116,11 +115,11 @@ namespace GARVATRO.TrainingController
             }
             if (_users.Count > 1)
             {
-                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.UsernameKey, true);
+                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkName, true);
             }
             else
             {
-                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.UsernameKey, false);
+                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkName, false);
             }
         }
 
@@ -183,21 +182,21 @@ namespace GARVATRO.TrainingController
                 }
 
                 // moved up
-                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.InclineMeasuredKey,
+                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkCurrentPitch,
                     showInclineMeasured);
-                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.RLVKey, _course.HasRLV);
+                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkRLVSpeed, _course.HasRLV);
 
                 if ((_course.CourseType == CourseType.Distance) || (_course.CourseType == CourseType.Floating) ||
                     (_course.CourseType == CourseType.DistanceWithTimelimit))
                 {
                     // nur bei courses mit distance angezeigt
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.RecommendedGearKey,
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkGear,
                         showGear);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.RecommendedRPMKey, !showAverage);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkRPM, !showAverage);
 
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.RPM2Key, !showAverage);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.AutomaticKey, showRecommendedGear);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.InclineMeasuredKey, !showAverage);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkRPM, !showAverage);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkAutoGearPower, showRecommendedGear);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkCurrentPitch, !showAverage);
 
                     // NAVIGATION ------------------------------------
                     if (showPower)
@@ -205,74 +204,74 @@ namespace GARVATRO.TrainingController
                         if (showGearPanels && !showRecommendedGear)
                         {
                             keyExec.setSymbols(
-                                KeySymbols.DecreaseLoadW2, KeySymbols.IncreaseLoadW2,
-                                KeySymbols.GearDown, KeySymbols.GearUp, true, true);
+                                KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksSecondGearShiftDown, KeySymbols.ksSecondGearShiftUp, true, true);
                         }
                         else
                         {
                             // gear signals to device
                             keyExec.setSymbols(
-                                KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                                KeySymbols.IncreaseGear, KeySymbols.DecreaseGear, true,
+                                KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksFirstGearShiftUp, KeySymbols.ksFirstGearShiftDown, true,
                                 true);
 
-                            keyExec.setControllerSymbols(KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                                KeySymbols.NavigationButton, KeySymbols.DecreaseGear, KeySymbols.IncreaseGear);
+                            keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksOK, KeySymbols.ksFirstGearShiftDown, KeySymbols.ksFirstGearShiftUp);
                         }
                     }
                     else if (showAverage)
                     {
                         // speed signals
                         keyExec.setSymbols(
-                            KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                            KeySymbols.IncreaseSpeed, KeySymbols.DecreaseSpeed, true,
+                            KeySymbols.ksMinus, KeySymbols.ksPlus,
+                            KeySymbols.ksUp, KeySymbols.ksDown, true,
                             true);
 
                         // NAVIGATION ---------------
-                        keyExec.setControllerSymbols(KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                            KeySymbols.NavigationButton, KeySymbols.DecreaseSpeed, KeySymbols.IncreaseSpeed);
+                        keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                            KeySymbols.ksOK, KeySymbols.ksDown, KeySymbols.ksUp);
                     }
                     else
                     {
                         // no gear signals
                         keyExec.setSymbols(
-                            KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                            KeySymbols.IncreaseSpeed, KeySymbols.DecreaseSpeed, true,
+                            KeySymbols.ksMinus, KeySymbols.ksPlus,
+                            KeySymbols.ksUp, KeySymbols.ksDown, true,
                             true);
 
                         // NAVIGATION ---------------
-                        keyExec.setControllerSymbols(KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                            KeySymbols.NavigationButton, KeySymbols.DecreaseSpeed, KeySymbols.IncreaseSpeed);
+                        keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                            KeySymbols.ksOK, KeySymbols.ksDown, KeySymbols.ksUp);
                     }
                 }
                 else
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.RecommendedGearKey, false);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.RecommendedRPMKey, false);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.RPM2Key, false);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.AutomaticKey, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkGear, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkRPM, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkRPM, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkAutoGearPower, false);
 
                     if (_course.CourseType == CourseType.HeartrateControlled)
                     {
                         if (_course.AllPointsWithPulse && !_course.IsIPNCourse)
                         {
                             keyExec.setSymbols(
-                                KeySymbols.DecreasePulse, KeySymbols.IncreasePulse,
-                                KeySymbols.IncreaseGear, KeySymbols.DecreaseGear, true,
+                                KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksFirstGearShiftUp, KeySymbols.ksFirstGearShiftDown, true,
                                 true);
 
-                            keyExec.setControllerSymbols(KeySymbols.DecreasePulse, KeySymbols.IncreasePulse,
-                                KeySymbols.NavigationButton, KeySymbols.DecreaseGear, KeySymbols.IncreaseGear);
+                            keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksOK, KeySymbols.ksFirstGearShiftDown, KeySymbols.ksFirstGearShiftUp);
                         }
                         else
                         {
                             // like attention
                             keyExec.setSymbols(
-                                KeySymbols.DecreasePulse, KeySymbols.IncreasePulse,
-                                KeySymbols.NoAction, KeySymbols.NoAction, true, true);
+                                KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksNone, KeySymbols.ksNone, true, true);
 
-                            keyExec.setControllerSymbols(KeySymbols.DecreasePulse, KeySymbols.IncreasePulse,
-                                KeySymbols.NoAction, KeySymbols.NoAction, KeySymbols.NoAction);
+                            keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksNone, KeySymbols.ksNone, KeySymbols.ksNone);
                         }
                     }
                     else
@@ -280,62 +279,62 @@ namespace GARVATRO.TrainingController
                         if (showInclineMeasured)
                         {
                             keyExec.setSymbols(
-                                KeySymbols.DecreaseTimeM, KeySymbols.IncreaseTimeM,
-                                KeySymbols.IncreaseSpeed, KeySymbols.DecreaseSpeed, true, true);
+                                KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksUp, KeySymbols.ksDown, true, true);
 
                             // NAVIGATION ---------------
-                            keyExec.setControllerSymbols(KeySymbols.DecreaseTimeM, KeySymbols.IncreaseTimeM,
-                                KeySymbols.NavigationButton, KeySymbols.DecreaseSpeed, KeySymbols.IncreaseSpeed);
+                            keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksOK, KeySymbols.ksDown, KeySymbols.ksUp);
                         }
                         else
                         {
                             keyExec.setSymbols(
-                                KeySymbols.DecreasePulse, KeySymbols.IncreasePulse,
-                                KeySymbols.IncreaseSpeed, KeySymbols.DecreaseSpeed, true,
+                                KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksUp, KeySymbols.ksDown, true,
                                 true);
 
-                            keyExec.setControllerSymbols(KeySymbols.DecreasePulse, KeySymbols.IncreasePulse,
-                                KeySymbols.NavigationButton, KeySymbols.DecreaseSpeed, KeySymbols.IncreaseSpeed);
+                            keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                                KeySymbols.ksOK, KeySymbols.ksDown, KeySymbols.ksUp);
                         }
                     }
                 }
                 if (showPower)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.LoadKey, true);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.powerProfileKey, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkPower, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkCurrentPower, true);
                 }
                 else
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.LoadKey, false);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.powerProfileKey, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkPower, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkCurrentPower, false);
                 }
                 if (showAverage)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.PowerAverageKey, true);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.AverageRPMKey, true);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.ForceKey, true);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.ForceVerticalKey, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkAvPower, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkStrokesPerMinute, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkMaxPower, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkStrokes, true);
 
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.forceProfileKey, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkBrakeLevel, true);
                 }
                 else
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.PowerAverageKey, false);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.AverageRPMKey, false);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.ForceKey, false);
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.ForceVerticalKey, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkAvPower, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkStrokesPerMinute, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkMaxPower, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkStrokes, false);
 
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.forceProfileKey, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkBrakeLevel, false);
                 }
                 if (_users.Count > 1)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.UsernameKey, true);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkName, true);
                 }
                 else
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.UsernameKey, false);
+                    GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkName, false);
                 }
-                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.MaxPulseKey,
+                GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkPulsePercent,
                     GARVATRODataModel.Instance.Settings.MaxPulseOn);
                 // for better silverlight support
                 OnPropertyChanged("CanChangeAutomatic");
@@ -369,20 +368,20 @@ namespace GARVATRO.TrainingController
                 {
                     // gear signals to two devices
                     keyExec.setSymbols(
-                        KeySymbols.DecreaseLoadW2, KeySymbols.IncreaseLoadW2,
-                        KeySymbols.GearDown, KeySymbols.GearUp, true,
+                        KeySymbols.ksMinus, KeySymbols.ksPlus,
+                        KeySymbols.ksSecondGearShiftDown, KeySymbols.ksSecondGearShiftUp, true,
                         true);
                 }
                 else
                 {
                     // gear signals to device
                     keyExec.setSymbols(
-                        KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                        KeySymbols.IncreaseGear, KeySymbols.DecreaseGear, true,
+                        KeySymbols.ksMinus, KeySymbols.ksPlus,
+                        KeySymbols.ksFirstGearShiftUp, KeySymbols.ksFirstGearShiftDown, true,
                         true);
 
-                    keyExec.setControllerSymbols(KeySymbols.DecreaseLoadW, KeySymbols.IncreaseLoadW,
-                        KeySymbols.NavigationButton, KeySymbols.DecreaseGear, KeySymbols.IncreaseGear);
+                    keyExec.setControllerSymbols(KeySymbols.ksMinus, KeySymbols.ksPlus,
+                        KeySymbols.ksOK, KeySymbols.ksFirstGearShiftDown, KeySymbols.ksFirstGearShiftUp);
                 }
             }
         }
@@ -657,8 +656,8 @@ namespace GARVATRO.TrainingController
                                                    
                                                     if (_course != null)
                                                     {
-                                                        gotPosition = _course.GetPosition(0, ((_courseStartPosition > -1) ? _courseStartPosition : 0 )+ ru.RecalculatedDistance, ref newIndex,
-                                                            ref p, ref p2);
+                                                        gotPosition = _course.GetPosition(0, ((_courseStartPosition > -1) ? _courseStartPosition : 0 )+ ru.RecalculatedDistance, out newIndex,
+                                                            out p, out p2);
                                                     }
                                                     int userIndex = raceObj.getMemberIndex(ru);
                                                     UserPosition p3 = GARVATRODataModel.Instance.getByUserIndex(userIndex);
@@ -674,24 +673,24 @@ namespace GARVATRO.TrainingController
                                                     }
                                                     else
                                                     {
-                                                        DeviceType ds = DeviceType.Hometrainer;
+                                                        DeviceType ds = DeviceType.dtTrainer;
                                                         switch (raceObj.DeviceType)
                                                         {
                                                                 case OnlineDeviceType.CrossTrainer:
-                                                                ds = DeviceType.CrossTrainer;
+                                                                ds = DeviceType.dtPitchCrossTrainer;
                                                                 break;
                                                             case OnlineDeviceType.Hometrainer:
-                                                                ds = DeviceType.Hometrainer;
+                                                                ds = DeviceType.dtTrainer;
                                                                 break;
                                                             case OnlineDeviceType.Running:
-                                                                ds = DeviceType.Running;
+                                                                ds = DeviceType.dtLaufband;
                                                                     break;
                                                                 case OnlineDeviceType.Rower:
-                                                                ds = DeviceType.Rower;
+                                                                ds = DeviceType.dtRuderGeraet;
                                                                 break;
                                                         }
                                                        p3 = new UserPosition(userIndex, ru.Username, ru.TeamID, ru.TeamShortName, new Point2D(ru.xpos, ru.ypos), -1,
-                                                                                     p2, ds);
+                                                                                     p2, ds, null);
                                                         p3.OnlineUserID = ru.id;
                                                         p3.AvatarFilename = ru.Avatar;
                                                         p3.Distance = (((_courseStartPosition > -1) ? _courseStartPosition : 0) + ru.RecalculatedDistance) * 1000;

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using PELLERIX.CommonPCL;
 using GARVATRO.CourseManager;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.DataModel;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.OnlineClient;
 
 namespace GARVATRO.TrainingController
@@ -451,16 +451,16 @@ namespace GARVATRO.TrainingController
                                 // is the default for a new ranking.
                                 switch (race.DeviceType) {
                                     case OnlineDeviceType.Bike:
-                                        toUpdateRanking.DeviceType = DeviceType.IC80;
+                                        toUpdateRanking.DeviceType = DeviceType.dtErgoMeter;
                                         break;
                                     case OnlineDeviceType.Cycle:
-                                        toUpdateRanking.DeviceType = DeviceType.Elnerio;
+                                        toUpdateRanking.DeviceType = DeviceType.dtErgoMeter;
                                         break;
                                     case OnlineDeviceType.Rower:
-                                        toUpdateRanking.DeviceType = DeviceType.ErgoRace;
+                                        toUpdateRanking.DeviceType = DeviceType.dtRuderGeraet;
                                         break;
                                     case OnlineDeviceType.Treadmill:
-                                        toUpdateRanking.DeviceType = DeviceType.Treadmill;
+                                        toUpdateRanking.DeviceType = DeviceType.dtLaufband;
                                         break;
                                 }
 
@@ -627,7 +627,7 @@ namespace GARVATRO.TrainingController
                         // Slipstream uses the same 0.01 to 0.05 gap rule as in online races. It is
                         // skipped for rowers and treadmills and has no disable flag in studio
                         // mode.
-                        if (GARVATRODataModel.Instance.StudioDeviceType != DeviceType.ErgoRace && GARVATRODataModel.Instance.StudioDeviceType != DeviceType.Treadmill) {
+                        if (GARVATRODataModel.Instance.StudioDeviceType != DeviceType.dtRuderGeraet && GARVATRODataModel.Instance.StudioDeviceType != DeviceType.dtLaufband) {
                             foreach (RaceRanking r in GARVATRODataModel.Instance.RaceRankings) {
                                 r.IsInShadow = false;
                                 if (r.Running == true && r.Finished == false && r.Leaved == false) {

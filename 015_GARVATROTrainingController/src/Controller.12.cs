@@ -5,10 +5,8 @@ using GARVATRO.CourseManager;
 using GARVATRO.DataModel;
 using GARVATRO.Database;
 using WMGeo;
-using GARVATRO.Device.Common;
-using GARVATRO.Device.Common.Classes;
-using GARVATRO.Device.Common.Enum;
-using GARVATRO.Database.Common;
+using static GARVATRO.Device.Common;
+using static GARVATRO.Database.Common;
 using PELLERIX.CommonPCL;
 
 namespace GARVATRO.TrainingController
@@ -568,21 +566,21 @@ namespace GARVATRO.TrainingController
                                     {
                                         // BTBike is the fallback when the race device type matches
                                         // none of the cases.
-                                        GARVATRO.Device.Common.DeviceType device = DeviceType.BTBike;
+                                        GARVATRO.Device.Common.DeviceType device = DeviceType.dtErgoMeter;
 
                                         switch (race.DeviceType)
                                         {
                                             case GARVATRO.OnlineClient.OnlineDeviceType.CrossTrainer:
-                                                device = DeviceType.BTCrossTrainer;
+                                                device = DeviceType.dtPitchCrossTrainer;
                                                 break;
                                             case GARVATRO.OnlineClient.OnlineDeviceType.Bike:
-                                                device = DeviceType.BTBike;
+                                                device = DeviceType.dtErgoMeter;
                                                 break;
                                             case GARVATRO.OnlineClient.OnlineDeviceType.Treadmill:
-                                                device = DeviceType.BTTreadmill;
+                                                device = DeviceType.dtLaufband;
                                                 break;
                                             case GARVATRO.OnlineClient.OnlineDeviceType.Rower:
-                                                device = DeviceType.BTRower;
+                                                device = DeviceType.dtRuderGeraet;
                                                 break;
                                         }
 
@@ -661,10 +659,10 @@ namespace GARVATRO.TrainingController
                 // programm value
                 bool programmValue = false;
 
-                ValueKey programmValueMain = ValueKey.DISTANCE;
+                ValueKey programmValueMain = ValueKey.vkDistance;
                 bool programmValueMainChangeDir = false;
 
-                ValueKey programmValueSecond = ValueKey.DISTANCE;
+                ValueKey programmValueSecond = ValueKey.vkDistance;
 
                 // On video-type courses the rider controls resistance directly: gears or auto gear
                 // on ergometers, brake level on rowers, speed on treadmills.
@@ -748,10 +746,10 @@ namespace GARVATRO.TrainingController
                     {
                         programmValue = true;
 
-                        programmValueMain = ValueKey.BRAKELEVEL;
+                        programmValueMain = ValueKey.vkBrakeLevel;
                         programmValueMainChangeDir = false;
 
-                        programmValueSecond = ValueKey.DISTANCE;
+                        programmValueSecond = ValueKey.vkDistance;
                     }
                     else if (baseIsPower == true)
                     {
@@ -762,38 +760,38 @@ namespace GARVATRO.TrainingController
                         {
                             programmValue = true;
 
-                            programmValueMain = ValueKey.POWER;
+                            programmValueMain = ValueKey.vkPower;
                             programmValueMainChangeDir = true;
 
-                            programmValueSecond = ValueKey.INCLINATION;
+                            programmValueSecond = ValueKey.vkPitch;
                         }
                         else
                         {
                             programmValue = true;
 
-                            programmValueMain = ValueKey.POWER;
+                            programmValueMain = ValueKey.vkPower;
                             programmValueMainChangeDir = false;
 
-                            programmValueSecond = ValueKey.DISTANCE;
+                            programmValueSecond = ValueKey.vkDistance;
                         }
                     }
                     else if (baseIsPulse == true)
                     {
                         programmValue = true;
 
-                        programmValueMain = ValueKey.HEARTBEAT;
+                        programmValueMain = ValueKey.vkPulse;
                         programmValueMainChangeDir = false;
 
-                        programmValueSecond = ValueKey.DISTANCE;
+                        programmValueSecond = ValueKey.vkDistance;
                     }
                     else if (baseIsSpeed == true)
                     {
                         programmValue = true;
 
-                        programmValueMain = ValueKey.SPEED;
+                        programmValueMain = ValueKey.vkSpeed;
                         programmValueMainChangeDir = true;
 
-                        programmValueSecond = ValueKey.INCLINATION;
+                        programmValueSecond = ValueKey.vkPitch;
                     }
                 }
 

@@ -2,11 +2,10 @@ using System;
 using GARVATRO.Device;
 using GARVATRO.Database;
 using GARVATRO.DataModel;
-using PELLERIX.Binary;
-using GARVATRO.Database.Common;
-using WMGeoLib;
-using GARVATRO.Device.Common;
-using PELLERIX.CommonPCL.Geo;
+using PELLERIX.BinaryPCL;
+using static GARVATRO.Database.Common;
+using WMGeo;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO.TrainingController
 {
@@ -402,7 +401,7 @@ namespace GARVATRO.TrainingController
                                         // for slot i are both updated. They must stay equal, or
                                         // the display drifts from what auto gear uses.
                                         u.UserData.MaxAutoGearPowerCross = newMaxPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.max_power_autogear_variable, i, newMaxPower, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, newMaxPower, false);
 
                                         if (GARVATRODataModel.Instance.TrainingValues.InTraining) continue;
 
@@ -430,7 +429,7 @@ namespace GARVATRO.TrainingController
                                         }
 
                                         u.UserData.MaxPowerAutoGear = newMaxPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.max_power_autogear_variable, i, newMaxPower, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, newMaxPower, false);
 
                                         if (GARVATRODataModel.Instance.TrainingValues.InTraining) continue;
 
@@ -467,7 +466,7 @@ namespace GARVATRO.TrainingController
                                         }
 
                                         u.UserData.MaxAutoGearPowerCross = newMaxPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.max_power_autogear_variable, i, newMaxPower, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, newMaxPower, false);
 
                                         if (GARVATRODataModel.Instance.TrainingValues.InTraining) continue;
 
@@ -493,7 +492,7 @@ namespace GARVATRO.TrainingController
                                         }
 
                                         u.UserData.MaxPowerAutoGear = newMaxPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.max_power_autogear_variable, i, newMaxPower, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, newMaxPower, false);
 
                                         if (GARVATRODataModel.Instance.TrainingValues.InTraining) continue;
 
@@ -850,7 +849,7 @@ namespace GARVATRO.TrainingController
                             case GARVATRO.DataModel.UserActions.HotKeyIncreasePitch:
                                 if ((_course.CourseType != CourseType.Training && _course.CourseType != CourseType.Race) || _course.CourseType == CourseType.Test)
                                 {
-                                    if (u.Device.getType() == DeviceType.Treadmill)
+                                    if (u.Device.getType() == DeviceType.dtLaufband)
                                     {
                                         if (_course.CourseType == CourseType.Profile || _course.CourseType == CourseType.Gradient || _course.CourseType == CourseType.Compact)
                                         {
@@ -866,7 +865,7 @@ namespace GARVATRO.TrainingController
                                             }
                                         }
                                     }
-                                    else if (u.Device.getType() == DeviceType.Rower)
+                                    else if (u.Device.getType() == DeviceType.dtRuderGeraet)
                                     {
                                         if (_course.CourseType == CourseType.RowerProfile || _course.CourseType == CourseType.RowerGradient || _course.CourseType == CourseType.RowerCompact)
                                         {
@@ -886,7 +885,7 @@ namespace GARVATRO.TrainingController
 
                                 if ((_course.CourseType != CourseType.Training && _course.CourseType != CourseType.Race) || _course.CourseType == CourseType.Test)
                                 {
-                                    if (u.Device.getType() == DeviceType.Treadmill)
+                                    if (u.Device.getType() == DeviceType.dtLaufband)
                                     {
                                         if (_course.CourseType == CourseType.Profile || _course.CourseType == CourseType.Gradient || _course.CourseType == CourseType.Compact)
                                         {
@@ -901,7 +900,7 @@ namespace GARVATRO.TrainingController
                                             }
                                         }
                                     }
-                                    else if (u.Device.getType() == DeviceType.Rower)
+                                    else if (u.Device.getType() == DeviceType.dtRuderGeraet)
                                     {
                                         if (_course.CourseType == CourseType.RowerProfile || _course.CourseType == CourseType.RowerGradient || _course.CourseType == CourseType.RowerCompact)
                                         {

@@ -4,7 +4,7 @@ using PELLERIX.CommonPCL;
 using WMGeo;
 using GARVATRO.Device;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.CourseManager;
 using GARVATRO.DataModel;
 using GARVATRO.OnlineClient;
@@ -95,7 +95,7 @@ namespace GARVATRO.TrainingController
             // Single-user mode always uses value slot 0, matching user index 0 in UserPositions
             // below.
             GARVATRODataModel.Instance.TrainingValues.setUserValueCount(1);
-            GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.Name, 0, user.GetAliasOrName());
+            GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, 0, user.GetAliasOrName());
 
             TrainingUser trainingUser = new TrainingUser(user, device, courseInfo, false);
             _users.Add(trainingUser);
@@ -175,7 +175,7 @@ namespace GARVATRO.TrainingController
                     // pointIndex is passed by ref and is left at the start point's index. The
                     // target lookup below reuses the same variable, so after a target lookup it
                     // holds the target index, and that value is what ends up in LastCourseIndex.
-                    if (_course.calculatePathPoint(0, _courseStartPosition, ref pointIndex, out startPoint, ref pointDist, out dir))
+                    if (_course.calculatePathPoint(0, _courseStartPosition, out pointIndex, out startPoint, out pointDist, out dir))
                     {
                         _courseStartHeightUp = startPoint.HeightUpFromStart;
 
@@ -200,7 +200,7 @@ namespace GARVATRO.TrainingController
 
                         Vector2D dir;
 
-                        if (_course.calculatePathPoint(0, _courseTargetPosition, ref pointIndex, out endPoint, ref pointDist, out dir))
+                        if (_course.calculatePathPoint(0, _courseTargetPosition, out pointIndex, out endPoint, out pointDist, out dir))
                         {
                             _courseTargetHeightUp = endPoint.HeightUpFromStart;
                         }
@@ -368,7 +368,7 @@ namespace GARVATRO.TrainingController
                         // The start and target climb fields are shared and are overwritten for
                         // each user, so the last user's line decides their final value.
                         _courseStartHeightUp = 0;
-                        if (_course.calculatePathPoint(alternateLine, _courseStartPosition, ref pointIndex, out startPoint, ref pointDist, out dir))
+                        if (_course.calculatePathPoint(alternateLine, _courseStartPosition, out pointIndex, out startPoint, out pointDist, out dir))
                         {
                             _courseStartHeightUp = startPoint.HeightUpFromStart;
                             coursePos = startPoint.GeoPosition;
@@ -388,7 +388,7 @@ namespace GARVATRO.TrainingController
                         CoursePoint endPoint;
 
                         // The target is always looked up on line 0, not on the user's own line.
-                        if (_course.calculatePathPoint(0, _courseTargetPosition, ref pointIndex, out endPoint, ref pointDist, out dir))
+                        if (_course.calculatePathPoint(0, _courseTargetPosition, out pointIndex, out endPoint, out pointDist, out dir))
                         {
                             _courseTargetHeightUp = endPoint.HeightUpFromStart;
                         }
@@ -397,7 +397,7 @@ namespace GARVATRO.TrainingController
 
                     User user = users[i].UserData;
 
-                    GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.Name, i, user.GetAliasOrName());
+                    GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, i, user.GetAliasOrName());
 
                     DeviceBase device = users[i].Device;
 
@@ -664,7 +664,7 @@ namespace GARVATRO.TrainingController
             GARVATRODataModel.Instance.TrainingCourseChanged = false;
 
             GARVATRODataModel.Instance.TrainingValues.setUserValueCount(1);
-            GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.Name, 0, user.GetAliasOrName());
+            GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, 0, user.GetAliasOrName());
 
             TrainingUser trainingUser = new TrainingUser(user, device, courseInfo, false);
             trainingUser.continueTraining(training);
@@ -729,7 +729,7 @@ namespace GARVATRO.TrainingController
                     _courseStartHeightUp = 0;
 
                     Vector2D dir;
-                    if (_course.calculatePathPoint(0, _courseStartPosition, ref pointIndex, out startPoint, ref pointDist, out dir))
+                    if (_course.calculatePathPoint(0, _courseStartPosition, out pointIndex, out startPoint, out pointDist, out dir))
                     {
                         _courseStartHeightUp = startPoint.HeightUpFromStart;
 
@@ -751,7 +751,7 @@ namespace GARVATRO.TrainingController
                     {
                         double pointDist = 0;
                         Vector2D dir;
-                        if (_course.calculatePathPoint(0, _courseTargetPosition, ref pointIndex, out endPoint, ref pointDist, out dir))
+                        if (_course.calculatePathPoint(0, _courseTargetPosition, out pointIndex, out endPoint, out pointDist, out dir))
                         {
                             _courseTargetHeightUp = endPoint.HeightUpFromStart;
                         }

@@ -5,10 +5,9 @@ using PELLERIX.CommonPCL;
 
 using GARVATRO.Device;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.CourseManager;
 using GARVATRO.DataModel;
-using GARVATRO.DataModel.Event;
 
 namespace GARVATRO.TrainingController
 {
@@ -67,7 +66,7 @@ namespace GARVATRO.TrainingController
             var courseInfo = new CourseInfo();
             // A course/user info record is created and stored when none exists yet, so the
             // training user always gets a valid one.
-            DB.Instance.getInfoByCourseAndUser(course.ID.ToString(), user.ID, out courseInfo);
+            DB.Instance.getInfoByCourseAndUser(course.ID.ToString(), user.ID, ref courseInfo);
             if (!courseInfo.Valid)
             {
                 courseInfo = new CourseInfo();
@@ -86,7 +85,7 @@ namespace GARVATRO.TrainingController
 
             // Init values count
             GARVATRODataModel.Instance.TrainingValues.setUserValueCount(1);
-            GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.UserName, 0, GARVATRODataModel.Instance.OnlineClient.getMyUsername());
+            GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, 0, GARVATRODataModel.Instance.OnlineClient.getMyUsername());
 
             // Init users and user values
             var trainingUser = new TrainingUser(user, device, courseInfo, false);
@@ -367,7 +366,7 @@ namespace GARVATRO.TrainingController
                 HeadwindSpeed = race.HeadwindSpeed;
 
                 var courseInfo = new CourseInfo();
-                DB.Instance.getInfoByCourseAndUser(course.ID.ToString(), user.ID, out courseInfo);
+                DB.Instance.getInfoByCourseAndUser(course.ID.ToString(), user.ID, ref courseInfo);
                 if (!courseInfo.Valid)
                 {
                     courseInfo = new CourseInfo();
@@ -384,7 +383,7 @@ namespace GARVATRO.TrainingController
 
                 // Init values count
                 GARVATRODataModel.Instance.TrainingValues.setUserValueCount(1);
-                GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.UserName, 0, GARVATRODataModel.Instance.OnlineClient.getMyUsername());
+                GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, 0, GARVATRODataModel.Instance.OnlineClient.getMyUsername());
 
                 // Init users and user values
                 var trainingUser = new TrainingUser(user, device, courseInfo, false);

@@ -6,7 +6,7 @@ using GARVATRO.DataModel;
 using GARVATRO.CourseManager;
 using PELLERIX.CommonPCL;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Device;
 using GARVATRO.OnlineClient;
 
@@ -24,7 +24,7 @@ namespace GARVATRO.TrainingController
             // are given; on every later path the result is 1 for success or -1 when a device
             // failed to start.
             if (users == null || users.Count == 0)
-                return ErrorCodes.UNABLE_TO_START_TRAINING_NO_USERS;
+                return START_RACE;
 
             // -1 means no start or target distance; the race values are taken only when both are
             // set and the target lies beyond the start.
@@ -47,12 +47,12 @@ namespace GARVATRO.TrainingController
             Race race = onlineClient.JoinedRace;
 
             if (race == null)
-                return ErrorCodes.UNABLE_TO_START_TRAINING_INVALID_RACE;
+                return START_PARAM;
 
             Course course = Manager.Instance.getCourse(race.CourseID);
 
             if (course == null)
-                return ErrorCodes.UNABLE_TO_START_TRAINING_INVALID_COURSE;
+                return START_COURSE;
             Manager.changeCoordSystem(course);
             // For example, start 2000 and target 5000 are taken, but start 5000 and target 2000
             // leave both at -1 and the whole course is used.
@@ -121,7 +121,7 @@ namespace GARVATRO.TrainingController
                     Vector2D outPathVec = new Vector2D();
                     // The start point is looked up on the rider's own line, so the start position
                     // kept after the loop is the one for the last rider.
-                    if (_course.calculatePathPoint(alternateLineIndex, _courseStartPosition, ref lastCourseIndex, ref startPathPoint, ref startDistanceInMeter, ref outPathVec))
+                    if (_course.calculatePathPoint(alternateLineIndex, _courseStartPosition, out lastCourseIndex, out startPathPoint, out startDistanceInMeter, out outPathVec))
                     {
                         _courseStartHeightUp = startPathPoint.HeightUpFromStart;
                         startGeoPosition = startPathPoint.GeoPosition;
@@ -142,7 +142,7 @@ namespace GARVATRO.TrainingController
                     Vector2D targetOutPathVec = new Vector2D();
                     // The target height is always measured on the main line (index 0), whatever
                     // line the rider uses.
-                    if (_course.calculatePathPoint(0, _courseTargetPosition, ref lastCourseIndex, ref targetPathPoint, ref targetDistanceInMeter, ref targetOutPathVec))
+                    if (_course.calculatePathPoint(0, _courseTargetPosition, out lastCourseIndex, out targetPathPoint, out targetDistanceInMeter, out targetOutPathVec))
                     {
                         _courseTargetHeightUp = targetPathPoint.HeightUpFromStart;
                     }
@@ -255,7 +255,7 @@ namespace GARVATRO.TrainingController
                 tmpTUser.OnlinePlayerIndex = race.getMemberIndex(race.getMemberByID(tmpTUser.OnlineUserID));
                 ownUserIndex.Add(tmpTUser.OnlinePlayerIndex);
 
-                GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.ValueUserName, i, race.getMemberByID(tmpTUser.OnlineUserID).Username);
+                GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, i, race.getMemberByID(tmpTUser.OnlineUserID).Username);
                 bool startOk;
 
                 int iUser = (int)tmpTUser.UserData.MemorySlot;
@@ -407,7 +407,7 @@ namespace GARVATRO.TrainingController
         public int continueStudioOnlineTraining(UserToDeviceList users)
         {
             if (users == null || users.Count == 0)
-                return ErrorCodes.UNABLE_TO_START_TRAINING_NO_USERS;
+                return START_RACE;
             
             _courseStartPosition = -1;
             _courseTargetPosition = -1;
@@ -428,12 +428,12 @@ namespace GARVATRO.TrainingController
             Race race = onlineClient.JoinedRace;
 
             if (race == null)
-                return ErrorCodes.UNABLE_TO_START_TRAINING_INVALID_RACE;
+                return START_PARAM;
 
             Course course = Manager.Instance.getCourse(race.CourseID);
 
             if (course == null)
-                return ErrorCodes.UNABLE_TO_START_TRAINING_INVALID_COURSE;
+                return START_COURSE;
 
             if (race.StartDistance > -1 && race.TargetDistance > -1 && race.TargetDistance > race.StartDistance)
             {
@@ -492,7 +492,7 @@ namespace GARVATRO.TrainingController
                     _courseStartHeightUp = 0;
                     CoursePoint startPathPoint = new CoursePoint();
                     Vector2D outPathVec = new Vector2D();
-                    if (_course.calculatePathPoint(alternateLineIndex, _courseStartPosition, ref lastCourseIndex, ref startPathPoint, ref startDistanceInMeter, ref outPathVec))
+                    if (_course.calculatePathPoint(alternateLineIndex, _courseStartPosition, out lastCourseIndex, out startPathPoint, out startDistanceInMeter, out outPathVec))
                     {
                         _courseStartHeightUp = startPathPoint.HeightUpFromStart;
                         startGeoPosition = startPathPoint.GeoPosition;
@@ -509,7 +509,7 @@ namespace GARVATRO.TrainingController
                     double targetDistanceInMeter = 0;
                     CoursePoint targetPathPoint = new CoursePoint();
                     Vector2D targetOutPathVec = new Vector2D();
-                    if (_course.calculatePathPoint(0, _courseTargetPosition, ref lastCourseIndex, ref targetPathPoint, ref targetDistanceInMeter, ref targetOutPathVec))
+                    if (_course.calculatePathPoint(0, _courseTargetPosition, out lastCourseIndex, out targetPathPoint, out targetDistanceInMeter, out targetOutPathVec))
                     {
                         _courseTargetHeightUp = targetPathPoint.HeightUpFromStart;
                     }
@@ -624,7 +624,7 @@ namespace GARVATRO.TrainingController
                     tmpTUser.OnlinePlayerIndex = race.getMemberIndex(race.getMemberByID(tmpTUser.OnlineUserID));
                     ownUserIndex.Add(tmpTUser.OnlinePlayerIndex);
 
-                    GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.ValueUserName, i, race.getMemberByID(tmpTUser.OnlineUserID).Username);
+                    GARVATRODataModel.Instance.TrainingValues.setStringValue(ValueKey.vkName, i, race.getMemberByID(tmpTUser.OnlineUserID).Username);
                     bool startOk;
 
                     int iUser = (int)tmpTUser.UserData.MemorySlot;

@@ -5,17 +5,12 @@ using GARVATRO.CourseManager;
 using GARVATRO.DataModel;
 using GARVATRO.Database;
 using GARVATRO.Device;
-using GARVATRO.Database.Common;
-using WMGeoPCL;
+using static GARVATRO.Database.Common;
+using WMGeo;
 using PELLERIX.CommonPCL;
 using System.Runtime.CompilerServices;
 using Math = System.Math;
-using Platform = PELLERIX.CommonPCL.Platform;
 using GARVATRO.OnlineClient;
-using GARVATRO.devices;
-using GARVATRO.TrainingController.Helpers;
-using GARVATRO.DataModel.Helpers.Converter;
-using GARVATRO.DataModel.Helpers;
 
 namespace GARVATRO.TrainingController
 {
@@ -137,12 +132,12 @@ namespace GARVATRO.TrainingController
                                         // maximum, for example 150 of 180 gives 83.3.
                                         // MaxPulseValue greater than 0 is checked above, so this
                                         // never divides by zero.
-                                        GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.PulsePercent, idx, (Double)currentPulse2 / (Double)maxValue * 100, false);
-                                        GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.PulsePercent, idx, maxValue, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPulsePercent, idx, (Double)currentPulse2 / (Double)maxValue * 100, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.vkPulsePercent, idx, maxValue, false);
 
                                         if (currentPulse2 > maxValue) {
-                                            GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.PulsePercent, idx, (int)TrainingValueWarning.MaxPulse);
-                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.PulsePercent, idx, (int)TrainingValueLimit.Up);
+                                            GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkPulsePercent, idx, (int)TrainingValueWarning.MaxPulse);
+                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkPulsePercent, idx, (int)TrainingValueLimit.Up);
 
                                             // The warning sound plays only once per crossing of
                                             // the maximum. The flag is reset below once the pulse
@@ -157,8 +152,8 @@ namespace GARVATRO.TrainingController
                                                 }
                                             }
                                         } else {
-                                            GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.PulsePercent, idx, (int)TrainingValueWarning.None);
-                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.PulsePercent, idx, (int)TrainingValueLimit.Nothing);
+                                            GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkPulsePercent, idx, (int)TrainingValueWarning.None);
+                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkPulsePercent, idx, (int)TrainingValueLimit.Nothing);
                                             u.MaxPulseSoundPlayed = false;
                                         }
                                     }
@@ -185,12 +180,12 @@ namespace GARVATRO.TrainingController
                                                 if (currentPulse2 > GARVATRODataModel.Instance.Settings.MaxTargetPulse) {
                                                     warningType = 4;
                                                 }
-                                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.Pulse, idx, warningType);
+                                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkPulse, idx, warningType);
 
                                                 if (currentPulse2 > GARVATRODataModel.Instance.Settings.MaxTargetPulse) {
-                                                    GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pulse, idx, (int)TrainingValueLimit.Up);
+                                                    GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkPulse, idx, (int)TrainingValueLimit.Up);
                                                 } else {
-                                                    GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pulse, idx, (int)TrainingValueLimit.Down);
+                                                    GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkPulse, idx, (int)TrainingValueLimit.Down);
                                                 }
                                                 targetPulseWarning = true;
                                             }
@@ -201,19 +196,19 @@ namespace GARVATRO.TrainingController
                                     // warning was set in this pass. Otherwise both warnings are
                                     // cleared.
                                     if (!targetPulseWarning && GARVATRODataModel.Instance.Settings.MaxPulseOn && currentPulse2 > GARVATRODataModel.Instance.Settings.MaxPulseValue) {
-                                        GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.Pulse, idx, (int)TrainingValueWarning.Pulse);
+                                        GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkPulse, idx, (int)TrainingValueWarning.Pulse);
 
                                         if (currentPulse2 > GARVATRODataModel.Instance.Settings.MaxTargetPulse) {
-                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pulse, idx, (int)TrainingValueLimit.Up);
+                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkPulse, idx, (int)TrainingValueLimit.Up);
                                         } else {
-                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pulse, idx, (int)TrainingValueLimit.Down);
+                                            GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkPulse, idx, (int)TrainingValueLimit.Down);
                                         }
                                     } else if (!targetPulseWarning) {
-                                        GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.Pulse, idx, (int)TrainingValueWarning.None);
-                                        GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pulse, idx, (int)TrainingValueLimit.Nothing);
+                                        GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkPulse, idx, (int)TrainingValueWarning.None);
+                                        GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkPulse, idx, (int)TrainingValueLimit.Nothing);
                                     }
 
-                                    GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Pulse, idx, currentPulse2, false);
+                                    GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkPulse, idx, currentPulse2, false);
 
                                     // In online mode the countdown comes from the joined race, and
                                     // in studio mode from the local studio countdown. While it
@@ -252,17 +247,17 @@ namespace GARVATRO.TrainingController
                                         // divided by 1000 before display and storage, so 125000
                                         // becomes 125.
                                         double joule = dev.getJoule() / 1000d;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Energy, idx, (int)joule, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkEnergy, idx, (int)joule, false);
 
                                         if (GARVATRODataModel.Instance.Settings.TargetEnergyOn)
                                         {
                                             // With an energy target on, the average field shows
                                             // the energy still to go, that is the target minus
                                             // what has been done so far.
-                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.Energy, idx, (int)(GARVATRODataModel.Instance.Settings.TargetEnergy - joule), false);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.vkEnergy, idx, (int)(GARVATRODataModel.Instance.Settings.TargetEnergy - joule), false);
                                         } else
                                         { 
-                                            GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.Energy, idx);
+                                            GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkEnergy, idx);
                                         }
 
                                         int seconds = (int)dev.getTime();
@@ -317,13 +312,13 @@ namespace GARVATRO.TrainingController
                                             joule = joule - u.EnergyDelta;
                                             Race jr = GARVATRODataModel.Instance.OnlineClient.JoinedRace;
                                             if (jr != null) {
-                                                GARVATRODataModel.Instance.TrainingValues.setTimeValue(ValueKey.Time, idx, jr.RaceTimeMS / 1000);
+                                                GARVATRODataModel.Instance.TrainingValues.setTimeValue(ValueKey.vkTime, idx, jr.RaceTimeMS / 1000);
                                             }
                                         } else {
-                                            GARVATRODataModel.Instance.TrainingValues.setTimeValue(ValueKey.Time, idx, seconds);
+                                            GARVATRODataModel.Instance.TrainingValues.setTimeValue(ValueKey.vkTime, idx, seconds);
                                             if (GARVATRODataModel.Instance.Settings.TargetDurationOn)
                                             {
-                                                GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.Time, idx, GARVATRODataModel.Instance.Settings.TargetDuration - seconds);
+                                                GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, idx, GARVATRODataModel.Instance.Settings.TargetDuration - seconds);
                                             }
                                         }
 
@@ -376,29 +371,29 @@ namespace GARVATRO.TrainingController
                                             if (GARVATRODataModel.Instance.Settings.ShowTargetRPMArea) {
                                                 if (currentRPM > GARVATRODataModel.Instance.Settings.MaxTargetRPM || (currentRPM < GARVATRODataModel.Instance.Settings.MinTargetRPM && u.FirstTargetRPMArea)) {
                                                     if (currentRPM > GARVATRODataModel.Instance.Settings.MaxTargetRPM) {
-                                                        GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pedalrate, idx, (int)TrainingValueLimit.Up);
+                                                        GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkRPM, idx, (int)TrainingValueLimit.Up);
                                                     } else {
-                                                        GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pedalrate, idx, (int)TrainingValueLimit.Down);
+                                                        GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkRPM, idx, (int)TrainingValueLimit.Down);
                                                     }
                                                 } else {
-                                                    GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pedalrate, idx, (int)TrainingValueLimit.Nothing);
+                                                    GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkRPM, idx, (int)TrainingValueLimit.Nothing);
                                                 }
                                             } else {
-                                                GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.Pedalrate, idx, (int)TrainingValueLimit.Nothing);
+                                                GARVATRODataModel.Instance.TrainingValues.setLimit(ValueKey.vkRPM, idx, (int)TrainingValueLimit.Nothing);
                                             }
 
                                             // Any non-zero power range from the ergometer marks
                                             // the cadence field with the power-limit warning.
                                             if (currentPowerRange != 0) {
-                                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.Pedalrate, idx, (int)TrainingValueWarning.ErgoPowerLimit);
+                                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkRPM, idx, (int)TrainingValueWarning.ErgoPowerLimit);
                                             } else {
-                                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.Pedalrate, idx, (int)TrainingValueWarning.None);
+                                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkRPM, idx, (int)TrainingValueWarning.None);
                                             }
 
-                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Pedalrate, idx, currentRPM, false);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkRPM, idx, currentRPM, false);
                                             td.RPM = (double)currentRPM;
 
-                                            GARVATRO.DataModel.GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.CurrentPower, idx, devErgo.getCurrentPower(), false);
+                                            GARVATRO.DataModel.GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentPower, idx, devErgo.getCurrentPower(), false);
                                         }
 
 
@@ -447,22 +442,22 @@ namespace GARVATRO.TrainingController
                                         }
 
                                         if (u.PowerAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.Power, idx, (int)u.PowerAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.vkPower, idx, (int)u.PowerAvMinMax.Average, true);
                                         if (u.SpeedAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.Speed, idx, u.SpeedAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkSpeed, idx, u.SpeedAvMinMax.Average, true);
                                         if (u.RpmAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.Pedalrate, idx, (int)u.RpmAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.vkRPM, idx, (int)u.RpmAvMinMax.Average, true);
                                         if (u.GradeAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setPercentAverage(ValueKey.Grade, idx, u.GradeAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setPercentAverage(ValueKey.vkPitch, idx, u.GradeAvMinMax.Average, true);
                                         if (u.PulseAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.Pulse, idx, u.PulseAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkPulse, idx, u.PulseAvMinMax.Average, true);
                                         if (u.SPMAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.SPM, idx, (int)u.SPMAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.vkStrokesPerMinute, idx, (int)u.SPMAvMinMax.Average, true);
 
                                         if (u.AvPowerAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.AvPower, idx, (int)u.AvPowerAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.vkAvPower, idx, (int)u.AvPowerAvMinMax.Average, true);
                                         if (u.MaxPowerAvMinMax.HasValues)
-                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.MaxPower, idx, (int)u.MaxPowerAvMinMax.Average, true);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntAverage(ValueKey.vkMaxPower, idx, (int)u.MaxPowerAvMinMax.Average, true);
 
                                         // The filled sample is copied into the race user and sent.
                                         // In studio-online mode each local user has its own race
@@ -618,11 +613,11 @@ namespace GARVATRO.TrainingController
                                         // The device is standing still, so the live cadence, speed
                                         // and stroke values are set to 0 and the race entry is
                                         // marked as not running.
-                                        GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.Pedalrate, idx, (int)TrainingValueWarning.None);
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Pedalrate, idx, 0, false);
-                                        GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Speed, idx, 0, false);
-                                        GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SimulationSpeed, idx, 0, false);
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.SPM, idx, 0, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkRPM, idx, (int)TrainingValueWarning.None);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkRPM, idx, 0, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, idx, 0, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, idx, 0, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkStrokesPerMinute, idx, 0, false);
 
                                         if (GARVATRODataModel.Instance.OnlineModus) {
                                             UserPosition up = GARVATRODataModel.Instance.getByUserIndex(u.OnlinePlayerIndex);
@@ -671,10 +666,10 @@ namespace GARVATRO.TrainingController
                                     }
                                 }
                             } else if (getNewData == 1 && !dev.isGhostDevice()) {
-                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.Pedalrate, idx, (int)TrainingValueWarning.None);
-                                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Pedalrate, idx, 0, false);
-                                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Speed, idx, 0, false);
-                                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SimulationSpeed, idx, 0, false);
+                                GARVATRODataModel.Instance.TrainingValues.setBackgroundWarning(ValueKey.vkRPM, idx, (int)TrainingValueWarning.None);
+                                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkRPM, idx, 0, false);
+                                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, idx, 0, false);
+                                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, idx, 0, false);
 
                                 int pulse = (int)dev.getPulse();
                                 if (!GARVATRODataModel.Instance.StudioModus && GARVATRODataModel.Instance.CurrentHeartRate != null) {
@@ -741,14 +736,14 @@ namespace GARVATRO.TrainingController
                         // Multi-user sessions where this user's device did not run in this pass
                         // show averages in the main fields, with the average flag set.
                         if (isMe) {
-                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Pedalrate, idx, (int)u.RpmAvMinMax.Average, true);
-                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Pulse, idx, (int)u.PulseAvMinMax.Average, true);
-                            GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.Grade, idx, u.GradeAvMinMax.Average, true);
-                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Power, idx, (int)u.PowerAvMinMax.Average, true);
-                            GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Speed, idx, u.SpeedAvMinMax.Average, true);
-                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.AvPower, idx, (int)u.AvPowerAvMinMax.Average, true);
-                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.MaxPower, idx, (int)u.MaxPowerAvMinMax.Average, true);
-                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.SPM, idx, (int)u.SPMAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkRPM, idx, (int)u.RpmAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkPulse, idx, (int)u.PulseAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, idx, u.GradeAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkPower, idx, (int)u.PowerAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, idx, u.SpeedAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAvPower, idx, (int)u.AvPowerAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkMaxPower, idx, (int)u.MaxPowerAvMinMax.Average, true);
+                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkStrokesPerMinute, idx, (int)u.SPMAvMinMax.Average, true);
                         }
 
                             //beschreibt PulseOn
@@ -967,7 +962,7 @@ namespace GARVATRO.TrainingController
 
                             User user = _users[0].UserData;
                             switch (tvKey) {
-                                case ValueKey.Time:
+                                case ValueKey.vkTime:
                                     table.addString(SegmentType.Text);
                                     // Hours are read only above 3600 s and minutes only above 60
                                     // s. For example, 3725 s is read as 1 hour, 2 minutes and 5
@@ -979,52 +974,52 @@ namespace GARVATRO.TrainingController
 
                                     table.addString(SegmentType.Second, (int)value % 60);
                                     break;
-                                case ValueKey.Distance:
+                                case ValueKey.vkDistance:
                                     if (user.RouteUnit == RouteUnit.KM) {
                                         table.addString(SegmentType.KM, user.getDistance(value));
                                     } else {
                                         table.addString(SegmentType.Miles, user.getDistance(value));
                                     }
                                     break;
-                                case ValueKey.Power:
+                                case ValueKey.vkPower:
                                     table.addString(SegmentType.Watt, value);
                                     break;
-                                case ValueKey.Speed:
+                                case ValueKey.vkSpeed:
                                     if (user.RouteUnit == RouteUnit.KM) {
                                         table.addString(SegmentType.KmH, user.getSpeed(value, true, 0));
                                     } else {
                                         table.addString(SegmentType.Mph, user.getSpeed(value, true, 0));
                                     }
                                     break;
-                                case ValueKey.Pedalrate:
+                                case ValueKey.vkRPM:
                                     table.addString(SegmentType.Rpm, value);
                                     break;
-                                case ValueKey.Energy:
+                                case ValueKey.vkEnergy:
                                     if (user.EnergyUnit == EnergyUnit.KCal) {
                                         table.addString(SegmentType.KCal, user.getEnergy(value));
                                     } else {
                                         table.addString(SegmentType.Joule, user.getEnergy(value));
                                     }
                                     break;
-                                case ValueKey.Pulse:
+                                case ValueKey.vkPulse:
                                     table.addString(SegmentType.Pulse, value);
                                     break;
-                                case ValueKey.Grade:
+                                case ValueKey.vkPitch:
                                     table.addString(SegmentType.Grade, value);
                                     break;
-                                case ValueKey.Endpower:
+                                case ValueKey.vkAutoGearPower:
                                     table.addString(SegmentType.Endpower, value);
                                     break;
-                                case ValueKey.PulsePercent:
+                                case ValueKey.vkPulsePercent:
                                     table.addString(SegmentType.PulsePercent, value);
                                     break;
-                                case ValueKey.BrakeLevel:
+                                case ValueKey.vkBrakeLevel:
                                     table.addString(SegmentType.BrakeLevel, value);
                                     break;
-                                case ValueKey.Strokes:
+                                case ValueKey.vkStrokes:
                                     table.addString(SegmentType.Strokes, value);
                                     break;
-                                case ValueKey.Gear:
+                                case ValueKey.vkGear:
                                     table.addString(SegmentType.Gear, value);
                                     break;
                             }

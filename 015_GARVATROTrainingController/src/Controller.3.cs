@@ -1,19 +1,17 @@
 using System;
 
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Database;
 
 using GARVATRO.DataModel;
 
 using GARVATRO.Device;
 
-using GARVATRO.Common;
-using GARVATRO.DataModel.TrainingValueElement;
 using GARVATRO.CourseManager;
 using GARVATRO.OnlineClient;
 
 using PELLERIX.CommonPCL;
-using WMGeoPCL;
+using WMGeo;
 
 namespace GARVATRO.TrainingController
 {
@@ -67,7 +65,7 @@ namespace GARVATRO.TrainingController
                 // otherwise we clear the value
                 if (_course.NoEnd)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.CourseRemainingTime, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkTime, userIndex);
                 }
                 else if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
                 {
@@ -76,7 +74,7 @@ namespace GARVATRO.TrainingController
                     // = 900 seconds. Without a resume point (-1) the offset is 0, and without a
                     // target position the full step length of the course is used.
                     double remainder = (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthFromStepLength()) - (time + (_courseStartPosition > -1 ? _courseStartPosition : 0));
-                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.CourseRemainingTime, userIndex, (int)remainder);
+                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, (int)remainder);
                 }
 
                 // Update current distance in course.
@@ -89,10 +87,10 @@ namespace GARVATRO.TrainingController
 
                 // Base values are available here. Simple distance calculation is also
                 // possible without path being available!
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.PowerTarget, userIndex, targetPower);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkPower, userIndex, targetPower);
 
                 // Distance traveled
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Distance, userIndex, distance);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, distance);
 
                 // set the value for course remaining distance
                 if (GARVATRODataModel.Instance.Settings.TargetDistanceOn)
@@ -100,18 +98,18 @@ namespace GARVATRO.TrainingController
                     // The remaining distance is shown as the average slot of the distance value.
                     // It becomes negative once the target is passed, because it is not clamped at
                     // zero.
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.Distance, userIndex, GARVATRODataModel.Instance.Settings.TargetDistance - distance);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, GARVATRODataModel.Instance.Settings.TargetDistance - distance);
                 }
                 else
                 {
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.Distance, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkDistance, userIndex);
                 }
 
                 // Current speed
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SpeedTarget, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, speed);
                 // For the ergometer the measured speed is also shown as the target, since the
                 // device is driven by power and has no speed target.
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Speed, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, speed);
 
                 tdata.Distance = distance;
                 tdata.Power = (int)power;
@@ -124,8 +122,8 @@ namespace GARVATRO.TrainingController
 
                     tdata.Grade = currentGrade;
 
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.SlopeTarget, userIndex, targetGrade);
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.Slope, userIndex, currentGrade);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, userIndex, targetGrade);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkCurrentPitch, userIndex, currentGrade);
                 }
 
                 if (inCooldown)
@@ -177,7 +175,7 @@ namespace GARVATRO.TrainingController
 
                         // Update TrainingValue for Cool Down.
                         // This is used later to easily determine the cool down duration / start time.
-                        TrainingValue coolDownValue = tu.CoolDownValue;
+                        TrainingCoolDown coolDownValue = tu.CoolDownValue;
                         // The cool-down value is changed through the reference held by tu, so its
                         // End always follows the last ramp step.
                         coolDownValue.End = time;
@@ -326,12 +324,12 @@ namespace GARVATRO.TrainingController
                 // otherwise we clear the value
                 if (_course.NoEnd)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.CourseRemainingTime, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkTime, userIndex);
                 }
                 else if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
                 {
                     double remainder = (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthFromStepLength()) - (time + (_courseStartPosition > -1 ? _courseStartPosition : 0));
-                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.CourseRemainingTime, userIndex, (int)remainder);
+                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, (int)remainder);
                 }
 
                 // Update current distance in course.
@@ -342,22 +340,22 @@ namespace GARVATRO.TrainingController
 
                 // Base values are available here. Simple distance calculation is also
                 // possible without path being available!
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SpeedTarget, userIndex, targetSpeed);
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Speed, userIndex, speed);
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Distance, userIndex, distance);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, targetSpeed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, distance);
 
                 // set the value for course remaining distance
                 if (GARVATRODataModel.Instance.Settings.TargetDistanceOn)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.Distance, userIndex, GARVATRODataModel.Instance.Settings.TargetDistance - distance);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, GARVATRODataModel.Instance.Settings.TargetDistance - distance);
                 }
                 else
                 {
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.Distance, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkDistance, userIndex);
                 }
 
-                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.SlopeTarget, userIndex, targetIncl);
-                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.Slope, userIndex, incl);
+                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, userIndex, targetIncl);
+                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkCurrentPitch, userIndex, incl);
 
                 int pointIndex = _course.getPathIndex(time + (_courseStartPosition > -1 ? _courseStartPosition : 0));
 

@@ -4,7 +4,7 @@ using GARVATRO.OnlineClient;
 using GARVATRO.Device;
 using GARVATRO.CourseManager;
 using GARVATRO.DataModel;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Database;
 
 namespace GARVATRO.TrainingController
@@ -56,7 +56,7 @@ namespace GARVATRO.TrainingController
                 if (_course.NoEnd)
                 {
                     GARVATRODataModel.Instance.TrainingValues.clearAverage(
-                        ValueKey.VK_TARGET_DURATION,
+                        ValueKey.vkTime,
                         userIndex);
                 }
                 else if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
@@ -70,7 +70,7 @@ namespace GARVATRO.TrainingController
                         - ((double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0));
 
                     GARVATRODataModel.Instance.TrainingValues.setTimeAverage(
-                        ValueKey.VK_TARGET_DURATION,
+                        ValueKey.vkTime,
                         userIndex,
                         (int)tineRemaining);
                 }
@@ -82,36 +82,36 @@ namespace GARVATRO.TrainingController
                 GARVATRODataModel.Instance.UpdatePositionBindings();
 
                 GARVATRODataModel.Instance.TrainingValues.setIntValue(
-                    ValueKey.VK_POWER,
+                    ValueKey.vkPower,
                     userIndex,
                     power);
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_DISTANCE,
+                    ValueKey.vkDistance,
                     userIndex,
                     distance);
 
                 if (GARVATRODataModel.Instance.Settings.TargetDistanceOn)
                 {
                     GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(
-                        ValueKey.VK_TARGET_DISTANCE,
+                        ValueKey.vkDistance,
                         userIndex,
                         GARVATRODataModel.Instance.Settings.TargetDistance - distance);
                 }
                 else
                 {
                     GARVATRODataModel.Instance.TrainingValues.clearAverage(
-                        ValueKey.VK_TARGET_DISTANCE,
+                        ValueKey.vkDistance,
                         userIndex);
                 }
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_SPEED,
+                    ValueKey.vkSpeed,
                     userIndex,
                     currentSpeed);
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_REAL_SPEED,
+                    ValueKey.vkCurrentSpeed,
                     userIndex,
                     currentSpeed);
 
@@ -126,11 +126,11 @@ namespace GARVATRO.TrainingController
 
                     double pitch = ptdevice.getPitch();
                     GARVATRODataModel.Instance.TrainingValues.setPercentValue(
-                        ValueKey.VK_PITCH,
+                        ValueKey.vkPitch,
                         userIndex,
                         pitch);
                     GARVATRODataModel.Instance.TrainingValues.setPercentValue(
-                        ValueKey.VK_TERRAIN,
+                        ValueKey.vkCurrentPitch,
                         userIndex,
                         currentPitch);
                 }
@@ -404,7 +404,7 @@ namespace GARVATRO.TrainingController
                                 // On the last point, within 5 of its end, the course grows so it
                                 // never runs out: the point is lengthened by 5 until it reaches
                                 // 300, then a new point with the current power is appended.
-                                if (pathIndex == _course.getNumberOfPoints() - 1)
+                                if (pathIndex == _course.getNumberOfPoints(0) - 1)
                                 {
                                     double len2 = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
 
@@ -561,7 +561,7 @@ namespace GARVATRO.TrainingController
                                 // is the first point's power, and StepWidth p2 is the index of the
                                 // first point whose power differs from it. Both stay 0 if the
                                 // course never changes power.
-                                for (int i = 0; i < _course.getNumberOfPoints(); i++)
+                                for (int i = 0; i < _course.getNumberOfPoints(0); i++)
                                 {
                                     if (!p1s)
                                     {
@@ -786,7 +786,7 @@ namespace GARVATRO.TrainingController
                 if (_course.NoEnd)
                 {
                     GARVATRODataModel.Instance.TrainingValues.clearAverage(
-                        ValueKey.VK_TARGET_DURATION,
+                        ValueKey.vkTime,
                         userIndex);
                 }
                 else if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
@@ -795,7 +795,7 @@ namespace GARVATRO.TrainingController
                         - ((double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0));
 
                     GARVATRODataModel.Instance.TrainingValues.setTimeAverage(
-                        ValueKey.VK_TARGET_DURATION,
+                        ValueKey.vkTime,
                         userIndex,
                         (int)tineRemaining);
                 }
@@ -805,41 +805,41 @@ namespace GARVATRO.TrainingController
                 GARVATRODataModel.Instance.UpdatePositionBindings();
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_SPEED,
+                    ValueKey.vkSpeed,
                     userIndex,
                     speed);
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_REAL_SPEED,
+                    ValueKey.vkCurrentSpeed,
                     userIndex,
                     currentSpeed);
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_DISTANCE,
+                    ValueKey.vkDistance,
                     userIndex,
                     distance);
 
                 if (GARVATRODataModel.Instance.Settings.TargetDistanceOn)
                 {
                     GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(
-                        ValueKey.VK_TARGET_DISTANCE,
+                        ValueKey.vkDistance,
                         userIndex,
                         GARVATRODataModel.Instance.Settings.TargetDistance - distance);
                 }
                 else
                 {
                     GARVATRODataModel.Instance.TrainingValues.clearAverage(
-                        ValueKey.VK_TARGET_DISTANCE,
+                        ValueKey.vkDistance,
                         userIndex);
                 }
 
                 GARVATRODataModel.Instance.TrainingValues.setPercentValue(
-                    ValueKey.VK_PITCH,
+                    ValueKey.vkPitch,
                     userIndex,
                     pitch);
 
                 GARVATRODataModel.Instance.TrainingValues.setPercentValue(
-                    ValueKey.VK_TERRAIN,
+                    ValueKey.vkCurrentPitch,
                     userIndex,
                     currentPitch);
 
@@ -1036,7 +1036,7 @@ namespace GARVATRO.TrainingController
 
                             GARVATRODataModel.Instance.TrainingCourseChanged = true;
 
-                            if (pathIndex == _course.getNumberOfPoints() - 1)
+                            if (pathIndex == _course.getNumberOfPoints(0) - 1)
                             {
                                 double len2 = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
 
@@ -1157,7 +1157,7 @@ namespace GARVATRO.TrainingController
                             bool p1s = false;
                             bool p2s = false;
 
-                            for (int i = 0; i < _course.getNumberOfPoints(); i++)
+                            for (int i = 0; i < _course.getNumberOfPoints(0); i++)
                             {
                                 double power = tu.TreadmillPowerCalculator.GetPower(_course.getPoint(0, i).Speed,
                                     _course.getPoint(0, i).Inclination);
@@ -1362,7 +1362,7 @@ namespace GARVATRO.TrainingController
                 if (_course.NoEnd)
                 {
                     GARVATRODataModel.Instance.TrainingValues.clearAverage(
-                        ValueKey.VK_TARGET_DURATION,
+                        ValueKey.vkTime,
                         userIndex);
                 }
                 else if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
@@ -1371,7 +1371,7 @@ namespace GARVATRO.TrainingController
                         - ((double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0));
 
                     GARVATRODataModel.Instance.TrainingValues.setTimeAverage(
-                        ValueKey.VK_TARGET_DURATION,
+                        ValueKey.vkTime,
                         userIndex,
                         (int)timeRemaining);
                 }
@@ -1381,53 +1381,53 @@ namespace GARVATRO.TrainingController
                 GARVATRODataModel.Instance.UpdatePositionBindings();
 
                 GARVATRODataModel.Instance.TrainingValues.setIntValue(
-                    ValueKey.VK_AVERAGE_POWER,
+                    ValueKey.vkAvPower,
                     userIndex,
                     (int)avPower);
                 GARVATRODataModel.Instance.TrainingValues.setIntValue(
-                    ValueKey.VK_MAX_POWER,
+                    ValueKey.vkMaxPower,
                     userIndex,
                     (int)maxPower);
                 GARVATRODataModel.Instance.TrainingValues.setIntValue(
-                    ValueKey.VK_STROKES,
+                    ValueKey.vkStrokes,
                     userIndex,
                     (int)strokes);
 
                 GARVATRODataModel.Instance.TrainingValues.setIntValue(
-                    ValueKey.VK_STROKES_PER_MINUTE,
+                    ValueKey.vkStrokesPerMinute,
                     userIndex,
                     (int)strokesPerMinute);
 
                 GARVATRODataModel.Instance.TrainingValues.setIntValue(
-                    ValueKey.VK_BRAKE_LEVEL,
+                    ValueKey.vkBrakeLevel,
                     userIndex,
                     power);
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_DISTANCE,
+                    ValueKey.vkDistance,
                     userIndex,
                     distance);
 
                 if (GARVATRODataModel.Instance.Settings.TargetDistanceOn)
                 {
                     GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(
-                        ValueKey.VK_TARGET_DISTANCE,
+                        ValueKey.vkDistance,
                         userIndex,
                         GARVATRODataModel.Instance.Settings.TargetDistance - distance);
                 }
                 else
                 {
                     GARVATRODataModel.Instance.TrainingValues.clearAverage(
-                        ValueKey.VK_TARGET_DISTANCE,
+                        ValueKey.vkDistance,
                         userIndex);
                 }
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_SPEED,
+                    ValueKey.vkSpeed,
                     userIndex,
                     currentSpeed);
 
                 GARVATRODataModel.Instance.TrainingValues.setDoubleValue(
-                    ValueKey.VK_REAL_SPEED,
+                    ValueKey.vkCurrentSpeed,
                     userIndex,
                     currentSpeed);
 
@@ -1520,7 +1520,7 @@ namespace GARVATRO.TrainingController
 
                             GARVATRODataModel.Instance.TrainingCourseChanged = true;
 
-                            if (pathIndex == _course.getNumberOfPoints() - 1)
+                            if (pathIndex == _course.getNumberOfPoints(0) - 1)
                             {
                                 double len2 = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
 

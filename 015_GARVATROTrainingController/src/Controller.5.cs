@@ -5,7 +5,7 @@ using GARVATRO.Device;
 using GARVATRO.DataModel;
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 
 namespace GARVATRO.TrainingController
 {
@@ -73,8 +73,8 @@ namespace GARVATRO.TrainingController
                 // instead of computed.
                 if (_course.NoEnd)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.DURATION, userIndex);
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.DISTANCE, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkTime, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkDistance, userIndex);
                 }
                 else
                 {
@@ -85,8 +85,8 @@ namespace GARVATRO.TrainingController
                     // Remaining time in seconds from km / (km/h) * 3600; example 2 km at an
                     // average of 20 km/h gives 360 s. Negative results are clamped to 0.
                     if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
-                        GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.DURATION, userIndex, Math.Max(0, (int)Math.Round(dif / tu.SpeedAvMinMax.Average * 3600)));
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.DISTANCE, userIndex, dif);
+                        GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, Math.Max(0, (int)Math.Round(dif / tu.SpeedAvMinMax.Average * 3600)));
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, dif);
                 }
 
                 //set position values
@@ -95,11 +95,11 @@ namespace GARVATRO.TrainingController
 
                 // The displayed POWER is the target power, while tdata records the measured (or
                 // recovery-capped) power.
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.POWER, userIndex, (int)target);
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.DISTANCE, userIndex, heightDistance);
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SPEED, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkPower, userIndex, (int)target);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, heightDistance);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, speed);
                 // value from device
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SPEED_FROM_DEVICE, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, speed);
                 tdata.Distance = heightDistance;
                 tdata.Power = power;
                 tdata.Speed = speed;
@@ -111,9 +111,9 @@ namespace GARVATRO.TrainingController
 
 
                     double target_grade = pd.getPitch();
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.TARGET_GRADE, userIndex, target_grade);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, userIndex, target_grade);
                     //value from device
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.GRADE, userIndex, grade);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkCurrentPitch, userIndex, grade);
                 }
 
                 if (inCooldown)
@@ -294,15 +294,15 @@ namespace GARVATRO.TrainingController
 
                 if (_course.NoEnd)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.DURATION, userIndex);
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.DISTANCE, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkTime, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkDistance, userIndex);
                 }
                 else
                 {
                     double dif = (_courseTargetPosition > -1 ? _courseTargetPosition : (_course.getLengthFromStepLength() / 1000)) - (heightDistance + (_courseStartPosition > -1 ? _courseStartPosition : 0));
                     if(!GARVATRODataModel.Instance.Settings.TargetDurationOn)
-                        GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.DURATION, userIndex, Math.Max(0, (int)Math.Round(dif / tu.SpeedAvMinMax.Average * 3600)));
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.DISTANCE, userIndex, dif);
+                        GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, Math.Max(0, (int)Math.Round(dif / tu.SpeedAvMinMax.Average * 3600)));
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, dif);
                 }
 
                 //set position values
@@ -310,14 +310,14 @@ namespace GARVATRO.TrainingController
                 GARVATRODataModel.Instance.UpdatePositionBindings();
 
                 //set training values
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SPEED, userIndex, target);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, target);
                 // value from device
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SPEED_FROM_DEVICE, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, speed);
 
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.DISTANCE, userIndex, heightDistance);
-                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.TARGET_GRADE, userIndex, target_grade);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, heightDistance);
+                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, userIndex, target_grade);
                 // value from device
-                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.GRADE, userIndex, grade);
+                GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkCurrentPitch, userIndex, grade);
 
 
                 int coursePos = _course.getPathIndex((heightDistance + (_courseStartPosition > -1 ? _courseStartPosition : 0)) * 1000);

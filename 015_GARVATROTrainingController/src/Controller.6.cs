@@ -2,7 +2,7 @@ using System;
 using GARVATRO.Device;
 using GARVATRO.DataModel;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.OnlineClient;
 using PELLERIX.CommonPCL;
 using GARVATRO.CourseManager;
@@ -161,7 +161,7 @@ namespace GARVATRO.TrainingController
                     // The seconds left are the remaining metres divided by the average speed in
                     // m/s, and never go below 0. For example, 1000 m at an average of 18 km/h
                     // gives 1000 / 5 = 200 s.
-                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.remainingDuration, userIndex, Math.Max(0, (Int32)Math.Round(rest / (tu.SpeedAvMinMax.Average / 3.6))));
+                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, Math.Max(0, (Int32)Math.Round(rest / (tu.SpeedAvMinMax.Average / 3.6))));
                 }
                 #endregion
 
@@ -170,7 +170,7 @@ namespace GARVATRO.TrainingController
 
                 // The display shows the target power, while the recorded training data keeps the
                 // possibly clamped current power.
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.power, userIndex, targetPower, false);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkPower, userIndex, targetPower, false);
                 tdata.Power = curPower;
                 #endregion
 
@@ -178,7 +178,7 @@ namespace GARVATRO.TrainingController
 
                 Int32 newLineIndex = 0;
 
-                bool onCourse = _course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition>-1 ? _courseStartPosition:0) + newBikeSpeedMs, ref newLineIndex, ref newCoursePoint, ref newGrade, ref direction);
+                bool onCourse = _course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition>-1 ? _courseStartPosition:0) + newBikeSpeedMs, out newLineIndex, out newCoursePoint, out newGrade, out direction);
                 // A target position ends the ride before the course's own end. Reaching or passing
                 // it is treated the same as leaving the course.
                 if (_courseTargetPosition > -1)
@@ -197,21 +197,21 @@ namespace GARVATRO.TrainingController
                         // The RLV speed is looked up at the position in metres. Multiplying by the
                         // frame rate and by 3.6 converts it to km/h.
                         float rlvSpeed = _course.RLVCourse.getSpeed((float)((_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs) * 1000f) * _course.RLVCourse.FrameRate * 3.6f;
-                        GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.speedCalculated, userIndex, rlvSpeed, false);
+                        GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkRLVSpeed, userIndex, rlvSpeed, false);
                     }
 
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.distance, userIndex, newBikeSpeedMs, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, newBikeSpeedMs, false);
                     // Remaining distance for the display. The course length is divided by 1000
                     // only when no target position is set, because the target is already in the
                     // same unit as the start position.
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.distance, userIndex, (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthInMeter() / 1000) - ((_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs), false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthInMeter() / 1000) - ((_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs), false);
                     tdata.Distance = newBikeSpeedMs;
                     Double currentGrade = newGrade * 100;
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.grade, userIndex, currentGrade, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.height, userIndex, newCoursePoint.Height, false);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, userIndex, currentGrade, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkHeight, userIndex, newCoursePoint.Height, false);
                     // Climb counts from the start offset, so a partial ride starts at zero.
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.heightUp, userIndex, newCoursePoint.HeightUpFromStart - _courseStartHeightUp, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.heightUp, userIndex, _courseTargetHeightUp - newCoursePoint.HeightUpFromStart, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkHeightUp, userIndex, newCoursePoint.HeightUpFromStart - _courseStartHeightUp, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkHeightUp, userIndex, _courseTargetHeightUp - newCoursePoint.HeightUpFromStart, false);
 
 
 
@@ -236,7 +236,7 @@ namespace GARVATRO.TrainingController
                             (_ghostTrainings[userIndex -1].UseAutoPower))
                         {
                             int autoPowerL = DeviceFactory.Instance.getGhostAutoPower(tu.Device.Handle);
-                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.autoPower, userIndex, autoPowerL, false);
+                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, userIndex, autoPowerL, false);
                         }
                         #endregion
                     }
@@ -361,7 +361,7 @@ namespace GARVATRO.TrainingController
                                     }
                                 }
 
-                                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.autoPower, userIndex, maxAutoPower, false);
+                                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, userIndex, maxAutoPower, false);
                             }
 
                             // From here on the displayed speed is the physics result converted
@@ -382,14 +382,14 @@ namespace GARVATRO.TrainingController
                     tdata.Speed = speed;
                     
                     
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.speed, userIndex, speed, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.speedReal, userIndex, speed, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, speed, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, speed, false);
 
                     
                     tdata.Gear = er.getUsedGear();
                     // Sends both the used gear and the device gear, so the display can show the
                     // automatic choice next to the manual one.
-                    GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.gear, userIndex, er.getUsedGear(), er.getGear(), false);
+                    GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkGear, userIndex, er.getUsedGear(), er.getGear(), false);
                     #region Online
                     if (GARVATRODataModel.Instance.OnlineModus == true)
                     {
@@ -434,7 +434,7 @@ namespace GARVATRO.TrainingController
                         {
                             crossErgoWithPitch.setPitch(currentGrade);
                             Double cp = crossErgoWithPitch.getCurrentPitch();
-                            GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.gradeReal, userIndex, cp, false);
+                            GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkCurrentPitch, userIndex, cp, false);
                         }
                         else
                         {
@@ -452,7 +452,7 @@ namespace GARVATRO.TrainingController
                     tdata.Grade = currentGrade;
                     tdata.PositionGeo = new Point2D(newCoursePoint.GeoPosition.X, newCoursePoint.GeoPosition.Y);
                     tdata.Height = newCoursePoint.Height;
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.grade, userIndex, currentGrade, false);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, userIndex, currentGrade, false);
                     #endregion
 
                     #region Evaluation ergo positions determination
@@ -475,11 +475,11 @@ namespace GARVATRO.TrainingController
                             string text="";
                             switch (range)
                             {
-                                case (int)CourseRangeType.Hill:
+                                case (int)RangeTypes.rtHill:
                                     text = GARVATRODataModel.Instance.getSR("HillEval");
                                     break;
 
-                                case (int)CourseRangeType.Sprint:
+                                case (int)RangeTypes.rtSprint:
                                     text = GARVATRODataModel.Instance.getSR("SprintEval");
                                     break;
                             }
@@ -502,7 +502,7 @@ namespace GARVATRO.TrainingController
                                 TimeSpan tout = new TimeSpan(System.DateTime.UtcNow.Ticks - tu.RangeTimeout);
                                 // DeviceWeight is used here as the number of seconds to keep the
                                 // result shown. After that the text and both clocks are reset.
-                                if (tout.TotalSeconds < this.DeviceWeight)
+                                if (tout.TotalSeconds < DeviceWeight)
                                 {
                                     TimeSpan elapsed = new TimeSpan(tu.RangeTimeout - tu.RangeClock);
                                     GARVATRODataModel.Instance.RangeText = GARVATRODataModel.Instance.getSR("String_EvalTarget") + " " + elapsed.ToString(@"mm\:ss");
@@ -592,7 +592,7 @@ namespace GARVATRO.TrainingController
                         // converted by the factor of 1000.
                         courseLengthInMeter = _courseTargetPosition - (_courseStartPosition > -1 ? _courseStartPosition : 0);
                         Double g = 0;
-                        if (_course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + courseLengthInMeter, ref p, ref lastPoint, ref g, ref direction))
+                        if (_course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + courseLengthInMeter, out p, out lastPoint, out g, out direction))
                         {
                             mp = lastPoint.GeoPosition;
                             utmgp = lastPoint.Position3D;
@@ -627,9 +627,9 @@ namespace GARVATRO.TrainingController
                         GARVATRODataModel.Instance.UserPositions[userIndex].IsInShadow = false;
                     }
 
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.distance, userIndex, courseLengthInMeter / 1000, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, courseLengthInMeter / 1000, false);
                     // Nothing is left to ride, so the remaining-distance value is zero.
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.distance, userIndex, 0, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, 0, false);
                     tdata.Distance = courseLengthInMeter / 1000;
                     tdata.PositionGeo = new Point2D(mp.X, mp.Y);
                     tdata.Height = h;
@@ -716,21 +716,21 @@ namespace GARVATRO.TrainingController
                 {
                     
                     Double lowspeedRest = (_courseTargetPosition > -1 ? _courseTargetPosition*1000 : _course.getLengthInMeter()) - ((_courseStartPosition > -1 ? _courseStartPosition*1000 : 0) + newTreadSpeedMs*1000);
-                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.remainingDuration, userIndex, Math.Max(0, (Int32)Math.Round(lowspeedRest/(tu.SpeedAvMinMax.Average/3.6))));
+                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, Math.Max(0, (Int32)Math.Round(lowspeedRest/(tu.SpeedAvMinMax.Average/3.6))));
                 }
 
                 #endregion
 
                 #region new train speed and height
 
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.speed, userIndex, targetSpeed, false);
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.speedReal, userIndex, curSpeed, false);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, targetSpeed, false);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, curSpeed, false);
 
                 Int32 tnewLineIndex = 0;
                 CoursePoint tnewCoursePoint = default(CoursePoint);
                 Double tnewGrade = 0;
 
-                bool tonCourse = _course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + newTreadSpeedMs, ref tnewLineIndex, ref tnewCoursePoint, ref tnewGrade, ref direction);
+                bool tonCourse = _course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + newTreadSpeedMs, out tnewLineIndex, out tnewCoursePoint, out tnewGrade, out direction);
                 if (_courseTargetPosition > -1)
                 {
                     if (((_courseStartPosition > -1 ? _courseStartPosition : 0) + newTreadSpeedMs) >= _courseTargetPosition)
@@ -759,21 +759,21 @@ namespace GARVATRO.TrainingController
                         GARVATRODataModel.Instance.UserPositions[userIndex].LastCourseIndex = tnewLineIndex;
                         GARVATRODataModel.Instance.UserPositions[userIndex].CurrentSpeed = curSpeed * (GARVATRODataModel.Instance.UseRLVSpeedFactor ? GARVATRODataModel.Instance.RLVSpeedFactor : 1);
                     }
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.distance, userIndex, newTreadSpeedMs, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.distance, userIndex, (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthInMeter() / 1000) - ((_courseStartPosition > -1 ? _courseStartPosition : 0) + newTreadSpeedMs), false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, newTreadSpeedMs, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthInMeter() / 1000) - ((_courseStartPosition > -1 ? _courseStartPosition : 0) + newTreadSpeedMs), false);
                     // Rounds the grade in percent half away from zero, because the treadmill takes
                     // whole percent. For example, 0.034 gives 3 and -0.055 gives -6.
                     Int32 newGradeInt = (Int32)(tnewGrade * 100 + (tnewGrade * 100 > 0 ? 0.5:-0.5));
                     tr.setPitch(newGradeInt);
                     tdata.PositionGeo = new Point2D(tnewCoursePoint.GeoPosition.X, tnewCoursePoint.GeoPosition.Y); // set new position for course progress
                     tdata.Height = tnewCoursePoint.Height; // set new position for coach
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.grade, userIndex, newGradeInt, false);
-                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.gradeReal, userIndex, curPitch, false);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkPitch, userIndex, newGradeInt, false);
+                    GARVATRODataModel.Instance.TrainingValues.setPercentValue(ValueKey.vkCurrentPitch, userIndex, curPitch, false);
 
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.height, userIndex, tnewCoursePoint.Height, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkHeight, userIndex, tnewCoursePoint.Height, false);
 
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.heightUp, userIndex, tnewCoursePoint.HeightUpFromStart - _courseStartHeightUp, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.heightUp, userIndex, _courseTargetHeightUp - tnewCoursePoint.HeightUpFromStart, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkHeightUp, userIndex, tnewCoursePoint.HeightUpFromStart - _courseStartHeightUp, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkHeightUp, userIndex, _courseTargetHeightUp - tnewCoursePoint.HeightUpFromStart, false);
                     tdata.Grade = newGradeInt;
 
                     // Brings the belt back down when the measured speed exceeds the norm maximum.
@@ -811,7 +811,7 @@ namespace GARVATRO.TrainingController
                     {
                         lowspeedCourseLengthInMeter = _courseTargetPosition - (_courseStartPosition > -1 ? _courseStartPosition : 0);
                         Double g = 0;
-                        if (_course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + lowspeedCourseLengthInMeter, ref p, ref lowspeedlastPoint, ref g, ref direction))
+                        if (_course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + lowspeedCourseLengthInMeter, out p, out lowspeedlastPoint, out g, out direction))
                         {
                             mp = lowspeedlastPoint.GeoPosition;
                             utmgp = lowspeedlastPoint.Position3D;
@@ -840,8 +840,8 @@ namespace GARVATRO.TrainingController
                         GARVATRODataModel.Instance.UserPositions[userIndex].CurrentSpeed = 0;
                     }
 
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.distance, userIndex, lowspeedCourseLengthInMeter / 1000, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.distance, userIndex, 0, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, lowspeedCourseLengthInMeter / 1000, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, 0, false);
                     tdata.Distance = lowspeedCourseLengthInMeter / 1000;
                     tdata.PositionGeo = new Point2D(mp.X, mp.Y);
                     tdata.Height = h;
@@ -980,23 +980,23 @@ namespace GARVATRO.TrainingController
                 if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
                 {
                     Double rest = (_courseTargetPosition > -1 ? _courseTargetPosition * 1000 : _course.getLengthInMeter()) - ((_courseStartPosition > -1 ? _courseStartPosition * 1000 : 0) + newBikeSpeedMs * 1000);
-                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.remainingDuration, userIndex, Math.Max(0, (Int32)Math.Round(rest / (tu.SpeedAvMinMax.Average / 3.6))));
+                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, Math.Max(0, (Int32)Math.Round(rest / (tu.SpeedAvMinMax.Average / 3.6))));
                 }
                 #endregion
 
 
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.speed, userIndex, speedKmh, false);
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.speedReal, userIndex, speedKmh, false);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, speedKmh, false);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, speedKmh, false);
 
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.avPower, userIndex, (Int32)avPower, false);
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.maxPower, userIndex, (Int32)maxPower, false);
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.strokes, userIndex, (Int32)strokecount, false);
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.strokesPerMinute, userIndex, (Int32)spm, false);
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.brakeLevel, userIndex, brake, false);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAvPower, userIndex, (Int32)avPower, false);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkMaxPower, userIndex, (Int32)maxPower, false);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkStrokes, userIndex, (Int32)strokecount, false);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkStrokesPerMinute, userIndex, (Int32)spm, false);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkBrakeLevel, userIndex, brake, false);
 
                 Int32 newLineIndex = 0;
 
-                bool ronCourse = _course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs, ref newLineIndex, ref newCoursePoint, ref newGrade, ref direction);
+                bool ronCourse = _course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs, out newLineIndex, out newCoursePoint, out newGrade, out direction);
                 if (_courseTargetPosition > -1)
                 {
                     if (((_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs) >= _courseTargetPosition)
@@ -1025,17 +1025,17 @@ namespace GARVATRO.TrainingController
                         GARVATRODataModel.Instance.UserPositions[userIndex].LastCourseIndex = newLineIndex;
                         GARVATRODataModel.Instance.UserPositions[userIndex].CurrentSpeed = speedKmh;
                     }
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.distance, userIndex, newBikeSpeedMs, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.distance, userIndex, (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthInMeter() / 1000) - ((_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs), false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, newBikeSpeedMs, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthInMeter() / 1000) - ((_courseStartPosition > -1 ? _courseStartPosition : 0) + newBikeSpeedMs), false);
 
 
                     tdata.PositionGeo = new Point2D(newCoursePoint.GeoPosition.X, newCoursePoint.GeoPosition.Y); // set new position for course progress
                     tdata.Height = newCoursePoint.Height; // set new position for coach
                     
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.height, userIndex, newCoursePoint.Height, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkHeight, userIndex, newCoursePoint.Height, false);
                     
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.heightUp, userIndex, newCoursePoint.HeightUpFromStart - _courseStartHeightUp, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.heightUp, userIndex, _courseTargetHeightUp - newCoursePoint.HeightUpFromStart, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkHeightUp, userIndex, newCoursePoint.HeightUpFromStart - _courseStartHeightUp, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkHeightUp, userIndex, _courseTargetHeightUp - newCoursePoint.HeightUpFromStart, false);
                   
                     tdata.RangeType = newCoursePoint.RangeType;
                     if (GARVATRODataModel.ActivateRemoteControl)
@@ -1066,7 +1066,7 @@ namespace GARVATRO.TrainingController
                     {
                         courseLengthInMeter = _courseTargetPosition - (_courseStartPosition > -1 ? _courseStartPosition : 0);
                         Double g = 0;
-                        if (_course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + courseLengthInMeter, ref p, ref lastPoint, ref g, ref direction))
+                        if (_course.calculatePathPoint(tu.AlternateLineIndex, (_courseStartPosition > -1 ? _courseStartPosition : 0) + courseLengthInMeter, out p, out lastPoint, out g, out direction))
                         {
                             mp = lastPoint.GeoPosition;
                             utmgp = lastPoint.Position3D;
@@ -1095,8 +1095,8 @@ namespace GARVATRO.TrainingController
                         GARVATRODataModel.Instance.UserPositions[userIndex].CurrentSpeed = 0;
                     }
                     
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.distance, userIndex, courseLengthInMeter / 1000, false);
-                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.distance, userIndex, 0, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, courseLengthInMeter / 1000, false);
+                    GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, 0, false);
                     tdata.Distance = courseLengthInMeter / 1000;
                     tdata.PositionGeo = new Point2D(mp.X, mp.Y);
                     tdata.Height = h;

@@ -1,7 +1,7 @@
 namespace GARVATRO.TrainingController
 {
     using Database;
-    using Database.Common;
+    using static GARVATRO.Database.Common;
     using Device;
     using DataModel;
     using CourseManager;
@@ -33,39 +33,39 @@ namespace GARVATRO.TrainingController
                 
                 if (_course.NoEnd)
                 {
-                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.NoEndTime, userIndex);
+                    GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkTime, userIndex);
                 }
                 else if (!GARVATRODataModel.Instance.Settings.TargetDurationOn)
                 {
                     // Set max coursetime to end or stop point
                     double _timeToStop = (_courseTargetPosition > -1 ? _courseTargetPosition : _course.getLengthFromStepLength()) - (timeCount + (_courseStartPosition > -1 ? _courseStartPosition : 0));
-                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.NoEndTime, userIndex, (int)_timeToStop);
+                    GARVATRODataModel.Instance.TrainingValues.setTimeAverage(ValueKey.vkTime, userIndex, (int)_timeToStop);
                 }
 
                 GARVATRODataModel.Instance.UserPositions[userIndex].Distance = timeCount + (_courseStartPosition > -1 ? _courseStartPosition : 0);
                 GARVATRODataModel.Instance.UpdatePositionBindings();
 
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.AvPower, userIndex, (int)avPower);
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.MaxPower, userIndex, (int)maxPower);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAvPower, userIndex, (int)avPower);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkMaxPower, userIndex, (int)maxPower);
 
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.Strokes, userIndex, (int)strokes);
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.StrokesPerMinute, userIndex, (int)strokesPerMinute);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkStrokes, userIndex, (int)strokes);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkStrokesPerMinute, userIndex, (int)strokesPerMinute);
 
-                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.BrakeLevel, userIndex, brakeLevel);
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Distance, userIndex, distance);
+                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkBrakeLevel, userIndex, brakeLevel);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkDistance, userIndex, distance);
 
                 if (GARVATRODataModel.Instance.Settings.TargetDistanceOn)
                 {
-                  GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.Distance, userIndex, GARVATRODataModel.Instance.Settings.TargetDistance - distance);
+                  GARVATRODataModel.Instance.TrainingValues.setDoubleAverage(ValueKey.vkDistance, userIndex, GARVATRODataModel.Instance.Settings.TargetDistance - distance);
                 }
                 else
                 {
-                  GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.Distance, userIndex);
+                  GARVATRODataModel.Instance.TrainingValues.clearAverage(ValueKey.vkDistance, userIndex);
                 }
 
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.SpeedKmh, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkCurrentSpeed, userIndex, speed);
                 // Speed and SpeedKmh are both given the same device speed.
-                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.Speed, userIndex, speed);
+                GARVATRODataModel.Instance.TrainingValues.setDoubleValue(ValueKey.vkSpeed, userIndex, speed);
 
                 tdata.Distance = distance;
                 tdata.BrakeLevel = brakeLevel;

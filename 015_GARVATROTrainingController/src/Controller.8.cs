@@ -4,11 +4,11 @@ using GARVATRO.OnlineClient;
 using GARVATRO.DataModel;
 using GARVATRO.CourseManager;
 using GARVATRO.Device;
-using GARVATRO.Database.Common;
-using GARVATRO.Device.Common;
+using static GARVATRO.Database.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.Database;
 using PELLERIX.BinaryPCL;
-using WMGeoPCL;
+using WMGeo;
 
 namespace GARVATRO.TrainingController
 {
@@ -37,7 +37,7 @@ namespace GARVATRO.TrainingController
                         // In virtual and free courses, start steps the camera backwards.
                         // Otherwise, the device type decides between zooming the graph and
                         // lowering the incline.
-                        if (key == ControllerKeys.start)
+                        if (key == ControllerKeys.ckLeftPanelLeft)
                         {
                             if (_course.CourseType == CourseType.virtualCourse || _course.CourseType == CourseType.virtualCourseB || _course.CourseType == CourseType.free)
                             {
@@ -70,14 +70,14 @@ namespace GARVATRO.TrainingController
                                 GARVATRODataModel.Instance.CurrentCamera = cameraPosition;
                                 return;
                             }
-                            else if (user.Device.getType() == DeviceType.TQ)
+                            else if (user.Device.getType() == DeviceType.dtErgoMeter)
                             {
                                 // On this device type, start zooms the graph out. Stop does the
                                 // opposite.
                                 ScaleDownKeyPress();
                                 return;
                             }
-                            else if(user.Device.getType() == DeviceType.Cardioline)
+                            else if(user.Device.getType() == DeviceType.dtLaufband)
                             {
                                 if (_course.CourseType == CourseType.trinomial || _course.CourseType == CourseType.classicCourse || _course.CourseType == CourseType.profil)
                                 {
@@ -101,7 +101,7 @@ namespace GARVATRO.TrainingController
                                 }
                                 return;
                             }
-                            else if (user.Device.getType() == DeviceType.Daum)
+                            else if (user.Device.getType() == DeviceType.dtTrainer)
                             {
                                 // Daum devices change the incline only on these three course
                                 // types. Other courses fall back to zooming the graph.
@@ -119,13 +119,13 @@ namespace GARVATRO.TrainingController
                                 }
                                 return;
                             }
-                            else if (user.Device.getType() == DeviceType.GARVATRO)
+                            else if (user.Device.getType() == DeviceType.dtErgoMeter)
                             {
                                 ScaleDownKeyPress();
                                 return;
                             }
                         }
-                        else if (key == ControllerKeys.stop)
+                        else if (key == ControllerKeys.ckLeftPanelRight)
                         {
                             // Stop mirrors start: it steps the camera forwards and wraps from the
                             // end back to the lowest allowed view.
@@ -152,12 +152,12 @@ namespace GARVATRO.TrainingController
                                 GARVATRODataModel.Instance.CurrentCamera = cameraPosition;
                                 return;
                             }
-                            else if (user.Device.getType() == DeviceType.TQ)
+                            else if (user.Device.getType() == DeviceType.dtErgoMeter)
                             {
                                 ScaleUpKeyPress();
                                 return;
                             }
-                            else if (user.Device.getType() == DeviceType.Cardioline)
+                            else if (user.Device.getType() == DeviceType.dtLaufband)
                             {
                                 if (_course.CourseType == CourseType.trinomial || _course.CourseType == CourseType.classicCourse || _course.CourseType == CourseType.profil)
                                 {
@@ -175,7 +175,7 @@ namespace GARVATRO.TrainingController
                                 }
                                 return;
                             }
-                            else if (user.Device.getType() == DeviceType.Daum)
+                            else if (user.Device.getType() == DeviceType.dtTrainer)
                             {
                                 if (_course.CourseType == CourseType.inclineCourse || _course.CourseType == CourseType.freeRampenCourse || _course.CourseType == CourseType.glockenCourse)
                                 {
@@ -191,13 +191,13 @@ namespace GARVATRO.TrainingController
                                 }
                                 return;
                             }
-                            else if (user.Device.getType() == DeviceType.GARVATRO)
+                            else if (user.Device.getType() == DeviceType.dtErgoMeter)
                             {
                                 ScaleUpKeyPress();
                                 return;
                             }
                         }
-                        else if (key == ControllerKeys.increase)
+                        else if (key == ControllerKeys.ckWheel)
                         {
                             // A positive state raises the target. The else branch below handles
                             // negative states with the same magnitude, using -state as the
@@ -236,7 +236,7 @@ namespace GARVATRO.TrainingController
                                                 // for this user index are written together so they
                                                 // stay equal.
                                                 user.UserData.MaxAutoGearPowerCross = toGear;
-                                                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                                GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                             }
                                             else
                                             {
@@ -270,7 +270,7 @@ namespace GARVATRO.TrainingController
                                                 toGear = user.UserData.LimitPower;
                                             }
                                             user.UserData.MaxPowerAutoGear = toGear;
-                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                         }
                                         else
                                         {
@@ -430,7 +430,7 @@ namespace GARVATRO.TrainingController
                                                 toGear = minPowerLimit;
                                             }
                                             user.UserData.MaxAutoGearPowerCross = toGear;
-                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                         }
                                         else
                                         {
@@ -463,7 +463,7 @@ namespace GARVATRO.TrainingController
                                             toGear = minPowerLimit;
                                         }
                                         user.UserData.MaxPowerAutoGear = toGear;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                     }
                                     else
                                     {
@@ -586,7 +586,7 @@ namespace GARVATRO.TrainingController
                                 return;
                             }
                         }
-                        else if (key == ControllerKeys.increase_sh)
+                        else if (key == ControllerKeys.ckRightPanelLeft)
                         {
                             // The shifted keys pick a front gear on manual-gear ergometers with
                             // gear panels. Plus selects front gear 1 and minus selects 2.
@@ -617,13 +617,13 @@ namespace GARVATRO.TrainingController
                                     return;
                                 }
                             }
-                            else if (user.Device.getType() == DeviceType.TQ)
+                            else if (user.Device.getType() == DeviceType.dtErgoMeter)
                             {
                                 ScaleDownKeyPress();
                                 return;
                             }
                         }
-                        else if (key == ControllerKeys.decrease_sh)
+                        else if (key == ControllerKeys.ckRightPanelRight)
                         {
                             if (_course.CourseType == CourseType.virtualCourse || _course.CourseType == CourseType.virtualCourseB || _course.CourseType == CourseType.free)
                             {
@@ -647,13 +647,13 @@ namespace GARVATRO.TrainingController
                                     return;
                                 }
                             }
-                            else if (user.Device.getType() == DeviceType.TQ)
+                            else if (user.Device.getType() == DeviceType.dtErgoMeter)
                             {
                                 ScaleUpKeyPress();
                                 return;
                             }
                         }
-                        else if (key == ControllerKeys.increase_in1minute)
+                        else if (key == ControllerKeys.ckInfo)
                         {
                             // These keys move by exactly one step, ignoring state. Only ergometers
                             // react to them.
@@ -676,7 +676,7 @@ namespace GARVATRO.TrainingController
                                                 toGear = user.UserData.LimitPowerCross;
                                             }
                                             user.UserData.MaxAutoGearPowerCross = toGear;
-                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                         }
                                         else
                                         {
@@ -701,7 +701,7 @@ namespace GARVATRO.TrainingController
                                             toGear = user.UserData.LimitPower;
                                         }
                                         user.UserData.MaxPowerAutoGear = toGear;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                     }
                                     else
                                     {
@@ -751,7 +751,7 @@ namespace GARVATRO.TrainingController
                                 }
                             }
                         }
-                        else if (key == ControllerKeys.decrease_in1minute)
+                        else if (key == ControllerKeys.ckBack)
                         {
                             if (user.Device.IsErgometer)
                             {
@@ -772,7 +772,7 @@ namespace GARVATRO.TrainingController
                                                 toGear = minPowerLimit;
                                             }
                                             user.UserData.MaxAutoGearPowerCross = toGear;
-                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                            GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                         }
                                         else
                                         {
@@ -799,7 +799,7 @@ namespace GARVATRO.TrainingController
                                             toGear = minPowerLimit;
                                         }
                                         user.UserData.MaxPowerAutoGear = toGear;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.virtualPower, i, toGear, false);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkAutoGearPower, i, toGear, false);
                                     }
                                     else
                                     {

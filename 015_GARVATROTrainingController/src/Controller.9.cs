@@ -1,14 +1,13 @@
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Device;
 using GARVATRO.DataModel;
 using GARVATRO.OnlineClient;
 using System;
 using System.Linq;
-using GARVATRO.DataModel.Common;
 using PELLERIX.CommonPCL;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO.TrainingController
 {
@@ -102,7 +101,7 @@ namespace GARVATRO.TrainingController
                     }
                     else
                     {
-                        if (u.Device.getType() == DeviceType.Treadmill)
+                        if (u.Device.getType() == DeviceType.dtLaufband)
                         {
                             if (!press)
                             {
@@ -121,7 +120,7 @@ namespace GARVATRO.TrainingController
                                 return;
                             }
                         }
-                        else if (u.Device.getType() == DeviceType.Crosstrainer)
+                        else if (u.Device.getType() == DeviceType.dtPitchCrossTrainer)
                         {
                             // Ellipsentrainer
                             if ((_course.CourseType == CourseType.PulseInterval) || (_course.CourseType == CourseType.Interval) || (_course.CourseType == CourseType.Program))
@@ -142,7 +141,7 @@ namespace GARVATRO.TrainingController
                             }
                             return;
                         }
-                        else if (u.Device.getType() == DeviceType.Stepper)
+                        else if (u.Device.getType() == DeviceType.dtPitchCrossTrainer)
                         {
                             if ((_course.CourseType == CourseType.SpeedCheck) || (_course.CourseType == CourseType.SpeedInterval) || (_course.CourseType == CourseType.IPN_SpeedTest))
                             {
@@ -161,7 +160,7 @@ namespace GARVATRO.TrainingController
                             }
                             return;
                         }
-                        else if (u.Device.getType() == DeviceType.Viktoria)
+                        else if (u.Device.getType() == DeviceType.dtErgoMeter)
                         {
                             ScaleDownKeyPress();
                             return;
@@ -228,13 +227,13 @@ namespace GARVATRO.TrainingController
                     }
                     else
                     {
-                        if (u.Device.getType() == DeviceType.Treadmill)
+                        if (u.Device.getType() == DeviceType.dtLaufband)
                         {
                             if (!press)
                                 ScaleUpKeyPress();
                             return;
                         }
-                        else if (u.Device.getType() == DeviceType.Crosstrainer)
+                        else if (u.Device.getType() == DeviceType.dtPitchCrossTrainer)
                         {
                             // Ellipsentrainer
                             if ((_course.CourseType == CourseType.PulseInterval) ||  (_course.CourseType == CourseType.Interval) || (_course.CourseType == CourseType.Program))
@@ -257,7 +256,7 @@ namespace GARVATRO.TrainingController
                             }
                             return;
                         }
-                        else if (u.Device.getType() == DeviceType.Stepper)
+                        else if (u.Device.getType() == DeviceType.dtPitchCrossTrainer)
                         {
                             if ((_course.CourseType == CourseType.SpeedCheck) || (_course.CourseType == CourseType.SpeedInterval) || (_course.CourseType == CourseType.IPN_SpeedTest))
                             {
@@ -274,7 +273,7 @@ namespace GARVATRO.TrainingController
                             }
                             return;
                         }
-                        else if (u.Device.getType() == DeviceType.Viktoria)
+                        else if (u.Device.getType() == DeviceType.dtErgoMeter)
                         {
                             ScaleUpKeyPress();
                             return;
@@ -317,7 +316,7 @@ namespace GARVATRO.TrainingController
                                         if ((minPowerLimit > 0) && (autoPower < minPowerLimit))
                                             autoPower = minPowerLimit;
                                         u.UserData.MaxAutoGearPowerCross = autoPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.MaxPower, i, autoPower);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkMaxPower, i, autoPower);
                                     }
                                     else if (keyExec.DownNewEvent)
                                     {
@@ -343,7 +342,7 @@ namespace GARVATRO.TrainingController
                                         if ((minPowerLimit > 0) && (autoPower < minPowerLimit))
                                             autoPower = minPowerLimit;
                                         u.UserData.MaxPowerAutoGear = autoPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.MaxPower, i, autoPower);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkMaxPower, i, autoPower);
                                     }
                                     else if (keyExec.DownNewEvent)
                                     {
@@ -504,7 +503,7 @@ namespace GARVATRO.TrainingController
                                         if ((u.UserData.LimitPowerCross > 0) && (autoPower > u.UserData.LimitPowerCross))
                                             autoPower = u.UserData.LimitPowerCross;
                                         u.UserData.MaxAutoGearPowerCross = autoPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.MaxPower, i, autoPower);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkMaxPower, i, autoPower);
                                     }
                                     else if (keyExec.UpNewEvent)
                                     {
@@ -527,7 +526,7 @@ namespace GARVATRO.TrainingController
                                         if ((u.UserData.LimitPower > 0) && (autoPower > u.UserData.LimitPower))
                                             autoPower = u.UserData.LimitPower;
                                         u.UserData.MaxPowerAutoGear = autoPower;
-                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.MaxPower, i, autoPower);
+                                        GARVATRODataModel.Instance.TrainingValues.setIntValue(ValueKey.vkMaxPower, i, autoPower);
                                     }
                                     else if (keyExec.UpNewEvent)
                                     {
@@ -841,7 +840,7 @@ namespace GARVATRO.TrainingController
                     }
                     // Clears the earlier request to keep the system awake, so power saving is
                     // allowed again.
-                    Controller.Platform.SetThreadExecutionState((uint)Constants.EXECUTION_STATE.ES_CONTINUOUS);
+                    Controller.Platform.SetThreadExecutionState(0x80000000 /* ES_CONTINUOUS */);
                     UseHeadwind = false;
                 }
             }
@@ -900,7 +899,7 @@ namespace GARVATRO.TrainingController
                             if (dist != 0.0)
                                 inc = (h2 - h1) / dist;
                             double fw = 0.0;
-                            double power = calculatePower(devErgo, speed, user.Weight, inc, ref fw, gs, false, 0.0);
+                            double power = calculatePower(devErgo, speed, user.Weight, inc, ref fw, gs, false, 0.0, double.NaN);
 
                             if (dev.IsCrossErgometer)
                             {
@@ -952,7 +951,7 @@ namespace GARVATRO.TrainingController
             // Pacer entries are also removed from the displayed values, and the pacer column is
             // hidden.
             GARVATRODataModel.Instance.TrainingValues.removeGhostUsers();
-            GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.GhostHandle, false);
+            GARVATRODataModel.Instance.TrainingValues.setVisibleByTraining(ValueKey.vkName, false);
         }
     }
 }

@@ -152,9 +152,6 @@ namespace GARVATRO.TrainingController
     private Double _headwindDir_;
     private Double _headwindSpeed_;
 
-    public Boolean UseHeadwind { get; set; }
-    public Double HeadwindSpeed { get; set; }
-    public Double HeadwindDirection { get; set; }
 
     private Boolean _isRunning;
 

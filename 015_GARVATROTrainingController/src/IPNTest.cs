@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Device;
 using GARVATRO.CourseManager;
 
-using WMGeoPCL;
+using WMGeo;
 
 namespace GARVATRO.TrainingController
 {

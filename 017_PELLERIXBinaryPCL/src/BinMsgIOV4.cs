@@ -512,6 +512,10 @@ namespace PELLERIX.BinaryPCL
 		{
 			this.messageLen = (uint)this.stream.buffer.Position;
 
+			this.stream.buffer.Position = 2;
+			this.stream.bw.Write(this.messageLenOnlyFromData ? this.messageLen - 6 : this.messageLen);
+			this.stream.buffer.Position = this.messageLen;
+
 			if (withMagic)
 			{
 				MemoryStream memStr = new MemoryStream();

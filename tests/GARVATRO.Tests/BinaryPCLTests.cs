@@ -61,5 +61,24 @@ namespace GARVATRO.Tests
             Assert.Equal(-5, r.getIntValue());
             Assert.Equal("secret", r.getStringValue());
         }
+    
+
+        [Fact]
+        public void BinMsgIOV4_PlainFrameCarriesItsLength()
+        {
+            var w = new BinMsgIOV4();
+            w.initWriter();
+            w.writeMessageType(9);
+            w.writeStringValue("plain");
+            byte[] buf;
+            int len = w.getBuffer(out buf, true, false);
+
+            var r = new BinMsgIOV4();
+            r.initReader();
+            Assert.True(r.addReaderBuf(buf, 0, len) <= 0);
+            r.reset();
+            Assert.Equal(9, r.getMessageType());
+            Assert.Equal("plain", r.getStringValue());
+        }
     }
 }

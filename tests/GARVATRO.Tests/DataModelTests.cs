@@ -1,0 +1,837 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using GARVATRO.CourseManager;
+using GARVATRO.Database;
+using GARVATRO.DataModel;
+using GARVATRO.Device;
+using PELLERIX.CommonPCL;
+using Stubs.Portal;
+using WMGeo;
+using Xunit;
+using static GARVATRO.Device.Common;
+using DBCommon = GARVATRO.Database.Common;
+
+namespace GARVATRO.Tests
+{
+    /// <summary>
+    /// The platform the data model gets in the tests: the portable one, but with only the loopback
+    /// interface (so the remote control's UDP services listen on 127.0.0.1 only) and with timers
+    /// that run only when a test ticks them.
+    /// </summary>
+    public class DataModelTestPlatform : DispatchProxy
+    {
+        private static readonly IPlatform inner = new PELLERIX.Platform.Platform();
+        public static readonly List<PELLERIX.CommonPCL.TimerCallback> Timers = new List<PELLERIX.CommonPCL.TimerCallback>();
+
+        private class ManualTimer : PELLERIX.CommonPCL.ITimer
+        {
+            public bool Change(int dueTime, int period) { return true; }
+            public void Dispose() { }
+        }
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args)
+        {
+            switch (targetMethod.Name)
+            {
+                case "GetLocalIPAddresses":
+                case "GetBroadcastIPAddresses":
+                    return new IIPAddress[] { inner.CreateIPAddress("127.0.0.1") };
+                case "CreateTimer":
+                    lock (Timers)
+                        Timers.Add((PELLERIX.CommonPCL.TimerCallback)args[0]);
+                    return new ManualTimer();
+            }
+            try
+            {
+                return targetMethod.Invoke(inner, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The program's native provider (001's NativeProvider_Windows) for the tests: deflate for zip,
+    /// coders that leave the data as it is.
+    /// </summary>
+    public class DataModelNativeProvider : INativeProvider
+    {
+        public byte[] zip(byte[] src, out int resultLen)
+        {
+            MemoryStream ms = new MemoryStream();
+            using (DeflateStream d = new DeflateStream(ms, CompressionMode.Compress, true)) d.Write(src, 0, src.Length);
+            resultLen = (int)ms.Length;
+            return ms.GetBuffer();
+        }
+        public byte[] unzip(byte[] src, out int resultLen)
+        {
+            MemoryStream ms = new MemoryStream();
+            using (DeflateStream d = new DeflateStream(new MemoryStream(src), CompressionMode.Decompress)) d.CopyTo(ms);
+            resultLen = (int)ms.Length;
+            return ms.GetBuffer();
+        }
+        public byte[] writezippedCDATA(byte[] data) { int n; byte[] z = zip(data, out n); return Encoding.ASCII.GetBytes(Convert.ToBase64String(z, 0, n)); }
+        public byte[] readzippedCDATA(byte[] data) { int n; byte[] u = unzip(Convert.FromBase64String(Encoding.ASCII.GetString(data)), out n); Array.Resize(ref u, n); return u; }
+        public void initCoder(string handle, byte[] key, byte[] iv) { }
+        public byte[] encrypt(string handle, byte[] data, int offset, int length) { return data.Skip(offset).Take(length).ToArray(); }
+        public byte[] decrypt(string handle, byte[] data, int offset, int length) { return data.Skip(offset).Take(length).ToArray(); }
+        public byte[] encrypt_ECB(string handle, byte[] data, int offset, int length) { return encrypt(handle, data, offset, length); }
+        public byte[] decrypt_ECB(string handle, byte[] data, int offset, int length) { return decrypt(handle, data, offset, length); }
+        public void uninitCoder(string handle) { }
+        public void ClearCourseThumbRequest() { }
+    }
+
+    /// <summary>
+    /// The remote control's coder (001's RemoteControlCryptor) for the tests: xor with one byte.
+    /// </summary>
+    public class DataModelTestCryptor : PELLERIX.BinaryPCL.ICryptor
+    {
+        public void setKey(byte[] key, byte[] iv) { }
+        public byte[] encrypt(byte[] data, int offset, int length) { return data.Skip(offset).Take(length).Select(b => (byte)(b ^ 0x5A)).ToArray(); }
+        public byte[] decrypt(byte[] data, int offset, int length) { return encrypt(data, offset, length); }
+    }
+
+    /// <summary>
+    /// One data model for the test class, made the way App does it (Platform first, then
+    /// initializeDataModel), with the portals set to the portal stand-in on 127.0.0.1 and a voice
+    /// string file in its folder.
+    /// </summary>
+    public class DataModelFixture : IDisposable
+    {
+        public readonly PortalServer Portal = new PortalServer();
+        public readonly string Folder;
+        public PELLERIX.CommonPCL.TimerCallback AutoLogoutTick;
+
+        public DataModelFixture()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "garvatro-datamodel-" + Guid.NewGuid().ToString("N"));
+            string tc = Path.Combine(Folder, "ELNERIO", "TourConcept");
+            Directory.CreateDirectory(tc);
+            File.WriteAllText(Path.Combine(tc, "VoiceStrings.xml"),
+                "<ElnerioVoiceStrings>" +
+                "<Message><Language>de</Language><Identifier>Distance</Identifier>" +
+                "<Segment index=\"0\"><Type>stDistance</Type><Prefix>Noch</Prefix><Postfix>Kilometer</Postfix></Segment></Message>" +
+                "<Message><Language>en</Language><Identifier>Distance</Identifier>" +
+                "<Segment index=\"0\"><Type>stDistance</Type><Prefix>Still</Prefix><Postfix>kilometres</Postfix></Segment></Message>" +
+                "<Message><Language>en</Language><Identifier>SpeakTest</Identifier>" +
+                "<Segment index=\"0\"><Type>stName</Type><Prefix>This is a test</Prefix><Postfix></Postfix></Segment></Message>" +
+                "<Message><Language>en</Language><Identifier></Identifier>" +
+                "<Segment index=\"0\"><Type>stTimeBase</Type><Prefix>Time</Prefix><Postfix></Postfix></Segment>" +
+                "<Segment index=\"1\"><Type>stTimeMinute</Type><Prefix>lasting</Prefix><Postfix>minutes</Postfix></Segment>" +
+                "<Segment index=\"2\"><Type>stPower</Type><Prefix>power</Prefix><Postfix>watts</Postfix></Segment>" +
+                "<Segment index=\"3\"><Type>stName</Type><Prefix>Go</Prefix><Postfix></Postfix></Segment></Message>" +
+                "</ElnerioVoiceStrings>");
+
+            Portal.Start();
+            Manager.SetNativeImplementation(new DataModelNativeProvider());
+            Manager.DataFolder = Folder;
+            GARVATRODataModel.Platform = DispatchProxy.Create<IPlatform, DataModelTestPlatform>();
+            GARVATRO.OnlineClient.Client.Platform = GARVATRODataModel.Platform;
+            RemoteControl.Cryptor = new DataModelTestCryptor();
+            int timers = DataModelTestPlatform.Timers.Count;
+            GARVATRODataModel.initializeDataModel(Folder);
+            AutoLogoutTick = DataModelTestPlatform.Timers[timers];
+            // as in App: the settings are loaded after the model is made
+            Config.Instance.PortalAddress = Portal.BaseAddress;
+        }
+
+        public void Dispose()
+        {
+            GARVATRODataModel.Instance.Services.Dispose();
+            Portal.Dispose();
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+
+    [Collection("DB.Instance")]
+    public class DataModelTests : IClassFixture<DataModelFixture>, IDisposable
+    {
+        private readonly DataModelFixture fx;
+        private readonly string dir;
+        private readonly DB db;
+
+        public DataModelTests(DataModelFixture fixture)
+        {
+            fx = fixture;
+            dir = Path.Combine(fx.Folder, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Manager.SetNativeImplementation(new DataModelNativeProvider());
+            Manager.DataFolder = dir;
+            CoordConvert.CurrentUTMZone = 32;
+            db = DB.Instance;
+            Close(db);
+            db.DatabaseFilename = Path.Combine(dir, "users.db");
+            db.openDB();
+        }
+
+        public void Dispose()
+        {
+            Close(db);
+        }
+
+        private static void Drain(DB d)
+        {
+            for (int i = 0; i < 500 && d.HasWork; i++)
+                Thread.Sleep(10);
+            // an item taken from the queue runs under the connection mutex
+            Thread.Sleep(20);
+        }
+
+        private static void Close(DB d)
+        {
+            Drain(d);
+            d.ConnectionMutex.WaitOne();
+            d.closeDB();
+            d.ConnectionMutex.ReleaseMutex();
+        }
+
+        private static void WaitFor(Func<bool> condition, string what)
+        {
+            for (int i = 0; i < 500 && !condition(); i++)
+                Thread.Sleep(10);
+            Assert.True(condition(), what);
+        }
+
+        private User NewUser(string name)
+        {
+            User u = new User();
+            u.create(name, db.getRoot());
+            return u;
+        }
+
+        #region config
+
+        [Fact]
+        public void Config_SavedAndLoadedBack_WithAdminPassword()
+        {
+            string file = Path.Combine(dir, "GARVATRO3Config.xml");
+            Config.Instance.AutoLogoutTime = 12;
+            Config.Instance.Language = "de";
+            Config.Instance.OnlineServerAddress = "127.0.0.1";
+            Config.Instance.setAdminPassword("secret");
+            Config.saveConfig(file);
+
+            Config.Instance.AutoLogoutTime = 1;
+            Config.Instance.setAdminPassword("");
+            Config.loadConfig(file);
+
+            Assert.True(Config.Loaded);
+            Assert.Equal(12, Config.Instance.AutoLogoutTime);
+            Assert.Equal("de", Config.Instance.Language);
+            Assert.True(Config.Instance.HasAdminPassword);
+            Assert.True(Config.Instance.compareAdminPassword("secret"));
+            Assert.False(Config.Instance.compareAdminPassword("Secret"));
+            // the race server is the host of the settings
+            Assert.Equal("127.0.0.1", GARVATRODataModel.Instance.Services.GARVATROServer);
+
+            Config.Instance.setAdminPassword("");
+            Assert.False(Config.Instance.HasAdminPassword);
+            Assert.False(Config.Instance.compareAdminPassword(""));
+        }
+
+        [Fact]
+        public void Config_UnreadableFile_GivesDefaultsAndTheDefaultCameras()
+        {
+            string file = Path.Combine(dir, "broken.xml");
+            File.WriteAllText(file, "<Config><AutoLogoutTime>x");
+            Config.Instance.AutoLogoutTime = 30;
+
+            try
+            {
+                Config.loadConfig(file);
+
+                Assert.Equal(5, Config.Instance.AutoLogoutTime);
+                Assert.False(Config.Instance.HasAdminPassword);
+                Assert.Equal(new[] { "Cam 1", "Cam 2", "Cam 3", "Cam 4", "Ego" }, Config.Instance.CameraPositions.Select(c => c.Name));
+                Assert.Equal("Ego", GARVATRODataModel.Instance.Cameras[4]);
+            }
+            finally
+            {
+                Config.Instance.PortalAddress = fx.Portal.BaseAddress;
+            }
+        }
+
+        #endregion
+
+        #region sync
+
+        [Fact]
+        public void Sync_UserTrainingAndTrack_ThroughThePortal()
+        {
+            SyncService sync = GARVATRODataModel.Instance.SyncService;
+            User u = NewUser("Anna");
+
+            Assert.True(sync.UploadUser(u) > 0);
+            Assert.True(u.SyncVersion > 0);
+            Assert.Contains(sync.GetUsers(), s => s.GUID == u.GUID);
+            u.Name = "changed here";
+            Assert.True(sync.UpdateLocalUser(u) > 0);
+            Assert.Equal("Anna", u.Name);
+
+            Training t = new Training();
+            t.Duration = 3;
+            t.create("Ride", u);
+            for (int i = 0; i < 3; i++)
+                t.addPoint(new TrainingData() { PointInTime = i, Power = 100 * (i + 1), Distance = 0.1 * i });
+            Drain(db);
+            Assert.True(sync.UploadTraining(t) > 0);
+            int trainings, tracks;
+            long version;
+            Assert.True(sync.GetUserSyncStatus(u, out trainings, out version, out tracks) > 0);
+            Assert.Equal(1, trainings);
+            Training back = sync.GetTrainingData(t.GUID);
+            Assert.NotNull(back);
+            Assert.Equal(new[] { 100.0, 200.0, 300.0 }, back.ImportedPoints.Select(p => p.Power));
+            Assert.Contains(sync.GetTrainingSyncStatus(u), s => s.GUID == t.GUID);
+
+            Course c = new Course();
+            c.ID = Manager.GenerateID();
+            c.Name = "Hill";
+            c.CourseType = DBCommon.CourseType.ctHeightProfile;
+            for (int i = 0; i < 3; i++)
+                c.addPoint(new CoursePoint() { Position2D = new Point2D(500000, 5320000 + 100 * i), Height = 10 * i });
+            Manager.Instance.SaveUserCourse(c, u);
+            long trackVersion;
+            Assert.True(sync.UploadTrack(u, c, out trackVersion) > 0);
+            Assert.True(trackVersion > 0);
+            DateTime fileDate;
+            long gotVersion;
+            Course got = sync.GetTrack(c.GUID.ToString(), out fileDate, out gotVersion);
+            Assert.Equal("Hill", got.Name);
+            Assert.Equal(3, got.Points.Count);
+            Assert.Equal(File.GetLastWriteTimeUtc(c.Filename), fileDate);
+            Assert.Equal(trackVersion, gotVersion);
+        }
+
+        [Fact]
+        public void Sync_UnknownTraining_GivesNothing_AndUnreachablePortal_GivesMinus100()
+        {
+            SyncService sync = GARVATRODataModel.Instance.SyncService;
+            Assert.Null(sync.GetTrainingData(Guid.NewGuid().ToString()));
+
+            // a request the worker cannot make (no such method) ends the wait with the error
+            ServiceModel services = GARVATRODataModel.Instance.Services;
+            object state = Activator.CreateInstance(typeof(ServiceModel).Assembly.GetType("GARVATRO.DataModel.ServiceUserState"));
+            services.addServiceRequest(services.SyncClient, "NoSuchMethodAsync", new EvvoVan.Sync.GetUsersRequest(), state);
+            typeof(ServiceModel).Assembly.GetType("GARVATRO.DataModel.ServiceUserState").GetMethod("WaitFor").Invoke(state, null);
+            Assert.NotNull(state.GetType().GetProperty("Error").GetValue(state));
+        }
+
+        #endregion
+
+        #region licence
+
+        [Fact]
+        public void Licence_PortalRefusesActivation_AndAForeignLicenceFileCountsNot()
+        {
+            GARVATRODataModel dm = GARVATRODataModel.Instance;
+            DateTime expiration = DateTime.MinValue;
+            int result = dm.Services.activateSoftware(Encoding.UTF8.GetBytes(dm.LicenseConfiguration.HWID), "AAAA-BBBB", "3.0", ref expiration);
+            Assert.True(result < 0);
+            Assert.Equal(DateTime.MinValue, expiration);
+            Assert.True(GARVATRODataModel.DemoVersion);
+
+            string file = Path.Combine(dir, "GARVATRO3License.xml");
+            File.WriteAllText(file, "<License><HWID>another-computer</HWID><SoftwareActive>true</SoftwareActive>" +
+                "<SoftwareExpiration>2999-01-01T00:00:00Z</SoftwareExpiration><BingActive>true</BingActive></License>");
+            dm.LicenseConfiguration.load(file);
+            dm.updateLicenseBindings();
+            Assert.False(dm.LicenseConfiguration.SoftwareActive);
+            Assert.True(GARVATRODataModel.DemoVersion);
+            Assert.True(dm.NeedDemoActivation);
+            Assert.False(dm.IsBingLicenseValid);
+        }
+
+        #endregion
+
+        #region remote control
+
+        [Fact]
+        public void Remote_DiscoverPairLoginAndPanelCommand_OverUdp()
+        {
+            RemoteControl host = RemoteControl.Instance;
+            host.MyName = "Trainer";
+            host.DiscoveryActive = true;
+            NewClientWantConnection accept = (id, name) => host.AcceptClient(id);
+            host.OnNewClientWantConnection += accept;
+            KeyMapperExecuter exec = new KeyMapperExecuter(GARVATRODataModel.Instance.KeyPanelMapper, "Test");
+            List<bool> left = new List<bool>();
+            exec.ButtonLeftPressed += press => { lock (left) left.Add(press); };
+            exec.setActive();
+            try
+            {
+                RemoteControlClient.Initialize(RemoteControl.Cryptor);
+                RemoteControlClient app = RemoteControlClient.Instance;
+                app.MyID = Guid.NewGuid().ToString();
+                string foundID = null, foundName = null, acceptedBy = null;
+                IIPEndPoint trainer = null;
+                bool status = false;
+                app.OnDiscovery += (ep, id, name) => { trainer = ep; foundID = id; foundName = name; };
+                app.OnAccept += (ep, id) => acceptedBy = id;
+                app.OnStatus += ep => status = true;
+
+                app.Discovery(GARVATRODataModel.Platform.CreateIPAddress("127.0.0.1"));
+                WaitFor(() => foundName != null, "no discovery reply");
+                Assert.Equal("Trainer", foundName);
+                Assert.Equal(host.MyID, foundID);
+
+                app.RemoteIP = trainer;
+                app.Connect();
+                WaitFor(() => acceptedBy != null, "not paired");
+                Assert.Equal(host.MyID, acceptedBy);
+
+                app.Login();
+                WaitFor(() => app.LoggedIn && status, "not logged in");
+                Assert.True(host.HasConnectedClient());
+                Assert.Equal("Test", GARVATRODataModel.Instance.KeyPanelMapper.ActiveObject.Name);
+
+                app.PanelCommand(RemotePanelCommands.rpcLeft, true);
+                WaitFor(() => { lock (left) return left.Count == 1; }, "no panel command");
+                Assert.True(left[0]);
+                app.PanelCommand(RemotePanelCommands.rpcLeft, false);
+                WaitFor(() => { lock (left) return left.Count == 2; }, "no release");
+                Assert.False(left[1]);
+            }
+            finally
+            {
+                exec.setInactive();
+                host.OnNewClientWantConnection -= accept;
+                host.DiscoveryActive = false;
+            }
+        }
+
+        [Fact]
+        public void Remote_ConnectWhileTrainerIsNotPairing_IsRefused()
+        {
+            RemoteControl host = RemoteControl.Instance;
+            host.DiscoveryActive = false;
+            RemoteControlClient.Initialize(RemoteControl.Cryptor);
+            RemoteControlClient app = RemoteControlClient.Instance;
+            app.MyID = Guid.NewGuid().ToString();
+            string refusedBy = null;
+            bool? loginOk = null;
+            ConnectErrorEvent onError = (ep, id) => refusedBy = id;
+            LoginEvent onLogin = (ep, ok) => loginOk = ok;
+            app.OnConnectError += onError;
+            app.OnLogin += onLogin;
+            try
+            {
+                app.RemoteIP = GARVATRODataModel.Platform.CreateIPEndPoint(GARVATRODataModel.Platform.CreateIPAddress("127.0.0.1"), 9007);
+                app.Connect();
+                WaitFor(() => refusedBy != null, "no refusal");
+                Assert.Equal(host.MyID, refusedBy);
+                Assert.DoesNotContain(host.Clients, c => c.GUID == app.MyID);
+
+                // a client that is not paired may not log in
+                app.Login();
+                WaitFor(() => loginOk != null, "no login answer");
+                Assert.False(loginOk.Value);
+                Assert.False(app.LoggedIn);
+            }
+            finally
+            {
+                app.OnConnectError -= onError;
+                app.OnLogin -= onLogin;
+            }
+        }
+
+        #endregion
+
+        #region download
+
+        /// <summary>
+        /// A file server on 127.0.0.1 that honours Range; the first answer breaks off after
+        /// breakAfter bytes once released.
+        /// </summary>
+        private sealed class FileServer : IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+            private readonly byte[] data;
+            private readonly int breakAfter;
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim(false);
+            public readonly List<string> Ranges = new List<string>();
+            public string Address;
+
+            public FileServer(byte[] data, int breakAfter)
+            {
+                this.data = data;
+                this.breakAfter = breakAfter;
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Address = "http://127.0.0.1:" + port + "/video.rlv";
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                new Thread(Run) { IsBackground = true }.Start();
+            }
+
+            private void Run()
+            {
+                int request = 0;
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try
+                    {
+                        ctx = listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    request++;
+                    string range = ctx.Request.Headers["Range"];
+                    lock (Ranges) Ranges.Add(range ?? "");
+                    try
+                    {
+                        int from = 0;
+                        if (range != null)
+                        {
+                            from = int.Parse(range.Substring(6).Split('-')[0]);
+                            ctx.Response.StatusCode = 206;
+                        }
+                        ctx.Response.ContentLength64 = data.Length - from;
+                        if (request == 1)
+                        {
+                            ctx.Response.OutputStream.Write(data, from, breakAfter);
+                            ctx.Response.OutputStream.Flush();
+                            Release.Wait(5000);
+                            ctx.Response.Abort();
+                        }
+                        else
+                        {
+                            ctx.Response.OutputStream.Write(data, from, data.Length - from);
+                            ctx.Response.Close();
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+
+            public void Dispose()
+            {
+                Release.Set();
+                listener.Close();
+            }
+        }
+
+        [Fact]
+        public void Download_BrokenOff_IsResumedFromItsInfoFile()
+        {
+            byte[] video = new byte[200000];
+            new Random(7).NextBytes(video);
+            string target = Path.Combine(dir, "video.rlv");
+            using (FileServer server = new FileServer(video, 50000))
+            {
+                DownloadTask first = new DownloadTask("rlv-1", server.Address, target, video.Length);
+                Assert.True(File.Exists(target + ".info"));
+                bool failed = false;
+                first.DownloadFailed += (s, e) => failed = true;
+                first.DownloadFinished += (s, e) => { };
+                Assert.True(first.Start());
+                WaitFor(() => first.TotalRead >= 50000, "nothing arrived");
+                first.Stop();
+                server.Release.Set();
+                WaitFor(() => failed, "no failure reported");
+                Assert.True(File.Exists(target + ".info"));
+
+                // as after a restart: the task is rebuilt from the info file
+                DownloadTask resumed = new DownloadTask(target + ".info");
+                Assert.Equal("rlv-1", resumed.GUID);
+                Assert.Equal(video.Length, resumed.FileSize);
+                bool finished = false;
+                resumed.DownloadFinished += (s, e) => finished = true;
+                resumed.DownloadFailed += (s, e) => { };
+                Assert.True(resumed.Start());
+                WaitFor(() => finished, "resumed download did not finish");
+
+                long partial = new FileInfo(target).Length;
+                Assert.Equal("bytes=49999-200000", server.Ranges[1]);
+                Assert.Equal(video, File.ReadAllBytes(target));
+                Assert.Equal(100.0, resumed.Progress, 3);
+                WaitFor(() => !File.Exists(target + ".info"), "info file kept");
+            }
+        }
+
+        #endregion
+
+        #region voice
+
+        [Fact]
+        public void Voice_MessagesFromTheStringTable()
+        {
+            VoiceStringTable table = GARVATRODataModel.Instance.VoiceTable;
+            Assert.NotNull(table);
+
+            table.ActiveLanguage = "de";
+            Assert.Equal("Noch 12,3 Kilometer.", table.getMessageByKey("Distance", 12.34));
+            table.ActiveLanguage = "en";
+            Assert.Equal("Still 12.3 kilometres.", table.getMessageByKey("Distance", 12.34));
+            Assert.Equal("This is a test", table.getMessageByKey("SpeakTest"));
+            Assert.Equal("", table.getMessageByKey("NoSuchMessage"));
+
+            Assert.True(table.startBuild());
+            table.addString(SegmentType.stTimeBase);
+            table.addString(SegmentType.stTimeMinute, 12.9);
+            table.addString(SegmentType.stPower, 150.6);
+            table.addString(SegmentType.stName, 0, "Anna");
+            table.addString(SegmentType.stPulse, 99);
+            Assert.Equal("Time lasting 12 minutes power 150 watts Go Anna", table.endBuild());
+
+            table.ActiveLanguage = "de";
+            Assert.False(table.startBuild());
+            table.addString(SegmentType.stPower, 1);
+            Assert.Equal("", table.endBuild());
+        }
+
+        #endregion
+
+        #region auto-logout
+
+        [Fact]
+        public void AutoLogout_AfterTheConfiguredMinutesWithoutInteraction()
+        {
+            AutoLogout a = GARVATRODataModel.Instance.AutoLogoutObject;
+            int logouts = 0;
+            EventHandler onLogout = (s, e) => logouts++;
+            a.Logout += onLogout;
+            Config.Instance.AutoLogout = true;
+            Config.Instance.AutoLogoutTime = 1;
+            try
+            {
+                a.Active = false;
+                a.Active = true;
+                Assert.Equal(60, a.Timeout);
+                for (int i = 0; i < 59; i++)
+                    fx.AutoLogoutTick(null);
+                Assert.Equal(1, a.Timeout);
+                Assert.Equal(0, logouts);
+
+                a.userInteraction();
+                Assert.Equal(60, a.Timeout);
+                for (int i = 0; i < 59; i++)
+                    fx.AutoLogoutTick(null);
+                Assert.Equal(0, logouts);
+                fx.AutoLogoutTick(null);
+                Assert.Equal(1, logouts);
+
+                // switched off in the settings or inactive: no countdown
+                a.Active = false;
+                a.Active = true;
+                Config.Instance.AutoLogout = false;
+                for (int i = 0; i < 100; i++)
+                    fx.AutoLogoutTick(null);
+                Assert.Equal(60, a.Timeout);
+                Config.Instance.AutoLogout = true;
+                a.Active = false;
+                for (int i = 0; i < 100; i++)
+                    fx.AutoLogoutTick(null);
+                Assert.Equal(1, logouts);
+            }
+            finally
+            {
+                a.Logout -= onLogout;
+                a.Active = false;
+                Config.Instance.AutoLogout = false;
+            }
+        }
+
+        #endregion
+
+        #region key mapper
+
+        [Fact]
+        public void KeyMapper_PanelKeysGoToTheActiveScreen()
+        {
+            KeyMapper mapper = GARVATRODataModel.Instance.KeyPanelMapper;
+            KeyMapperExecuter menu = new KeyMapperExecuter(mapper, "Menu");
+            KeyMapperExecuter training = new KeyMapperExecuter(mapper, "Training");
+            List<string> got = new List<string>();
+            menu.ButtonLeftPressed += p => got.Add("menu left " + p);
+            training.ButtonLeftPressed += p => got.Add("training left " + p);
+            training.ButtonPlusPressed += p => got.Add("training plus " + p);
+            menu.setActive();
+            training.setActive();
+            try
+            {
+                // device panel: buttons 1..6 are left, right, up, down, minus, plus
+                DeviceFactory.Instance.emitKeyPanelEvent(new KeyPanelEventArgs(5, 1, true, true, 1, KeyEventSource.kesPanel));
+                DeviceFactory.Instance.emitKeyPanelEvent(new KeyPanelEventArgs(5, 6, true, true, 1, KeyEventSource.kesPanel));
+                Assert.Equal(new[] { "training left True", "training plus True" }, got);
+                Assert.Equal(5, training.HandleLeft);
+
+                training.setInactive();
+                Assert.Same(menu, mapper.ActiveObject);
+                DeviceFactory.Instance.emitKeyPanelEvent(new KeyPanelEventArgs(5, 1, false, false, 0, KeyEventSource.kesPanel));
+                Assert.Equal("menu left False", got.Last());
+            }
+            finally
+            {
+                training.setInactive();
+                menu.setInactive();
+            }
+        }
+
+        [Fact]
+        public void KeyMapper_HeldKeyRepeatsAfterADelay_AndArrowKeysNeedASymbol()
+        {
+            KeyMapper mapper = GARVATRODataModel.Instance.KeyPanelMapper;
+            KeyMapperExecuter exec = new KeyMapperExecuter(mapper, "Keys");
+            int presses = 0;
+            exec.ButtonUpPressed += p => { if (p) presses++; };
+            exec.setActive();
+            try
+            {
+                // a default arrow key is taken only when the screen shows a symbol for it
+                Assert.False(mapper.keyboardUp(true, false));
+                Assert.Equal(0, presses);
+                exec.setSymbols(KeySymbols.ksNone, KeySymbols.ksNone, KeySymbols.ksNone, KeySymbols.ksUp, false, false);
+                Assert.Equal(KeySymbols.ksUp, mapper.SymbolUp);
+                Assert.False(mapper.keyboardMinus(true));
+
+                // held: the 2nd and 3rd press raise nothing, from the 4th on it repeats
+                for (int i = 0; i < 5; i++)
+                    Assert.True(mapper.keyboardUp(true, false));
+                Assert.Equal(3, presses);
+                Assert.Equal(5, exec.UpCounter);
+                mapper.keyboardUp(false, false);
+                Assert.Equal(0, exec.UpCounter);
+                Assert.True(mapper.keyboardUp(true, false));
+                Assert.True(exec.UpNewEvent);
+                Assert.Equal(4, presses);
+            }
+            finally
+            {
+                exec.setInactive();
+            }
+        }
+
+        #endregion
+
+        #region training data filter
+
+        private static List<TrainingData> Spike()
+        {
+            List<TrainingData> data = new List<TrainingData>();
+            double[] power = { 0, 0, 100, 0, 0 };
+            for (int i = 0; i < power.Length; i++)
+                data.Add(new TrainingData() { PointInTime = i, Distance = 0.1 * i, Power = power[i], Pulse = 120 });
+            return data;
+        }
+
+        [Fact]
+        public void TrainingDataFilter_ByTimeAndByDistance_SmoothAPeak()
+        {
+            // neighbours half the span away weigh exp(-2) against 1 for the sample itself
+            double w = Math.Exp(-2.0);
+            double p1 = 100 * w / (1 + 2 * w);
+            double p2 = (100 + p1 * w) / (1 + 2 * w);
+
+            List<TrainingData> input = Spike();
+            TrainingDataFilter byTime = new TrainingDataFilter(input);
+            byTime.FilterByTime(2);
+            Assert.Equal(p1, byTime.Data[1].Power, 6);
+            Assert.Equal(p2, byTime.Data[2].Power, 6);
+            Assert.Equal(120, byTime.Data[2].Pulse, 6);
+            Assert.Equal(100, input[2].Power);
+
+            TrainingDataFilter byDist = new TrainingDataFilter(input);
+            byDist.FilterByDist(0.2);
+            Assert.Equal(byTime.Data.Select(d => d.Power), byDist.Data.Select(d => d.Power), new Close6());
+
+            TrainingDataFilter none = new TrainingDataFilter(input);
+            none.FilterByTime(0);
+            none.FilterByDist(0);
+            Assert.Equal(input.Select(d => d.Power), none.Data.Select(d => d.Power));
+        }
+
+        private class Close6 : IEqualityComparer<double>
+        {
+            public bool Equals(double a, double b) { return Math.Abs(a - b) < 1e-6; }
+            public int GetHashCode(double d) { return 0; }
+        }
+
+        [Fact]
+        public void TrainingDataFilter_SpreadsEqualDistances_AndMergesEqualSeconds()
+        {
+            List<TrainingData> data = new List<TrainingData>();
+            foreach (double d in new[] { 10.0, 10.0, 10.0, 10.3, 10.5, 10.5 })
+                data.Add(new TrainingData() { Distance = d });
+            TrainingDataFilter f = new TrainingDataFilter(data);
+            f.AverageFilterByDistance();
+            Assert.Equal(new[] { 10.0, 10.1, 10.2, 10.3, 10.5, 10.5 }, f.Data.Select(d => Math.Round(d.Distance, 6)));
+
+            data = new List<TrainingData>();
+            int[] times = { 0, 1, 1, 1, 2 };
+            double[] power = { 50, 90, 120, 150, 80 };
+            for (int i = 0; i < times.Length; i++)
+                data.Add(new TrainingData() { PointInTime = times[i], Power = power[i], BrakeLevel = 2 + (i % 2) });
+            f = new TrainingDataFilter(data);
+            f.AverageFilteringOneSec();
+            Assert.Equal(new[] { 50.0, 120.0, 80.0 }, f.Data.Select(d => d.Power));
+            Assert.Equal(new[] { 0, 1, 2 }, f.Data.Select(d => (int)d.PointInTime));
+        }
+
+        #endregion
+
+        #region training values
+
+        [Fact]
+        public void TrainingValues_SetForAUser_AndOrderSavedForTheUser()
+        {
+            GARVATRODataModel dm = GARVATRODataModel.Instance;
+            TrainingValueList values = dm.TrainingValues;
+            User u = NewUser("Ben");
+            dm.CurrentUser = u;
+            try
+            {
+                values.setUserValueCount(2);
+                values.setDoubleValue(DBCommon.ValueKey.vkDistance, 1, 12.345);
+                values.setTimeValue(DBCommon.ValueKey.vkTime, 0, 3725);
+                values.setLimit(DBCommon.ValueKey.vkPulse, 1, (int)TrainingValueLimit.Down);
+                values.setIntValue(DBCommon.ValueKey.vkPower, 5, 300);
+                Assert.Equal("12.35", values.getValue(DBCommon.ValueKey.vkDistance).User2.Value);
+                Assert.Equal("01:02:05", values.getValue(DBCommon.ValueKey.vkTime).User1.Value);
+                Assert.True(values.PulseValue.User2.UnderMinLimit);
+                Assert.False(values.PulseValue.User2.OverMaxLimit);
+
+                values.ValueOrder.Remove(DBCommon.ValueKey.vkPulse);
+                values.ValueOrder.Insert(0, DBCommon.ValueKey.vkPulse);
+                values.getValue(DBCommon.ValueKey.vkRPM).VisibleBySettings = false;
+                values.saveView();
+                values.loadView(true);
+                Assert.NotEqual(DBCommon.ValueKey.vkPulse, values.ValueOrder[0]);
+                Assert.True(values.RPMValue.VisibleBySettings);
+                values.loadView(false);
+                Assert.Equal(DBCommon.ValueKey.vkPulse, values.ValueOrder[0]);
+                Assert.False(values.RPMValue.VisibleBySettings);
+            }
+            finally
+            {
+                values.loadView(true);
+                dm.CurrentUser = null;
+            }
+        }
+
+        #endregion
+    }
+}
