@@ -1,5 +1,5 @@
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -17,7 +17,6 @@ using Microsoft.MapPoint.CMS;
 using Microsoft.MapPoint.Geometry;
 using Microsoft.MapPoint.CoordinateSystems;
 using PELLERIX.Maps;
-using WMGeo.CoordinateConversion;
 using PELLERIX.Common;
 using System.Windows.Documents;
 using System.Linq;
@@ -25,34 +24,22 @@ using System.Windows.Input;
 using System.Windows.Media;
 using PELLERIX.Controls;
 using PELLERIX.VideoWrapper;
-using WMVideoSource;
 using EvvoVan;
 using PELLERIX.Controls;
 using System.Windows.Media.Effects;
 using GARVATRO.BingView;
-using AviFile;
 using GARVATRO.Database;
 using PELLERIX.CommonPCL;
 using GARVATRO.CourseManager;
 using GARVATRO.Controls;
 using GARVATRO.DataModel;
-using MapPoint.Geometry.VectorMath;
-using BingView = GARVATRO.BingView.VEMap;
-using PEngine;
-using DirectShowVideoWrapper;
-using VectorMath;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
-using GARVATRO.DevicePCL;
-using GARVATRO.Device.Common;
-using Microsoft.Maps.MapControl.WPF.Design;
-using Microsoft.Maps.MapControl.WPF.Core;
-using Microsoft.Maps.MapControl.WPF;
-using GARVATROModel = GARVATRO.DataModel.DataModel;
-using PELLERIX.Traces;
+using static GARVATRO.Device.Common;
+using Helper = PELLERIX.Common.Helper;
+using Vector3D = Microsoft.MapPoint.Geometry.VectorMath.Vector3D;
 using System.Windows.Threading;
 using System.Windows.Markup;
-using NetVersion = GARVATRO.InfoBase.NetVersion;
 
 
 
@@ -1305,7 +1292,7 @@ namespace GARVATRO
                         switch (value) {
                             case 0:
                                 if (map3D != null) {
-                                    map3D.MapStyle = GARVATRO.BingView.MapStyleEnum.Hybrid;
+                                    map3D.MapStyle = GARVATRO.BingView.MapStyleEnum.msHybridMap;
                                 }
                                 if (map2D != null) {
                                     map2D.SelectedMapLayer = (map2D.MapLayerConfig as MapLayerConfig).getMapLayer("Aerial");
@@ -1313,7 +1300,7 @@ namespace GARVATRO
                                 break;
                             case 1:
                                 if (map3D != null) {
-                                    map3D.MapStyle = GARVATRO.BingView.MapStyleEnum.Road;
+                                    map3D.MapStyle = GARVATRO.BingView.MapStyleEnum.msRoadMap;
                                 }
                                 if (map2D != null) {
                                     map2D.SelectedMapLayer = (map2D.MapLayerConfig as MapLayerConfig).getMapLayer("RoadOnDemand");
@@ -1321,7 +1308,7 @@ namespace GARVATRO
                                 break;
                             case 2:
                                 if (map3D != null) {
-                                    map3D.MapStyle = GARVATRO.BingView.MapStyleEnum.Satellite;
+                                    map3D.MapStyle = GARVATRO.BingView.MapStyleEnum.msAerialMap;
                                 }
                                 if (map2D != null) {
                                     map2D.SelectedMapLayer = (map2D.MapLayerConfig as MapLayerConfig).getMapLayer("AerialWithLabelsOnDemand");
@@ -1434,7 +1421,7 @@ namespace GARVATRO
                 if (_map3DLoaded == true && map3D != null) {
                     try {
                         if (forceReorg == false) {
-                            GARVATRO.CourseManager.Manager.ChangeCoordSystem(path);
+                            GARVATRO.CourseManager.Manager.changeCoordSystem(path);
                         }
 
                         if (forceReorg == false) {
@@ -2071,7 +2058,7 @@ namespace GARVATRO
 
         public Boolean InTrainingSelection = false;
 
-        private WMGeo.Point2D lastLookAt = null;
+        private WMGeo.Point2D lastLookAt;
         private int lastIndex;
         private double lastDistance;
         private WMGeo.Point3D lastDrivingDirectionPoint1;

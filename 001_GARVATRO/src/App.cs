@@ -23,6 +23,7 @@ using PELLERIX.Common;
 using InTheHand.Net;
 using Infragistics.Windows.DataPresenter;
 using GARVATRO.ErrorReport;
+using Report = GARVATRO.ErrorReport.Report;
 using GARVATRO.Security.WinTrust;
 using PELLERIX.VideoWrapper;
 using System.Security.Cryptography.X509Certificates;

@@ -530,7 +530,7 @@ namespace GARVATRO
                     if (GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj != null)
                     {
                         GARVATRO.CourseManager.Course course = GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj;
-                        if (!GARVATRO.CourseManager.Manager.Instance.HasCourse((ulong)course.ID))
+                        if (!GARVATRO.CourseManager.Manager.Instance.hasCourse((ulong)course.ID))
                         {
                             GARVATRO.CourseManager.Manager.Instance.SaveOnlineCourse(course);
                         }

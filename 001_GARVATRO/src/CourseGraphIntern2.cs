@@ -15,7 +15,6 @@ using System.Threading;
 using System.IO;
 using System.Windows.Threading;
 using GARVATRO.Database;
-using BaseConverter = GARVATRO.CourseManager.DistanceConverter;
 
 namespace GARVATRO
 {

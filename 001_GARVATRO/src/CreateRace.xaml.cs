@@ -159,7 +159,7 @@ namespace GARVATRO
 
             for (int i = 0; i < GARVATROModel.Instance.DataModel.OnlineClient.getGroupCount(); i++)
             {
-                UserGroup _ug = GARVATROModel.Instance.DataModel.OnlineClient.getUserGroup(i);
+                GARVATRO.OnlineClient.UserGroup _ug = GARVATROModel.Instance.DataModel.OnlineClient.getUserGroup(i);
 
                 // Only groups created by the current user are listed.
                 if (_ug != null && _ug.getCreatorID() == GARVATROModel.Instance.DataModel.OnlineClient.getMyID())

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Windows;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 
 namespace GARVATRO
 {

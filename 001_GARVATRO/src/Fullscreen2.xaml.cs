@@ -1,6 +1,6 @@
 using GARVATRO.DataModel;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using System;
 using System.Diagnostics;
 using System.Windows;

@@ -1,4 +1,4 @@
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using System.Collections.Generic;
 using System.Security.Policy;
 using System.Windows;

@@ -367,7 +367,7 @@ namespace GARVATRO
             cc.Password = "";
             cc.Reality = false;
             cc.RealityFactor = 20;
-            cc.Gearset = GARVATRO.OnlineClient.OnlineGearSet.NotSet;
+            cc.Gearset = GARVATRO.OnlineClient.OnlineGearSet.ogsNone;
             cc.TargetPulse = false;
             cc.TargetPulseValue = 65;
             cc.FixTargetPulseValue = false;
@@ -381,17 +381,17 @@ namespace GARVATRO
                 {
                     switch (GARVATROModel.Instance.DataModel.StudioDeviceType)
                     {
-                        case GARVATRO.Device.Common.DeviceType.Ergometer:
-                            dt = GARVATRO.OnlineClient.OnlineDeviceType.Wheel;
+                        case GARVATRO.Device.Common.DeviceType.dtErgoMeter:
+                            dt = GARVATRO.OnlineClient.OnlineDeviceType.odtRadErgo;
                             break;
-                        case GARVATRO.Device.Common.DeviceType.Treadmill:
-                            dt = GARVATRO.OnlineClient.OnlineDeviceType.Treadmill;
+                        case GARVATRO.Device.Common.DeviceType.dtLaufband:
+                            dt = GARVATRO.OnlineClient.OnlineDeviceType.odtLaufband;
                             break;
-                        case GARVATRO.Device.Common.DeviceType.CrossErgometer:
-                            dt = GARVATRO.OnlineClient.OnlineDeviceType.Cross;
+                        case GARVATRO.Device.Common.DeviceType.dtPitchCrossTrainer:
+                            dt = GARVATRO.OnlineClient.OnlineDeviceType.odtCrossErgo;
                             break;
-                        case GARVATRO.Device.Common.DeviceType.Rowing:
-                            dt = GARVATRO.OnlineClient.OnlineDeviceType.Rowing;
+                        case GARVATRO.Device.Common.DeviceType.dtRuderGeraet:
+                            dt = GARVATRO.OnlineClient.OnlineDeviceType.odtRower;
                             break;
                     }
                 }
@@ -399,19 +399,19 @@ namespace GARVATRO
                 {
                     if (GARVATROModel.Instance.DataModel.CurrentDevice.IsWheelErgometer)
                     {
-                        dt = GARVATRO.OnlineClient.OnlineDeviceType.Wheel;
+                        dt = GARVATRO.OnlineClient.OnlineDeviceType.odtRadErgo;
                     }
                     else if (GARVATROModel.Instance.DataModel.CurrentDevice.IsCrossErgometer)
                     {
-                        dt = GARVATRO.OnlineClient.OnlineDeviceType.Cross;
+                        dt = GARVATRO.OnlineClient.OnlineDeviceType.odtCrossErgo;
                     }
                     else if (GARVATROModel.Instance.DataModel.CurrentDevice.IsTreadmill)
                     {
-                        dt = GARVATRO.OnlineClient.OnlineDeviceType.Treadmill;
+                        dt = GARVATRO.OnlineClient.OnlineDeviceType.odtLaufband;
                     }
                     else if (GARVATROModel.Instance.DataModel.CurrentDevice.IsRower)
                     {
-                        dt = GARVATRO.OnlineClient.OnlineDeviceType.Rowing;
+                        dt = GARVATRO.OnlineClient.OnlineDeviceType.odtRower;
                     }
                 }
 
@@ -423,7 +423,7 @@ namespace GARVATRO
                 // Create Race
                 RaceObject group = new RaceObject();
                 group.Title = cc.Title;
-                group.Author = new UserObject();
+                group.Author = new EvvoVan.Race.UserObject();
                 group.Author.ID = GARVATROModel.Instance.DataModel.Services.UserID;
                 group.Automatic = 0;
                 group.Description = cc.Description;
@@ -450,7 +450,7 @@ namespace GARVATRO
                 // is created.
                 if (!GARVATROModel.Instance.DataModel.Services.hasTrack((ulong)cc.SelectedCourse.ID))
                 {
-                    GARVATRO.CourseManager.Course course = GARVATRO.CourseManager.Manager.Instance.GetCourse((ulong)cc.SelectedCourse.ID);
+                    GARVATRO.CourseManager.Course course = GARVATRO.CourseManager.Manager.Instance.getCourse((ulong)cc.SelectedCourse.ID);
                     if (course != null)
                     {
                         // The waiting overlay is hidden on both outcomes of the upload, before any

@@ -1,5 +1,5 @@
 using GARVATRO.Controls;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.OnlineClient;
 using EvvoVan.Race;
 using System;

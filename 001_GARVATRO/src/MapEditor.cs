@@ -18,6 +18,7 @@ using PELLERIX.Chart;
 using PELLERIX.Common;
 using PELLERIX.Controls;
 using PELLERIX.Maps;
+using AvMinMax = PELLERIX.CommonPCL.AvMinMax;
 
 namespace GARVATRO
 {
@@ -740,14 +741,14 @@ namespace GARVATRO
                                 // Tunnels are stored as Start and End markers on points. An End
                                 // without a preceding Start is ignored, and an unclosed Start is
                                 // dropped.
-                                if (p.BridgeMode == Database.Common.BridgeMode.Start)
+                                if (p.BridgeMode == Database.Common.BridgeMode.bridge_edge_left)
                                 {
                                     currentRange = new LineRange();
                                     currentRange.Type = 1;
                                     currentRange.MarkerColor = Brushes.Blue;
                                     currentRange.Start = i;
                                 }
-                                else if (p.BridgeMode == Database.Common.BridgeMode.End)
+                                else if (p.BridgeMode == Database.Common.BridgeMode.bridge_edge_right)
                                 {
                                     if (currentRange != null)
                                     {
@@ -2630,7 +2631,7 @@ namespace GARVATRO
                             p.Timestamp = pt.Time.Value;
                         // Every point starts as Normal. The range pass below marks tunnel start,
                         // end and inner points, and sets RangeType on hill and sprint points.
-                        p.BridgeMode = Database.Common.BridgeMode.Normal;
+                        p.BridgeMode = Database.Common.BridgeMode.bridge_out;
                         c2.addPoint(p);
 
                     }
@@ -2648,17 +2649,17 @@ namespace GARVATRO
                                 // write-back is what makes the change reach the list, as with a
                                 // value type.
                                 CourseManager.CoursePoint p = c2.Points[r.Start];
-                                p.BridgeMode = Database.Common.BridgeMode.Start;
+                                p.BridgeMode = Database.Common.BridgeMode.bridge_edge_left;
                                 c2.Points[r.Start] = p;
 
                                 p = c2.Points[r.End];
-                                p.BridgeMode = Database.Common.BridgeMode.End;
+                                p.BridgeMode = Database.Common.BridgeMode.bridge_edge_right;
                                 c2.Points[r.End] = p;
 
                                 for (int j = r.Start + 1; j < r.End; j++)
                                 {
                                     p = c2.Points[j];
-                                    p.BridgeMode = Database.Common.BridgeMode.Bridge;
+                                    p.BridgeMode = Database.Common.BridgeMode.bridge_in;
                                     c2.Points[j] = p;
                                 }
                             }
@@ -2930,7 +2931,7 @@ namespace GARVATRO
                             GARVATRO.CourseManager.CoursePoint p = new GARVATRO.CourseManager.CoursePoint();
                             p.GeoPosition = new Point2D(pt.Point.X, pt.Point.Y);
                             p.Height = pt.Point.Z;
-                            p.BridgeMode = Database.Common.BridgeMode.Normal;
+                            p.BridgeMode = Database.Common.BridgeMode.bridge_out;
                             segment.Points.Add(p);
                         }
 
@@ -2942,17 +2943,17 @@ namespace GARVATRO
                                 if (r.Type == 1)
                                 {
                                     CourseManager.CoursePoint p = segment.Points[r.Start];
-                                    p.BridgeMode = Database.Common.BridgeMode.Start;
+                                    p.BridgeMode = Database.Common.BridgeMode.bridge_edge_left;
                                     segment.Points[r.Start] = p;
 
                                     p = segment.Points[r.End];
-                                    p.BridgeMode = Database.Common.BridgeMode.End;
+                                    p.BridgeMode = Database.Common.BridgeMode.bridge_edge_right;
                                     segment.Points[r.End] = p;
 
                                     for (int j = r.Start + 1; j < r.End; j++)
                                     {
                                         p = segment.Points[j];
-                                        p.BridgeMode = Database.Common.BridgeMode.Bridge;
+                                        p.BridgeMode = Database.Common.BridgeMode.bridge_in;
                                         segment.Points[j] = p;
                                     }
                                 }

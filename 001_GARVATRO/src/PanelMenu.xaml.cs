@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.DataModel;
-using GARVATRO.Style;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using GARVATRO.ControlLib;
 using System.Windows.Threading;
 using GARVATRO.Database;
 

@@ -1,6 +1,6 @@
 using GARVATRO.Controls;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.DataModel;
 using System;
 using System.Windows;

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using GARVATRO.DataModel;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using PELLERIX.Controls;
 using GARVATRO.Controls;
 

@@ -1,7 +1,7 @@
 using GARVATRO.Controls;
 using GARVATRO.CourseManager;
 using GARVATRO.DataModel;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.OnlineClient;
 using System;
 using System.Collections.Generic;
@@ -343,7 +343,7 @@ namespace GARVATRO {
         Course loadedCourse = GARVATROModel.Instance.DataModel.Services.LoadedCourse;
         if (loadedCourse != null) {
           Manager.Instance.SaveOnlineCourse(loadedCourse);
-          Manager.ChangeCoordSystem(loadedCourse);
+          Manager.changeCoordSystem(loadedCourse);
           // The current start and finish from the last syncRace are reused here, because a loaded
           // course arrives without race data.
           courseChanged(loadedCourse, curStart, curTarget, curRouteStartPointID, curRouteEndPointID);
@@ -451,7 +451,7 @@ namespace GARVATRO {
         }
 
         switch (e.Typ) {
-          case ClientMessageType.PROTOCOL_ERROR:
+          case ClientMessageType.mtError:
             int errorMsgType = e.Message.getMessageType();
             String detail = e.Message.getStringValue();
             if (!cl.isReconnecting()) {
@@ -463,7 +463,7 @@ namespace GARVATRO {
               }
             }
             break;
-          case ClientMessageType.JOIN_RACE: {
+          case ClientMessageType.mtJoined: {
               // The studio flag and the user id are read only to move past them to the username.
               int studioUser = e.Message.getIntValue();
               Int64 userID = e.Message.getInt64Value();
@@ -471,13 +471,13 @@ namespace GARVATRO {
               this.chat.addJoinMessage(username);
             }
             break;
-          case ClientMessageType.LEAVE_RACE: {
+          case ClientMessageType.mtLeaved: {
               Int64 userID = e.Message.getInt64Value();
               string username = e.Message.getStringValue();
               this.chat.addLeaveRaceMessage(username);
             }
             break;
-          case ClientMessageType.KICK_RACE: {
+          case ClientMessageType.mtKicked: {
               Int64 userID = e.Message.getInt64Value();
               string username = e.Message.getStringValue();
               this.chat.addKickMessage(username);
@@ -491,7 +491,7 @@ namespace GARVATRO {
               }
             }
             break;
-          case ClientMessageType.RACE_CHAT: {
+          case ClientMessageType.mtChat: {
               Int64 userID = e.Message.getInt64Value();
               string line = e.Message.getStringValue();
               Race gr = cl.JoinedRace;
@@ -503,7 +503,7 @@ namespace GARVATRO {
               }
             }
             break;
-          case ClientMessageType.RACE_READYTOSTART:
+          case ClientMessageType.mtReadyForRace:
             Int64 fromUserID = e.Message.getInt64Value();
             bool ready = e.Message.getBoolValue();
             if (fromUserID == cl.getMyID()) {
@@ -519,22 +519,22 @@ namespace GARVATRO {
               RefreshUserListOp = this.Dispatcher.BeginInvoke(RefreshUserList, DispatcherPriority.Input, null);
             }
             break;
-          case ClientMessageType.RACE_CANSTART:
+          case ClientMessageType.mtCreatorCanStart:
             bool canStart = e.Message.getBoolValue();
             if (canStart) {
               this.chat.addSystemMessage((string)Application.Current.Resources["Lobby_CanStartRace"]);
             }
             this.syncRace();
             break;
-          case ClientMessageType.RACE_UPDATE:
+          case ClientMessageType.mtRaceUpdate:
             this.syncRace();
             break;
-          case ClientMessageType.RACE_RELOAD:
+          case ClientMessageType.mtRaceUserList:
             if (RefreshUserListOp == null || RefreshUserListOp.Status != DispatcherOperationStatus.Pending) {
               RefreshUserListOp = this.Dispatcher.BeginInvoke(RefreshUserList, DispatcherPriority.Input, null);
             }
             break;
-          case ClientMessageType.RACE_STARTED:
+          case ClientMessageType.mtRaceStarted:
             this.chat.addSystemMessage((string)Application.Current.Resources["Lobby_RaceStarted"]);
             GARVATROModel.Instance.Controller.startOnlineTraining(false);
             break;
@@ -546,7 +546,7 @@ namespace GARVATRO {
       }
       // All messages except GET_CURBERUS are disposed here after handling, including when an
       // exception occurred.
-      if (e.Typ != ClientMessageType.GET_CURBERUS) {
+      if (e.Typ != ClientMessageType.mtNoMessage) {
         e.Dispose();
       }
     }
@@ -565,7 +565,7 @@ namespace GARVATRO {
 
       if (r != null) {
         if (r.CreatorID == cl.getMyID()) {
-          if (r.RaceType == RaceTypeEnum.TOURVERANSTALTUNG) {
+          if (r.RaceType == RaceTypeEnum.rtAdHoc) {
             this.btCallBot.Visibility = Visibility.Visible;
             this.btDownGrade.Visibility = Visibility.Collapsed;
           } else {
@@ -666,9 +666,9 @@ namespace GARVATRO {
         // The course is only changed when the graph has no course or a different ID. A course not
         // cached locally is loaded through Services, and the rest follows in
         // Services_PropertyChanged.
-        if (this.courseGraph.Course == null || (this.courseGraph.Course != null && this.courseGraph.Course.ID != r.CourseID)) {
-          if (Manager.Instance.HasCourse(r.CourseID)) {
-            Course loadCourse = Manager.Instance.GetCourse(r.CourseID);
+        if (this.courseGraph.Course == null || (this.courseGraph.Course != null && this.courseGraph.Course.ID != (long)r.CourseID)) {
+          if (Manager.Instance.hasCourse(r.CourseID)) {
+            Course loadCourse = Manager.Instance.getCourse(r.CourseID);
             courseChanged(loadCourse, r.StartDistance, r.TargetDistance, r.RouteStartPointID, r.RouteEndPointID);
             this.courseGraph.Course = loadCourse;
             this.tbCourseInfo.Text = loadCourse.Name + " (" + (loadCourse.getLengthInMeter() / 1000.0).ToString("F1") + " " + (string)Application.Current.Resources["DataUnit_Distance"] + ")";
@@ -696,7 +696,7 @@ namespace GARVATRO {
 
           this.courseGraph.TargetPosition = r.TargetDistance > -1 ? r.TargetDistance * 1000 : this.courseGraph.Course.getLengthInMeter();
         }
-        if (r.RaceType == RaceTypeEnum.TOURVERANSTALTUNG) {
+        if (r.RaceType == RaceTypeEnum.rtAdHoc) {
           this.lbStartInfo.Visibility = Visibility.Collapsed;
           this.lbStartInfoCaption.Visibility = Visibility.Collapsed;
         }
@@ -856,7 +856,7 @@ namespace GARVATRO {
 
         if (r.CreatorID == cl.getMyID()) {
           this.gridEditMask.Visibility = Visibility.Visible;
-          if (r.RaceType == RaceTypeEnum.TOURVERANSTALTUNG) {
+          if (r.RaceType == RaceTypeEnum.rtAdHoc) {
             this.btCallBot.Visibility = Visibility.Visible;
             this.btDownGrade.Visibility = Visibility.Collapsed;
           } else {
@@ -1088,7 +1088,7 @@ namespace GARVATRO {
       if (r != null) {
         if (GARVATROModel.Instance.MessageBox.ShowBox((string)Application.Current.Resources["Msg_DowngradeRace"], MessageBoxControl.MessageIcon.QUESTION, MessageBoxControl.MessageButtons.YesNo) == MessageBoxControl.MessageResult.Yes) {
           r.GroupID = 0;
-          r.RaceType = RaceTypeEnum.TOURVERANSTALTUNG;
+          r.RaceType = RaceTypeEnum.rtAdHoc;
           cl.updateRace();
         }
       }

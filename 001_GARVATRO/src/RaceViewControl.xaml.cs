@@ -214,8 +214,8 @@ namespace GARVATRO {
 
                 // A cached course is shown right away. Otherwise loadCourse is called and the
                 // result is handled by the "LoadedCourse" branch.
-                if (Manager.Instance.HasCourse(currentRaceObject.TrackID)) {
-                    _course = Manager.Instance.GetCourse(currentRaceObject.TrackID);
+                if (Manager.Instance.hasCourse(currentRaceObject.TrackID)) {
+                    _course = Manager.Instance.getCourse(currentRaceObject.TrackID);
                     if (_course != null) {
                         if (_course.CourseType == GARVATRO.Database.CourseTypes.RoutePlanner) {
                             _course.StartPointID = currentRaceObject.RouteStartPointID;
@@ -233,7 +233,7 @@ namespace GARVATRO {
                 initGraphs();
                 initFields();
             }
-            Helper.UpdateBindingSources(this, FrameworkElement.DataContextProperty, UserControl.VisibilityProperty, ContentControl.ContentProperty);
+            PELLERIX.Common.Helper.UpdateBindingSources(this, FrameworkElement.DataContextProperty, UserControl.VisibilityProperty, ContentControl.ContentProperty);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace GARVATRO {
         /// </summary>
         private void initGraphs() {
             if (_course != null) {
-                Manager.ChangeCoordSystem(_course);
+                Manager.changeCoordSystem(_course);
             }
             courseGraph.Course = _course;
         }

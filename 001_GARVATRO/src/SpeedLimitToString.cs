@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 
 namespace GARVATRO
 {

@@ -1,7 +1,6 @@
-using GARVATRO.Graph;
 using System.Windows;
 using System.Windows.Controls;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.DataModel;
 using GARVATRO.Database;
 

@@ -19,10 +19,10 @@ namespace GARVATRO {
             InitializeComponent();
 
             keyExec = new KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "Startmenu");
-            keyExec.setSymbols(GARVATRO.Device.Common.KeySymbols.None, GARVATRO.Device.Common.KeySymbols.None,
-                GARVATRO.Device.Common.KeySymbols.ButtonDown, GARVATRO.Device.Common.KeySymbols.None, false, false);
-            keyExec.setControllerSymbols(GARVATRO.Device.Common.KeySymbols.None, GARVATRO.Device.Common.KeySymbols.None,
-                GARVATRO.Device.Common.KeySymbols.ButtonDown, GARVATRO.Device.Common.KeySymbols.None, GARVATRO.Device.Common.KeySymbols.None);
+            keyExec.setSymbols(GARVATRO.Device.Common.KeySymbols.ksNone, GARVATRO.Device.Common.KeySymbols.ksNone,
+                GARVATRO.Device.Common.KeySymbols.ksDown, GARVATRO.Device.Common.KeySymbols.ksNone, false, false);
+            keyExec.setControllerSymbols(GARVATRO.Device.Common.KeySymbols.ksNone, GARVATRO.Device.Common.KeySymbols.ksNone,
+                GARVATRO.Device.Common.KeySymbols.ksDown, GARVATRO.Device.Common.KeySymbols.ksNone, GARVATRO.Device.Common.KeySymbols.ksNone);
             keyExec.ButtonDownPressed += new ButtonPressEvent(keyExec_ButtonDownPressed);
             keyExec.OnControllerEvent += new DeviceControllerEvent(keyExec_OnControllerEvent);
         }
@@ -49,9 +49,9 @@ namespace GARVATRO {
             if (state == 0) {
                 return;
             }
-            // Yellow and Menu both open the start menu; the action runs only when showStartMenu
-            // reports it was shown.
-            if (key == GARVATRO.Device.ControllerKeys.Yellow || key == GARVATRO.Device.ControllerKeys.Menu) {
+            // The OK key (the one that shows the menu symbol) opens the start menu; the action runs
+            // only when showStartMenu reports it was shown.
+            if (key == GARVATRO.Device.ControllerKeys.ckOk) {
                 if (PanelMenu.showStartMenu()) {
                     GARVATROModel.Instance.PanelMenuControl.executeAction();
                 }

@@ -4,7 +4,7 @@ using System.Windows.Data;
 using Infragistics.Windows.Charts;
 using Infragistics.Windows.Helpers;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using System.Globalization;
 using GARVATRO.CourseManager;
 

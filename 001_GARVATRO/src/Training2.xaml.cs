@@ -6,17 +6,16 @@ using System.Windows.Controls;
 using WMGeo;
 using GARVATRO.DataModel;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.CourseManager;
 using PELLERIX.Common;
 using PELLERIX.CommonPCL;
+using PropertyNotifyBase = PELLERIX.CommonPCL.PropertyNotifyBase;
 using GARVATRO.Database;
 using System.ComponentModel;
 using System.Diagnostics;
 using Infragistics.DragDrop;
-using GARVATRO.Database.Common;
-using GARVATRO.DataModelPCL;
-using GARVATRO.DataModelPCL.Navigation;
+using static GARVATRO.Database.Common;
 
 namespace GARVATRO {
 	/// <summary>

@@ -1,5 +1,5 @@
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using GARVATRO.DataModel;
 using GARVATRO.Database;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO
 {

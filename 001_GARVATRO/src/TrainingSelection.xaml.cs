@@ -18,9 +18,9 @@ using GARVATRO.Controls;
 using GARVATRO.CourseManager;
 using GARVATRO.DataModel;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using EvvoVan.Track;
 using Microsoft.MapPoint.Rendering3D;
 using PELLERIX.CommonPCL;
@@ -415,7 +415,7 @@ namespace GARVATRO
                     }
                     if (course.CourseType == CourseTypes.Animation || course.CourseType == CourseTypes.World3D || course.CourseType == CourseTypes.RLV)
                     {
-                        Manager.ChangeCoordSystem(course);
+                        Manager.changeCoordSystem(course);
                         showMap = true;
                         enable3d = !course.NoMap;
                         // The map is hidden without a valid Bing license, for NoMap courses, or
@@ -1095,7 +1095,7 @@ namespace GARVATRO
         private void tlvCourses_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // Acts only when the double-clicked row is the selected course item, not a folder.
-            if (tlvCourses.SelectedItem != null && (tlvCourses.SelectedItem as CourseTreeBase).IsItem && tlvCourses.MouseOverItem == tlvCourses.SelectedItem && GARVATROModel.Instance.DataModel.SelectedCourse != null)
+            if (tlvCourses.SelectedItem != null && tlvCourses.SelectedItem is CourseTreeItem && tlvCourses.MouseOverItem == tlvCourses.SelectedItem && GARVATROModel.Instance.DataModel.SelectedCourse != null)
             {
                 if (frame != null)
                     btSelect_Click(null, null);
@@ -1479,7 +1479,7 @@ namespace GARVATRO
         {
             if (GARVATROModel.Instance.DataModel.CurrentCourseTree == null)
                 return;
-            GARVATROModel.Instance.DataModel.CurrentCourseTree.CollapseAll();
+            GARVATROModel.Instance.DataModel.CurrentCourseTree.CollapseAll(null);
             tlvCourses.UpdateContent();
             updateWorldMarkers();
         }

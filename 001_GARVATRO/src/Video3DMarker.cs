@@ -10,11 +10,9 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.TextFormatting;
 
-using WMGeo = Microsoft.MapPoint.Geometry;
-using WMGeoPCL=PELLERIX.Geometry.PCL;
 using PELLERIX.Controls;
 using GARVATRO.Controls;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO
 {

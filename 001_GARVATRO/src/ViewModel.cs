@@ -111,6 +111,8 @@ namespace GARVATRO
                 _viewStack.Add(_currentView);
             }
             _currentView = view;
+            // the panel keys drive the training only while its view is shown
+            GARVATROModel.Instance.DataModel.ViewIsInTraining = view is Training2 || view is TextModus;
             setKeyPanelActive(view);
             if (view == GARVATROModel.Instance.UserMenuControl && _currentUserView != null)
             {

@@ -11,15 +11,10 @@ using System.ComponentModel;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Controls.Charts;
 using System.Windows.Media.Effects;
-using Utils = GARVATRO.CourseManager.Utils;
 using Infragistics.Controls.Primitives;
-using VideoClipEditorLib;
 using GARVATRO;
 using WMGeo;
 using Infragistics;
-using WMLib;
-using GARVATRO.Training;
-using PELLERIX.BingView;
 using PELLERIX.CommonPCL;
 
 namespace GARVATRO

@@ -13,7 +13,7 @@ using Strip = PELLERIX.Chart.Strip;
 
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 
 namespace GARVATRO
 {

@@ -1,6 +1,6 @@
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
-using GARVATRO.Database.Common;
+using static GARVATRO.Database.Common;
 using PELLERIX.Chart;
 using PELLERIX.Common;
 using System;

@@ -12,7 +12,7 @@ using Infragistics.Controls.Editors;
 using System.ComponentModel;
 using GARVATRO.Controls;
 using GARVATRO.CourseManager;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 
 namespace GARVATRO
 {

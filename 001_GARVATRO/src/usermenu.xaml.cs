@@ -10,9 +10,8 @@ using GARVATRO;
 using GARVATRO.DataModel;
 using GARVATRO.Database;
 using GARVATRO.Device;
-using GARVATRO.Device.Common;
+using static GARVATRO.Device.Common;
 using GARVATRO.Controls;
-using PELLERIX.ANT;
 using System.Windows.Controls.Primitives;
 
 namespace GARVATRO

@@ -1,5 +1,4 @@
 using System.Windows;
-using GARVATRO.GlobalLabel;
 using PELLERIX.CommonPCL;
 
 namespace GARVATRO

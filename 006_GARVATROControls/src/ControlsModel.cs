@@ -14,7 +14,7 @@ namespace GARVATRO.Controls
   /// zur Verfügung.
   /// Singleton
   /// </summary>
-  public class ControlsModel : PELLERIX.CommonPCL.PropertyNotifyBase
+  public class ControlsModel : PropertyNotifyBase
   {
     /// <summary>
     /// Returns the same object as Instance.

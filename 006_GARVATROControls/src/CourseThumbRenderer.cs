@@ -695,7 +695,7 @@ namespace GARVATRO.Controls
                                             fullCourse = c.CourseObj;
                                         else
                                         {
-                                            fullCourse = GARVATRO.CourseManager.Manager.Instance.GetCourse(c.CourseID);
+                                            fullCourse = GARVATRO.CourseManager.Manager.Instance.getCourse(c.CourseID);
                                             deleteFullCourse = true;
                                         }
                                         if (fullCourse != null)

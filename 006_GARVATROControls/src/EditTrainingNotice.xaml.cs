@@ -29,6 +29,7 @@ namespace GARVATRO.Controls
         /// </summary>
         public bool initForm(Training t)
         {
+            cancel = false;
             _training = t;
             tbNotice.Text = "";
             if(_training.Notice != null) tbNotice.Text = _training.Notice;

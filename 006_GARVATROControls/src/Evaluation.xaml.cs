@@ -493,11 +493,11 @@ namespace GARVATRO.Controls
 								break;
 
 							case "Average":
-								TrendSourceAverage.Add(new AverageTrendData(training.Created, training.Statistics.Power_Avg, training.Statistics.Pulse_Avg, ControlsModel.Instance.CurrentUser.getSpeed(training.Statistics.Speed_Avg), training.Statistics.RPM_Avg));
+								TrendSourceAverage.Add(new AverageTrendData(training.Created, training.Statistics.Power_Avg, training.Statistics.Pulse_Avg, ControlsModel.Instance.CurrentUser.getSpeed(training.Statistics.Speed_Avg, true, 0), training.Statistics.RPM_Avg));
 								break;
 
 							case "PowerPulse":
-								TrendSourceAverage.Add(new AverageTrendData(training.Created, training.Statistics.Power_Avg, training.Statistics.Pulse_Avg, ControlsModel.Instance.CurrentUser.getSpeed(training.Statistics.Speed_Avg), training.Statistics.RPM_Avg));
+								TrendSourceAverage.Add(new AverageTrendData(training.Created, training.Statistics.Power_Avg, training.Statistics.Pulse_Avg, ControlsModel.Instance.CurrentUser.getSpeed(training.Statistics.Speed_Avg, true, 0), training.Statistics.RPM_Avg));
 								break;
 
 							case "Recovery":

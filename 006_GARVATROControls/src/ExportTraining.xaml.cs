@@ -40,12 +40,14 @@ namespace GARVATRO.Controls
         {
 
            ControlsModel.Instance.Exporter.Trainings = t;
+           // the options list is refilled in place for these trainings
+           lbOptions.Items.Refresh();
 
            // stelle den zuletzt ausgewählten Exporttyp ein
            ControlsModel.Instance.Exporter.ExportType = (ExportTypeEnum)Config.Instance.LastExportType;
 
            // gibt es eine benutzer Rundenzeit ?
-           if (Config.Instance.AutoLaps)
+           if (Config.Instance.ExportLaps > 0)
            {
               // Lap settings are only switched on here, never off, so an AutoLap value left on the
               // shared exporter by an earlier use stays in effect when the config has AutoLaps

@@ -78,7 +78,7 @@ namespace GARVATRO.Controls
                     }
                     // Done is raised only after every file has been tried. Files that failed or
                     // had unknown extensions are simply left out of the list.
-                    Helper.callDispatcherDelegate(_doneEvent, this, null);
+                    Helper.callDelegate(_doneEvent, this, null);
                 });
         }
 
@@ -101,7 +101,7 @@ namespace GARVATRO.Controls
             List<ImportItem> items = new List<ImportItem>(ImportItems);
             Task.Factory.StartNew(() => {
                 ImportToUser(u, items);
-                Helper.callDispatcherDelegate(_doneEvent, this, null);
+                Helper.callDelegate(_doneEvent, this, null);
             });
         }
 

@@ -335,7 +335,7 @@ namespace GARVATRO.Controls
                     }
 
                     bitmap = b;
-                    ControlsModel.Instance.ShowWaiting(false);
+                    ControlsModel.Instance.ShowWaiting(false, "");
                 }
                 catch (Exception ex)
                 {

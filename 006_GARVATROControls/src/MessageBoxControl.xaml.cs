@@ -21,7 +21,10 @@ namespace GARVATRO.Controls
         {
             miInfo      = 0,
             miError     = 1,
-            miQuestion  = 2
+            miQuestion  = 2,
+            // the names the program (001) uses
+            Information = miInfo, Error = miError, Question = miQuestion, QUESTION = miQuestion,
+            Warning = miQuestion, miSecurity = miQuestion
         }
 
         public enum MessageButtons
@@ -29,7 +32,8 @@ namespace GARVATRO.Controls
             mbOK        = 0,
             mbOKCancel  = 1,
             mbYesNo     = 2,
-            mbYesNoCancel = 3
+            mbYesNoCancel = 3,
+            OK = mbOK, Ok = mbOK, YesNo = mbYesNo, YesNoCancel = mbYesNoCancel
         }
 
         public enum MessageResult
@@ -37,7 +41,8 @@ namespace GARVATRO.Controls
             mrOK        = 0,
             mrCancel    = 1,
             mrYes       = 2,
-            mrNo        = 3
+            mrNo        = 3,
+            Yes = mrYes, No = mrNo
         }
 
         private MessageResult _result;

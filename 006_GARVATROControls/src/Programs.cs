@@ -512,13 +512,13 @@ namespace GARVATRO.Controls
                         {
                             if (ControlsModel.Instance.DataSourceType == DataSourceType.dstStickV2)
                             {
-                                stage.Level = point.Watt;
+                                stage.Level = (int)point.Watt;
                             }
                             else
                             {
                                 // Non-V2 sources keep levels in 5-watt steps, so 150 W is stored
                                 // as 30; integer division drops any remainder.
-                                stage.Level = point.Watt / 5;
+                                stage.Level = (int)point.Watt / 5;
                             }
 
                             if (prog.DeviceType == ProgramDeviceType.SyncV3)

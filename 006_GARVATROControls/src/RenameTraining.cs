@@ -28,6 +28,7 @@ namespace GARVATRO.Controls
         /// </summary>
         public bool initForm(Training t)
         {
+            cancel = false;
             _training = t;
             tbNewName.Text = t.Name;
 

@@ -702,7 +702,7 @@ namespace GARVATRO.Controls
                 {
                     ChartData data = chartDatas[0];
                     data.calculateZones();
-                    ZoneConfig zoneConfig = ControlsModel.Instance.ZoneConfig;
+                    List<ZoneConfig> zoneConfig = ControlsModel.Instance.ZoneConfig;
 
                     XamPieChart pieChart = new XamPieChart();
                     pieChart.Width = ChartHelper.cmToPixel(xWidth);

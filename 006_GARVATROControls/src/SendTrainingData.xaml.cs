@@ -44,8 +44,8 @@ namespace GARVATRO.Controls {
                 // the local course lookup. A non-numeric ID gets the same "no local course"
                 // message as an unknown one.
                 if (ulong.TryParse(data.CourseID, out courseID)) {
-                    if (CourseManager.Manager.Instance.HasCourse(courseID)) {
-                        model.CourseData = CourseManager.Manager.Instance.GetCourse(courseID);
+                    if (CourseManager.Manager.Instance.hasCourse(courseID)) {
+                        model.CourseData = CourseManager.Manager.Instance.getCourse(courseID);
                         // The resource is a format string whose {0} is replaced by the own user's
                         // name, giving a prefilled subject the user can edit.
                         model.Subject = string.Format((string)Application.Current.Resources["SendTrainingData_Subject"], ControlsModel.Instance.DataModel.Services.OwnUser.Username);
@@ -261,7 +261,7 @@ namespace GARVATRO.Controls {
                 if (!SelectedTraining.Downloaded || MessageBoxControl.Show((string)Application.Current.Resources["Msg_ImportTrainingDataAgain"], MessageBoxControl.MessageIcon.miQuestion, MessageBoxControl.MessageButtons.mbYesNo, true) == MessageBoxControl.MessageResult.mrYes) {
                     // The route must exist locally before the training that refers to it, so a
                     // missing course is fetched and saved first.
-                    if (!CourseManager.Manager.Instance.HasCourse(SelectedTraining.CourseID)) {
+                    if (!CourseManager.Manager.Instance.hasCourse(SelectedTraining.CourseID)) {
                         CourseManager.Course course = ControlsModel.Instance.DataModel.Services.loadCourseSync(SelectedTraining.CourseID);
                         if (course != null) {
                             CourseManager.Manager.Instance.SaveOnlineCourse(course);

@@ -135,7 +135,7 @@ namespace GARVATRO.Controls
                 else
                     lbName.Content = userProfile.Name.ToUpper();
                 lbDriveName.Content = stick.Name + " (" + stick.VolumeLabel + ")";
-                lbFreespace.Content = Helper.formatBytes(stick.AvailableFreeSpace) + " / " + Helper.formatBytes(stick.TotalSize);
+                lbFreespace.Content = Helper.formatBytes(stick.AvailableFreeSpace, 1) + " / " + Helper.formatBytes(stick.TotalSize, 1);
                 // An out-of-range layout shows an error and skips the session count. The menu
                 // buttons stay disabled.
                 if ((currentData.getDBLayout() > MAXIMUM_DB_LAYOUT) || (currentData.getMinimumDBLayout() < MINIMUM_DB_LAYOUT))
@@ -179,7 +179,7 @@ namespace GARVATRO.Controls
                 else
                     lbName.Content = userProfile.Name.ToUpper();
                 lbDriveName.Content = stick.Name + " (" + stick.VolumeLabel + ")";
-                lbFreespace.Content = Helper.formatBytes(stick.AvailableFreeSpace) + " / " + Helper.formatBytes(stick.TotalSize);
+                lbFreespace.Content = Helper.formatBytes(stick.AvailableFreeSpace, 1) + " / " + Helper.formatBytes(stick.TotalSize, 1);
                 int count = currentData.getTrainingSessionsCountV2();
                 lbTrainingSessions.Content = count.ToString();
 

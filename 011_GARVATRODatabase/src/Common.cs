@@ -368,7 +368,12 @@ namespace GARVATRO.Database
             rm130 = 0,
             rm150 = 1,
             rm170 = 2,
-            rmAusbelastung = 3
+            rmAusbelastung = 3,
+            // names the training controller (015) uses
+            PWCRMUnderThreshold = rm130,
+            PWCRMWholeThreshold = rm150,
+            PWCRMOverThreshold = rm170,
+            PWCRMMaxPulse = rmAusbelastung
         }
         //---------------------------------------------------------------------
         public enum PulseType : int

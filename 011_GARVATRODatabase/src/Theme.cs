@@ -53,6 +53,11 @@ namespace GARVATRO.Database
 		public Int64 ID { get { return _id; } set { _id = value; } }
 		public String Name { get { return _name; } set { _name = value; } }
 		public List<ThemeColor> Colors { get { return _colors; } }
+		/// <summary>
+		/// Format version of the theme's colour set (3 for themes made by this program); not a
+		/// column of Themes.
+		/// </summary>
+		public int Version { get; set; }
 
 		#endregion
 		#region Functions

@@ -1000,6 +1000,11 @@ namespace GARVATRO.Database {
         public int RouteStartPointID { get{ return routeStartPointID; } set { routeStartPointID = value; } }
         public int RouteEndPointID { get { return routeEndPointID; } set { routeEndPointID = value; } }
         public bool WithIPN { get { return withIPN; } set { withIPN = value; } }
+        /// <summary>
+        /// The device layer's OperationMode (as int) the training ran the trainer in; a pacer
+        /// started from this training uses it. Not a column: 0 (None) unless set.
+        /// </summary>
+        public int OperationMode { get; set; }
 
         // PWC values
         public bool WithPWC { get { return withPWC; } set { withPWC = value; } }

@@ -725,6 +725,22 @@ namespace GARVATRO.DataModel
             }
         }
 
+        private double _ExportLaps;
+        /// <summary>
+        /// Lap length (km) the export screen last used; 0: no laps.
+        /// </summary>
+        public double ExportLaps
+        {
+            get
+            {
+                return _ExportLaps;
+            }
+            set
+            {
+                _ExportLaps = value;
+            }
+        }
+
         private bool _EnableBingMaps3D;
         public bool EnableBingMaps3D
         {

@@ -72,6 +72,12 @@ namespace GARVATRO.DataModel
             _singleCoolDownData = new List<TrainingCoolDown>();
             _comparePulseCurve = new List<Point2D>();
             _ipn = new IPNResult();
+            _pwc = new PWCResult();
+            _recovery = new RecoveryData();
+            _panelConfiguration = new PanelConfiguration();
+            _raceRankings = new List<RaceRanking>();
+            _raceResultRankings = new List<RaceRanking>();
+            _raceRankingsMutex = Platform.CreateReaderWriterLock();
             _licenseConfiguration = new LicenseConfiguration();
             _dataFolder = "";
             _configFolder = "";
@@ -83,6 +89,7 @@ namespace GARVATRO.DataModel
             _services = new ServiceModel();
             _syncService = new SyncService();
             _syncService.init();
+            _syncManager = new SyncManager();
             _onlineClient = new GARVATRO.OnlineClient.Client();
             _autoLogout = new AutoLogout();
             _voice = new VoiceOutput();
@@ -135,6 +142,15 @@ namespace GARVATRO.DataModel
         private SyncService _syncService;
         public SyncService SyncService { get { return _syncService; } }
 
+        private SyncManager _syncManager;
+        public SyncManager SyncManager { get { return _syncManager; } }
+
+        private PanelConfiguration _panelConfiguration;
+        /// <summary>
+        /// Loaded by App from the panel config file of the config folder.
+        /// </summary>
+        public PanelConfiguration PanelConfiguration { get { return _panelConfiguration; } }
+
         private GARVATRO.OnlineClient.Client _onlineClient;
         public GARVATRO.OnlineClient.Client OnlineClient { get { return _onlineClient; } }
 
@@ -159,6 +175,12 @@ namespace GARVATRO.DataModel
         {
             OnPropertyChanged("IPN");
         }
+
+        private PWCResult _pwc;
+        public PWCResult PWC { get { return _pwc; } }
+
+        private RecoveryData _recovery;
+        public RecoveryData Recovery { get { return _recovery; } }
 
         private string _dataFolder;
         public string DataFolder
@@ -325,10 +347,54 @@ namespace GARVATRO.DataModel
         public List<HeartRateInfo> HeartRateSensors { get { return _heartRateSensors; } }
 
         private HeartRateInfo _selectedHeartRateSensor;
+        /// <summary>
+        /// Selecting a belt connects to it (CurrentHeartRate); null ends the connection.
+        /// </summary>
         public HeartRateInfo SelectedHeartRateSensor
         {
             get { return _selectedHeartRateSensor; }
-            set { _selectedHeartRateSensor = value; OnPropertyChanged("SelectedHeartRateSensor"); }
+            set
+            {
+                _selectedHeartRateSensor = value;
+                OnPropertyChanged("SelectedHeartRateSensor");
+                lock (_heartRateLock)
+                {
+                    if (_currentHeartRate != null)
+                        _currentHeartRate.Close(true);
+                    _currentHeartRate = value != null ? new HeartRateDetail(value.ID) : null;
+                    // HeartRateDetail connects and keeps the link as long as DoWork is called
+                    if (_currentHeartRate != null && _heartRateTimer == null)
+                        _heartRateTimer = Platform.CreateTimer(heartRateTick, null, 100, 100);
+                }
+                OnPropertyChanged("CurrentHeartRate");
+            }
+        }
+
+        private readonly object _heartRateLock = new object();
+        private ITimer _heartRateTimer;
+        private HeartRateDetail _currentHeartRate;
+        /// <summary>
+        /// The heart rate belt in use (the selected sensor), or null.
+        /// </summary>
+        public HeartRateDetail CurrentHeartRate { get { return _currentHeartRate; } }
+
+        private void heartRateTick(object state)
+        {
+            if (!System.Threading.Monitor.TryEnter(_heartRateLock))
+                return;
+            try
+            {
+                if (_currentHeartRate != null)
+                    _currentHeartRate.DoWork();
+            }
+            catch (Exception ex)
+            {
+                Platform.TraceWriteLine("GARVATRODataModel.heartRateTick: " + ex.Message);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(_heartRateLock);
+            }
         }
 
         public void updateHeartRateSensors()
@@ -539,10 +605,32 @@ namespace GARVATRO.DataModel
         }
 
         private List<TrainingData> _singleUserTrainingData;
-        public List<TrainingData> SingleUserTrainingData { get { return _singleUserTrainingData; } }
+        public List<TrainingData> SingleUserTrainingData { get { return _singleUserTrainingData; } set { _singleUserTrainingData = value; } }
 
         private List<TrainingCoolDown> _singleCoolDownData;
-        public List<TrainingCoolDown> SingleCoolDownData { get { return _singleCoolDownData; } }
+        public List<TrainingCoolDown> SingleCoolDownData { get { return _singleCoolDownData; } set { _singleCoolDownData = value; } }
+
+        private List<RaceRanking> _raceRankings;
+        /// <summary>
+        /// The ranking of the race (online or studio) by place; RaceResultRankings holds those of
+        /// them who finished. Both are guarded by RaceRankingsMutex.
+        /// </summary>
+        public List<RaceRanking> RaceRankings { get { return _raceRankings; } }
+
+        private List<RaceRanking> _raceResultRankings;
+        public List<RaceRanking> RaceResultRankings { get { return _raceResultRankings; } }
+
+        private IReaderWriterLock _raceRankingsMutex;
+        public IReaderWriterLock RaceRankingsMutex { get { return _raceRankingsMutex; } }
+
+        /// <summary>
+        /// The rankings were rebuilt.
+        /// </summary>
+        public void raceRankingsUpdated()
+        {
+            OnPropertyChanged("RaceRankings");
+            OnPropertyChanged("RaceResultRankings");
+        }
 
         private List<Point2D> _comparePulseCurve;
         /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using GARVATRO.Device;
+using PELLERIX.CommonPCL;
 using static GARVATRO.Device.Common;
 
 namespace GARVATRO.Device
@@ -13,7 +14,7 @@ namespace GARVATRO.Device
     /// task connects and polls the machine. WriteFile queues exactly one reply line per command,
     /// and ReadFile hands those lines back in order.
     /// </summary>
-    public class BTSmartDevice : IDisposable
+    public class BTSmartDevice : PropertyNotifyBase, IDisposable
     {
         #region "Private variables"
 
@@ -110,6 +111,20 @@ namespace GARVATRO.Device
         }
 
         public bool IsErgometer { get { return (IsWheelErgometer || IsCrossErgometer); } }
+
+        ANT.FEC.GeneralFEDataPage _generalFEDataPage;
+        ANT.FEC.SpecificTrainerPage _trainerPage;
+        ANT.FEC.CalibrationPage _calibrationPage;
+        ANT.FEC.CalibrationProgressPage _calibrationProgressPage;
+
+        /// <summary>
+        /// The last FE-C pages the trainer sent over BLE (as ANTDevice keeps them for ANT+); each
+        /// new page raises PropertyChanged under its property name.
+        /// </summary>
+        public ANT.FEC.GeneralFEDataPage GeneralFEDataPage { get { return _generalFEDataPage; } private set { _generalFEDataPage = value; OnPropertyChanged("GeneralFEDataPage"); } }
+        public ANT.FEC.SpecificTrainerPage TrainerPage { get { return _trainerPage; } private set { _trainerPage = value; OnPropertyChanged("TrainerPage"); } }
+        public ANT.FEC.CalibrationPage CalibrationPage { get { return _calibrationPage; } private set { _calibrationPage = value; OnPropertyChanged("CalibrationPage"); } }
+        public ANT.FEC.CalibrationProgressPage CalibrationProgressPage { get { return _calibrationProgressPage; } private set { _calibrationProgressPage = value; OnPropertyChanged("CalibrationProgressPage"); } }
         #endregion
 
         void workerExec()
@@ -571,7 +586,7 @@ namespace GARVATRO.Device
             }
         }
 
-        private void WriteToFEC(ANT.FEC.FECDataPage page)
+        public void WriteToFEC(ANT.FEC.FECDataPage page)
         {
             if (_fecDevice != null)
             {
@@ -620,7 +635,16 @@ namespace GARVATRO.Device
                             // A heart-rate value of 0xFF is treated as no reading and reported as
                             // 0.
                             _pulse = (generalFEDataPage.HeartRate == 0xff ? 0 : generalFEDataPage.HeartRate);
+                            GeneralFEDataPage = generalFEDataPage;
                         }
+                        break;
+
+                    case ANT.FEC.FECPageNumbers.Calibration:
+                        CalibrationPage = page as ANT.FEC.CalibrationPage;
+                        break;
+
+                    case ANT.FEC.FECPageNumbers.CalibrationProgress:
+                        CalibrationProgressPage = page as ANT.FEC.CalibrationProgressPage;
                         break;
 
                     case ANT.FEC.FECPageNumbers.GeneralFEMetabolic:
@@ -662,6 +686,7 @@ namespace GARVATRO.Device
                                     _statusFlags = 0x0000;
                                     break;
                             }
+                            TrainerPage = specificTrainerPage;
                         }
                         break;
 

@@ -144,6 +144,11 @@ namespace GARVATRO.Device
             return this.RS232.GetANTDevice();
         }
 
+        public BTSmartDevice GetBLEDevice()
+        {
+            return this.RS232.GetBLEDevice();
+        }
+
         public void SetUserConfiguration(double userWeight, double bikeWeight, double wheelDiameter, double gearRatio)
         {
             this.RS232.SetUserConfiguration(userWeight, bikeWeight, wheelDiameter, gearRatio);

@@ -135,6 +135,7 @@ namespace GARVATRO.Device
         IBLEDevice CreateBLEDevice(ulong addr);
         IANTDevice CreateFECANTDevice(ushort deviceNumber = 0);
         IANTDevice CreateHRANTDevice(ushort deviceNumber = 0);
+        IANTDevice CreateCADANTDevice(ushort deviceNumber = 0);
         List<string> GetSerialPorts();
         List<string> GetBTSerialPorts();
         List<int> GetSerialPortNumbers();

@@ -207,6 +207,14 @@ namespace GARVATRO.Device
             return baseInt.GetANTDevice(fhandle);
         }
 
+        /// <summary>
+        /// The Bluetooth Smart (FE-C over BLE) link of the device, or null.
+        /// </summary>
+        public BTSmartDevice GetBLEDevice()
+        {
+            return baseInt.GetBLEDevice(fhandle);
+        }
+
         public void SetUserConfiguration(double userWeight, double bikeWeight, double wheelDiameter, double gearRatio)
         {
             baseInt.SetUserConfiguration(fhandle, userWeight, bikeWeight, wheelDiameter, gearRatio);

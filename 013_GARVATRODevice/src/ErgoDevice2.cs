@@ -763,6 +763,15 @@ namespace GARVATRO.Device
             return null;
         }
 
+        public BTSmartDevice GetBLEDevice(int handle)
+        {
+            if (checkHandle(handle))
+            {
+                return ConnectionList.getInstance().list[handle].GetBLEDevice();
+            }
+            return null;
+        }
+
         public void SetUserConfiguration(int handle, double userWeight, double bikeWeight, double wheelDiameter, double gearRatio)
         {
             if (checkHandle(handle))

@@ -94,6 +94,7 @@ namespace GARVATRO.Device
         public abstract void RemoveFromConnected(int Handle);
         public abstract void setStandByState(int Handle, bool standby);
         public abstract ANTDevice GetANTDevice(int handle);
+        public abstract BTSmartDevice GetBLEDevice(int handle);
         public abstract void SetUserConfiguration(int handle, double userWeight, double bikeWeight, double wheelDiameter, double gearRatio);
         public abstract bool getStandbyState(int Handle);
 

@@ -310,6 +310,11 @@ namespace GARVATRO.Device
             return null;
         }
 
+        public override BTSmartDevice GetBLEDevice(int handle)
+        {
+            return null;
+        }
+
         public override void SetUserConfiguration(int handle, double userWeight, double bikeWeight,
                                                   double wheelDiameter, double gearRatio)
         {

@@ -327,6 +327,14 @@ namespace GARVATRO.Device
             return ret;
         }
 
+        public override BTSmartDevice GetBLEDevice(int handle)
+        {
+            blockThread();
+            BTSmartDevice ret = dll.GetBLEDevice(handle);
+            releaseThread();
+            return ret;
+        }
+
         public override void SetUserConfiguration(int handle, double userWeight, double bikeWeight, double wheelDiameter, double gearRatio)
         {
             blockThread();

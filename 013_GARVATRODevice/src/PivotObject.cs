@@ -1622,6 +1622,11 @@ namespace GARVATRO.Device
             return this.antDevice;
         }
 
+        public BTSmartDevice GetBLEDevice()
+        {
+            return this.smartDevice;
+        }
+
         public void SetUserConfiguration(double userWeight, double bikeWeight, double wheelDiameter, double gearRatio)
         {
             if (this.antDevice != null)

@@ -621,9 +621,9 @@ namespace GARVATRO.TrainingController
             }
             switch (e.Typ)
             {
-                     case ClientMessageType.CourseInformation:
-                case ClientMessageType.SyncCoursePosition:              
-                    case ClientMessageType.RaceUserChanged:
+                     case ClientMessageType.mtRaceData:
+                case ClientMessageType.mtRaceData2:              
+                    case ClientMessageType.mtRaceDataRower:
                     {
                         if (e.Message != null)
                         {
@@ -676,16 +676,16 @@ namespace GARVATRO.TrainingController
                                                         DeviceType ds = DeviceType.dtTrainer;
                                                         switch (raceObj.DeviceType)
                                                         {
-                                                                case OnlineDeviceType.CrossTrainer:
+                                                                case OnlineDeviceType.odtCrossErgo:
                                                                 ds = DeviceType.dtPitchCrossTrainer;
                                                                 break;
-                                                            case OnlineDeviceType.Hometrainer:
+                                                            case OnlineDeviceType.odtRadErgo:
                                                                 ds = DeviceType.dtTrainer;
                                                                 break;
-                                                            case OnlineDeviceType.Running:
+                                                            case OnlineDeviceType.odtLaufband:
                                                                 ds = DeviceType.dtLaufband;
                                                                     break;
-                                                                case OnlineDeviceType.Rower:
+                                                                case OnlineDeviceType.odtRower:
                                                                 ds = DeviceType.dtRuderGeraet;
                                                                 break;
                                                         }
@@ -715,7 +715,7 @@ namespace GARVATRO.TrainingController
                         }
                         break;
                     }
-                case ClientMessageType.RaceStarting:
+                case ClientMessageType.mtRaceCountDown:
                 {
                     for (int i = 0; i < _users.Count; i++)
                     {
@@ -724,17 +724,17 @@ namespace GARVATRO.TrainingController
                     }
                     break;
                 }
-                case ClientMessageType.RoundTimeInformation:
+                case ClientMessageType.mtRaceTime:
                 {
                     updateRaceRankings(false);
                     break;
                 }
-                case ClientMessageType.RaceEndReached:
+                case ClientMessageType.mtUserFinished:
                 {
                     updateRaceRankings(false);
                     break;
                 }
-                case ClientMessageType.EndRace:
+                case ClientMessageType.mtRaceFinished:
                 {
                     updateRaceRankings(true);
                     break;

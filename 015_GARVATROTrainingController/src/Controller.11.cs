@@ -450,16 +450,16 @@ namespace GARVATRO.TrainingController
                                 // Other OnlineDeviceType values leave DeviceType as it was, which
                                 // is the default for a new ranking.
                                 switch (race.DeviceType) {
-                                    case OnlineDeviceType.Bike:
+                                    case OnlineDeviceType.odtRadErgo:
                                         toUpdateRanking.DeviceType = DeviceType.dtErgoMeter;
                                         break;
-                                    case OnlineDeviceType.Cycle:
+                                    case OnlineDeviceType.odtCrossErgo:
                                         toUpdateRanking.DeviceType = DeviceType.dtErgoMeter;
                                         break;
-                                    case OnlineDeviceType.Rower:
+                                    case OnlineDeviceType.odtRower:
                                         toUpdateRanking.DeviceType = DeviceType.dtRuderGeraet;
                                         break;
-                                    case OnlineDeviceType.Treadmill:
+                                    case OnlineDeviceType.odtLaufband:
                                         toUpdateRanking.DeviceType = DeviceType.dtLaufband;
                                         break;
                                 }
@@ -477,7 +477,7 @@ namespace GARVATRO.TrainingController
                             GARVATRODataModel.Instance.RaceResultRankings.Sort(RaceRanking.compare);
                             // Slipstream is only evaluated for bike and cycle races that have not
                             // disabled it.
-                            if (race.DisableWindShadow == false && race.DeviceType != OnlineDeviceType.Treadmill && race.DeviceType != OnlineDeviceType.Rower) {
+                            if (race.DisableWindShadow == false && race.DeviceType != OnlineDeviceType.odtLaufband && race.DeviceType != OnlineDeviceType.odtRower) {
                                 foreach (RaceRanking r in GARVATRODataModel.Instance.RaceRankings) {
                                     r.IsInShadow = false;
                                     if (r.Running == true && r.Finished == false && r.Leaved == false) {

@@ -570,16 +570,16 @@ namespace GARVATRO.TrainingController
 
                                         switch (race.DeviceType)
                                         {
-                                            case GARVATRO.OnlineClient.OnlineDeviceType.CrossTrainer:
+                                            case GARVATRO.OnlineClient.OnlineDeviceType.odtCrossErgo:
                                                 device = DeviceType.dtPitchCrossTrainer;
                                                 break;
-                                            case GARVATRO.OnlineClient.OnlineDeviceType.Bike:
+                                            case GARVATRO.OnlineClient.OnlineDeviceType.odtRadErgo:
                                                 device = DeviceType.dtErgoMeter;
                                                 break;
-                                            case GARVATRO.OnlineClient.OnlineDeviceType.Treadmill:
+                                            case GARVATRO.OnlineClient.OnlineDeviceType.odtLaufband:
                                                 device = DeviceType.dtLaufband;
                                                 break;
-                                            case GARVATRO.OnlineClient.OnlineDeviceType.Rower:
+                                            case GARVATRO.OnlineClient.OnlineDeviceType.odtRower:
                                                 device = DeviceType.dtRuderGeraet;
                                                 break;
                                         }

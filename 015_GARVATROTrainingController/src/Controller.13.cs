@@ -21,7 +21,7 @@ namespace GARVATRO.TrainingController
 
             switch (action)
             {
-                case GARVATRO.DataModel.UserActions.HotKeyChangeCamera:
+                case GARVATRO.DataModel.UserActions.uaIncCamera:
 
                     int newCameraIndex = GARVATRODataModel.Instance.CurrentCamera;
 
@@ -62,7 +62,7 @@ namespace GARVATRO.TrainingController
                     }
 
                     break;
-                case GARVATRO.DataModel.UserActions.HotKeyChangeCameraReverse:
+                case GARVATRO.DataModel.UserActions.uaDecCamera:
                     // This is the reverse cycle. It steps down and skips -1 when the 2D map is
                     // off, then wraps below the lowest available view to the last camera position.
                     int newCameraIndexP = GARVATRODataModel.Instance.CurrentCamera;
@@ -102,7 +102,7 @@ namespace GARVATRO.TrainingController
 
                     break;
 
-                case GARVATRO.DataModel.UserActions.HotKeyAutomaticNext:
+                case GARVATRO.DataModel.UserActions.uaIncGraphScale:
                     // The "next" action calls ScaleDownKeyPress and the "previous" action calls
                     // ScaleUpKeyPress. The pairing is inverted on purpose, so keep it as it is
                     // when editing.
@@ -112,7 +112,7 @@ namespace GARVATRO.TrainingController
                         RemoteControl.Instance.SendStatus();
                     }
                     break;
-                case GARVATRO.DataModel.UserActions.HotKeyAutomaticPrevious:
+                case GARVATRO.DataModel.UserActions.uaDecGraphScale:
                     ScaleUpKeyPress();
                     if (!GARVATRODataModel.Instance.TrainingValues.InTraining)
                     {
@@ -143,7 +143,7 @@ namespace GARVATRO.TrainingController
 
                         switch (action)
                         {
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreasePower:
+                            case GARVATRO.DataModel.UserActions.uaIncGear:
                                 // Manual gear changes apply only to ergometers in Training, Race
                                 // or Test courses. Other course types leave gears untouched.
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
@@ -185,7 +185,7 @@ namespace GARVATRO.TrainingController
                                 }
 
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreasePower:
+                            case GARVATRO.DataModel.UserActions.uaDecGear:
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
                                     if (u.Device.IsCrossErgometer)
@@ -217,7 +217,7 @@ namespace GARVATRO.TrainingController
                             // The "front gear" action changes the back gear, and the "back gear"
                             // actions below set the front gear. Keep this mapping, because the
                             // names and targets are swapped.
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreaseFrontGear:
+                            case GARVATRO.DataModel.UserActions.uaIncFrontGear:
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
                                     if (u.Device.IsCrossErgometer)
@@ -255,7 +255,7 @@ namespace GARVATRO.TrainingController
                                     }
                                 }
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreaseFrontGear:
+                            case GARVATRO.DataModel.UserActions.uaDecFrontGear:
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
                                     if (u.Device.IsCrossErgometer)
@@ -291,7 +291,7 @@ namespace GARVATRO.TrainingController
                                 break;
 
 
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreaseBackGear:
+                            case GARVATRO.DataModel.UserActions.uaIncBackGear:
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
                                     if (u.Device.IsCrossErgometer)
@@ -329,7 +329,7 @@ namespace GARVATRO.TrainingController
                                     }
                                 }
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreaseBackGear:
+                            case GARVATRO.DataModel.UserActions.uaDecBackGear:
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
                                     if (u.Device.IsCrossErgometer)
@@ -369,7 +369,7 @@ namespace GARVATRO.TrainingController
                             // The power-limit keys apply only while auto gear is on. They raise or
                             // lower the maximum power that auto gear may use, by the user's
                             // IncreasePower step.
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreaseLimitPower:
+                            case GARVATRO.DataModel.UserActions.uaIncAutoGear:
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
                                     if (u.Device.IsCrossErgometer)
@@ -438,7 +438,7 @@ namespace GARVATRO.TrainingController
                                     }
                                 }
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreaseLimitPower:
+                            case GARVATRO.DataModel.UserActions.uaDecAutoGear:
                                 if (u.Device.IsErgometer && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
                                     if (u.Device.IsCrossErgometer)
@@ -501,7 +501,7 @@ namespace GARVATRO.TrainingController
                                     }
                                 }
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreaseSpeed:
+                            case GARVATRO.DataModel.UserActions.uaIncSpeed:
                                 if (
                                     u.Device.IsTreadmill && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
@@ -519,7 +519,7 @@ namespace GARVATRO.TrainingController
                                 }
 
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreaseSpeed:
+                            case GARVATRO.DataModel.UserActions.uaDecSpeed:
                                 if (
                                     u.Device.IsTreadmill && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test))
                                 {
@@ -533,7 +533,7 @@ namespace GARVATRO.TrainingController
                                     RemoteControl.Instance.SetCurrentSpeed(u.Device.Handle, d.getSpeed());
                                 }
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreaseBrakeLevel:
+                            case GARVATRO.DataModel.UserActions.uaIncBrakeLevel:
                                 if (
                                     u.Device.IsRower && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test) &&
                                     keyExec.UpCounter % 2 == 1)
@@ -550,7 +550,7 @@ namespace GARVATRO.TrainingController
                                     RemoteControl.Instance.SetCurrentBrakeLevel(u.Device.Handle, (int)d.getPower());
                                 }
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreaseBrakeLevel:
+                            case GARVATRO.DataModel.UserActions.uaDecBrakeLevel:
                                 if (
                                     u.Device.IsRower && (_course.CourseType == CourseType.Training || _course.CourseType == CourseType.Race ||_course.CourseType == CourseType.Test) &&
                                     keyExec.DownCounter % 2 == 1)
@@ -569,7 +569,7 @@ namespace GARVATRO.TrainingController
                             // These actions change the running course itself instead of the
                             // device. They apply only to course types other than Training and
                             // Race; Test is always accepted.
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreaseCourse:
+                            case GARVATRO.DataModel.UserActions.uaIncProgram1:
 
                                 #region nächste steigung bzw nextpower
 
@@ -708,7 +708,7 @@ namespace GARVATRO.TrainingController
                             // and rower pulse branches, and the ergometer power branch, return
                             // right after the first matching user, so later users are not
                             // processed for this action.
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreaseCourse:
+                            case GARVATRO.DataModel.UserActions.uaDecProgram1:
 
                                 #region vorherige steigung bzw power
 
@@ -846,7 +846,7 @@ namespace GARVATRO.TrainingController
                             // Incline changes by 1 per press. Treadmills need a Profile, Gradient
                             // or Compact course, and rowers need the Rower variants of these
                             // types.
-                            case GARVATRO.DataModel.UserActions.HotKeyIncreasePitch:
+                            case GARVATRO.DataModel.UserActions.uaIncProgram2:
                                 if ((_course.CourseType != CourseType.Training && _course.CourseType != CourseType.Race) || _course.CourseType == CourseType.Test)
                                 {
                                     if (u.Device.getType() == DeviceType.dtLaufband)
@@ -881,7 +881,7 @@ namespace GARVATRO.TrainingController
                                     }
                                 }
                                 break;
-                            case GARVATRO.DataModel.UserActions.HotKeyDecreasePitch:
+                            case GARVATRO.DataModel.UserActions.uaDecProgram2:
 
                                 if ((_course.CourseType != CourseType.Training && _course.CourseType != CourseType.Race) || _course.CourseType == CourseType.Test)
                                 {

@@ -245,16 +245,16 @@ namespace GARVATRO.TrainingController
                 // The reverse mapping of the race gear set: local GearSet plus one gives the
                 // online value sent to the server.
                 GARVATRO.OnlineClient.OnlineGearSet gs = (OnlineClient.OnlineGearSet)((int)trainingUser.UsedGearSet + 1);
-                GARVATRO.OnlineClient.OnlineAutomatic auto = trainingUser.UserData.UseAutoGear ? GARVATRO.OnlineClient.OnlineAutomatic.UsedAndAvailable : GARVATRO.OnlineClient.OnlineAutomatic.NotUsedButAvailable;
+                GARVATRO.OnlineClient.OnlineAutomatic auto = trainingUser.UserData.UseAutoGear ? GARVATRO.OnlineClient.OnlineAutomatic.oaOn : GARVATRO.OnlineClient.OnlineAutomatic.oaOff;
                 if (device.IsCrossErgometer)
                 {
-                    auto = trainingUser.UserData.UseAutoGearCross ? GARVATRO.OnlineClient.OnlineAutomatic.UsedAndAvailable : GARVATRO.OnlineClient.OnlineAutomatic.NotUsedButAvailable;
-                    gs = GARVATRO.OnlineClient.OnlineGearSet.Disabled;
+                    auto = trainingUser.UserData.UseAutoGearCross ? GARVATRO.OnlineClient.OnlineAutomatic.oaOn : GARVATRO.OnlineClient.OnlineAutomatic.oaOff;
+                    gs = GARVATRO.OnlineClient.OnlineGearSet.ogsNone;
                 }
                 else if (device.IsTreadmill)
                 {
-                    auto = GARVATRO.OnlineClient.OnlineAutomatic.NotAllowed;
-                    gs = GARVATRO.OnlineClient.OnlineGearSet.None;
+                    auto = GARVATRO.OnlineClient.OnlineAutomatic.oaNone;
+                    gs = GARVATRO.OnlineClient.OnlineGearSet.ogsNone;
                 }
                 // A global max pulse setting of 0 means "not set", so the user's custom max pulse
                 // is used if they have one, otherwise their regular max pulse.
@@ -530,15 +530,15 @@ namespace GARVATRO.TrainingController
                     trainingUser.iUser = (int)memorySlot;
                     trainingUser.iOpt = opt;
                     GARVATRO.OnlineClient.OnlineGearSet gs = (OnlineClient.OnlineGearSet)((int)trainingUser.UsedGearSet + 1);
-                    GARVATRO.OnlineClient.OnlineAutomatic auto = trainingUser.UserData.UseAutoGear ? GARVATRO.OnlineClient.OnlineAutomatic.UsedAndAvailable : GARVATRO.OnlineClient.OnlineAutomatic.NotUsedButAvailable;
+                    GARVATRO.OnlineClient.OnlineAutomatic auto = trainingUser.UserData.UseAutoGear ? GARVATRO.OnlineClient.OnlineAutomatic.oaOn : GARVATRO.OnlineClient.OnlineAutomatic.oaOff;
                     if (device.IsCrossErgometer)
                     {
-                        auto = trainingUser.UserData.UseAutoGearCross ? GARVATRO.OnlineClient.OnlineAutomatic.UsedAndAvailable : GARVATRO.OnlineClient.OnlineAutomatic.NotUsedButAvailable;
-                        gs = GARVATRO.OnlineClient.OnlineGearSet.Disabled;
+                        auto = trainingUser.UserData.UseAutoGearCross ? GARVATRO.OnlineClient.OnlineAutomatic.oaOn : GARVATRO.OnlineClient.OnlineAutomatic.oaOff;
+                        gs = GARVATRO.OnlineClient.OnlineGearSet.ogsNone;
                     } else if (device.IsTreadmill)
                     {
-                        auto = GARVATRO.OnlineClient.OnlineAutomatic.NotAllowed;
-                        gs = GARVATRO.OnlineClient.OnlineGearSet.None;
+                        auto = GARVATRO.OnlineClient.OnlineAutomatic.oaNone;
+                        gs = GARVATRO.OnlineClient.OnlineGearSet.ogsNone;
                     }
                     int maxPulse = GARVATRODataModel.Instance.Settings.MaxPulseValue;
                     if (maxPulse == 0)

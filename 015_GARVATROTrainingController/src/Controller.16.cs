@@ -214,7 +214,7 @@ namespace GARVATRO.TrainingController
                     minPowerLimit = Config.Instance.StudioMinPower;
 
                     tmpTUser.TrainingRecord.UseAutoPower = user.UseAutoGear;
-                    if (race.GearSet != OnlineGearSet.OnlineGearSetUndefined)
+                    if (race.GearSet != OnlineGearSet.ogsNone)
                     {
                         // The online gear set enum is the local one shifted by one, with its first
                         // value meaning undefined. Online value 3 becomes local value 2.
@@ -279,16 +279,16 @@ namespace GARVATRO.TrainingController
 
                     // Reverses the offset used above: local gear set 2 is sent as online value 3.
                     OnlineGearSet tmpOnlineGearSet = (OnlineGearSet)((int)tmpTUser.UsedGearSet + 1);
-                    OnlineAutomatic tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGear ? OnlineAutomatic.OnlineAutomaticAutomatic : OnlineAutomatic.OnlineAutomaticBrakePower;
+                    OnlineAutomatic tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGear ? OnlineAutomatic.oaOn : OnlineAutomatic.oaOff;
                     if (device.IsCrossErgometer)
                     {
-                        tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGearCross ? OnlineAutomatic.OnlineAutomaticAutomatic : OnlineAutomatic.OnlineAutomaticBrakePower;
-                        tmpOnlineGearSet = OnlineGearSet.OnlineGearSetCross;
+                        tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGearCross ? OnlineAutomatic.oaOn : OnlineAutomatic.oaOff;
+                        tmpOnlineGearSet = OnlineGearSet.ogsNone;
                     }
                     else if (device.IsTreadmill)
                     {
-                        tmpOnlineAutomatic = OnlineAutomatic.OnlineAutomaticUndefined;
-                        tmpOnlineGearSet = OnlineGearSet.OnlineGearSetUndefined;
+                        tmpOnlineAutomatic = OnlineAutomatic.oaNone;
+                        tmpOnlineGearSet = OnlineGearSet.ogsNone;
                     }
 
                     // A global max pulse other than 0 overrides every rider's own value; 0 falls
@@ -589,7 +589,7 @@ namespace GARVATRO.TrainingController
                         minPowerLimit = Config.Instance.StudioMinPower;
 
                         tmpTUser.TrainingRecord.UseAutoPower = user.UseAutoGear;
-                        if (race.GearSet != OnlineGearSet.OnlineGearSetUndefined)
+                        if (race.GearSet != OnlineGearSet.ogsNone)
                         {
                             tmpTUser.TrainingRecord.GearSet = (GearSet)((int)race.GearSet - 1);
                             tmpTUser.UsedGearSet = (GearSet)((int)race.GearSet - 1);
@@ -645,16 +645,16 @@ namespace GARVATRO.TrainingController
                         tmpTUser.iOpt = iOpt;
 
                         OnlineGearSet tmpOnlineGearSet = (OnlineGearSet)((int)tmpTUser.UsedGearSet + 1);
-                        OnlineAutomatic tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGear ? OnlineAutomatic.OnlineAutomaticAutomatic : OnlineAutomatic.OnlineAutomaticBrakePower;
+                        OnlineAutomatic tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGear ? OnlineAutomatic.oaOn : OnlineAutomatic.oaOff;
                         if (device.IsCrossErgometer)
                         {
-                            tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGearCross ? OnlineAutomatic.OnlineAutomaticAutomatic : OnlineAutomatic.OnlineAutomaticBrakePower;
-                            tmpOnlineGearSet = OnlineGearSet.OnlineGearSetCross;
+                            tmpOnlineAutomatic = tmpTUser.UserData.UseAutoGearCross ? OnlineAutomatic.oaOn : OnlineAutomatic.oaOff;
+                            tmpOnlineGearSet = OnlineGearSet.ogsNone;
                         }
                         else if (device.IsTreadmill)
                         {
-                            tmpOnlineAutomatic = OnlineAutomatic.OnlineAutomaticUndefined;
-                            tmpOnlineGearSet = OnlineGearSet.OnlineGearSetUndefined;
+                            tmpOnlineAutomatic = OnlineAutomatic.oaNone;
+                            tmpOnlineGearSet = OnlineGearSet.ogsNone;
                         }
 
                         int provPulse = GARVATRODataModel.Instance.Settings.MaxPulseValue;

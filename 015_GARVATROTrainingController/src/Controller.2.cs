@@ -963,64 +963,64 @@ namespace GARVATRO.TrainingController
                             User user = _users[0].UserData;
                             switch (tvKey) {
                                 case ValueKey.vkTime:
-                                    table.addString(SegmentType.Text);
+                                    table.addString(SegmentType.stTimeBase);
                                     // Hours are read only above 3600 s and minutes only above 60
                                     // s. For example, 3725 s is read as 1 hour, 2 minutes and 5
                                     // seconds.
                                     if (value > 3600)
-                                        table.addString(SegmentType.Hour, (int)value / 3600);
+                                        table.addString(SegmentType.stTimeHour, (int)value / 3600);
                                     if (value > 60)
-                                        table.addString(SegmentType.Minute, (int)value % 3600 / 60);
+                                        table.addString(SegmentType.stTimeMinute, (int)value % 3600 / 60);
 
-                                    table.addString(SegmentType.Second, (int)value % 60);
+                                    table.addString(SegmentType.stTimeSecond, (int)value % 60);
                                     break;
                                 case ValueKey.vkDistance:
                                     if (user.RouteUnit == RouteUnit.KM) {
-                                        table.addString(SegmentType.KM, user.getDistance(value));
+                                        table.addString(SegmentType.stDistance, user.getDistance(value));
                                     } else {
-                                        table.addString(SegmentType.Miles, user.getDistance(value));
+                                        table.addString(SegmentType.stDistanceMeilen, user.getDistance(value));
                                     }
                                     break;
                                 case ValueKey.vkPower:
-                                    table.addString(SegmentType.Watt, value);
+                                    table.addString(SegmentType.stPower, value);
                                     break;
                                 case ValueKey.vkSpeed:
                                     if (user.RouteUnit == RouteUnit.KM) {
-                                        table.addString(SegmentType.KmH, user.getSpeed(value, true, 0));
+                                        table.addString(SegmentType.stSpeed, user.getSpeed(value, true, 0));
                                     } else {
-                                        table.addString(SegmentType.Mph, user.getSpeed(value, true, 0));
+                                        table.addString(SegmentType.stSpeedMeilen, user.getSpeed(value, true, 0));
                                     }
                                     break;
                                 case ValueKey.vkRPM:
-                                    table.addString(SegmentType.Rpm, value);
+                                    table.addString(SegmentType.stRPM, value);
                                     break;
                                 case ValueKey.vkEnergy:
                                     if (user.EnergyUnit == EnergyUnit.KCal) {
-                                        table.addString(SegmentType.KCal, user.getEnergy(value));
+                                        table.addString(SegmentType.stEnergyKCAL, user.getEnergy(value));
                                     } else {
-                                        table.addString(SegmentType.Joule, user.getEnergy(value));
+                                        table.addString(SegmentType.stEnergy, user.getEnergy(value));
                                     }
                                     break;
                                 case ValueKey.vkPulse:
-                                    table.addString(SegmentType.Pulse, value);
+                                    table.addString(SegmentType.stPulse, value);
                                     break;
                                 case ValueKey.vkPitch:
-                                    table.addString(SegmentType.Grade, value);
+                                    table.addString(SegmentType.stGrade, value);
                                     break;
                                 case ValueKey.vkAutoGearPower:
-                                    table.addString(SegmentType.Endpower, value);
+                                    table.addString(SegmentType.stAutoGearPower, value);
                                     break;
                                 case ValueKey.vkPulsePercent:
-                                    table.addString(SegmentType.PulsePercent, value);
+                                    table.addString(SegmentType.stPulsePercent, value);
                                     break;
                                 case ValueKey.vkBrakeLevel:
-                                    table.addString(SegmentType.BrakeLevel, value);
+                                    table.addString(SegmentType.stBrake, value);
                                     break;
                                 case ValueKey.vkStrokes:
-                                    table.addString(SegmentType.Strokes, value);
+                                    table.addString(SegmentType.stStrokes, value);
                                     break;
                                 case ValueKey.vkGear:
-                                    table.addString(SegmentType.Gear, value);
+                                    table.addString(SegmentType.stGear, value);
                                     break;
                             }
                             string text = table.endBuild();

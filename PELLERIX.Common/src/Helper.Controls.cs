@@ -6,18 +6,10 @@ using System.Windows;
 namespace PELLERIX.Common
 {
     /// <summary>
-    /// Helpers that GARVATROControls calls: threads, file names, sizes and GDI handles.
+    /// Helpers that GARVATROControls calls: threads, file names and GDI handles.
     /// </summary>
     public partial class Helper
     {
-        /// <summary>
-        /// Raises the delegate on the WPF application's main thread, queued like callDelegate.
-        /// </summary>
-        public static void callDispatcherDelegate(Delegate d, params object[] args)
-        {
-            callDelegate(d, args);
-        }
-
         /// <summary>
         /// Runs the delegate on the WPF application's main thread and waits for it; without a
         /// running WPF application, or on the main thread itself, it runs at once.
@@ -61,22 +53,6 @@ namespace PELLERIX.Common
                 }
             }
             return sb.ToString();
-        }
-
-        /// <summary>
-        /// A byte count in the largest unit that keeps it at 1 or more, e.g. 1536 gives "1.5 KB".
-        /// </summary>
-        public static string formatBytes(long bytes)
-        {
-            string[] units = { "B", "KB", "MB", "GB", "TB" };
-            double value = bytes;
-            int unit = 0;
-            while (value >= 1024 && unit < units.Length - 1)
-            {
-                value /= 1024;
-                unit++;
-            }
-            return value.ToString(unit == 0 ? "F0" : "F1") + " " + units[unit];
         }
 
         /// <summary>

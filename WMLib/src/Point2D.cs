@@ -94,6 +94,11 @@ namespace WMGeo
 			return new Point3D(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
 		}
 
+		public static Point3D operator -(Point3D p, Vector3D v)
+		{
+			return new Point3D(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
+		}
+
 		public static bool operator ==(Point3D a, Point3D b)
 		{
 			return a.X == b.X && a.Y == b.Y && a.Z == b.Z;
@@ -211,6 +216,40 @@ namespace WMGeo
 		public static Vector3D operator *(Vector3D v, double f)
 		{
 			return new Vector3D(v.X * f, v.Y * f, v.Z * f);
+		}
+
+		public static Vector3D operator /(Vector3D v, double f)
+		{
+			return new Vector3D(v.X / f, v.Y / f, v.Z / f);
+		}
+
+		public static Vector3D operator -(Vector3D v)
+		{
+			return new Vector3D(-v.X, -v.Y, -v.Z);
+		}
+
+		/// <summary>Cross product.</summary>
+		public static Vector3D operator ^(Vector3D a, Vector3D b)
+		{
+			return new Vector3D(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
+		}
+
+		/// <summary>Euclidean length.</summary>
+		public double getNorm()
+		{
+			return Math.Sqrt(X * X + Y * Y + Z * Z);
+		}
+
+		/// <summary>Scales the vector to length 1; a zero vector stays zero.</summary>
+		public void normalize()
+		{
+			double n = getNorm();
+			if (n > 0)
+			{
+				X /= n;
+				Y /= n;
+				Z /= n;
+			}
 		}
 	}
 }

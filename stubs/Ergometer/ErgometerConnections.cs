@@ -61,6 +61,11 @@ namespace Stubs.Ergometer
             return null;
         }
 
+        public IANTDevice CreateCADANTDevice(ushort deviceNumber = 0)
+        {
+            return null;
+        }
+
         public List<string> GetSerialPorts()
         {
             return GetSerialPortNumbers().ConvertAll(n => "COM" + n);

@@ -8,7 +8,6 @@ namespace GARVATRO.Controls
     using PELLERIX.Chart;
     using Infragistics.Controls;
     using PELLERIX.Controls;
-    using PELLERIX.Common.Graphics;
     using GARVATRO.CourseManager;
 
     /// <summary>
@@ -443,7 +442,7 @@ namespace GARVATRO.Controls
                         dataSource.Course.Comment2 = Comment2;
                         dataSource.Course.URLToVideo = url;
                         dataSource.Course.LangStrings.Clear();
-                        GARVATRO.CourseManager.Manager.Instance.SaveUserCourse(dataSource.Course, GARVATRO.GARVATROModel.Instance.DataModel.CurrentUser as GARVATRO.Device.IKWTUser);
+                        GARVATRO.CourseManager.Manager.Instance.SaveUserCourse(dataSource.Course, GARVATRO.GARVATROModel.Instance.DataModel.CurrentUser);
                     }
                     else
                     {

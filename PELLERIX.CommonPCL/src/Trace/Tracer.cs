@@ -9,7 +9,8 @@ namespace PELLERIX.Trace
 	/// </summary>
 	public enum Category
 	{
-		lowest
+		lowest,
+		Info
 	}
 
 	/// <summary>

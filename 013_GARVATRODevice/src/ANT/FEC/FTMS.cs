@@ -24,7 +24,10 @@ namespace GARVATRO.Device.ANT.FEC
         NothingRequired = 0x0,                          //0x0 No flags
         BicyclePowerCalibrationRequired = 0x10,         //0x10 Bycicle Calibrarion is needed
         ResistanceCalibrationRequired = 0x20,           //0x20 Resistance Calibrarion is needed
-        UserConfigurationRequired = 0x40                //0x40 User Configuration is needed
+        UserConfigurationRequired = 0x40,               //0x40 User Configuration is needed
+        // the names the calibration screen uses
+        PowerCalibrationRequested = BicyclePowerCalibrationRequired,
+        ResistanceCalibrationRequested = ResistanceCalibrationRequired
     }
 
     /*! \enum TargetPowerLimits

@@ -1,0 +1,467 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using GARVATRO.Controls;
+using GARVATRO.Database;
+using GARVATRO.Device;
+using Xunit;
+
+namespace GARVATRO.Tests
+{
+    /// <summary>
+    /// 006's Exporter and Importer (and ExportOption, ImportItem, TrainingDataFilter,
+    /// ReportPWCData beside them) are compiled into this project from 006's own source files:
+    /// Exporter and Importer are WPF DependencyObjects and read the application's resources, and
+    /// WPF does not run on Linux. The few WPF members these files use are provided at the end of
+    /// this file (values kept per object, the dispatcher runs a delegate at once, the
+    /// application resources are GARVATRORes' strings).
+    /// </summary>
+    [Collection("DB.Instance")]
+    public class ExportImportTests : IDisposable
+    {
+        private readonly string dir;
+        private readonly DB db;
+        private readonly GARVATRO.DeviceList.DeviceList oldDevices;
+        private readonly User user;
+
+        public ExportImportTests()
+        {
+            dir = Path.Combine(Path.GetTempPath(), "garvatro-export-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            db = DB.Instance;
+            Close(db);
+            db.DatabaseFilename = Path.Combine(dir, "trainings.db");
+            db.openDB();
+            user = NewUser("Rider");
+
+            // device 7 is a bike ergometer (class type 2 = dtErgoMeter)
+            oldDevices = DeviceFactory.DeviceList;
+            DeviceFactory.DeviceList = new GARVATRO.DeviceList.DeviceList(new MemoryStream(Encoding.ASCII.GetBytes(
+                "[Class C120]\nType=2\n[Device 7]\nName=C120\nClass=C120\n")));
+            System.Windows.Application.Current = ControlsResources.Application;
+        }
+
+        public void Dispose()
+        {
+            DeviceFactory.DeviceList = oldDevices;
+            Close(db);
+            Directory.Delete(dir, true);
+        }
+
+        private static void Close(DB d)
+        {
+            for (int i = 0; i < 500 && d.HasWork; i++)
+                Thread.Sleep(10);
+            Thread.Sleep(20);
+            d.ConnectionMutex.WaitOne();
+            d.closeDB();
+            d.ConnectionMutex.ReleaseMutex();
+        }
+
+        private void Drain()
+        {
+            for (int i = 0; i < 500 && db.HasWork; i++)
+                Thread.Sleep(10);
+            Thread.Sleep(20);
+        }
+
+        private User NewUser(string name)
+        {
+            User u = new User();
+            u.create(name, db.getRoot());
+            return u;
+        }
+
+        /// <summary>
+        /// A 10 s ride on device 7: 36 km/h, 10 m per second, power 150..240 W, pulse 120..129,
+        /// cadence 80..89.
+        /// </summary>
+        private Training NewRide(User u)
+        {
+            Training t = new Training();
+            t.Duration = 10;
+            t.Distance = 0.1;
+            t.EnergyUse = 1000;
+            t.DeviceID = 7;
+            t.UserWeight = 75;
+            t.UserAge = 40;
+            t.import("Ride", new DateTime(2021, 3, 5, 18, 30, 0, DateTimeKind.Local), u);
+            for (int i = 0; i < 10; i++)
+            {
+                TrainingData d = new TrainingData();
+                d.PointInTime = i;
+                d.Power = 150 + 10 * i;
+                d.Pulse = 120 + i;
+                d.RPM = 80 + i;
+                d.Speed = 36;
+                d.Distance = 0.01 * i;
+                d.Energy = 100 * i;
+                t.addPoint(d);
+            }
+            Drain();
+            db.calculateStatistics(false);
+            Drain();
+            return t;
+        }
+
+        private string Export(Training t, ExportTypeEnum type, string name)
+        {
+            Exporter exporter = new Exporter();
+            exporter.Trainings = new List<Training> { t };
+            exporter.ExportType = type;
+            exporter.Filename = Path.Combine(dir, name);
+            Assert.True(exporter.Export());
+            return exporter.Filename;
+        }
+
+        /// <summary>
+        /// Loads the files as the import dialog does and imports what can be imported into u; both
+        /// steps run on a worker and end with Done.
+        /// </summary>
+        private List<ImportItem> Import(User u, params string[] files)
+        {
+            using (Importer importer = new Importer())
+            using (AutoResetEvent done = new AutoResetEvent(false))
+            {
+                importer.ImportItems = new System.Collections.ObjectModel.ObservableCollection<ImportItem>();
+                importer.Done += (s, e) => done.Set();
+                importer.LoadFiles(files.ToList());
+                Assert.True(done.WaitOne(10000));
+                List<ImportItem> items = importer.ImportItems.ToList();
+                importer.DoImportToUser(u);
+                Assert.True(done.WaitOne(10000));
+                Drain();
+                return items;
+            }
+        }
+
+        private static void AssertSamePoints(Training expected, Training actual, bool heightAndEnergy)
+        {
+            List<TrainingData> e = expected.getPoints();
+            List<TrainingData> a = actual.getPoints();
+            Assert.Equal(e.Count, a.Count);
+            for (int i = 0; i < e.Count; i++)
+            {
+                Assert.Equal(e[i].PointInTime, a[i].PointInTime);
+                Assert.Equal(e[i].Power, a[i].Power, 3);
+                Assert.Equal(e[i].Pulse, a[i].Pulse, 3);
+                Assert.Equal(e[i].RPM, a[i].RPM, 3);
+                Assert.Equal(e[i].Speed, a[i].Speed, 3);
+                Assert.Equal(e[i].Distance, a[i].Distance, 3);
+                if (heightAndEnergy)
+                    Assert.Equal(e[i].Energy, a[i].Energy, 3);
+            }
+        }
+
+        private Training OnlyTraining(User u)
+        {
+            List<Training> trainings = u.Trainings;
+            Assert.Single(trainings);
+            return trainings[0];
+        }
+
+        [Fact]
+        public void ExportsCsvWithTheCheckedColumns()
+        {
+            Training t = NewRide(user);
+            string file = Export(t, ExportTypeEnum.etCSV, "ride.csv");
+
+            string[] lines = File.ReadAllLines(file);
+            Assert.Contains("Name;Rider, ", lines);
+            Assert.Contains(lines, l => l.StartsWith("Power (W);195;240;150"));
+            // bike ergometer, fitness course: no grade, gear, height or areas
+            Assert.Contains("Time;Power (W);Distance (km);Speed (km/h);Energy (kJ);Cadence (rpm);Pulse (bpm);Pulse (%)", lines);
+            Assert.Equal(string.Format(CultureInfo.CurrentCulture, "00:00:03;180;{0:F1};{1:F1};300;83;123;0", 0.03, 36.0), lines.Last(l => l.StartsWith("00:00:03")));
+        }
+
+        [Fact]
+        public void TcxRoundTrip()
+        {
+            Training t = NewRide(user);
+            string file = Export(t, ExportTypeEnum.etTCX, "ride.tcx");
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            Assert.Equal("Biking", doc.GetElementsByTagName("Activity")[0].Attributes["Sport"].Value);
+
+            User other = NewUser("Other");
+            List<ImportItem> items = Import(other, file);
+            Assert.Equal(ImportTypeEnum.itTCX, Assert.Single(items).ImportType);
+            Training imported = OnlyTraining(other);
+            Assert.Equal(t.CreatedUTC, imported.CreatedUTC);
+            Assert.Equal(10, imported.Duration);
+            Assert.Equal(0.1, imported.Distance, 3);
+            Assert.Equal(GARVATRO.Database.Common.CourseType.ctFitness, imported.CourseType);
+            AssertSamePoints(t, imported, false);
+        }
+
+        [Fact]
+        public void HrmRoundTrip()
+        {
+            Training t = NewRide(user);
+            string file = Export(t, ExportTypeEnum.etHRM, "ride.hrm");
+            Assert.Contains("SMode=111111100", File.ReadAllLines(file));
+
+            User other = NewUser("Other");
+            Assert.Equal(ImportTypeEnum.itHRM, Assert.Single(Import(other, file)).ImportType);
+            Training imported = OnlyTraining(other);
+            Assert.Equal(t.Created, imported.Created);
+            Assert.Equal(10, imported.Duration);
+            Assert.Equal(75, imported.UserWeight);
+            // HRM rows carry no distance: it is summed from speed and interval
+            AssertSamePoints(t, imported, false);
+        }
+
+        [Fact]
+        public void FitRoundTrip()
+        {
+            Training t = NewRide(user);
+            string file = Export(t, ExportTypeEnum.etFIT, "ride.fit");
+
+            User other = NewUser("Other");
+            Assert.Equal(ImportTypeEnum.itFIT, Assert.Single(Import(other, file)).ImportType);
+            Training imported = OnlyTraining(other);
+            Assert.Equal(t.CreatedUTC, imported.CreatedUTC);
+            Assert.Equal(10, imported.Duration);
+            Assert.Equal(0.1, imported.Distance, 3);
+            // energy travels as whole kcal
+            Assert.InRange(imported.EnergyUse, 998, 1002);
+            Assert.Equal(40, imported.UserAge);
+            Assert.Equal(75, imported.UserWeight, 3);
+            AssertSamePoints(t, imported, false);
+        }
+
+        [Fact]
+        public void XmlAndZipRoundTrip()
+        {
+            Training t = NewRide(user);
+            string xml = Export(t, ExportTypeEnum.etXML, "ride.xml");
+            string zip = Export(t, ExportTypeEnum.etZippedXML, "ride.zip");
+
+            User fromXml = NewUser("FromXml");
+            Assert.True(Assert.Single(Import(fromXml, xml)).CanImport);
+            User fromZip = NewUser("FromZip");
+            Assert.True(Assert.Single(Import(fromZip, zip)).CanImport);
+
+            foreach (User u in new[] { fromXml, fromZip })
+            {
+                Training imported = OnlyTraining(u);
+                Assert.Equal("Ride", imported.Name);
+                Assert.Equal(t.Created, imported.Created);
+                Assert.Equal(t.EnergyUse, imported.EnergyUse, 3);
+                AssertSamePoints(t, imported, true);
+            }
+        }
+
+        // A FIT record with a position makes the training an outdoor (height profile) one; the
+        // position is read from semicircles.
+        [Fact]
+        public void FitWithPositionsImportsAsHeightProfile()
+        {
+            Training t = NewRide(user);
+            t.CourseType = GARVATRO.Database.Common.CourseType.ctHeightProfile;
+            ((QueueObject)t).update();
+            List<TrainingData> points = t.getPoints();
+            Drain();
+            string file = Export(t, ExportTypeEnum.etFIT, "outdoor.fit");
+
+            User other = NewUser("Other");
+            Import(other, file);
+            Training imported = OnlyTraining(other);
+            Assert.Equal(GARVATRO.Database.Common.CourseType.ctHeightProfile, imported.CourseType);
+            Assert.Equal(points.Count, imported.getPoints().Count);
+        }
+
+        // Files the importer cannot read stay out of the list; a known type without points is
+        // listed but not importable, and nothing is imported from it.
+        [Fact]
+        public void UnreadableFilesAreNotImported()
+        {
+            string unknown = Path.Combine(dir, "notes.txt");
+            File.WriteAllText(unknown, "no training");
+            string broken = Path.Combine(dir, "broken.fit");
+            File.WriteAllBytes(broken, new byte[] { 14, 0x20, 0, 0, 0, 0, 0, 0 });
+            string empty = Path.Combine(dir, "empty.hrm");
+            File.WriteAllText(empty, "[Params]\nVersion=107\nSMode=000000000\nDate=20210305\nStartTime=18:30:00.0\n");
+
+            List<ImportItem> items = Import(user, unknown, broken, empty);
+            ImportItem item = Assert.Single(items);
+            Assert.Equal(empty, item.Filename);
+            Assert.False(item.CanImport);
+            Assert.Empty(user.Trainings);
+        }
+
+        [Fact]
+        public void PwcReportDataTakesThePulseOfEachStep()
+        {
+            Training t = new Training();
+            t.DeviceID = 7;
+            t.StepWidth = 2;
+            t.StepHeight = 25;
+            t.ResultMode = GARVATRO.Database.Common.PWCResultMode.rm170;
+            t.import("PWC", new DateTime(2021, 3, 5, 18, 30, 0), user);
+            // 2 minutes rest, then 25 W more every 2 minutes; one point each 30 s
+            for (int i = 0; i < 16; i++)
+            {
+                TrainingData d = new TrainingData();
+                d.PointInTime = i * 30;
+                d.Power = i < 4 ? 0 : 25 * (i / 4);
+                d.Pulse = 80 + 5 * i;
+                d.RPM = 60;
+                t.addPoint(d);
+            }
+            Drain();
+
+            ReportPWCData data = new ReportPWCData(t);
+            Assert.Equal(17, data.MinuteValues.Count);
+            Assert.Equal(new[] { "0", "2", "4", "6" }, data.MinuteValues.Take(4));
+            Assert.Equal(new[] { "80", "100", "120", "140" }, data.PulseValues.Take(4));
+            Assert.Equal("", data.MinuteValues[4]);
+            Assert.Equal(25, data.StartPower);
+            Assert.Equal(60, data.AvRPM);
+            Assert.Equal("PWC 170", data.ResultMode);
+        }
+
+        [Fact]
+        public void FilterAveragesSamplesOfOneSecond()
+        {
+            List<TrainingData> points = new List<TrainingData>();
+            foreach (var (time, power) in new[] { (0, 100.0), (1, 100.0), (1, 110.0), (1, 120.0), (2, 200.0), (2, 220.0) })
+                points.Add(new TrainingData { PointInTime = time, Power = power });
+
+            TrainingDataFilter filter = new TrainingDataFilter(points);
+            filter.AverageFilteringOneSec();
+            Assert.Equal(new[] { 0, 1, 2 }, filter.Data.Select(p => p.PointInTime));
+            Assert.Equal(new[] { 100.0, 110.0, 210.0 }, filter.Data.Select(p => p.Power));
+            Assert.Equal(6, points.Count);
+
+            // the gauss filter over +-2 s evens out a single peak and keeps a flat line
+            List<TrainingData> line = Enumerable.Range(0, 9).Select(i => new TrainingData { PointInTime = i, Power = i == 4 ? 300 : 100 }).ToList();
+            filter = new TrainingDataFilter(line);
+            filter.FilterByTime(2);
+            Assert.Equal(100, filter.Data[0].Power, 3);
+            Assert.InRange(filter.Data[4].Power, 101, 299);
+        }
+    }
+
+    /// <summary>
+    /// The strings of GARVATRORes' dictionary (copied beside the tests) as the application
+    /// resources of the linked 006 sources.
+    /// </summary>
+    internal static class ControlsResources
+    {
+        public static readonly System.Windows.Application Application = Load();
+
+        private static System.Windows.Application Load()
+        {
+            System.Windows.Application app = new System.Windows.Application();
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(AppContext.BaseDirectory, "GARVATROControls.xaml"));
+            foreach (XmlElement e in doc.DocumentElement.ChildNodes.OfType<XmlElement>().Where(e => e.LocalName == "String"))
+                app.Resources[e.GetAttribute("Key", "http://schemas.microsoft.com/winfx/2006/xaml")] = e.InnerText;
+            return app;
+        }
+    }
+}
+
+namespace System.Windows
+{
+    // The WPF members that 006's linked Exporter, Importer and ExportOption use.
+
+    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
+
+    public class PropertyMetadata
+    {
+        public PropertyMetadata(object defaultValue) : this(defaultValue, null) { }
+
+        public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback)
+        {
+            DefaultValue = defaultValue;
+            PropertyChangedCallback = propertyChangedCallback;
+        }
+
+        public object DefaultValue { get; }
+        public PropertyChangedCallback PropertyChangedCallback { get; }
+    }
+
+    public struct DependencyPropertyChangedEventArgs
+    {
+        public DependencyPropertyChangedEventArgs(object oldValue, object newValue)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public object OldValue { get; }
+        public object NewValue { get; }
+    }
+
+    public sealed class DependencyProperty
+    {
+        internal PropertyMetadata Metadata;
+
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType)
+        {
+            return Register(name, propertyType, ownerType, null);
+        }
+
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata metadata)
+        {
+            object def = propertyType.IsValueType ? Activator.CreateInstance(propertyType) : null;
+            return new DependencyProperty { Metadata = metadata ?? new PropertyMetadata(def) };
+        }
+    }
+
+    public class DependencyObject
+    {
+        private readonly Collections.Generic.Dictionary<DependencyProperty, object> values = new Collections.Generic.Dictionary<DependencyProperty, object>();
+
+        public Threading.Dispatcher Dispatcher { get; } = new Threading.Dispatcher();
+
+        public object GetValue(DependencyProperty dp)
+        {
+            object v;
+            return values.TryGetValue(dp, out v) ? v : dp.Metadata.DefaultValue;
+        }
+
+        public void SetValue(DependencyProperty dp, object value)
+        {
+            object old = GetValue(dp);
+            values[dp] = value;
+            if (!Equals(old, value) && dp.Metadata.PropertyChangedCallback != null)
+                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(old, value));
+        }
+    }
+
+    public class ResourceDictionary
+    {
+        private readonly Collections.Generic.Dictionary<object, object> items = new Collections.Generic.Dictionary<object, object>();
+
+        public object this[object key]
+        {
+            get { object v; return items.TryGetValue(key, out v) ? v : null; }
+            set { items[key] = value; }
+        }
+    }
+
+    public class Application
+    {
+        public static Application Current { get; set; }
+        public ResourceDictionary Resources { get; } = new ResourceDictionary();
+    }
+}
+
+namespace System.Windows.Threading
+{
+    public class Dispatcher
+    {
+        public void BeginInvoke(Delegate method, params object[] args)
+        {
+            method.DynamicInvoke(args);
+        }
+    }
+}
