@@ -35,12 +35,12 @@ namespace GARVATRO
             this.keyExec.setSymbols(
                 GARVATRO.Device.Common.KeySymbols.ksLeft,
                 GARVATRO.Device.Common.KeySymbols.ksRight,
-                GARVATRO.Device.Common.KeySymbols.ksEnter,
-                GARVATRO.Device.Common.KeySymbols.ksEscape, false, false);
+                GARVATRO.Device.Common.KeySymbols.ksReturn,
+                GARVATRO.Device.Common.KeySymbols.ksESC, false, false);
             this.keyExec.setControllerSymbols(
-                GARVATRO.Device.Common.KeySymbols.ksEscape,
+                GARVATRO.Device.Common.KeySymbols.ksESC,
                GARVATRO.Device.Common.KeySymbols.ksUp,
-               GARVATRO.Device.Common.KeySymbols.ksEnter,
+               GARVATRO.Device.Common.KeySymbols.ksReturn,
                GARVATRO.Device.Common.KeySymbols.ksRight,
                GARVATRO.Device.Common.KeySymbols.ksLeft);
 
@@ -99,17 +99,17 @@ namespace GARVATRO
             {
                 switch (key)
                 {
-                    case ControllerKeys.cbEsc:
-                    case ControllerKeys.cbHome:
+                    case ControllerKeys.ckBack:
+                    case ControllerKeys.ckLeftPanelRight:
                         btAbort_Click(null, null);
                         break;
-                    case ControllerKeys.cbEnter:
-                    case ControllerKeys.cbCenter:
+                    case ControllerKeys.ckOk:
+                    case ControllerKeys.ckLeftPanelLeft:
                         btOK_Click(null, null);
                         break;
-                    // For cbDown the sign of state gives the direction: positive moves from
+                    // For the wheel the sign of state gives the direction: positive moves from
                     // Restart to Continue to Continue with new training, negative moves back.
-                    case ControllerKeys.cbDown:
+                    case ControllerKeys.ckWheel:
                         if (state > 0)
                         {
                             // IsChecked.Value throws if IsChecked is null; these radio buttons are
@@ -137,7 +137,7 @@ namespace GARVATRO
                         break;
                     // The controller's right moves back through the list and left moves forward,
                     // the opposite of the key panel's Right and Left handlers.
-                    case ControllerKeys.cbRight:
+                    case ControllerKeys.ckRightPanelLeft:
                         if (this.rbContinueWithNewTraining.IsChecked.Value == true)
                         {
                             this.rbContinue.IsChecked = true;
@@ -148,7 +148,7 @@ namespace GARVATRO
                         }
 
                         break;
-                    case ControllerKeys.cbLeft:
+                    case ControllerKeys.ckRightPanelRight:
                         if (this.rbRestart.IsChecked.Value == true)
                         {
                             this.rbContinue.IsChecked = true;

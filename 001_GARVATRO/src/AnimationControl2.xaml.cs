@@ -40,6 +40,7 @@ using Helper = PELLERIX.Common.Helper;
 using Vector3D = Microsoft.MapPoint.Geometry.VectorMath.Vector3D;
 using System.Windows.Threading;
 using System.Windows.Markup;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 
 
@@ -160,7 +161,7 @@ namespace GARVATRO
         {
             if (pointID > -1 && GARVATROModel.Instance.DataModel.SelectedCourse != null
                 && GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj != null
-                && (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.Route))
+                && (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.ctRouteNetwork))
             {
 
                 Course c = GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj;
@@ -192,7 +193,7 @@ namespace GARVATRO
         {
             if (pointID > -1 && GARVATROModel.Instance.DataModel.SelectedCourse != null
                 && GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj != null
-                && (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.Route))
+                && (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.ctRouteNetwork))
             {
 
                 Course c = GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj;
@@ -544,9 +545,9 @@ namespace GARVATRO
 
             if (courseToLoad != null) {
                 switch (courseToLoad.CourseType) {
-                    case CourseTypes.Training:
-                    case CourseTypes.Contest: 
-                    case CourseTypes.Route:
+                    case CourseTypes.ctHeightProfile:
+                    case CourseTypes.ctHeightProfile2: 
+                    case CourseTypes.ctRouteNetwork:
                         setPath(courseToLoad);
                         break;
                 }
@@ -586,13 +587,13 @@ namespace GARVATRO
 
         public void CourseChanged(Course c) {
             if (this._map3DLoaded == true) {
-                if (c != null && (c.CourseType == CourseTypes.Training || c.CourseType == CourseTypes.Contest ||
-                    c.CourseType == CourseTypes.Route)) {
+                if (c != null && (c.CourseType == CourseTypes.ctHeightProfile || c.CourseType == CourseTypes.ctHeightProfile2 ||
+                    c.CourseType == CourseTypes.ctRouteNetwork)) {
                     setPath(c);
                 }
             }else {
-                if (c != null && (c.CourseType == CourseTypes.Training || c.CourseType == CourseTypes.Contest ||
-                    c.CourseType == CourseTypes.Route)) {
+                if (c != null && (c.CourseType == CourseTypes.ctHeightProfile || c.CourseType == CourseTypes.ctHeightProfile2 ||
+                    c.CourseType == CourseTypes.ctRouteNetwork)) {
                     courseToLoad = c;
                     setPath(c);
                 }else{
@@ -1428,7 +1429,7 @@ namespace GARVATRO
                             map3D.ClearSecondary();
                             map3D.ClearRoutePoints();
 
-                            if (path.CourseType == CourseTypes.Route) {
+                            if (path.CourseType == CourseTypes.ctRouteNetwork) {
                                 foreach (CourseSegment segment in path.RouteSegments) {
 
                                     Microsoft.MapPoint.Geometry.VectorMath.Vector3D[] points_array = new Microsoft.MapPoint.Geometry.VectorMath.Vector3D[segment.Points.Count];
@@ -1537,7 +1538,7 @@ namespace GARVATRO
                         // built from them.
                         path.PointsMutex.AcquireReaderLock(-1);
                         // Show Routenetwork if it exists
-                        if (path.CourseType == CourseTypes.Route) {
+                        if (path.CourseType == CourseTypes.ctRouteNetwork) {
                             RouteNetwork rn = new RouteNetwork();
                             foreach (CourseSegment segment in path.RouteSegments) {
                                 LineObject line = new LineObject();

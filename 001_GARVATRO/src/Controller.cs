@@ -11,6 +11,7 @@ using GARVATRO.DataModel;
 using WMGeo;
 using PELLERIX.Common;
 using GARVATRO.Controls;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 
 namespace GARVATRO
@@ -457,9 +458,9 @@ namespace GARVATRO
                     {
                         if (GARVATROModel.Instance.DataModel.SelectedCourse.Customizable)
                         {
-                            if (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType != GARVATRO.Database.CourseTypes.Course &&
-                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType != GARVATRO.Database.CourseTypes.PortalVCourse &&
-                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType != GARVATRO.Database.CourseTypes.DeviceCourse)
+                            if (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType != CourseTypes.ctHeightProfile &&
+                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType != CourseTypes.ctHeightProfile2 &&
+                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType != CourseTypes.ctRouteNetwork)
                             {
                                 GARVATROModel.Instance.View.ShowView(GARVATROModel.Instance.EditProgramControl);
                                 GARVATRO.CourseManager.Course course = new GARVATRO.CourseManager.Course(GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj);
@@ -497,7 +498,7 @@ namespace GARVATRO
                             string country = course.Country;
                             // The tour flag tells the info dialog which fields apply. It covers
                             // the same three course types that are excluded from program editing.
-                            bool isTour = course.CourseType == CourseTypes.Course || course.CourseType == CourseTypes.PortalVCourse || course.CourseType == CourseTypes.DeviceCourse;
+                            bool isTour = course.CourseType == CourseTypes.ctHeightProfile || course.CourseType == CourseTypes.ctHeightProfile2 || course.CourseType == CourseTypes.ctRouteNetwork;
                             if (EditProgramInfo.getInfo(ref name, ref vDir, ref comment1, ref comment2, course.HasRLV, ref urlVideo, isTour, ref country))
                             {
                                 course.Name = name;
@@ -571,9 +572,9 @@ namespace GARVATRO
                     {
                         if (GARVATROModel.Instance.DataModel.SelectedCourse.UserID > -1)
                         {
-                            if (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.Course ||
-                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.PortalVCourse ||
-                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.DeviceCourse)
+                            if (GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.ctHeightProfile ||
+                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.ctHeightProfile2 ||
+                                GARVATROModel.Instance.DataModel.SelectedCourse.CourseType == CourseTypes.ctRouteNetwork)
                             {
                                 GARVATRO.CourseManager.Course course = GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj;
                                 if (!GARVATROModel.Instance.DataModel.Services.hasTrack((ulong)course.ID))
@@ -1170,9 +1171,9 @@ namespace GARVATRO
             {
                 if (GARVATROModel.Instance.DataModel.IsBingLicenseValid && GARVATROModel.Instance.TrainingController.CurrentCourse != null)
                 {
-                    if (GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.Course ||
-                        GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.PortalVCourse ||
-                        GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.DeviceCourse)
+                    if (GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctHeightProfile ||
+                        GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctHeightProfile2 ||
+                        GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctRouteNetwork)
                     {
                         if (!GARVATROModel.Instance.TrainingController.CurrentCourse.NoMap)
                         {
@@ -1239,7 +1240,7 @@ namespace GARVATRO
                             if (course.FixTargetPulse)
                             {
                                 newCourse.FixTargetPulse = false;
-                                newCourse.CourseType = newCourse.AllPointsWithWatt ? GARVATRO.Database.CourseTypes.Tour : GARVATRO.Database.CourseTypes.AutomaticGear;
+                                newCourse.CourseType = newCourse.AllPointsWithWatt ? CourseTypes.ctPowerDistance : CourseTypes.ctHeightProfile;
                             }
                             double position = GARVATROModel.Instance.DataModel.SingleUserPosition.Distance;
                             int index = newCourse.getPathIndex(position);
@@ -1415,7 +1416,7 @@ namespace GARVATRO
                     }
                 }
                 GARVATROModel.Instance.TrainingController.changeAutomatic(active);
-                GARVATROModel.Instance.DataModel.TrainingValues.setVisibleByTraining(ValueKey.AutomaticGear, active);
+                GARVATROModel.Instance.DataModel.TrainingValues.setVisibleByTraining(ValueKey.vkAutoGearPower, active);
                 GARVATROModel.Instance.DataModel.userHasChanged();
 
                 // Remote clients get the manual gear state, which is the inverse of automatic, and

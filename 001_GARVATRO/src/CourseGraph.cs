@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using PELLERIX.Chart;
 using WMGeo;
 using GARVATRO.CourseManager;
-using CourseTypes = GARVATRO.Database.CourseTypes;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 using ColorUtil = Infragistics.ColorUtil;
 
 namespace GARVATRO {
@@ -615,11 +615,11 @@ namespace GARVATRO {
                     PositionMarker p = new PositionMarker();
                     // These course types share _xAxis in rerangeAxis, so their markers follow the
                     // converted distance. All other types use the time axis and the raw Distance.
-                    if (Course.CourseType == CourseTypes.MOvRouteCourse ||
-                        Course.CourseType == CourseTypes.PRWhiteBagCourse ||
-                        Course.CourseType == CourseTypes.MOvFFMLTrainingCourse ||
-                        Course.CourseType == CourseTypes.MOvTrialHill ||
-                        Course.CourseType == CourseTypes.TrainingVar) {
+                    if (Course.CourseType == CourseTypes.ctHeightProfile ||
+                        Course.CourseType == CourseTypes.ctSpeedDistance ||
+                        Course.CourseType == CourseTypes.ctPowerDistance ||
+                        Course.CourseType == CourseTypes.ctHeightProfile2 ||
+                        Course.CourseType == CourseTypes.ctRouteNetwork) {
                         p.XAxis = _xAxis;
                         p.SetBinding(PositionMarker.PositionProperty, new Binding() {
                             Path = new PropertyPath("DistanceConverted"),
@@ -770,12 +770,12 @@ namespace GARVATRO {
 
             double courseLength = 0;
 
-            if (_course.CourseType == CourseTypes.MOvRouteCourse || _course.CourseType == CourseTypes.MOvTrialHill || _course.CourseType == CourseTypes.TrainingVar) {
+            if (_course.CourseType == CourseTypes.ctHeightProfile || _course.CourseType == CourseTypes.ctHeightProfile2 || _course.CourseType == CourseTypes.ctRouteNetwork) {
                 courseLength = (double)DistanceConverter.Instance.Convert(_course.getLengthInMeter(), typeof(double), null, null);
                 min = (double)DistanceConverter.Instance.Convert(min, typeof(double), null, null);
                 max = (double)DistanceConverter.Instance.Convert(max, typeof(double), null, null);
             }
-            else if (_course.CourseType == CourseTypes.PRWhiteBagCourse || _course.CourseType == CourseTypes.MOvFFMLTrainingCourse) {
+            else if (_course.CourseType == CourseTypes.ctSpeedDistance || _course.CourseType == CourseTypes.ctPowerDistance) {
                 courseLength = (double)DistanceConverter.Instance.Convert(_course.getLengthFromStepLength(), typeof(double), null, null);
                 min = (double)DistanceConverter.Instance.Convert(min, typeof(double), null, null);
                 max = (double)DistanceConverter.Instance.Convert(max, typeof(double), null, null);
@@ -788,11 +788,11 @@ namespace GARVATRO {
             center = min + (max - min) / 2.0;
             // Adds 1 % so the course end sits inside the axis: 40 becomes 40.4.
             courseLength += courseLength * 0.01;
-            if ((_course.CourseType == CourseTypes.MOvRouteCourse ||
-                _course.CourseType == CourseTypes.PRWhiteBagCourse ||
-                _course.CourseType == CourseTypes.MOvFFMLTrainingCourse ||
-                _course.CourseType == CourseTypes.MOvTrialHill ||
-                _course.CourseType == CourseTypes.TrainingVar)) {
+            if ((_course.CourseType == CourseTypes.ctHeightProfile ||
+                _course.CourseType == CourseTypes.ctSpeedDistance ||
+                _course.CourseType == CourseTypes.ctPowerDistance ||
+                _course.CourseType == CourseTypes.ctHeightProfile2 ||
+                _course.CourseType == CourseTypes.ctRouteNetwork)) {
                 double diff = max - min;
                 // ViewScale is only a lower bound. The zone widens step by step until the spread
                 // between the counted positions fits. For ViewScale 0 and a spread of 3.2, the
@@ -1078,7 +1078,7 @@ namespace GARVATRO {
 
             // Height, grade and speed ranges come only from points whose converted distance lies
             // inside the x window just chosen, so zooming also rescales these y axes.
-            if (_course.CourseType == CourseTypes.MOvRouteCourse || _course.CourseType == CourseTypes.MOvTrialHill || _course.CourseType == CourseTypes.TrainingVar) {
+            if (_course.CourseType == CourseTypes.ctHeightProfile || _course.CourseType == CourseTypes.ctHeightProfile2 || _course.CourseType == CourseTypes.ctRouteNetwork) {
                 bool first = true;
                 double incMin = double.MaxValue;
                 double incMax = double.MinValue;
@@ -1214,7 +1214,7 @@ namespace GARVATRO {
                     }
                 }
             }
-            else if (_course.CourseType == CourseTypes.TrainingSpeed || _course.CourseType == CourseTypes.PRKKGRouteCourse || _course.CourseType == CourseTypes.PRWhiteBagCourse) {
+            else if (_course.CourseType == CourseTypes.ctRunning || _course.CourseType == CourseTypes.ctWalking || _course.CourseType == CourseTypes.ctSpeedDistance) {
                 yMin = 0;
                 yMax = 25.0;
                 yUnit = 5.0;
@@ -1260,12 +1260,12 @@ namespace GARVATRO {
             }
             // Exactly the types that updateChart draws on _xTimeAxis. Every other type ranges
             // _xAxis.
-            if (_course.CourseType == CourseTypes.MOvFFMLRouteCourse
-                || _course.CourseType == CourseTypes.TrainingVarFixedCurveTrial
-                || _course.CourseType == CourseTypes.TrainingFixedCurve
-                || _course.CourseType == CourseTypes.TrainingSpeed
-                || _course.CourseType == CourseTypes.PRKKGRouteCourse
-                || _course.CourseType == CourseTypes.TrainingSIT) {
+            if (_course.CourseType == CourseTypes.ctFitness
+                || _course.CourseType == CourseTypes.ctSport
+                || _course.CourseType == CourseTypes.ctPulse
+                || _course.CourseType == CourseTypes.ctRunning
+                || _course.CourseType == CourseTypes.ctWalking
+                || _course.CourseType == CourseTypes.ctBrakeLevel) {
                 if (_xTimeAxis.Maximum != xMax ||
                     _xTimeAxis.Minimum != xMin ||
                     _xTimeAxis.Interval != xStep) {
@@ -1430,7 +1430,7 @@ namespace GARVATRO {
                 course.calculateDistances();
                 // Programs over time: one bar per step on _xTimeAxis, with the bar width taken
                 // from StepLength.
-                if (course.CourseType == CourseTypes.MOvFFMLRouteCourse || course.CourseType == CourseTypes.TrainingVarFixedCurveTrial || course.CourseType == CourseTypes.TrainingFixedCurve || course.CourseType == CourseTypes.TrainingSpeed || course.CourseType == CourseTypes.PRKKGRouteCourse) {
+                if (course.CourseType == CourseTypes.ctFitness || course.CourseType == CourseTypes.ctSport || course.CourseType == CourseTypes.ctPulse || course.CourseType == CourseTypes.ctRunning || course.CourseType == CourseTypes.ctWalking) {
                     _xTimeAxis.Visibility = System.Windows.Visibility.Visible;
                     _xAxis.Visibility = System.Windows.Visibility.Hidden;
                     _yAxis.ValueStringFormat = "F0";
@@ -1440,13 +1440,13 @@ namespace GARVATRO {
                     _yAxis.MainStrokesBrush = Brushes.Lime;
                     string column = "";
                     switch (course.CourseType) {
-                        case CourseTypes.MOvFFMLRouteCourse:
-                        case CourseTypes.TrainingVarFixedCurveTrial:
+                        case CourseTypes.ctFitness:
+                        case CourseTypes.ctSport:
                             column = "Watt";
                             _yAxis.Caption = (string)Application.Current.Resources["Axis_Power"];
                             break;
-                        case CourseTypes.PRKKGRouteCourse:
-                        case CourseTypes.TrainingSpeed:
+                        case CourseTypes.ctWalking:
+                        case CourseTypes.ctRunning:
                             column = "Speed";
                             // The miles caption is used only when a user is set and prefers miles.
                             // Without a user, the standard caption is used.
@@ -1457,7 +1457,7 @@ namespace GARVATRO {
                                 _yAxis.Caption = (string)Application.Current.Resources["Axis_Speed"];
                             }
                             break;
-                        case CourseTypes.TrainingFixedCurve:
+                        case CourseTypes.ctPulse:
                             if (course.AllPointsWithWatt) {
                                 column = "Watt";
                                 _yAxis.Caption = (string)Application.Current.Resources["Axis_Power"];
@@ -1684,7 +1684,7 @@ namespace GARVATRO {
                     _series = l;
                     rerangeAxis();
                 }
-                else if (course.CourseType == CourseTypes.TrainingSIT) {
+                else if (course.CourseType == CourseTypes.ctBrakeLevel) {
                     _xTimeAxis.Visibility = System.Windows.Visibility.Visible;
                     _xAxis.Visibility = System.Windows.Visibility.Hidden;
                     _yAxis.ValueStringFormat = "F0";
@@ -1755,7 +1755,7 @@ namespace GARVATRO {
                     _series = l;
                     rerangeAxis();
                 }
-                else if (course.CourseType == CourseTypes.MOvFFMLTrainingCourse || course.CourseType == CourseTypes.PRWhiteBagCourse) {
+                else if (course.CourseType == CourseTypes.ctPowerDistance || course.CourseType == CourseTypes.ctSpeedDistance) {
                     _yAxis.Foreground = Brushes.Lime;
                     _yAxis.MinorStrokesBrush = Brushes.Lime;
                     _yAxis.MainStrokesBrush = Brushes.Lime;
@@ -1765,11 +1765,11 @@ namespace GARVATRO {
                     _yAxis.ValueStringFormat = "F0";
                     string column = "";
                     switch (course.CourseType) {
-                        case CourseTypes.MOvFFMLTrainingCourse:
+                        case CourseTypes.ctPowerDistance:
                             column = "Watt";
                             _yAxis.Caption = (string)Application.Current.Resources["Axis_Power"];
                             break;
-                        case CourseTypes.PRWhiteBagCourse:
+                        case CourseTypes.ctSpeedDistance:
                             column = "Speed";
                             if (GARVATROModel.Instance.DataModel.CurrentUser != null && GARVATROModel.Instance.DataModel.CurrentUser.RouteUnit == GARVATRO.Database.Common.RouteUnit.Miles) {
                                 _yAxis.Caption = (string)Application.Current.Resources["Axis_Speed_Miles"];
@@ -1918,9 +1918,9 @@ namespace GARVATRO {
                     _series = l;
                     rerangeAxis();
                 }
-                else if (course.CourseType == CourseTypes.MOvRouteCourse
-                    || course.CourseType == CourseTypes.MOvTrialHill
-                    || course.CourseType == CourseTypes.TrainingVar) {
+                else if (course.CourseType == CourseTypes.ctHeightProfile
+                    || course.CourseType == CourseTypes.ctHeightProfile2
+                    || course.CourseType == CourseTypes.ctRouteNetwork) {
                     // The height axis takes the neutral x-axis colours rather than keeping program
                     // colours from an earlier course.
                     _yAxis.Foreground = _xAxis.Foreground;

@@ -15,6 +15,7 @@ using System.Threading;
 using System.IO;
 using System.Windows.Threading;
 using GARVATRO.Database;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -411,7 +412,7 @@ namespace GARVATRO
 
                     // Distance-based types place riders on the distance axis, bound to the
                     // converted distance. All others use the time axis and the raw Distance value.
-                    if ((_CourseCopy.CourseType == Database.CourseTypes.Distance) || (_CourseCopy.CourseType == Database.CourseTypes.WattkurveInSpeed) || (_CourseCopy.CourseType == Database.CourseTypes.WattkurveInWatt) || (_CourseCopy.CourseType == Database.CourseTypes.Ramps) || (_CourseCopy.CourseType == Database.CourseTypes.Hill))
+                    if ((_CourseCopy.CourseType == CourseTypes.ctHeightProfile) || (_CourseCopy.CourseType == CourseTypes.ctSpeedDistance) || (_CourseCopy.CourseType == CourseTypes.ctPowerDistance) || (_CourseCopy.CourseType == CourseTypes.ctHeightProfile2) || (_CourseCopy.CourseType == CourseTypes.ctRouteNetwork))
                         _PositionOverlays.XAxis = _xAxis;
                     else
                         _PositionOverlays.XAxis = _xTimeAxis;
@@ -430,7 +431,7 @@ namespace GARVATRO
                 {
                     PositionMarkersItem __Item = new PositionMarkersItem();
 
-                    if ((_CourseCopy.CourseType == Database.CourseTypes.Distance) || (_CourseCopy.CourseType == Database.CourseTypes.WattkurveInSpeed) || (_CourseCopy.CourseType == Database.CourseTypes.WattkurveInWatt) || (_CourseCopy.CourseType == Database.CourseTypes.Ramps) || (_CourseCopy.CourseType == Database.CourseTypes.Hill))
+                    if ((_CourseCopy.CourseType == CourseTypes.ctHeightProfile) || (_CourseCopy.CourseType == CourseTypes.ctSpeedDistance) || (_CourseCopy.CourseType == CourseTypes.ctPowerDistance) || (_CourseCopy.CourseType == CourseTypes.ctHeightProfile2) || (_CourseCopy.CourseType == CourseTypes.ctRouteNetwork))
                         __Item.SetBinding(PositionMarkersItem.PositionProperty, new Binding() { Source = __Position, Path = new PropertyPath("DistanceConverted") });
                     else
                         __Item.SetBinding(PositionMarkersItem.PositionProperty, new Binding() { Source = __Position, Path = new PropertyPath("Distance") });
@@ -625,14 +626,14 @@ namespace GARVATRO
                 // Distance courses measure their length in meters and are converted for the axis.
                 // Both watt-curve types take their length from summed step lengths. All other
                 // types stay in raw step units, seconds for programs.
-                if ((_course.CourseType == Database.CourseTypes.Distance) || (_course.CourseType == Database.CourseTypes.Ramps) || (_course.CourseType == Database.CourseTypes.Hill))
+                if ((_course.CourseType == CourseTypes.ctHeightProfile) || (_course.CourseType == CourseTypes.ctHeightProfile2) || (_course.CourseType == CourseTypes.ctRouteNetwork))
                 {
                     __MaxPos = (double)DistanceConverter.Instance.Convert(_course.getLengthInMeter(), typeof(double), null, null);
 
                     __MinPosition = (double)DistanceConverter.Instance.Convert(__MinPosition, typeof(double), null, null);
                     __MaxPosition = (double)DistanceConverter.Instance.Convert(__MaxPosition, typeof(double), null, null);
                 }
-                else if ((_course.CourseType == Database.CourseTypes.WattkurveInSpeed) || (_course.CourseType == Database.CourseTypes.WattkurveInWatt))
+                else if ((_course.CourseType == CourseTypes.ctSpeedDistance) || (_course.CourseType == CourseTypes.ctPowerDistance))
                 {
                     __MaxPos = (double)DistanceConverter.Instance.Convert(_course.getLengthFromStepLength(), typeof(double), null, null);
 
@@ -650,7 +651,7 @@ namespace GARVATRO
                 // Adds 1 % of headroom at the end of the course. Example: 20.0 becomes 20.2.
                 __MaxPos += __MaxPos * 0.01;            // reserve 1% unten Rand
 
-                if ((_course.CourseType == Database.CourseTypes.Distance) || (_course.CourseType == Database.CourseTypes.WattkurveInSpeed) || (_course.CourseType == Database.CourseTypes.WattkurveInWatt) || (_course.CourseType == Database.CourseTypes.Ramps) || (_course.CourseType == Database.CourseTypes.Hill))
+                if ((_course.CourseType == CourseTypes.ctHeightProfile) || (_course.CourseType == CourseTypes.ctSpeedDistance) || (_course.CourseType == CourseTypes.ctPowerDistance) || (_course.CourseType == CourseTypes.ctHeightProfile2) || (_course.CourseType == CourseTypes.ctRouteNetwork))
                 {
                     double __RouteDistRange = __MaxPosition - __MinPosition;
 
@@ -1001,7 +1002,7 @@ namespace GARVATRO
 
                 bool __ForceRefresh = false;
 
-                if ((_course.CourseType == Database.CourseTypes.Distance) || (_course.CourseType == Database.CourseTypes.Ramps) || (_course.CourseType == Database.CourseTypes.Hill))
+                if ((_course.CourseType == CourseTypes.ctHeightProfile) || (_course.CourseType == CourseTypes.ctHeightProfile2) || (_course.CourseType == CourseTypes.ctRouteNetwork))
                 {
                     bool __HasTargetPoints = true;
 
@@ -1241,7 +1242,7 @@ namespace GARVATRO
                         }
                     }
                 }
-                else if ((_course.CourseType == Database.CourseTypes.TrackEffectTargetPulse) || (_course.CourseType == Database.CourseTypes.Speed) || (_course.CourseType == Database.CourseTypes.WattkurveInSpeed))
+                else if ((_course.CourseType == CourseTypes.ctWalking) || (_course.CourseType == CourseTypes.ctRunning) || (_course.CourseType == CourseTypes.ctSpeedDistance))
                 {
                     __minPulse = 0.0;
                     {
@@ -1322,7 +1323,7 @@ namespace GARVATRO
 
                 // Program types move the time axis; all other types move the distance axis. The
                 // check compares values before assigning, so an unchanged range causes no redraw.
-                if ((_course.CourseType == Database.CourseTypes.Watt) || (_course.CourseType == Database.CourseTypes.TrackEffect) || (_course.CourseType == Database.CourseTypes.Pulse) || (_course.CourseType == Database.CourseTypes.TrackEffectTargetPulse) || (_course.CourseType == Database.CourseTypes.Speed) || (_course.CourseType == Database.CourseTypes.KraftLaufbandAction))
+                if ((_course.CourseType == CourseTypes.ctFitness) || (_course.CourseType == CourseTypes.ctSport) || (_course.CourseType == CourseTypes.ctPulse) || (_course.CourseType == CourseTypes.ctWalking) || (_course.CourseType == CourseTypes.ctRunning) || (_course.CourseType == CourseTypes.ctBrakeLevel))
                 {
                     if ((_xTimeAxis.Maximum != __maxRange) || (_xTimeAxis.Minimum != __minRange) || (_xTimeAxis.Interval != yAxisSteps))
                     {
@@ -1454,7 +1455,7 @@ namespace GARVATRO
 
                 // Program types with time on the x axis. Watt and speed programs show one bar per
                 // step, with an optional inclination bar beside it.
-                if ((_course.CourseType == Database.CourseTypes.Watt) || (_course.CourseType == Database.CourseTypes.TrackEffect) || (_course.CourseType == Database.CourseTypes.Pulse) || (_course.CourseType == Database.CourseTypes.TrackEffectTargetPulse) || (_course.CourseType == Database.CourseTypes.Speed))
+                if ((_course.CourseType == CourseTypes.ctFitness) || (_course.CourseType == CourseTypes.ctSport) || (_course.CourseType == CourseTypes.ctPulse) || (_course.CourseType == CourseTypes.ctWalking) || (_course.CourseType == CourseTypes.ctRunning))
                 {
                     _xTimeAxis.Visibility = Visibility.Visible;
                     _xAxis.Visibility = Visibility.Collapsed;
@@ -1466,13 +1467,13 @@ namespace GARVATRO
                     string __SeriesToShow = "";
                     switch (_course.CourseType)
                     {
-                        case Database.CourseTypes.Watt:
-                        case Database.CourseTypes.TrackEffect:
+                        case CourseTypes.ctFitness:
+                        case CourseTypes.ctSport:
                             __SeriesToShow = "Watt";
                             _yAxis.Caption = (string)(System.Windows.Application.Current.Resources["Axis_Power"]);
                             break;
-                        case Database.CourseTypes.Speed:
-                        case Database.CourseTypes.TrackEffectTargetPulse:
+                        case CourseTypes.ctRunning:
+                        case CourseTypes.ctWalking:
                             __SeriesToShow = "Speed";
                             if (GARVATROModel.Instance.DataModel.CurrentUser != null && GARVATROModel.Instance.DataModel.CurrentUser.RouteUnit == Database.Common.RouteUnit.Miles)
                                 _yAxis.Caption = (string)(System.Windows.Application.Current.Resources["Axis_Speed_Miles"]);
@@ -1482,7 +1483,7 @@ namespace GARVATRO
                         // For pulse courses the bar value follows the data. The order is watt if
                         // every point has watt, otherwise speed or brake level if any point has
                         // one, and pulse only when none apply.
-                        case Database.CourseTypes.Pulse:
+                        case CourseTypes.ctPulse:
                             if (_course.AllPointsWithWatt)
                             {
                                 __SeriesToShow = "Watt";
@@ -1736,7 +1737,7 @@ namespace GARVATRO
 
                     _rerangeAxis();
                 }
-                else if (_course.CourseType == Database.CourseTypes.KraftLaufbandAction)
+                else if (_course.CourseType == CourseTypes.ctBrakeLevel)
                 {
                     _xTimeAxis.Visibility = Visibility.Visible;
                     _xAxis.Visibility = Visibility.Collapsed;
@@ -1816,7 +1817,7 @@ namespace GARVATRO
 
                     _rerangeAxis();
                 }
-                else if ((_course.CourseType == Database.CourseTypes.WattkurveInWatt) || (_course.CourseType == Database.CourseTypes.WattkurveInSpeed))
+                else if ((_course.CourseType == CourseTypes.ctPowerDistance) || (_course.CourseType == CourseTypes.ctSpeedDistance))
                 {
                     _yAxis.Foreground = System.Windows.Media.Brushes.Lime;
                     _yAxis.MinorStrokesBrush = System.Windows.Media.Brushes.Lime;
@@ -1828,11 +1829,11 @@ namespace GARVATRO
                     string __SeriesToShow = "";
                     switch (_course.CourseType)
                     {
-                        case Database.CourseTypes.WattkurveInWatt:
+                        case CourseTypes.ctPowerDistance:
                             __SeriesToShow = "Watt";
                             _yAxis.Caption = (string)(System.Windows.Application.Current.Resources["Axis_Power"]);
                             break;
-                        case Database.CourseTypes.WattkurveInSpeed:
+                        case CourseTypes.ctSpeedDistance:
                             __SeriesToShow = "Speed";
                             if (GARVATROModel.Instance.DataModel.CurrentUser != null && GARVATROModel.Instance.DataModel.CurrentUser.RouteUnit == Database.Common.RouteUnit.Miles)
                                 _yAxis.Caption = (string)(System.Windows.Application.Current.Resources["Axis_Speed_Miles"]);
@@ -1999,7 +2000,7 @@ namespace GARVATRO
 
                     _rerangeAxis();
                 }
-                else if ((_course.CourseType == Database.CourseTypes.Distance) || (_course.CourseType == Database.CourseTypes.Ramps) || (_course.CourseType == Database.CourseTypes.Hill))
+                else if ((_course.CourseType == CourseTypes.ctHeightProfile) || (_course.CourseType == CourseTypes.ctHeightProfile2) || (_course.CourseType == CourseTypes.ctRouteNetwork))
                 {
                     // The height axis takes the x-axis colours instead of the lime program
                     // colours, because earlier courses may have left other colours on _yAxis.

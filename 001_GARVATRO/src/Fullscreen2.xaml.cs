@@ -30,8 +30,8 @@ namespace GARVATRO
             this.DataContext = GARVATROModel.Instance;
 
             keyExec = new KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "FullScreen");
-            keyExec.setSymbols(KeySymbols.None, KeySymbols.None, KeySymbols.Backward, KeySymbols.None, false, false);
-            keyExec.setControllerSymbols(KeySymbols.None, KeySymbols.None, KeySymbols.Backward, KeySymbols.None, KeySymbols.None);
+            keyExec.setSymbols(KeySymbols.None, KeySymbols.None, KeySymbols.ksMENU, KeySymbols.None, false, false);
+            keyExec.setControllerSymbols(KeySymbols.None, KeySymbols.None, KeySymbols.ksMENU, KeySymbols.None, KeySymbols.None);
             keyExec.ButtonDownPressed += new ButtonPressEvent(keyExec_ButtonDownPressed);
             keyExec.OnControllerEvent += new DeviceControllerEvent(keyExec_OnControllerEvent);
             keyExec.ButtonMinusPressed += new ButtonPressEvent(keyExec_ButtonMinusPressed);
@@ -285,8 +285,8 @@ namespace GARVATRO
             {
                 switch (key)
                 {
-                    case ControllerKeys.FrameUp:
-                    case ControllerKeys.ButtonRight:    //  ok
+                    case ControllerKeys.ckOk:
+                    case ControllerKeys.ckInfo:    //  ok
                         // The action runs only when the menu could be shown on gridModal.
                         if (PanelMenu.showTrainingMenuFullScreen(gridModal))
                         {
@@ -294,15 +294,15 @@ namespace GARVATRO
                         }
                         break;
 
-                    case ControllerKeys.FrameLeft:
-                    case ControllerKeys.JoyStickLeft:
+                    case ControllerKeys.ckLeftPanelLeft:
+                    case ControllerKeys.ckRightPanelLeft:
                         // Controller left and right are forwarded with press=false. They are the
                         // same as a button release.
                         keyExec_ButtonMinusPressed(false);
                         break;
 
-                    case ControllerKeys.FrameRight:
-                    case ControllerKeys.JoyStickRight:
+                    case ControllerKeys.ckLeftPanelRight:
+                    case ControllerKeys.ckRightPanelRight:
                         keyExec_ButtonPlusPressed(false);
                         break;
                 }

@@ -19,6 +19,7 @@ using PELLERIX.Common;
 using PELLERIX.Controls;
 using PELLERIX.Maps;
 using AvMinMax = PELLERIX.CommonPCL.AvMinMax;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -710,7 +711,7 @@ namespace GARVATRO
                         GARVATRO.CourseManager.Course c = GARVATROModel.Instance.LoadGeoObjectsControl.SelectedCourse;
                         // Only Route and TCXRoute courses become a single line. Others courses
                         // become a route network, and every other type loads nothing.
-                        if (c.CourseType == GARVATRO.Database.CourseTypes.Route || c.CourseType == GARVATRO.Database.CourseTypes.TCXRoute)
+                        if (c.CourseType == CourseTypes.ctHeightProfile || c.CourseType == CourseTypes.ctHeightProfile2)
                         {
                             if (c == null || c.getNumberOfPoints(0) == 0)
                                 return;
@@ -822,7 +823,7 @@ namespace GARVATRO
 
                             map.zoomTo(line.BoundingBox);
                         }
-                        else if (c.CourseType == GARVATRO.Database.CourseTypes.Others)
+                        else if (c.CourseType == CourseTypes.ctRouteNetwork)
                         {
                             RouteNetwork route = new RouteNetwork();
                             route.MapParent = map;
@@ -2498,7 +2499,7 @@ namespace GARVATRO
 
                     GARVATRO.CourseManager.Course c2 = new GARVATRO.CourseManager.Course();
                     c2.ID = CourseManager.Manager.GenerateID();
-                    c2.CourseType = GARVATRO.Database.CourseTypes.Route;
+                    c2.CourseType = CourseTypes.ctHeightProfile;
                     c2.Name = title;
                     c2.VirtualDirectory = path;
                     c2.Comment1 = comment1;
@@ -2833,7 +2834,7 @@ namespace GARVATRO
 
                     GARVATRO.CourseManager.Course c2 = new GARVATRO.CourseManager.Course();
                     c2.ID = CourseManager.Manager.GenerateID();
-                    c2.CourseType = GARVATRO.Database.CourseTypes.Others;
+                    c2.CourseType = CourseTypes.ctRouteNetwork;
                     c2.Name = title;
                     c2.VirtualDirectory = path;
                     c2.Comment1 = comment1;

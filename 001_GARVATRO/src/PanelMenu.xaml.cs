@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using GARVATRO.Database;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -68,9 +69,9 @@ namespace GARVATRO
             this.keyExec.OnControllerEvent += new DeviceControllerEvent(keyExec_OnControllerEvent);
             // Maps the device buttons so that Down confirms and Up aborts, to match the handlers
             // below: ButtonDownPressed runs OK and ButtonUpPressed closes the frame.
-            this.keyExec.setSymbols(KeySymbols.Enter, KeySymbols.Abort,
-                KeySymbols.Up, KeySymbols.Down, false, false);
-            this.keyExec.setControllerSymbols(KeySymbols.Down, KeySymbols.None, KeySymbols.Up, KeySymbols.Abort, KeySymbols.Enter);
+            this.keyExec.setSymbols(KeySymbols.ksUp, KeySymbols.ksDown,
+                KeySymbols.ksReturn, KeySymbols.ksESC, false, false);
+            this.keyExec.setControllerSymbols(KeySymbols.ksESC, KeySymbols.None, KeySymbols.ksReturn, KeySymbols.ksDown, KeySymbols.ksUp);
 
             // The remote-control subscription is made once here and is never removed. The control
             // is used as one shared instance through GARVATROModel.Instance.PanelMenuControl.
@@ -428,15 +429,14 @@ namespace GARVATRO
 
         private void keyExec_OnControllerEvent(int handle, ControllerKeys key, int state)
         {
-            // state 0 means release. For RotateRight, state holds the signed step count, and its
+            // state 0 means release. For the wheel, state holds the signed step count, and its
             // sign sets the direction.
             if (state != 0)
             {
                 switch (key)
                 {
-                    // Controller Down moves to a lower index, which is higher on screen. This
-                    // matches setControllerSymbols, which puts the Down symbol first.
-                    case ControllerKeys.Down:
+                    // The right panel's left key moves to a lower index, which is higher on screen.
+                    case ControllerKeys.ckRightPanelLeft:
                         {
                             int idx = this.getCheckedIndex();
                             if (idx == -1)
@@ -447,7 +447,7 @@ namespace GARVATRO
                                 (this.spButtons.Children[idx] as ToggleButton).IsChecked = true;
                         }
                         break;
-                    case ControllerKeys.Up:
+                    case ControllerKeys.ckRightPanelRight:
                         {
                             int idx = this.getCheckedIndex();
                             if (idx == -1)
@@ -458,7 +458,7 @@ namespace GARVATRO
                                 (this.spButtons.Children[idx] as ToggleButton).IsChecked = true;
                         }
                         break;
-                    case ControllerKeys.RotateRight:
+                    case ControllerKeys.ckWheel:
                         if (state > 0)
                         {
                             int idx = this.getCheckedIndex();
@@ -480,13 +480,13 @@ namespace GARVATRO
                                 (this.spButtons.Children[idx] as ToggleButton).IsChecked = true;
                         }
                         break;
-                    case ControllerKeys.Left:
-                    case ControllerKeys.KeyStop:
+                    case ControllerKeys.ckBack:
+                    case ControllerKeys.ckLeftPanelRight:
                         if (this.frame != null)
                             this.frame.Continue = false;
                         break;
-                    case ControllerKeys.KeyOk:
-                    case ControllerKeys.KeyStart:
+                    case ControllerKeys.ckOk:
+                    case ControllerKeys.ckLeftPanelLeft:
                         // The handle is taken before OK runs, so a login started from the
                         // controller knows which device confirmed it.
                         this.exeHandle = this.keyExec.HandleDown;
@@ -598,31 +598,31 @@ namespace GARVATRO
                             GARVATROModel.Instance.MainWindow.Close();
                             break;
                         case MenuItemTypes.FITNESS_TRAINING:
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Cyclo;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctFitness;
                             GARVATROModel.Instance.Controller.ShowTrainingSelection();
                             break;
                         case MenuItemTypes.TREADMILL:
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Threadmill;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctWalking;
                             GARVATROModel.Instance.Controller.ShowTrainingSelection();
                             break;
                         case MenuItemTypes.ROWER:
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Rower;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctBrakeLevel;
                             GARVATROModel.Instance.Controller.ShowTrainingSelection();
                             break;
                         case MenuItemTypes.PULSE_TRAINING:
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.HeartControl;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctPulse;
                             GARVATROModel.Instance.Controller.ShowTrainingSelection();
                             break;
                         case MenuItemTypes.ANIMATION_TRAINING:
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Animation;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctHeightProfile;
                             GARVATROModel.Instance.Controller.ShowTrainingSelection();
                             break;
                         case MenuItemTypes.ATHLETES_TOUR:
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.VideoTour;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctVideoTour;
                             GARVATROModel.Instance.Controller.ShowTrainingSelection();
                             break;
                         case MenuItemTypes.COACHING:
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Coaching;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctCoaching;
                             GARVATROModel.Instance.Controller.ShowTrainingSelection();
                             break;
                         case MenuItemTypes.END_TRAINING:
@@ -665,37 +665,37 @@ namespace GARVATRO
                 }
                 else if (tb == this.tbFitness)
                 {
-                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Cyclo;
+                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctFitness;
                     GARVATROModel.Instance.Controller.ShowTrainingSelection();
                 }
                 else if (tb == this.tbWalking)
                 {
-                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Threadmill;
+                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctWalking;
                     GARVATROModel.Instance.Controller.ShowTrainingSelection();
                 }
                 else if (tb == this.tbBrakeLevel)
                 {
-                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Rower;
+                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctBrakeLevel;
                     GARVATROModel.Instance.Controller.ShowTrainingSelection();
                 }
                 else if (tb == this.tbPulse)
                 {
-                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.HeartControl;
+                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctPulse;
                     GARVATROModel.Instance.Controller.ShowTrainingSelection();
                 }
                 else if (tb == this.tbAnimation)
                 {
-                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Animation;
+                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctHeightProfile;
                     GARVATROModel.Instance.Controller.ShowTrainingSelection();
                 }
                 else if (tb == this.tbVideoTour)
                 {
-                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.VideoTour;
+                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctVideoTour;
                     GARVATROModel.Instance.Controller.ShowTrainingSelection();
                 }
                 else if (tb == this.tbCoaching)
                 {
-                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Coaching;
+                    GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctCoaching;
                     GARVATROModel.Instance.Controller.ShowTrainingSelection();
                 }
                 else if (tb == this.tbEndTraining)

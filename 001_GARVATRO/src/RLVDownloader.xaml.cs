@@ -18,8 +18,8 @@ namespace GARVATRO
         {
             InitializeComponent();
             keyExec = new DataModel.KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "ContinueTraining");
-            keyExec.setSymbols(Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.OK, false, false);
-            keyExec.setControllerSymbols(Device.Common.KeySymbols.OK, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide);
+            keyExec.setSymbols(Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.ksESC, false, false);
+            keyExec.setControllerSymbols(Device.Common.KeySymbols.ksESC, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide, Device.Common.KeySymbols.Hide);
             keyExec.ButtonUpPressed += KeyExec_ButtonUpPressed;
             keyExec.OnControllerEvent += KeyExec_OnControllerEvent;
         }
@@ -117,14 +117,14 @@ namespace GARVATRO
         }
 
         /// <summary>
-        /// Enter and the power-control back key both close the dialog without a download; key-up
+        /// The back key and the left panel's right key both close the dialog without a download; key-up
         /// states are ignored so one press ends it once.
         /// </summary>
         private void KeyExec_OnControllerEvent(int handle, Device.ControllerKeys key, int state)
         {
             if (state != (int)Device.ControllerKeyState.UP)
             {
-                if (key == Device.ControllerKeys.Enter || key == Device.ControllerKeys.PowerControlBack)
+                if (key == Device.ControllerKeys.ckBack || key == Device.ControllerKeys.ckLeftPanelRight)
                 {
                     result = false;
 

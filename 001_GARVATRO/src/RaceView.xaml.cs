@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using WMGeo;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO {
   /// <summary>
@@ -96,8 +97,8 @@ namespace GARVATRO {
       curRouteEndPointID = routeEndPointID;
 
       bool allowVisualizationChange = true;
-      if (c != null && (c.CourseType == Database.CourseTypes.INTERACTIVE || c.CourseType == Database.CourseTypes.INTERACTIVE_CALC || c.CourseType == Database.CourseTypes.ONLINE_ROUTE)) {
-        if (c.CourseType == Database.CourseTypes.ONLINE_ROUTE) {
+      if (c != null && (c.CourseType == CourseTypes.ctHeightProfile || c.CourseType == CourseTypes.ctHeightProfile2 || c.CourseType == CourseTypes.ctRouteNetwork)) {
+        if (c.CourseType == CourseTypes.ctRouteNetwork) {
           // For online routes the stored points on the course object are only overwritten and the
           // route recalculated when the race's points differ. Recalculating on every sync would
           // rebuild the route for each RACE_UPDATE.

@@ -16,6 +16,7 @@ using PELLERIX.Common;
 using PELLERIX.CommonPCL;
 using PELLERIX.Controls;
 using PELLERIX.Maps;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO {
     /// <summary>
@@ -127,7 +128,7 @@ namespace GARVATRO {
                 if (_course != null) {
                     // A route planner course holds no fixed path. The route is recalculated from
                     // the race's start and end points before the map is updated.
-                    if (_course.CourseType == GARVATRO.Database.CourseTypes.RoutePlanner) {
+                    if (_course.CourseType == CourseTypes.ctRouteNetwork) {
                         RaceObject ro = GARVATROModel.Instance.OnlineView.CurrentRaceObject;
                         if (ro != null) {
                             _course.StartPointID = ro.RouteStartPointID;
@@ -217,7 +218,7 @@ namespace GARVATRO {
                 if (Manager.Instance.hasCourse(currentRaceObject.TrackID)) {
                     _course = Manager.Instance.getCourse(currentRaceObject.TrackID);
                     if (_course != null) {
-                        if (_course.CourseType == GARVATRO.Database.CourseTypes.RoutePlanner) {
+                        if (_course.CourseType == CourseTypes.ctRouteNetwork) {
                             _course.StartPointID = currentRaceObject.RouteStartPointID;
                             _course.EndPointID = currentRaceObject.RouteEndPointID;
                             _course.calculateRoute(_course.StartPointID, _course.EndPointID);

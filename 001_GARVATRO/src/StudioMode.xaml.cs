@@ -34,7 +34,8 @@ namespace GARVATRO
 
             foreach (GARVATRO.Device.Common.DeviceType t in Enum.GetValues(typeof(GARVATRO.Device.Common.DeviceType)))
             {
-                if (t != GARVATRO.Device.Common.DeviceType.dtBase)
+                // the other names of a device type (aliases) give the same value once more
+                if (t != GARVATRO.Device.Common.DeviceType.dtBase && !cbDeviceType.Items.Contains(t))
                     cbDeviceType.Items.Add(t);
             }
         }

@@ -15,8 +15,8 @@ namespace GARVATRO
 			// The "TextModus" name identifies this panel to the key mapper. Only the scale symbol
 			// is shown, on both the key panel and the controller.
 			keyExec = new KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "TextModus");
-			keyExec.setSymbols(Device.Common.KeySymbols.None, Device.Common.KeySymbols.None, Device.Common.KeySymbols.Scale, Device.Common.KeySymbols.None, false, false);
-			keyExec.setControllerSymbols(Device.Common.KeySymbols.None, Device.Common.KeySymbols.None, Device.Common.KeySymbols.Scale, Device.Common.KeySymbols.None, Device.Common.KeySymbols.None);
+			keyExec.setSymbols(Device.Common.KeySymbols.None, Device.Common.KeySymbols.None, Device.Common.KeySymbols.ksMENU, Device.Common.KeySymbols.None, false, false);
+			keyExec.setControllerSymbols(Device.Common.KeySymbols.None, Device.Common.KeySymbols.None, Device.Common.KeySymbols.ksMENU, Device.Common.KeySymbols.None, Device.Common.KeySymbols.None);
 			keyExec.ButtonDownPressed += new ButtonPressEvent(keyExec_ButtonDownPressed);
 			keyExec.OnControllerEvent += new DeviceControllerEvent(keyExec_OnControllerEvent);
 		}
@@ -42,8 +42,8 @@ namespace GARVATRO
 			if (state != 0)
 				switch (key)
 				{
-					case Device.ControllerKeys.Left:
-					case Device.ControllerKeys.Right:
+					case Device.ControllerKeys.ckOk:
+					case Device.ControllerKeys.ckInfo:
 						if (PanelMenu.showTrainingMenu())
 							GARVATROModel.Instance.PanelMenuControl.executeAction();
 						break;

@@ -7,6 +7,7 @@ using GARVATRO.Database;
 using static GARVATRO.Database.Common;
 using System.Globalization;
 using GARVATRO.CourseManager;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -29,11 +30,11 @@ namespace GARVATRO
 
 				CourseHeader header = (CourseHeader)value;
 
-				if (header.CourseType == CourseTypes.StandardCourse ||
-					header.CourseType == CourseTypes.VideoCourse ||
-					header.CourseType == CourseTypes.OnlineCourse ||
-					header.CourseType == CourseTypes.PortalCourse ||
-					header.CourseType == CourseTypes.PortalCourseFree)
+				if (header.CourseType == CourseTypes.ctHeightProfile ||
+					header.CourseType == CourseTypes.ctHeightProfile2 ||
+					header.CourseType == CourseTypes.ctRouteNetwork ||
+					header.CourseType == CourseTypes.ctPowerDistance ||
+					header.CourseType == CourseTypes.ctSpeedDistance)
 				{
 					// An optional string parameter gives the number of decimals. A non-numeric one
 					// throws, and the result is then "".

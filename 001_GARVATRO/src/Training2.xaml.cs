@@ -16,6 +16,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using Infragistics.DragDrop;
 using static GARVATRO.Database.Common;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO {
 	/// <summary>
@@ -45,8 +46,8 @@ namespace GARVATRO {
             courseGraph.TargetPositionChanged += new CourseGraph2.PositionChangedHandler(courseGraph_TargetPositionChanged);
 
 			keyExec = new KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "Training");
-			keyExec.setSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.Circle, KeySymbols.NoSymbol, false, false);
-			keyExec.setControllerSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.Circle, KeySymbols.NoSymbol, KeySymbols.NoSymbol);
+			keyExec.setSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.ksMENU, KeySymbols.NoSymbol, false, false);
+			keyExec.setControllerSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.ksMENU, KeySymbols.NoSymbol, KeySymbols.NoSymbol);
 			keyExec.ButtonDownPressed +=new GARVATRO.DataModel.ButtonPressEvent(keyExec_ButtonDownPressed);
 			keyExec.ButtonMinusPressed +=new GARVATRO.DataModel.ButtonPressEvent(keyExec_ButtonMinusPressed);
 			keyExec.ButtonPlusPressed +=new GARVATRO.DataModel.ButtonPressEvent(keyExec_ButtonPlusPressed);
@@ -98,18 +99,18 @@ namespace GARVATRO {
 			if (state != 0) {
 				// key down
 				switch (key) {
-					case ControllerKeys.Minus:
-					case ControllerKeys.Plus:
-						// Both Minus and Plus on the controller call the minus handler, and
-						// Up/Right call the plus handler. All of them pass press as false.
+					case ControllerKeys.ckLeftPanelLeft:
+					case ControllerKeys.ckRightPanelLeft:
+						// The left key of either panel calls the minus handler, and the right
+						// key of either panel the plus handler. All of them pass press as false.
 						keyExec_ButtonMinusPressed(false);
 						break;
-					case ControllerKeys.Up:
-					case ControllerKeys.Right:
+					case ControllerKeys.ckLeftPanelRight:
+					case ControllerKeys.ckRightPanelRight:
 						keyExec_ButtonPlusPressed(false);
 						break;
-					case ControllerKeys.Down:
-					case ControllerKeys.Left:
+					case ControllerKeys.ckOk:
+					case ControllerKeys.ckInfo:
 						if (PanelMenu.showTrainingMenu()) {
 							GARVATROModel.Instance.PanelMenuControl.executeAction();
 						}
@@ -327,9 +328,9 @@ namespace GARVATRO {
             if (GARVATROModel.Instance.TrainingController.CurrentCourse != null) {
                 // Free, ErgFree and ErgIndoor courses use the VirtualTraining layout. All others
                 // use Training. saveView must pick the same mode so that the layout round-trips.
-                if (GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == Database.CourseTypes.Free
-                    || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == Database.CourseTypes.ErgFree
-                    || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == Database.CourseTypes.ErgIndoor) {
+                if (GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctHeightProfile
+                    || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctHeightProfile2
+                    || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctRouteNetwork) {
                     // Animation is available for free and erg courses in two cases. One is a valid
                     // Bing license with a map and 2D or 3D Bing enabled. The other is a course
                     // with a route video that is actually loaded.
@@ -452,9 +453,9 @@ namespace GARVATRO {
                     }
                 }
                 if (GARVATROModel.Instance.TrainingController.CurrentCourse != null) {
-                    if (GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == Database.CourseTypes.Free
-                        || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == Database.CourseTypes.ErgFree
-                        || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == Database.CourseTypes.ErgIndoor) {
+                    if (GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctHeightProfile
+                        || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctHeightProfile2
+                        || GARVATROModel.Instance.TrainingController.CurrentCourse.CourseType == CourseTypes.ctRouteNetwork) {
                         GARVATRO.Database.DB.Instance.setUserView(userId, GARVATRO.Database.Common.ViewMode.VirtualTraining, l);
                     } else {
                         GARVATRO.Database.DB.Instance.setUserView(userId, GARVATRO.Database.Common.ViewMode.Training, l);

@@ -11,6 +11,7 @@ using PELLERIX.Chart;
 using PELLERIX.Common;
 using GARVATRO.Database;
 using GARVATRO.CourseManager;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -318,7 +319,7 @@ namespace GARVATRO
                 if (GARVATROModel.Instance.TrainingController.CurrentCourse != null)
                 {
                     Course c = GARVATROModel.Instance.TrainingController.CurrentCourse;
-                    if (c.CourseType == CourseTypes.Free && c.AllPointsWithPulse)
+                    if (c.CourseType == CourseTypes.ctPulse && c.AllPointsWithPulse)
                     {
                         _pulseCourseArea.Data = c.Points;
                         _pulseCourseArea.DataMutex = c.PointsMutex;
@@ -648,7 +649,7 @@ namespace GARVATRO
             if (GARVATROModel.Instance.TrainingController.CurrentCourse != null)
             {
                 Course c = GARVATROModel.Instance.TrainingController.CurrentCourse;
-                if (c.CourseType == CourseTypes.Free && c.AllPointsWithPulse)
+                if (c.CourseType == CourseTypes.ctPulse && c.AllPointsWithPulse)
                 {
                     _pulseCourseArea.Data = c.Points;
                     _pulseCourseArea.DataMutex = c.PointsMutex;

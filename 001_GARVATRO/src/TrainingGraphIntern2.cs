@@ -14,6 +14,7 @@ using System.Windows.Shapes;
 
 using PELLERIX.Chart.DX;
 using PELLERIX.Chart.DX.Elements2D;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -563,7 +564,7 @@ namespace GARVATRO
                         GARVATRO.CourseManager.Course course = GARVATROModel.Instance.TrainingController.CurrentCourse;
                         // The pulse band needs a pulse on every point, while the cadence band
                         // needs min/max RPM on at least one point.
-                        if (course.CourseType == CourseTypes.HeartRateControlled && course.AllPointsWithPulse)
+                        if (course.CourseType == CourseTypes.ctPulse && course.AllPointsWithPulse)
                         {
                             _pulseCourseArea.Data = course.Points;
                             // The series reads course.Points under the course's own mutex, since
@@ -848,7 +849,7 @@ namespace GARVATRO
             if (GARVATROModel.Instance.TrainingController.CurrentCourse != null)
             {
                 var course = GARVATROModel.Instance.TrainingController.CurrentCourse;
-                if (course.CourseType == CourseTypes.HeartRateControlled && course.AllPointsWithPulse)
+                if (course.CourseType == CourseTypes.ctPulse && course.AllPointsWithPulse)
                 {
                     _pulseCourseArea.Data = course.Points;
                     _pulseCourseArea.DataMutex = course.PointsMutex;

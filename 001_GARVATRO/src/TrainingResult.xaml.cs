@@ -37,8 +37,8 @@ namespace GARVATRO
             GARVATROModel.Instance.DataModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(DataModel_PropertyChanged);
             keyExec = new KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "ContinueTraining");
             // Forward is the only keypad symbol mapped; every other slot is NONE.
-            keyExec.setSymbols(KeySymbols.NONE, KeySymbols.NONE, KeySymbols.FWD, KeySymbols.NONE, false, false);           
-            keyExec.setControllerSymbols(KeySymbols.NONE, KeySymbols.NONE, KeySymbols.FWD, KeySymbols.NONE, KeySymbols.NONE);
+            keyExec.setSymbols(KeySymbols.NONE, KeySymbols.NONE, KeySymbols.ksReturn, KeySymbols.NONE, false, false);           
+            keyExec.setControllerSymbols(KeySymbols.NONE, KeySymbols.NONE, KeySymbols.ksReturn, KeySymbols.NONE, KeySymbols.NONE);
             
             keyExec.ButtonDownPressed += new ButtonPressEvent(keyExec_ButtonDownPressed);
             keyExec.OnControllerEvent+=new DeviceControllerEvent(keyExec_OnControllerEvent);
@@ -58,7 +58,7 @@ namespace GARVATRO
             // Only a non-zero state is acted on, so zero-state controller events are ignored.
             if (state != 0)
             {
-                if ((key == ControllerKeys.PAUSE) || (key == ControllerKeys.OBSERVATION))
+                if ((key == ControllerKeys.ckOk) || (key == ControllerKeys.ckInfo))
                 {
                     GARVATROModel.Instance.Controller.StopTraining(false);
                 }

@@ -26,6 +26,7 @@ using Microsoft.MapPoint.Rendering3D;
 using PELLERIX.CommonPCL;
 using PELLERIX.Controls;
 using GARVATRO.BingView;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 
 namespace GARVATRO
@@ -186,7 +187,7 @@ namespace GARVATRO
         /// </summary>
         void keyExec_ButtonRightPressed(bool press)
         {
-            if (!press && GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.Step)
+            if (!press && GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.ctCoaching)
             {
                 GARVATROModel.Instance.DataModel.CurrentCourseTree.selectNextCourse();
                 tlvCourses.UpdateContent();
@@ -195,7 +196,7 @@ namespace GARVATRO
 
         void keyExec_ButtonLeftPressed(bool press)
         {
-            if (!press && GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.Step)
+            if (!press && GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.ctCoaching)
             {
                 GARVATROModel.Instance.DataModel.CurrentCourseTree.selectPrevCourse();
                 tlvCourses.UpdateContent();
@@ -215,42 +216,42 @@ namespace GARVATRO
 
         void keyExec_OnControllerEvent(int handle, ControllerKeys key, int state)
         {
-            // A state of 0 is a release or no change. For Pedal, the sign gives the direction and
+            // A state of 0 is a release or no change. For the wheel, the sign gives the direction and
             // the magnitude gives the number of steps.
             if (state == 0)
                 return;
             switch (key)
             {
-                case ControllerKeys.OK:
-                case ControllerKeys.Start:
+                case ControllerKeys.ckOk:
+                case ControllerKeys.ckLeftPanelLeft:
                     if (frame != null)
                         btSelect_Click(null, null);
                     else if (GARVATROModel.Instance.DataModel.SelectedCourse != null)
                         GARVATROModel.Instance.View.StartTrainingCommand.Execute(null);
                     break;
-                case ControllerKeys.Back:
-                case ControllerKeys.Stop:
+                case ControllerKeys.ckBack:
+                case ControllerKeys.ckLeftPanelRight:
                     if (frame != null)
                         btAbort_Click(null, null);
                     else
                         GARVATROModel.Instance.View.ShowUserInfoCommand.Execute(null);
                     break;
-                case ControllerKeys.Left:
-                    if (GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.Step)
+                case ControllerKeys.ckRightPanelLeft:
+                    if (GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.ctCoaching)
                     {
                         GARVATROModel.Instance.DataModel.CurrentCourseTree.selectPrevCourse();
                         tlvCourses.UpdateContent();
                     }
                     break;
-                case ControllerKeys.Right:
-                    if (GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.Step)
+                case ControllerKeys.ckRightPanelRight:
+                    if (GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.ctCoaching)
                     {
                         GARVATROModel.Instance.DataModel.CurrentCourseTree.selectNextCourse();
                         tlvCourses.UpdateContent();
                     }
                     break;
-                case ControllerKeys.Pedal:
-                    if (GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.Step)
+                case ControllerKeys.ckWheel:
+                    if (GARVATROModel.Instance.DataModel.CurrentCourseTree != null && GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.ctCoaching)
                     {
                         if (state > 0)
                             GARVATROModel.Instance.DataModel.CurrentCourseTree.selectNextCourse(state);
@@ -359,22 +360,22 @@ namespace GARVATRO
                 // internalChange suppresses ToggleButton_Checked/Unchecked while the buttons are
                 // synced to the model, which would otherwise write the type back.
                 internalChange = true;
-                tbAnimation.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Animation);
-                tbVideoAnimation.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.AnimationVideo);
-                tbFitness.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Slope);
-                tbPulse.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Pulse);
-                tbBrakeLevel.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.BrakeLevel);
-                tbWalking.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Walking);
-                tbCoaching.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Step);
+                tbAnimation.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctHeightProfile);
+                tbVideoAnimation.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctVideoTour);
+                tbFitness.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctFitness);
+                tbPulse.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctPulse);
+                tbBrakeLevel.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctBrakeLevel);
+                tbWalking.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctWalking);
+                tbCoaching.IsChecked = (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctCoaching);
 
-                if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Animation || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.AnimationVideo)
+                if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctHeightProfile || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctVideoTour)
                     miFilter.Visibility = Visibility.Visible;
                 else
                     miFilter.Visibility = Visibility.Collapsed;
 
                 internalChange = false;
 
-                if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Animation || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.AnimationVideo)
+                if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctHeightProfile || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctVideoTour)
                 {
                     this.previewMap.Visibility = System.Windows.Visibility.Visible;
                     cbVisualisation.Visibility = GARVATROModel.Instance.DataModel.IsBingLicenseValid ? Visibility.Visible : Visibility.Collapsed;
@@ -413,7 +414,7 @@ namespace GARVATRO
                         courseGraph.StartPosition = 0;
                         courseGraph.TargetPosition = course.getLengthInMeter();
                     }
-                    if (course.CourseType == CourseTypes.Animation || course.CourseType == CourseTypes.World3D || course.CourseType == CourseTypes.RLV)
+                    if (course.CourseType == CourseTypes.ctHeightProfile || course.CourseType == CourseTypes.ctHeightProfile2 || course.CourseType == CourseTypes.ctRouteNetwork)
                     {
                         Manager.changeCoordSystem(course);
                         showMap = true;
@@ -555,8 +556,8 @@ namespace GARVATRO
             gridTrainingSettings.Visibility = System.Windows.Visibility.Visible;
             // Assigning the type to itself presumably raises the change notification so lists and
             // buttons refresh; None becomes Animation.
-            if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.None)
-                GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Animation;
+            if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctUnknown)
+                GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctHeightProfile;
             else
                 GARVATROModel.Instance.DataModel.SelectedCourseType = GARVATROModel.Instance.DataModel.SelectedCourseType;
 
@@ -676,7 +677,7 @@ namespace GARVATRO
             ts.gridSelectionButtons.Visibility = System.Windows.Visibility.Visible;
             ts.gridRow3.Height = 130;
             ts.gridTrainingSettings.Visibility = System.Windows.Visibility.Collapsed;
-            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Animation;
+            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctHeightProfile;
             UserControl userControl = GARVATROModel.Instance.View.CurrentView;
             GARVATROModel.Instance.View.ShowView(ts);
             ts.loadFilterValues(true);
@@ -720,21 +721,21 @@ namespace GARVATRO
             if (internalChange)
                 return;
             internalChange = true;
-            CourseTypes type = CourseTypes.None;
+            CourseTypes type = CourseTypes.ctUnknown;
             if (sender == tbFitness)
-                type = CourseTypes.Slope;
+                type = CourseTypes.ctFitness;
             else if (sender == tbBrakeLevel)
-                type = CourseTypes.BrakeLevel;
+                type = CourseTypes.ctBrakeLevel;
             else if (sender == tbAnimation)
-                type = CourseTypes.Animation;
+                type = CourseTypes.ctHeightProfile;
             else if (sender == tbVideoAnimation)
-                type = CourseTypes.AnimationVideo;
+                type = CourseTypes.ctVideoTour;
             else if (sender == tbWalking)
-                type = CourseTypes.Walking;
+                type = CourseTypes.ctWalking;
             else if (sender == tbPulse)
-                type = CourseTypes.Pulse;
+                type = CourseTypes.ctPulse;
             else if (sender == tbCoaching)
-                type = CourseTypes.Step;
+                type = CourseTypes.ctCoaching;
 
             GARVATROModel.Instance.DataModel.SelectedCourseType = type;
 
@@ -774,19 +775,19 @@ namespace GARVATRO
             tbPulse.Visibility = System.Windows.Visibility.Collapsed;
             if (GARVATROModel.Instance.DataModel.CurrentDevice != null)
             {
-                if (GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.None)
+                if (GARVATROModel.Instance.DataModel.SelectedCourseType != CourseTypes.ctUnknown)
                 {
-                    if (GARVATROModel.Instance.DataModel.CurrentDevice.IsErgometer && (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Walking || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Free || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Repeats))
+                    if (GARVATROModel.Instance.DataModel.CurrentDevice.IsErgometer && (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctWalking || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctRunning || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctSpeedDistance))
                     {
-                        GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Slope;
+                        GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctFitness;
                     }
                     else if (GARVATROModel.Instance.DataModel.CurrentDevice.IsTreadmill)
                     {
-                        if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Slope
-                            || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Hold
-                            || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Speed)
+                        if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctFitness
+                            || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctSport
+                            || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctPowerDistance)
                         {
-                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Walking;
+                            GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctWalking;
                         }
                     }
                 }
@@ -797,18 +798,18 @@ namespace GARVATRO
                 }
             }
 
-            if (tbPulse.Visibility == System.Windows.Visibility.Collapsed && GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Pulse)
-                GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.Animation;
+            if (tbPulse.Visibility == System.Windows.Visibility.Collapsed && GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctPulse)
+                GARVATROModel.Instance.DataModel.SelectedCourseType = CourseTypes.ctHeightProfile;
 
             internalChange = true;
-            tbAnimation.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Animation;
-            tbVideoAnimation.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.AnimationVideo;
-            tbFitness.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Slope;
-            tbBrakeLevel.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.BrakeLevel;
-            tbPulse.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Pulse;
-            tbWalking.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Walking;
+            tbAnimation.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctHeightProfile;
+            tbVideoAnimation.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctVideoTour;
+            tbFitness.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctFitness;
+            tbBrakeLevel.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctBrakeLevel;
+            tbPulse.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctPulse;
+            tbWalking.IsChecked = GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctWalking;
 
-            if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.Animation || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.AnimationVideo)
+            if (GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctHeightProfile || GARVATROModel.Instance.DataModel.SelectedCourseType == CourseTypes.ctVideoTour)
                 miFilter.Visibility = Visibility.Visible;
             else
                 miFilter.Visibility = Visibility.Collapsed;

@@ -94,8 +94,8 @@ namespace GARVATRO
             // Maps panel and controller keys to this view. It stays idle until SetPanelActive is
             // called.
             keyExec = new GARVATRO.DataModel.KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "UserSelection");
-            keyExec.setSymbols(Device.Common.KeySymbols.ksCancel, Device.Common.KeySymbols.ksOK, Device.Common.KeySymbols.ksDown, Device.Common.KeySymbols.ksUp, false, false);
-            keyExec.setControllerSymbols(Device.Common.KeySymbols.ksUp, Device.Common.KeySymbols.ksMinus, Device.Common.KeySymbols.ksDown, Device.Common.KeySymbols.ksOK, Device.Common.KeySymbols.ksCancel);
+            keyExec.setSymbols(Device.Common.KeySymbols.ksUp, Device.Common.KeySymbols.ksDown, Device.Common.KeySymbols.ksReturn, Device.Common.KeySymbols.ksESC, false, false);
+            keyExec.setControllerSymbols(Device.Common.KeySymbols.ksESC, Device.Common.KeySymbols.ksMinus, Device.Common.KeySymbols.ksReturn, Device.Common.KeySymbols.ksDown, Device.Common.KeySymbols.ksUp);
             keyExec.ButtonDownPressed += new ButtonPressEvent(keyExec_ButtonDownPressed);
             keyExec.ButtonLeftPressed += new ButtonPressEvent(keyExec_ButtonLeftPressed);
             keyExec.ButtonRightPressed += new ButtonPressEvent(keyExec_ButtonRightPressed);
@@ -158,25 +158,25 @@ namespace GARVATRO
             {
                 switch (key)
                 {
-                    case Device.ControllerKeys.atn_up:
+                    case Device.ControllerKeys.ckBack:
                         keyExec_ButtonUpPressed(false);
                         break;
-                    case Device.ControllerKeys.atn_left:
+                    case Device.ControllerKeys.ckRightPanelLeft:
                         keyExec_ButtonLeftPressed(false);
                         break;
-                    case Device.ControllerKeys.atn_right:
+                    case Device.ControllerKeys.ckRightPanelRight:
                         keyExec_ButtonRightPressed(false);
                         break;
-                    case Device.ControllerKeys.atn_down:
+                    case Device.ControllerKeys.ckOk:
                         keyExec_ButtonDownPressed(false);
                         break;
-                    case Device.ControllerKeys.atn_select:
+                    case Device.ControllerKeys.ckLeftPanelRight:
                         keyExec_ButtonUpPressed(false);
                         break;
-                    case Device.ControllerKeys.atn_start:
+                    case Device.ControllerKeys.ckLeftPanelLeft:
                         keyExec_ButtonDownPressed(false);
                         break;
-                    case Device.ControllerKeys.atn_whl_abs:
+                    case Device.ControllerKeys.ckWheel:
                         if (state > 0)
                         {
                             for (int i = 0; i < state; ++i)

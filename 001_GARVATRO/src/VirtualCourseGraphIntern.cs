@@ -14,6 +14,7 @@ using Strip = PELLERIX.Chart.Strip;
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
 using static GARVATRO.Database.Common;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -513,7 +514,7 @@ namespace GARVATRO
                     // Distance-based course types put riders on the distance axis, bound to the
                     // converted distance. All other types use the time axis with raw Distance. The
                     // type list must stay in step with the axis chosen in _updateChart.
-                    if (_CourseCopy.CourseType == CourseTypes.CrossErgometer || _CourseCopy.CourseType == CourseTypes.CrossStep || _CourseCopy.CourseType == CourseTypes.CrossStepSingle || _CourseCopy.CourseType == CourseTypes.RowingTest || _CourseCopy.CourseType == CourseTypes.CrossMRC)
+                    if (_CourseCopy.CourseType == CourseTypes.ctHeightProfile || _CourseCopy.CourseType == CourseTypes.ctSpeedDistance || _CourseCopy.CourseType == CourseTypes.ctPowerDistance || _CourseCopy.CourseType == CourseTypes.ctHeightProfile2 || _CourseCopy.CourseType == CourseTypes.ctRouteNetwork)
                     {
                         PosOverlay.XAxis = _xAxis;
                         PosOverlay.SetBinding(PositionMarker.PositionProperty, new Binding { Path = new PropertyPath("DistanceConverted"), Source = user });
@@ -790,16 +791,16 @@ namespace GARVATRO
             // For these types the course length and rider range are converted to display distance
             // units. This keeps them comparable with the axis, whose series use DistanceConverter
             // as well.
-            if (_course.CourseType == CourseTypes.CrossErgometer ||
-                _course.CourseType == CourseTypes.RowingTest ||
-                _course.CourseType == CourseTypes.CrossMRC)
+            if (_course.CourseType == CourseTypes.ctHeightProfile ||
+                _course.CourseType == CourseTypes.ctHeightProfile2 ||
+                _course.CourseType == CourseTypes.ctRouteNetwork)
             {
                 courseLength = (double)DistanceConverter.Instance.Convert(_course.getLengthInMeter(), typeof(double), null, null);
                 stopPos = (double)DistanceConverter.Instance.Convert(stopPos, typeof(double), null, null);
                 endPos = (double)DistanceConverter.Instance.Convert(endPos, typeof(double), null, null);
             }
-            else if (_course.CourseType == CourseTypes.CrossStep ||
-                _course.CourseType == CourseTypes.CrossStepSingle)
+            else if (_course.CourseType == CourseTypes.ctSpeedDistance ||
+                _course.CourseType == CourseTypes.ctPowerDistance)
             {
                 courseLength = (double)DistanceConverter.Instance.Convert(_course.getLengthFromStepLength(), typeof(double), null, null);
                 stopPos = (double)DistanceConverter.Instance.Convert(stopPos, typeof(double), null, null);
@@ -814,11 +815,11 @@ namespace GARVATRO
             // the axis edge.
             courseLength = courseLength + courseLength * 0.01;
 
-            if (_course.CourseType == CourseTypes.CrossErgometer ||
-                _course.CourseType == CourseTypes.CrossStep ||
-                _course.CourseType == CourseTypes.CrossStepSingle ||
-                _course.CourseType == CourseTypes.RowingTest ||
-                _course.CourseType == CourseTypes.CrossMRC)
+            if (_course.CourseType == CourseTypes.ctHeightProfile ||
+                _course.CourseType == CourseTypes.ctSpeedDistance ||
+                _course.CourseType == CourseTypes.ctPowerDistance ||
+                _course.CourseType == CourseTypes.ctHeightProfile2 ||
+                _course.CourseType == CourseTypes.ctRouteNetwork)
             {
                 // Zoom widens from the chosen scale, step by step, when the riders are spread
                 // further than the window fits. Each test reads the scale the previous one may
@@ -1176,9 +1177,9 @@ namespace GARVATRO
                     courseEndPosition = endPos + 30;
             }
 
-            if (_course.CourseType == CourseTypes.CrossErgometer ||
-                _course.CourseType == CourseTypes.RowingTest ||
-                _course.CourseType == CourseTypes.CrossMRC)
+            if (_course.CourseType == CourseTypes.ctHeightProfile ||
+                _course.CourseType == CourseTypes.ctHeightProfile2 ||
+                _course.CourseType == CourseTypes.ctRouteNetwork)
             {
                 //With Height Profile)
                 double courseStartIncline = double.MaxValue;
@@ -1371,7 +1372,7 @@ namespace GARVATRO
                     if (_ySpeedAxis.Maximum - _ySpeedAxis.Minimum == 0) _ySpeedAxis.Maximum = _ySpeedAxis.Minimum + 1;
                 }
             }
-            else if (_course.CourseType == CourseTypes.CrossFreeRide || _course.CourseType == CourseTypes.BinaryCourse || _course.CourseType == CourseTypes.CrossStep)
+            else if (_course.CourseType == CourseTypes.ctWalking || _course.CourseType == CourseTypes.ctRunning || _course.CourseType == CourseTypes.ctSpeedDistance)
             {
                 // Fixed height range for these types. CrossStep takes this branch, since it is not
                 // in the height-profile branch above.
@@ -1433,12 +1434,12 @@ namespace GARVATRO
 
             // Course types drawn on the time axis. This list must match the axis made visible in
             // _updateChart.
-            if (_course.CourseType == CourseTypes.Catch ||
-                _course.CourseType == CourseTypes.Attack ||
-                _course.CourseType == CourseTypes.ConstantWatt ||
-                _course.CourseType == CourseTypes.CrossFreeRide ||
-                _course.CourseType == CourseTypes.BinaryCourse ||
-                _course.CourseType == CourseTypes.ConstantBrakeLevel)
+            if (_course.CourseType == CourseTypes.ctFitness ||
+                _course.CourseType == CourseTypes.ctSport ||
+                _course.CourseType == CourseTypes.ctPulse ||
+                _course.CourseType == CourseTypes.ctWalking ||
+                _course.CourseType == CourseTypes.ctRunning ||
+                _course.CourseType == CourseTypes.ctBrakeLevel)
             {
                 if (_xTimeAxis.Maximum != courseEndPosition ||
                     _xTimeAxis.Minimum != courseStartPosition ||
@@ -1592,11 +1593,11 @@ namespace GARVATRO
                 // Distances are computed before any series binds DistanceFromStart.
                 _course.calculateDistances();
 
-                if (_course.CourseType == CourseTypes.Catch ||
-                    _course.CourseType == CourseTypes.Attack ||
-                    _course.CourseType == CourseTypes.ConstantWatt ||
-                    _course.CourseType == CourseTypes.CrossFreeRide ||
-                    _course.CourseType == CourseTypes.BinaryCourse)
+                if (_course.CourseType == CourseTypes.ctFitness ||
+                    _course.CourseType == CourseTypes.ctSport ||
+                    _course.CourseType == CourseTypes.ctPulse ||
+                    _course.CourseType == CourseTypes.ctWalking ||
+                    _course.CourseType == CourseTypes.ctRunning)
                 {
                     //Set Visibility of Axis
                     _xTimeAxis.Visibility = Visibility.Visible;
@@ -1615,14 +1616,14 @@ namespace GARVATRO
 
                     switch (_course.CourseType)
                     {
-                        case CourseTypes.Catch:
-                        case CourseTypes.Attack:
+                        case CourseTypes.ctFitness:
+                        case CourseTypes.ctSport:
                             valueMax = "Watt";
 
                             _yAxis.Caption = (string)Application.Current.Resources["Axis_Power"];
                             break;
-                        case CourseTypes.BinaryCourse:
-                        case CourseTypes.CrossFreeRide:
+                        case CourseTypes.ctRunning:
+                        case CourseTypes.ctWalking:
                             valueMax = "Speed";
                             if (GARVATROModel.Instance.DataModel.CurrentUser != null && GARVATROModel.Instance.DataModel.CurrentUser.RouteUnit == RouteUnit.Miles)
                             {
@@ -1633,7 +1634,7 @@ namespace GARVATRO
                                 _yAxis.Caption = (string)Application.Current.Resources["Axis_Speed"];
                             }
                             break;
-                        case CourseTypes.ConstantWatt:
+                        case CourseTypes.ctPulse:
                             if (_course.AllPointsWithWatt)
                             {
                                 valueMax = "Watt";
@@ -1896,7 +1897,7 @@ namespace GARVATRO
                     _series = serie;
                     _rerangeAxis();
                 }
-                else if (_course.CourseType == CourseTypes.ConstantBrakeLevel)
+                else if (_course.CourseType == CourseTypes.ctBrakeLevel)
                 {
                     //Set Visibility of Axis
                     _xTimeAxis.Visibility = Visibility.Visible;
@@ -1979,8 +1980,8 @@ namespace GARVATRO
                     _series = serie;
                     _rerangeAxis();
                 }
-                else if (_course.CourseType == CourseTypes.CrossStepSingle ||
-                        _course.CourseType == CourseTypes.CrossStep)
+                else if (_course.CourseType == CourseTypes.ctPowerDistance ||
+                        _course.CourseType == CourseTypes.ctSpeedDistance)
                 {
                     _xTimeAxis.Visibility = Visibility.Hidden;
                     _xAxis.Visibility = Visibility.Visible;
@@ -1995,14 +1996,14 @@ namespace GARVATRO
 
                     string valueMax = "";
 
-                    // CrossStepSingle plots power and CrossStep plots speed. The y-range comes
+                    // Power distance courses plot power and speed distance courses speed. The y-range comes
                     // from _rerangeAxis, not from this block.
-                    if (_course.CourseType == CourseTypes.CrossStepSingle)
+                    if (_course.CourseType == CourseTypes.ctPowerDistance)
                     {
                         valueMax = "Watt";
                         _yAxis.Caption = (string)Application.Current.Resources["Axis_Power"];
                     }
-                    else if (_course.CourseType == CourseTypes.CrossStep)
+                    else if (_course.CourseType == CourseTypes.ctSpeedDistance)
                     {
                         valueMax = "Speed";
 
@@ -2187,9 +2188,9 @@ namespace GARVATRO
                     _series = serie;
                     _rerangeAxis();
                 }
-                else if (_course.CourseType == CourseTypes.CrossErgometer ||
-                    _course.CourseType == CourseTypes.RowingTest ||
-                    _course.CourseType == CourseTypes.CrossMRC)
+                else if (_course.CourseType == CourseTypes.ctHeightProfile ||
+                    _course.CourseType == CourseTypes.ctHeightProfile2 ||
+                    _course.CourseType == CourseTypes.ctRouteNetwork)
                 {
                     // Height profiles take the distance axis colours instead of the lime value
                     // colours.

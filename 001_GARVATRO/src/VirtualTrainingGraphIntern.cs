@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Collections.Generic;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO
 {
@@ -765,7 +766,7 @@ namespace GARVATRO
                             if (GARVATROModel.Instance.TrainingController.CurrentCourse != null)
                             {
                                 Course c = GARVATROModel.Instance.TrainingController.CurrentCourse;
-                                if (c.CourseType == CourseTypes.Profile && c.AllPointsWithPulse)
+                                if (c.CourseType == CourseTypes.ctPulse && c.AllPointsWithPulse)
                                 {
                                     _pulseCourseArea.Data = c.Points;
                                     _pulseCourseArea.DataMutex = c.PointsMutex;
@@ -1050,7 +1051,7 @@ namespace GARVATRO
             if (GARVATROModel.Instance.TrainingController.CurrentCourse != null)
             {
                 Course c = GARVATROModel.Instance.TrainingController.CurrentCourse;
-                if (c.CourseType == CourseTypes.Profile && c.AllPointsWithPulse)
+                if (c.CourseType == CourseTypes.ctPulse && c.AllPointsWithPulse)
                 {
                     _pulseCourseArea.Data = c.Points;
                     _pulseCourseArea.DataMutex = c.PointsMutex;

@@ -37,8 +37,8 @@ namespace GARVATRO
             Resources.MergedDictionaries.Add(Application.Current.Resources);
             keyExec = new KeyMapperExecuter(GARVATROModel.Instance.DataModel.KeyPanelMapper, "UserMenu");
             // Only the Up symbol is shown for the keys, and the controller gets the same.
-            keyExec.setSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.Up, KeySymbols.NoSymbol, false, false);
-            keyExec.setControllerSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.Up, KeySymbols.NoSymbol, KeySymbols.NoSymbol);
+            keyExec.setSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.ksMENU, KeySymbols.NoSymbol, false, false);
+            keyExec.setControllerSymbols(KeySymbols.NoSymbol, KeySymbols.NoSymbol, KeySymbols.ksMENU, KeySymbols.NoSymbol, KeySymbols.NoSymbol);
             keyExec.ButtonDownPressed += new ButtonPressEvent(keyExec_ButtonDownPressed);
             keyExec.OnControllerEvent += new DeviceControllerEvent(keyExec_OnControllerEvent); 
             GARVATROModel.Instance.DataModel.PropertyChanged += new PropertyChangedEventHandler(DataModel_PropertyChanged);
@@ -70,9 +70,9 @@ namespace GARVATRO
             // Down pressed
             if (state != 0)
             {
-                // Down and Multi both open the logged-in menu, but only while a key is pressed,
+                // OK and Info both open the logged-in menu, but only while a key is pressed,
                 // not on release.
-                if (key == ControllerKeys.Down || key == ControllerKeys.Multi)
+                if (key == ControllerKeys.ckOk || key == ControllerKeys.ckInfo)
                 {
                     if (PanelMenu.showLoggedInMenu())
                         GARVATROModel.Instance.PanelMenuControl.executeAction();

@@ -10,6 +10,8 @@ namespace GARVATRO.Controls
     dstCard = 2,
     dstStickV2 = 3,
     dstDevice = 4,
+    // names the program (001) uses
+    USB = dstStick, Card = dstCard, Cycling = dstDevice,
   }
 
   public enum ExportOptionsEnum

@@ -134,14 +134,18 @@ namespace GARVATRO.Database
         {
             euJ = 0,
             euKCal = 1,
-            KCal = euKCal
+            KCal = euKCal,
+            // names the program (001) uses
+            kJ = euJ, Kilojoule = euJ, kCal = euKCal
         }
         //---------------------------------------------------------------------
         public enum SpeedUnit : int
         {
             suRoutePerHour = 0,
             suMinutePerRoute = 1,
-            suSecondsPerRoute = 2
+            suSecondsPerRoute = 2,
+            // names the program (001) uses
+            kmh = suRoutePerHour, minkm = suMinutePerRoute, rev = suSecondsPerRoute
         }
         //---------------------------------------------------------------------
         public enum RouteUnit : int
@@ -149,7 +153,9 @@ namespace GARVATRO.Database
             ruKM = 0,
             ruMeilen = 1,
             KM = ruKM,
-            kilometer = ruKM
+            kilometer = ruKM,
+            // names the program (001) uses
+            Kilometer = ruKM, km = ruKM, Metric = ruKM, Miles = ruMeilen, miles = ruMeilen, mile = ruMeilen, Imperial = ruMeilen
         }
         //---------------------------------------------------------------------        
         public enum CourseType : int
@@ -170,7 +176,7 @@ namespace GARVATRO.Database
             ctBrakeLevel = 14,
             ctRouteNetwork = 15,
             // kinds the course library (010) tells apart besides the ones above
-            Gradient = 16, GradientNoEnd = 17, Virtual = 18, Rower = 19, RowerVirtual = 20, FreeRide = 21,
+            Gradient = 16, GradientNoEnd = 17, Virtual = 18, Rower = 19, RowerVirtual = ctVideoTour /* the video tours of the course selection */, FreeRide = 21,
             Training = 22, Program = 23, CrossInterval = 24, Graviton = 25, PulsePreset = 26, PulseRange = 27,
             Speed = 28, Watt = 29, ActiveSlideShow = 30, AnimationTourRLV = 31, AnimationTourRLRV = 32,
             // device program files (ProgramFile)
@@ -252,7 +258,12 @@ namespace GARVATRO.Database
             etUsername = 13,
             etCameraName = 14,
             etClock = 15,
-            etCompass = 16
+            etCompass = 16,
+            // names the program (001) uses
+            Unknown = etUnknown, TrainingUserStatus = etUserStatus, TrainingGraph = etTraining, TrainingStatus = etTrainingStatus,
+            CourseGraph = etTrainingOverview, etCourseGraph = etTrainingOverview, RaceRanking = etTrainingUsers, etRaceRanking = etTrainingUsers,
+            AnimationPosition = etWin2D, Animation = etWin3D, AnimationLink = etWinVE, AnimationMap = etWinBingMaps,
+            etUserName = etUsername, etCamera = etCameraName
         }
         //---------------------------------------------------------------------
         public enum ExecuteMode : int
@@ -278,7 +289,9 @@ namespace GARVATRO.Database
             vmAnimationTrainingV3 = 22,
             vmOnlineTrainingV3 = 23,
 
-            vmFullscreen = 24
+            vmFullscreen = 24,
+            // names the program (001) uses
+            Training = vmNormalTraining, VirtualTraining = vmAnimationTraining, StartView = vmFullscreen
         };
         //---------------------------------------------------------------------
         public enum TourConceptMode : int
@@ -307,7 +320,9 @@ namespace GARVATRO.Database
             Disabled = gsNotSet,
             Big = gsNotSet,
             Cross = gsNotSet,
-            cross = gsNotSet
+            cross = gsNotSet,
+            // names the program (001) uses
+            Rennrad = gsRennrad, Tourenrad = gsTourenrad, MTB = gsMTB, Racer = gsRacer2014
         };
         //---------------------------------------------------------------------
         public enum RangeTypes : int
@@ -335,7 +350,8 @@ namespace GARVATRO.Database
             ugFemale = 0,
             ugMale = 1,
             MALE = ugMale,
-            ForMan = ugMale
+            ForMan = ugMale,
+            female = ugFemale, male = ugMale
         }
         //---------------------------------------------------------------------
         public enum MemorySlot : int

@@ -304,6 +304,64 @@ namespace GARVATRO.Database
                 }
             }
         }
+
+        /// <summary>
+        /// User.LastOpMode, kept in a column of its own; 0 when not found.
+        /// </summary>
+        public int getUserLastOpMode(int userID)
+        {
+            int ret = 0;
+            if (isOpen())
+            {
+                try
+                {
+                    sqlConMutex.WaitOne();
+                    SQLPreparedCommand cmd = sqlCon.PrepareCommand("SELECT LastOpMode FROM User WHERE ID = ?");
+                    if (cmd != null)
+                    {
+                        cmd.Reset();
+                        cmd.BindIntValue(0, userID);
+                        PELLERIX.DAL.SQLDataSet ds = cmd.ExecuteWR();
+                        if (ds != null)
+                        {
+                            if (!ds.Eof() && !ds.IsDBNull(0))
+                                ret = ds.GetIntField(0);
+                            ds.Dispose();
+                        }
+                        cmd.Dispose();
+                    }
+                }
+                finally
+                {
+                    sqlConMutex.ReleaseMutex();
+                }
+            }
+            return ret;
+        }
+
+        public void setUserLastOpMode(int userID, int mode)
+        {
+            if (isOpen())
+            {
+                try
+                {
+                    sqlConMutex.WaitOne();
+                    SQLPreparedCommand cmd = sqlCon.PrepareCommand("UPDATE User SET LastOpMode = ? WHERE ID = ?");
+                    if (cmd != null)
+                    {
+                        cmd.Reset();
+                        cmd.BindIntValue(0, mode);
+                        cmd.BindIntValue(1, userID);
+                        cmd.Execute();
+                        cmd.Dispose();
+                    }
+                }
+                finally
+                {
+                    sqlConMutex.ReleaseMutex();
+                }
+            }
+        }
         public void updateUserGroup(UserGroup group)
         {
             if (isOpen())

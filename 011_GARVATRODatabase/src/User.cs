@@ -104,6 +104,7 @@ namespace GARVATRO.Database
             fsyncVersion = user.fsyncVersion;
             flastSyncVersion = user.flastSyncVersion;
             fSyncUser = user.fSyncUser;
+            flastOpMode = user.flastOpMode;
 
             fbirthday = user.fbirthday;
 			fcity = user.fcity;
@@ -1101,6 +1102,8 @@ namespace GARVATRO.Database
         public void update()
         {
             _db.updateUser(this);
+            if (flastOpMode != null)
+                _db.setUserLastOpMode(fid, flastOpMode.Value);
         }
 
         public void updateTrainingSettings()
@@ -1131,6 +1134,8 @@ namespace GARVATRO.Database
             fpid = parent.ID;
 
             _db.newUser(this);
+            if (flastOpMode != null && fid > 0)
+                _db.setUserLastOpMode(fid, flastOpMode.Value);
             return this.fid;
         }
 
@@ -1146,6 +1151,7 @@ namespace GARVATRO.Database
             fsyncVersion = 0;
             flastSyncVersion = 0;
             fSyncUser = false;
+            flastOpMode = null;
 
             fbirthday = System.DateTime.Now;
             fcity = "";
@@ -2321,6 +2327,25 @@ namespace GARVATRO.Database
             }
         }
 
+        private int? flastOpMode;
+        /// <summary>
+        /// The operation mode (the device layer's OperationMode as int) the user chose last. A
+        /// column of its own: read on first use, written by update and create.
+        /// </summary>
+        public int LastOpMode
+        {
+            get
+            {
+                if (flastOpMode == null)
+                    flastOpMode = fid > 0 ? _db.getUserLastOpMode(fid) : 0;
+                return flastOpMode.Value;
+            }
+            set
+            {
+                flastOpMode = value;
+            }
+        }
+
         public bool HeartRateDeviceAsSingleSource
         {
             get
@@ -2575,6 +2600,7 @@ namespace GARVATRO.Database
             columns.Add(new DBTableColumn("IncSpeed", "REAL", "-1", false, true));
             columns.Add(new DBTableColumn("HeartRateDeviceAsSingleSource", "INTEGER", "0", false, true));
             columns.Add(new DBTableColumn("ThemeID", "INTEGER", "0", false, true));
+            columns.Add(new DBTableColumn("LastOpMode", "INTEGER", "0", false, true));
 
             User.Columns = columns;
         }

@@ -12,7 +12,9 @@ namespace GARVATRO.DataModel
     {
         vpMediaElement = 0,
         vpVideoLAN = 1,
-        vpMediaKit = 2
+        vpMediaKit = 2,
+        // names the program (001) uses
+        MediaPlayer = vpMediaElement, VLCPlayer = vpVideoLAN
     }
 
     /// <summary>
@@ -40,7 +42,13 @@ namespace GARVATRO.DataModel
 
         miNormalView,
         miFullscreen,
-        miTextmode
+        miTextmode,
+
+        // names the program's panel menu (001) uses
+        LOGIN = miLogin, LOGOUT = miLogout, EXIT = miExit, FITNESS_TRAINING = miFitness, TREADMILL = miWalking,
+        ROWER = miBrakeLevel, PULSE_TRAINING = miPulse, ANIMATION_TRAINING = miAnimation, ATHLETES_TOUR = miVideoTour,
+        COACHING = miCoaching, END_TRAINING = miEndTraining, NORMAL_VIEW = miNormalView, FULLSCREEN_VIEW = miFullscreen,
+        TEXTMODE_VIEW = miTextmode
     }
 
     public enum CWindowState

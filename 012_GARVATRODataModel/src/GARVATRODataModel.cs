@@ -469,11 +469,23 @@ namespace GARVATRO.DataModel
             set { _currentCourseTree = value; OnPropertyChanged("CurrentCourseTree"); OnPropertyChanged("SelectedCourse"); }
         }
 
-        private CourseTypes _selectedCourseType;
-        public CourseTypes SelectedCourseType
+        private GARVATRO.Database.Common.CourseType _selectedCourseType = GARVATRO.Database.Common.CourseType.ctUnknown;
+        /// <summary>
+        /// Setting the course type (also to the type it already has) builds the course tree of
+        /// that type for the current user and device; ctUnknown means none is selected.
+        /// </summary>
+        public GARVATRO.Database.Common.CourseType SelectedCourseType
         {
             get { return _selectedCourseType; }
-            set { _selectedCourseType = value; OnPropertyChanged("SelectedCourseType"); }
+            set
+            {
+                _selectedCourseType = value;
+                OnPropertyChanged("SelectedCourseType");
+                if (value != GARVATRO.Database.Common.CourseType.ctUnknown && DB.Instance != null)
+                    CurrentCourseTree = new CourseTree(_currentUser != null ? _currentUser.ID : -1, value, GARVATRO.Database.Common.PulseType.ptByNone,
+                        IsCrossErgometer, _currentDevice != null && _currentDevice.IsRower, _currentDevice != null && _currentDevice.IsTreadmill,
+                        true, _studioModus);
+            }
         }
 
         /// <summary>

@@ -226,34 +226,25 @@ namespace GARVATRO.DataModel
             {
                 if (!login())
                     return;
-                if (Sync.LockUser(user) <= 0)
+                int trainingCount, trackCount;
+                long version;
+                int status = Sync.GetUserSyncStatus(user, out trainingCount, out version, out trackCount);
+                if (status < 0)
                     return;
-                try
-                {
-                    int trainingCount, trackCount;
-                    long version;
-                    int status = Sync.GetUserSyncStatus(user, out trainingCount, out version, out trackCount);
-                    if (status < 0)
-                        return;
-                    long newest = user.LastSyncVersion;
+                long newest = user.LastSyncVersion;
 
-                    // the profile: unknown at the portal or changed here goes up, newer there comes down
-                    if (status == 0 || user.SyncVersion <= 0)
-                        Sync.UploadUser(user);
-                    else if (version > user.SyncVersion)
-                        Sync.UpdateLocalUser(user);
-                    newest = Math.Max(newest, user.SyncVersion);
+                // the profile: unknown at the portal or changed here goes up, newer there comes down
+                if (status == 0 || user.SyncVersion <= 0)
+                    Sync.UploadUser(user);
+                else if (version > user.SyncVersion)
+                    Sync.UpdateLocalUser(user);
+                newest = Math.Max(newest, user.SyncVersion);
 
-                    newest = Math.Max(newest, syncTrainings(user));
-                    newest = Math.Max(newest, syncTracks(user));
+                newest = Math.Max(newest, syncTrainings(user));
+                newest = Math.Max(newest, syncTracks(user));
 
-                    user.LastSyncVersion = newest;
-                    user.update();
-                }
-                finally
-                {
-                    Sync.UnlockUser(user);
-                }
+                user.LastSyncVersion = newest;
+                user.update();
             }
             catch (Exception ex)
             {
@@ -285,7 +276,7 @@ namespace GARVATRO.DataModel
             {
                 Training local = DB.Instance.getTrainingByGUID(s.GUID);
                 if (local == null)
-                    Sync.UpdateLocalTraining(user, new Training());
+                    Sync.UpdateLocalTraining(user, new Training { GUID = s.GUID });
                 else if (local.SyncVersion < s.Version)
                     Sync.UpdateLocalTraining(user, local);
                 newest = Math.Max(newest, s.Version);

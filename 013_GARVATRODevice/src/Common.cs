@@ -54,7 +54,12 @@ namespace GARVATRO.Device
             dtErgoMeter,
             dtRuderGeraet,
             dtLaufband,
-            dtPitchCrossTrainer
+            dtPitchCrossTrainer,
+            // names the program (001) uses
+            Bike = dtErgoMeter, CYCLE = dtErgoMeter, Ergo = dtErgoMeter, Ergo200xl = dtErgoMeter, ST = dtErgoMeter,
+            CrossBike = dtPitchCrossTrainer, ROLLER = dtPitchCrossTrainer, Cross = dtPitchCrossTrainer, Ergo500plus = dtPitchCrossTrainer, BIKE2 = dtPitchCrossTrainer,
+            Treadmill = dtLaufband, TREADMILL = dtLaufband, HRM = dtLaufband, SmartMillTreadmill9500 = dtLaufband,
+            Rower = dtRuderGeraet, BIKE1 = dtRuderGeraet, SmartMillRower9500 = dtRuderGeraet
         }
         /// <summary>
         /// types available for keyboard like pannels
@@ -110,7 +115,9 @@ namespace GARVATRO.Device
             pdTop,
             pdLeft,
             pdRight,
-            pdBottom
+            pdBottom,
+            // names the program (001) uses
+            Dir360 = pdTop, Dir90 = pdLeft, LEFT = pdLeft, Dir180 = pdRight, Dir270 = pdBottom
         }
         /// <summary>
         /// supported keys on a Keyboard
@@ -138,7 +145,9 @@ namespace GARVATRO.Device
             ksSecondGearShiftUp,
             ksSecondGearShiftDown,
             ksOK,
-            ksBack
+            ksBack,
+            // names the program (001) uses for no symbol
+            None = ksNone, NONE = ksNone, NoSymbol = ksNone, Hide = ksNone
         }
         /// <summary>
         /// how a Keyboard is attached
@@ -156,7 +165,9 @@ namespace GARVATRO.Device
             /// <summary>
             /// double display connection
             /// </summary>
-            ddtDouble = 2
+            ddtDouble = 2,
+            // the name the program (001) uses (the SE display of getDisplayType)
+            ErgoSelect_CT = ddtVGA
         }
         #endregion
         #region Common Methods
@@ -218,6 +229,13 @@ namespace GARVATRO.Device
                 result.Add(di);
             }
             return result;
+        }
+        /// <summary>
+        /// getBlueToothDevices without blocking the caller (the search takes a while).
+        /// </summary>
+        public static System.Threading.Tasks.Task<List<BTDevice>> GetBlueToothDevicesAsync()
+        {
+            return System.Threading.Tasks.Task.Run(() => getBlueToothDevices());
         }
         #endregion
 

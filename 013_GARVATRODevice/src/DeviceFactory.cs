@@ -414,6 +414,15 @@ namespace GARVATRO.Device
         }
 
         /// <summary>
+        /// The ID the last search read from the device (e.g. STB1... or STC1... tell the two LBKR
+        /// control units apart).
+        /// </summary>
+        public string getLastDetectionID()
+        {
+            return ergoInt.getTrainerStringInfoListe(0, (TrainerStringInfoType)ErgoDevice2.TSIT_GeraetIDDetection);
+        }
+
+        /// <summary>
         /// The device a search recognised whose firmware is too old.
         /// </summary>
         public int getLastDeviceID()

@@ -113,7 +113,9 @@ namespace GARVATRO.Device
         TKD_NONE = 0,
         TKD_ERGO,
         TKD_TRAINER,
-        TKD_XML
+        TKD_XML,
+        // the name the program (001) uses for devices with XML course data
+        IO_TYP_ERG_RES_SPEED_INCL = TKD_XML
     }
 
     /// <summary>

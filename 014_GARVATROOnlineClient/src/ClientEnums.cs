@@ -9,7 +9,10 @@ namespace GARVATRO.OnlineClient
         odtLaufband = 1,
         odtCrossErgo = 2,
         odtRadErgo = 3,
-        odtRower = 4
+        odtRower = 4,
+        // names the program (001) uses
+        Undefined = odtInvalid, Treadmill = odtLaufband, CrossTrainer = odtCrossErgo, WheelErgometer = odtRadErgo, Rower = odtRower,
+        DT_SMARTTRAINER = odtRadErgo, DT_ERGOMETER = odtCrossErgo, DT_HRM = odtLaufband, DT_SPEEDCADENCE = odtRower
     }
 
     public enum RaceTypeEnum
@@ -26,6 +29,7 @@ namespace GARVATRO.OnlineClient
         ogsTourenrad = 2,
         ogsMTB = 3,
         ogsRacer = 4,
+        UseProfile = ogsNone,
     };
 
     public enum OnlineAutomatic

@@ -250,6 +250,24 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void VideoTourSelection_ListsTheToursWithVideoOnly()
+        {
+            // the course selection's video tours (001: ctVideoTour) are the tours with RLV
+            User u = NewUser("Dora");
+            Save(Tour("Plain", "", 0, 1), "Courses");
+            Course video = Tour("Video", "", 0, 1);
+            video.RLVCourse = new RLVCourse();
+            video.RLVCourse.load(WriteRlv(3));
+            Save(video, "Courses");
+            Reload();
+
+            CourseTree tours = new CourseTree(u.ID, CourseType.ctHeightProfile, PulseType.ptByNone, false, false, false, false, false);
+            Assert.Equal("Plain", Assert.Single(tours.getItems(null, true)).Name);
+            CourseTree videos = new CourseTree(u.ID, CourseType.ctVideoTour, PulseType.ptByNone, false, false, false, false, false);
+            Assert.Equal("Video", Assert.Single(videos.getItems(null, true)).Name);
+        }
+
+        [Fact]
         public void ImportsAGpxTrackAndWaypoint()
         {
             string file = Path.Combine(dir, "loop.gpx");

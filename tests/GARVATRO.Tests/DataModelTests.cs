@@ -333,6 +333,126 @@ namespace GARVATRO.Tests
             Assert.NotNull(state.GetType().GetProperty("Error").GetValue(state));
         }
 
+        private static void UseSyncAccount(string name)
+        {
+            ServiceModel services = GARVATRODataModel.Instance.Services;
+            services.logoutSyncUser();
+            if (name != null)
+                services.registerNewUser(name, "pw-" + name, name, name + "@example.invalid");
+            Config.Instance.SyncUserAccount = name ?? "";
+            Config.Instance.SetSyncPassword(name != null ? "pw-" + name : "");
+        }
+
+        [Fact]
+        public void SyncManager_SyncsAnActivatedUser_AndASecondComputerTakesItOver()
+        {
+            SyncManager sm = GARVATRODataModel.Instance.SyncManager;
+            SyncService sync = GARVATRODataModel.Instance.SyncService;
+            UseSyncAccount("sync-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            try
+            {
+                User u = NewUser("Ben");
+                u.PortalUsername = "ben";
+                u.update();
+                Training t = new Training();
+                t.Duration = 3;
+                t.create("Ride", u);
+                for (int i = 0; i < 3; i++)
+                    t.addPoint(new TrainingData() { PointInTime = i, Power = 100 * (i + 1), Distance = 0.1 * i });
+                Course c = new Course();
+                c.ID = Manager.GenerateID();
+                c.Name = "Hill";
+                c.CourseType = DBCommon.CourseType.ctHeightProfile;
+                for (int i = 0; i < 3; i++)
+                    c.addPoint(new CoursePoint() { Position2D = new Point2D(500000, 5320000 + 100 * i), Height = 10 * i });
+                Manager.Instance.SaveUserCourse(c, u);
+                Drain(db);
+
+                sm.CurrentUser = u;
+                sm.UpdateStatus();
+                Assert.Equal(SyncManagerState.CanActivate, sm.Status);
+                sm.ActivateSync(null);
+                WaitFor(() => !sm.IsSyncing, "sync ends");
+                Assert.Equal(SyncManagerState.Active, sm.Status);
+
+                Assert.Contains(sync.GetUsers(), s => s.GUID == u.GUID);
+                Assert.Contains(sync.GetTrainingSyncStatus(u), s => s.GUID == t.GUID);
+                Assert.Contains(sync.GetTrackSyncStatus(u), s => s.GUID == c.GUID.ToString());
+                Assert.True(db.getTrainingByGUID(t.GUID).SyncVersion > 0);
+                Assert.Single(db.getTrackSync(u.ID));
+                // nothing changed: the portal saw everything there is
+                int trainings, tracks;
+                long version;
+                sync.GetUserSyncStatus(u, out trainings, out version, out tracks);
+                Assert.Equal(0, trainings);
+                Assert.Equal(0, tracks);
+
+                // another computer: its own database, a user linked to the online one
+                Close(db);
+                db.DatabaseFilename = Path.Combine(dir, "second.db");
+                db.openDB();
+                NewUser("someone else");
+                User linked = NewUser("new here");
+                sm.CurrentUser = linked;
+                sm.ActivateSync(u.GUID);
+                Assert.Equal("Ben", linked.Name);
+                WaitFor(() => !sm.IsSyncing, "sync ends");
+                Drain(db);
+
+                Training got = db.getTrainingByGUID(t.GUID);
+                Assert.NotNull(got);
+                Assert.Equal(linked.ID, got.ParentID);
+                Assert.Equal(new[] { 100.0, 200.0, 300.0 }, got.getPoints().Select(p => p.Power));
+                Assert.Contains(Manager.Instance.getUserCourses(DBCommon.CourseType.ctHeightProfile, linked, DBCommon.PulseType.ptByNone), h => h.GUID == c.GUID);
+                Assert.Single(db.getTrackSync(linked.ID));
+            }
+            finally
+            {
+                sm.CurrentUser = null;
+                UseSyncAccount(null);
+            }
+        }
+
+        [Fact]
+        public void SyncManager_Status_AndDeactivation()
+        {
+            SyncManager sm = GARVATRODataModel.Instance.SyncManager;
+            UseSyncAccount(null);
+            try
+            {
+                User u = NewUser("Cleo");
+                sm.CurrentUser = u;
+                sm.UpdateStatus();
+                Assert.Equal(SyncManagerState.NoPortalUser, sm.Status);
+                u.PortalUsername = "cleo";
+                sm.UpdateStatus();
+                // no sync account can log in
+                Assert.Equal(SyncManagerState.NotPossible, sm.Status);
+                // a user whose sync is not activated is not synchronised
+                Assert.True(sm.DoSync().IsCompleted);
+                Assert.Empty(GARVATRODataModel.Instance.SyncService.GetTrainingSyncStatus(u) ?? new List<EvvoVan.Sync.TrainingSyncStatus>());
+
+                u.SyncUser = true;
+                u.SyncVersion = 5;
+                u.update();
+                db.addTrackSync(new TrackSync { PID = u.ID, GUID = "g-1", Version = 2, Modified = DateTime.UtcNow });
+                sm.UpdateStatus();
+                Assert.Equal(SyncManagerState.Active, sm.Status);
+                sm.DeactivateSync();
+                Assert.False(u.SyncUser);
+                Assert.Equal(0, u.SyncVersion);
+                Assert.Empty(db.getTrackSync(u.ID));
+                User back = new User();
+                back.getUser(u.ID);
+                Assert.False(back.SyncUser);
+                Assert.Equal(SyncManagerState.NotPossible, sm.Status);
+            }
+            finally
+            {
+                sm.CurrentUser = null;
+            }
+        }
+
         #endregion
 
         #region licence
@@ -830,6 +950,48 @@ namespace GARVATRO.Tests
                 values.loadView(true);
                 dm.CurrentUser = null;
             }
+        }
+
+        #endregion
+
+        #region course selection
+
+        private Course SavedCourse(string name, DBCommon.CourseType type)
+        {
+            Course c = new Course();
+            c.ID = Manager.GenerateID();
+            c.Name = name;
+            c.CourseType = type;
+            for (int i = 0; i < 3; i++)
+            {
+                CoursePoint p = new CoursePoint();
+                p.Position2D = new Point2D(500000, 5320000 + 100 * i);
+                p.StepLength = 60;
+                p.Watt = 100;
+                c.addPoint(p);
+            }
+            string folder = Path.Combine(dir, "Courses");
+            Directory.CreateDirectory(folder);
+            Assert.True(CourseLoader.savePath(c, Path.Combine(folder, c.ID + ".xml")));
+            return c;
+        }
+
+        [Fact]
+        public void SelectingACourseType_BuildsTheCourseTreeOfThatType()
+        {
+            // what the panel menu and the course selection (001) do: set the type, then list it
+            SavedCourse("Alpe", DBCommon.CourseType.ctHeightProfile);
+            SavedCourse("Intervals", DBCommon.CourseType.ctFitness);
+            Manager.Instance.ReloadCourseInformations();
+            WaitFor(() => !Manager.Instance.Indexing, "courses indexed");
+            GARVATRODataModel dm = GARVATRODataModel.Instance;
+
+            dm.SelectedCourseType = DBCommon.CourseType.ctHeightProfile;
+            Assert.Equal("Alpe", Assert.Single(dm.CurrentCourseTree.getItems(null, true)).Name);
+
+            dm.SelectedCourseType = DBCommon.CourseType.ctFitness;
+            Assert.Equal("Intervals", Assert.Single(dm.CurrentCourseTree.getItems(null, true)).Name);
+            dm.CurrentCourseTree = null;
         }
 
         #endregion

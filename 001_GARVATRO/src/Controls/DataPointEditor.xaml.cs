@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CourseTypes = GARVATRO.Database.Common.CourseType;
 
 namespace GARVATRO.Controls {
     internal class EditDataPointCollection : System.Collections.ObjectModel.ObservableCollection<EditDataPoint> {
-        public GARVATRO.Database.CourseTypes CourseType {
+        public CourseTypes CourseType {
             get => _courseType;
             set => _courseType = value;
         }
@@ -76,7 +77,7 @@ namespace GARVATRO.Controls {
                 var b = p;
 
                 var change = Math.Abs(b.Watt - a.Watt);
-                if (_courseType == GARVATRO.Database.CourseTypes.walking) {
+                if (_courseType == CourseTypes.ctPowerDistance) {
                     var minStep = (change / MinWattReact) * 20;
                     if (minStep < 50) minStep = 50;
 
@@ -94,7 +95,7 @@ namespace GARVATRO.Controls {
                 var b = this[p.Index + 1];
 
                 var change = Math.Abs(b.Watt - a.Watt);
-                if (_courseType == GARVATRO.Database.CourseTypes.walking) {
+                if (_courseType == CourseTypes.ctPowerDistance) {
                     var minStep = (change / MinWattReact) * 20;
                     if (minStep < 50) minStep = 50;
                     b.MinimumStepLength = minStep;
@@ -118,7 +119,7 @@ namespace GARVATRO.Controls {
                 var b = p;
 
                 var change = Math.Abs(b.Speed - a.Speed);
-                if (_courseType == GARVATRO.Database.CourseTypes.cycling) {
+                if (_courseType == CourseTypes.ctSpeedDistance) {
                     // For cycling the floor grows with the target speed: at 7.2 the base is 7.2 /
                     // 3.6 * 5 = 10, and a change of 1.5 adds 3, giving 13.
                     var minStep = (p.Speed / 3.6) * 5; // maximum distance per second, at maximum there is change of 2.6 - 1.1 per second
@@ -142,7 +143,7 @@ namespace GARVATRO.Controls {
                 var b = this[p.Index + 1];
 
                 var change = Math.Abs(b.Speed - a.Speed);
-                if (_courseType == GARVATRO.Database.CourseTypes.cycling) {
+                if (_courseType == CourseTypes.ctSpeedDistance) {
                     // In this branch b is the later point, so its own speed sets the base, the
                     // same as p.Speed in the branch above.
                     var minStep = (b.Speed / 3.6) * 5; // maximum distance per second, at maximum there is change of 2.6 - 1.1 per second
@@ -163,7 +164,7 @@ namespace GARVATRO.Controls {
         }
 
 
-        private GARVATRO.Database.CourseTypes _courseType;
+        private CourseTypes _courseType;
 
         private GARVATRO.CourseManager.Course _course;
 
@@ -222,9 +223,9 @@ namespace GARVATRO.Controls {
             if (!EditDataPoint.CanChangeLength) return;
 
             double initialStepLength = 60;
-            if (_courseType == GARVATRO.Database.CourseTypes.cycling) initialStepLength = 200;
-            else if (_courseType == GARVATRO.Database.CourseTypes.walking) initialStepLength = 600;
-            else if (_courseType == GARVATRO.Database.CourseTypes.erg) initialStepLength = 120;
+            if (_courseType == CourseTypes.ctSpeedDistance) initialStepLength = 200;
+            else if (_courseType == CourseTypes.ctPowerDistance) initialStepLength = 600;
+            else if (_courseType == CourseTypes.ctPulse) initialStepLength = 120;
 
             var p = new EditDataPoint(this, initialStepLength);
 

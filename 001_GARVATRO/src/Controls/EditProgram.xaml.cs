@@ -9,6 +9,7 @@ namespace GARVATRO.Controls
     using Infragistics.Controls;
     using PELLERIX.Controls;
     using GARVATRO.CourseManager;
+    using CourseTypes = GARVATRO.Database.Common.CourseType;
 
     /// <summary>
     /// Interaction logic for EditProgram.xaml
@@ -222,7 +223,7 @@ namespace GARVATRO.Controls
             // the row by reading every second point and doubling its StepLength, and this factor
             // must match that.
             int factor = 1;
-            if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+            if (this.dataSource.Course.CourseType == CourseTypes.ctPulse)
             {
               factor = 2;
             }
@@ -241,13 +242,13 @@ namespace GARVATRO.Controls
                   for (int i = 0; i < factor; i++)
                   {
                     CoursePoint p = new CoursePoint();
-                    if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+                    if (this.dataSource.Course.CourseType == CourseTypes.ctPulse)
                     {
                       p.Pulse = (short)edp.Pulse;
                     }
-                    else if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower ||
-                      this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower2 ||
-                      this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower3)
+                    else if (this.dataSource.Course.CourseType == CourseTypes.ctFitness ||
+                      this.dataSource.Course.CourseType == CourseTypes.ctPowerDistance ||
+                      this.dataSource.Course.CourseType == CourseTypes.ctSport)
                     {
                       p.Watt = (short)edp.Watt;
                       if (hasWattProgram)
@@ -262,14 +263,14 @@ namespace GARVATRO.Controls
                         p.MaxRPM = (short)edp.RPMRangeMaximum;
                       }
                     }
-                    else if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed ||
-                      this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed2 ||
-                      this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed3)
+                    else if (this.dataSource.Course.CourseType == CourseTypes.ctRunning ||
+                      this.dataSource.Course.CourseType == CourseTypes.ctSpeedDistance ||
+                      this.dataSource.Course.CourseType == CourseTypes.ctWalking)
                     {
                       p.Speed = (float)edp.Speed;
                       p.Inclination = (float)edp.Inclination;
                     }
-                    else if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctBreakLevel)
+                    else if (this.dataSource.Course.CourseType == CourseTypes.ctBrakeLevel)
                     {
                       p.BrakeLevel = (sbyte)edp.BrakeLevel;
                     }
@@ -304,13 +305,13 @@ namespace GARVATRO.Controls
                   // between the two visible parts untouched.
                   int idx = GetStageIndex(dataSource.Course, n);
                   CoursePoint p = dataSource.Course.getPoint(0, idx);
-                  if (dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+                  if (dataSource.Course.CourseType == CourseTypes.ctPulse)
                   {
                     p.Pulse = (short)edp.Pulse;
                   }
-                  else if (dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower2 ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower3)
+                  else if (dataSource.Course.CourseType == CourseTypes.ctFitness ||
+                    dataSource.Course.CourseType == CourseTypes.ctPowerDistance ||
+                    dataSource.Course.CourseType == CourseTypes.ctSport)
                   {
                     p.Watt = (short)edp.Watt;
                     if (hasWattProgram)
@@ -318,9 +319,9 @@ namespace GARVATRO.Controls
                       p.Inclination = (float)edp.Inclination;
                     }
                   }
-                  else if (dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed2 ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed3)
+                  else if (dataSource.Course.CourseType == CourseTypes.ctRunning ||
+                    dataSource.Course.CourseType == CourseTypes.ctSpeedDistance ||
+                    dataSource.Course.CourseType == CourseTypes.ctWalking)
                   {
                     p.Speed = (float)edp.Speed;
                     p.Inclination = (float)edp.Inclination;
@@ -347,13 +348,13 @@ namespace GARVATRO.Controls
                   // stored index.
                   int idx = n;
                   CoursePoint p = dataSource.Course.getPoint(0, idx);
-                  if (dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+                  if (dataSource.Course.CourseType == CourseTypes.ctPulse)
                   {
                     p.Pulse = (short)edp.Pulse;
                   }
-                  else if (dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower2 ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower3)
+                  else if (dataSource.Course.CourseType == CourseTypes.ctFitness ||
+                    dataSource.Course.CourseType == CourseTypes.ctPowerDistance ||
+                    dataSource.Course.CourseType == CourseTypes.ctSport)
                   {
                     p.Watt = (short)edp.Watt;
                     if (hasWattProgram)
@@ -361,9 +362,9 @@ namespace GARVATRO.Controls
                       p.Inclination = (float)edp.Inclination;
                     }
                   }
-                  else if (dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed2 ||
-                    dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed3)
+                  else if (dataSource.Course.CourseType == CourseTypes.ctRunning ||
+                    dataSource.Course.CourseType == CourseTypes.ctSpeedDistance ||
+                    dataSource.Course.CourseType == CourseTypes.ctWalking)
                   {
                     p.Speed = (float)edp.Speed;
                     p.Inclination = (float)edp.Inclination;
@@ -504,7 +505,7 @@ namespace GARVATRO.Controls
             maxWatt = maxY;
             this.hasPitch = hasPitch;
             stepLengthChangable = false;
-            if (c.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+            if (c.CourseType == CourseTypes.ctPulse)
             {
                 EditDataPoint.MinLength = (minLen / 2);
             }
@@ -512,7 +513,7 @@ namespace GARVATRO.Controls
             {
             EditDataPoint.MinLength = minLen;
             }
-            if (c.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+            if (c.CourseType == CourseTypes.ctPulse)
             {
                 EditDataPoint.MaxLength = (maxLen / 2);
             }
@@ -570,7 +571,7 @@ namespace GARVATRO.Controls
                     maxWatt = 600;
                 }
             }
-            if (c.CourseType != GARVATRO.Database.CourseTypes.ctPulseCalc && c.CourseType != GARVATRO.Database.CourseTypes.ctBreakLevel)
+            if (c.CourseType != CourseTypes.ctPulse && c.CourseType != CourseTypes.ctBrakeLevel)
             {
                 this.btConvert.Visibility = Visibility.Visible;
                 stepLengthChangable = true;
@@ -584,7 +585,7 @@ namespace GARVATRO.Controls
             this.gridRPM.Visibility = Visibility.Collapsed;
             this.cbRPM.IsChecked = c.AnyPointsWithMinMaxRPM;
             this.btImport.Visibility = Visibility.Visible;
-            if (c.CourseType == GARVATRO.Database.CourseTypes.ctPower || c.CourseType == GARVATRO.Database.CourseTypes.ctPower3 || c.CourseType == GARVATRO.Database.CourseTypes.ctPower2)
+            if (c.CourseType == CourseTypes.ctFitness || c.CourseType == CourseTypes.ctSport || c.CourseType == CourseTypes.ctPowerDistance)
             {
                 this.gridRPM.Visibility = Visibility.Visible;
             }
@@ -658,7 +659,7 @@ namespace GARVATRO.Controls
             }
             this.dataSource.StopDataChanged = true;
 
-            if (c.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+            if (c.CourseType == CourseTypes.ctPulse)
             {
                 if (programType == ProgramType.ptXMLProgram)
                 {
@@ -797,8 +798,8 @@ namespace GARVATRO.Controls
             isBrakeLevelCourse = false;
             this._TimeBase = true;
             // Power2 and Speed2 courses step by distance. All other types step by time.
-            if (c.CourseType == GARVATRO.Database.CourseTypes.ctPower2 ||
-                c.CourseType == GARVATRO.Database.CourseTypes.ctSpeed2)
+            if (c.CourseType == CourseTypes.ctPowerDistance ||
+                c.CourseType == CourseTypes.ctSpeedDistance)
             {
                 this._TimeBase = false;
             }
@@ -867,7 +868,7 @@ namespace GARVATRO.Controls
             previewSeries.XMember = "Distance";
             previewSeries.LengthMember = "StepLength";
             previewSeries.XAxis = _TimeBase ? this._pxTimeAxis : this._pxDistAxis;
-            if (c.CourseType == GARVATRO.Database.CourseTypes.ctPower || c.CourseType == GARVATRO.Database.CourseTypes.ctPower3 || c.CourseType == GARVATRO.Database.CourseTypes.ctPower2)
+            if (c.CourseType == CourseTypes.ctFitness || c.CourseType == CourseTypes.ctSport || c.CourseType == CourseTypes.ctPowerDistance)
             {
                 this.isPowerCourse = true;
                 this.dgValues.FieldLayouts[0].Fields["Speed"].Visibility = Visibility.Collapsed;
@@ -936,7 +937,7 @@ namespace GARVATRO.Controls
                     this.mainGraph.Series.Add(this._rpmSeries);
                 }
             }
-            else if (c.CourseType == GARVATRO.Database.CourseTypes.ctSpeed || c.CourseType == GARVATRO.Database.CourseTypes.ctSpeed3 || c.CourseType == GARVATRO.Database.CourseTypes.ctSpeed2)
+            else if (c.CourseType == CourseTypes.ctRunning || c.CourseType == CourseTypes.ctWalking || c.CourseType == CourseTypes.ctSpeedDistance)
             {
                 this.isSpeedCourse = true;
                 previewSeries.Bars.Add(new PELLERIX.Chart.Bar() { YAxis = this._pyAxis, BarFillBrush = ff, GradientMax = 20.0, GradientMin = 0.0, BarWidth = 0.7, ValueMember = "Speed" });
@@ -976,7 +977,7 @@ namespace GARVATRO.Controls
                 EditDataPoint.MaxStepLength = 1000;
                 _MinSelection = 2000.0;
             }
-            else if (c.CourseType == GARVATRO.Database.CourseTypes.ctPulseCalc)
+            else if (c.CourseType == CourseTypes.ctPulse)
             {
                 this.isPulseCourse = true;
                 previewSeries.Bars.Add(new PELLERIX.Chart.Bar() { YAxis = this._pyAxis, BarFillBrush = ff, GradientMax = 200.0, GradientMin = 0.0, BarWidth = 1.0, ValueMember = "Pulse" });
@@ -993,7 +994,7 @@ namespace GARVATRO.Controls
                 this.dgValues.FieldLayouts[0].Fields["RPM"].Visibility = Visibility.Collapsed;
                 this._yAxis3.Visibility = Visibility.Collapsed;
             }
-            else if (c.CourseType == GARVATRO.Database.CourseTypes.ctBreakLevel)
+            else if (c.CourseType == CourseTypes.ctBrakeLevel)
             {
                 this.isBrakeLevelCourse = true;
                 previewSeries.Bars.Add(new PELLERIX.Chart.Bar() { YAxis = this._pyAxis, BarFillBrush = ff, GradientMax = 30, GradientMin = 0.0, BarWidth = 1.0, ValueMember = "BrakeLevel" });
@@ -1243,9 +1244,9 @@ namespace GARVATRO.Controls
         private void btConvert_Click(object sender, RoutedEventArgs e)
         {
             saveCourse();
-            if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower2)
+            if (this.dataSource.Course.CourseType == CourseTypes.ctPowerDistance)
             {
-                this.dataSource.Course.CourseType = GARVATRO.Database.CourseTypes.ctPower;
+                this.dataSource.Course.CourseType = CourseTypes.ctFitness;
                 for (int i = 0; i < this.dataSource.Course.getNumberOfPoints(0); i++)
                 {
                     CoursePoint point = this.dataSource.Course.getPoint(0, i);
@@ -1253,10 +1254,10 @@ namespace GARVATRO.Controls
                     this.dataSource.Course.replacePoint(i, point);
                 }
             }
-            else if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower ||
-              this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctPower3)
+            else if (this.dataSource.Course.CourseType == CourseTypes.ctFitness ||
+              this.dataSource.Course.CourseType == CourseTypes.ctSport)
             {
-                this.dataSource.Course.CourseType = GARVATRO.Database.CourseTypes.ctPower2;
+                this.dataSource.Course.CourseType = CourseTypes.ctPowerDistance;
                 for (int i = 0; i < this.dataSource.Course.getNumberOfPoints(0); i++)
                 {
                     CoursePoint point = this.dataSource.Course.getPoint(0, i);
@@ -1264,9 +1265,9 @@ namespace GARVATRO.Controls
                     this.dataSource.Course.replacePoint(i, point);
                 }
             }
-            else if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed2)
+            else if (this.dataSource.Course.CourseType == CourseTypes.ctSpeedDistance)
             {
-                this.dataSource.Course.CourseType = GARVATRO.Database.CourseTypes.ctSpeed3;
+                this.dataSource.Course.CourseType = CourseTypes.ctWalking;
                 for (int i = 0; i < this.dataSource.Course.getNumberOfPoints(0); i++)
                 {
                     CoursePoint point = this.dataSource.Course.getPoint(0, i);
@@ -1278,10 +1279,10 @@ namespace GARVATRO.Controls
                     this.dataSource.Course.replacePoint(i, point);
                 }
             }
-            else if (this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed3 ||
-              this.dataSource.Course.CourseType == GARVATRO.Database.CourseTypes.ctSpeed)
+            else if (this.dataSource.Course.CourseType == CourseTypes.ctWalking ||
+              this.dataSource.Course.CourseType == CourseTypes.ctRunning)
             {
-                this.dataSource.Course.CourseType = GARVATRO.Database.CourseTypes.ctSpeed2;
+                this.dataSource.Course.CourseType = CourseTypes.ctSpeedDistance;
                 for (int i = 0; i < this.dataSource.Course.getNumberOfPoints(0); i++)
                 {
                     CoursePoint point = this.dataSource.Course.getPoint(0, i);
@@ -1425,8 +1426,8 @@ namespace GARVATRO.Controls
                             this.dataSource.DisableLengthCheck = true;
                             this.dataSource.Course = new GARVATRO.CourseManager.Course();
                             this.dataSource.Course.ID = (long)GARVATRO.CourseManager.Manager.GenerateID();
-                            this.dataSource.Course.CourseType = GARVATRO.Database.CourseTypes.ctPower;
-                            this.dataSource.CourseType = GARVATRO.Database.CourseTypes.ctPower;
+                            this.dataSource.Course.CourseType = CourseTypes.ctFitness;
+                            this.dataSource.CourseType = CourseTypes.ctFitness;
                             this.dataSource.Course.Name = fi.Name;
                             this.dataSource.Course.Comment1 = erg.Header.Description;
                             this.dataSource.Course.Comment2 = "";
@@ -1530,9 +1531,9 @@ namespace GARVATRO.Controls
                             p.StepLength = (float)(System.Math.Min(System.Math.Max(pd.StepLength, EditDataPoint.MinStepLength), EditDataPoint.MaxStepLength));
                             switch (dataSource.Course.CourseType)
                             {
-                                case GARVATRO.Database.CourseTypes.ctPower:
-                                case GARVATRO.Database.CourseTypes.ctPower2:
-                                case GARVATRO.Database.CourseTypes.ctPower3:
+                                case CourseTypes.ctFitness:
+                                case CourseTypes.ctPowerDistance:
+                                case CourseTypes.ctSport:
                                     int watt = ((int)pd.Power / EditDataPoint.WattValueStep) * EditDataPoint.WattValueStep;
                                     if (watt < EditDataPoint.MinWatt) watt = EditDataPoint.MinWatt;
                                     if (watt > EditDataPoint.MaxWatt) watt = EditDataPoint.MaxWatt;
@@ -1548,13 +1549,13 @@ namespace GARVATRO.Controls
                                     if (pf.Header.IncludeInclination)
                                     { p.Inclination = (float)pd.Inclination; }
                                     break;
-                                case GARVATRO.Database.CourseTypes.ctSpeed:
-                                case GARVATRO.Database.CourseTypes.ctSpeed2:
-                                case GARVATRO.Database.CourseTypes.ctSpeed3:
+                                case CourseTypes.ctRunning:
+                                case CourseTypes.ctSpeedDistance:
+                                case CourseTypes.ctWalking:
                                     p.Speed = (float)pd.Speed;
                                     p.Inclination = (float)pd.Inclination;
                                     break;
-                                case GARVATRO.Database.CourseTypes.ctBreakLevel:
+                                case CourseTypes.ctBrakeLevel:
                                     p.BrakeLevel = (sbyte)pd.BrakeLevel;
                                     break;
                                 default:
@@ -1581,8 +1582,8 @@ namespace GARVATRO.Controls
             dlg.Filter = "GARVATRO Programm CSV (*.csv)|*.csv";
             // ERG export is offered only for time-based power types, because the ERG data is
             // seconds and watts.
-            if ((dataSource.CourseType == GARVATRO.Database.CourseTypes.ctPower) ||
-                (dataSource.CourseType == GARVATRO.Database.CourseTypes.ctPower3))
+            if ((dataSource.CourseType == CourseTypes.ctFitness) ||
+                (dataSource.CourseType == CourseTypes.ctSport))
             {
               dlg.Filter += "|ERG Datei (*.erg)|*.erg";
             }

@@ -64,6 +64,7 @@ namespace GARVATRO.Device.ANT.FEC
     public enum CommandType : byte
     {
         RequestDataPage = 0x01,
+        Request = RequestDataPage,
         BasicResistance = 0x30,
         TargetPower = 0x31,
         WindResistance = 0x32,
