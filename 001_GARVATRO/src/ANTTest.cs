@@ -2,6 +2,7 @@ using System;
 using GARVATRO.Device.ANT;
 using GARVATRO.Device.ANT.FEC;
 using GARVATRO.Device.ANT.HR;
+using RequestDataPage = GARVATRO.Device.ANT.FEC.RequestDataPage;
 using PELLERIX.Trace;
 
 namespace GARVATRO

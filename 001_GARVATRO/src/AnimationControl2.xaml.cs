@@ -1894,10 +1894,10 @@ namespace GARVATRO
                     // to 20 m ahead near the start. Distances are in metres and are passed in km.
                     // atan2(dx, dy) gives degrees clockwise from north, and the map is turned by
                     // 360 minus that value, so a heading of 90° gives a rotation of 270°.
-                    if (GARVATROModel.Instance.TrainingController.CurrentCourse.GetPosition(lineIndex, ((distance - ((distance - lookAtDistance) > 0 ? lookAtDistance : 0)) / 1000.0), ref countSegsBefore, out posBefore, out position) == true) {
+                    if (GARVATROModel.Instance.TrainingController.CurrentCourse.GetPosition(lineIndex, ((distance - ((distance - lookAtDistance) > 0 ? lookAtDistance : 0)) / 1000.0), out countSegsBefore, out posBefore, out position) == true) {
                         int countSegsAfter = 0;
 
-                        if (GARVATROModel.Instance.TrainingController.CurrentCourse.GetPosition(lineIndex, ((distance + ((distance - lookAtDistance) < 0 ? lookAtDistance : 0)) / 1000.0), ref countSegsAfter, out posAfter, out position) == true) {
+                        if (GARVATROModel.Instance.TrainingController.CurrentCourse.GetPosition(lineIndex, ((distance + ((distance - lookAtDistance) < 0 ? lookAtDistance : 0)) / 1000.0), out countSegsAfter, out posAfter, out position) == true) {
                             WMGeo.Point2D position2 = new WMGeo.Point2D(position.X, position.Y);
 
                             WMGeo.Vector2D vDiff = new WMGeo.Point2D(posAfter.X, posAfter.Y) - position2;

@@ -319,6 +319,56 @@ namespace GARVATRO
         }
 
         /// <summary>
+        /// Starts the selected course for the logged-in user (or the studio users), resuming a
+        /// continuable training, and shows the training view. The device keeps its operation
+        /// mode (no lower layer takes one). True when the training controller started.
+        /// </summary>
+        public bool StartTraining(GARVATRO.Device.OperationMode mode)
+        {
+            GARVATRODataModel dm = GARVATROModel.Instance.DataModel;
+            if (dm.SelectedCourse == null || dm.SelectedCourse.CourseObj == null)
+                return false;
+            GARVATRO.CourseManager.Course course = dm.SelectedCourse.CourseObj;
+            double start = GARVATROModel.Instance.TrainingSelectionControl.StartPosition;
+            double target = GARVATROModel.Instance.TrainingSelectionControl.TargetPosition;
+            if (!course.IsTimeBased)
+            {
+                if (start > -1) start /= 1000.0;
+                if (target > -1) target /= 1000.0;
+            }
+            int res;
+            if (dm.StudioModus)
+                res = GARVATROModel.Instance.TrainingController.startMultiUserTraining(dm.StudioUsers, course, start, target, false, -1, -1);
+            else if (dm.SelectedCourse.CanContinue && dm.SelectedCourse.ContinuableTraining != null)
+                res = GARVATROModel.Instance.TrainingController.continueTraining(dm.CurrentUser, dm.CurrentDevice, course, dm.SelectedCourse.ContinuableTraining);
+            else
+                res = GARVATROModel.Instance.TrainingController.startSingleUserTraining(dm.CurrentUser, dm.CurrentDevice, course, start, target, false, -1, -1);
+            if (res != TrainingController.Controller.START_SUCCESS)
+                return false;
+            NormalTrainingView();
+            return true;
+        }
+
+        /// <summary>
+        /// Starts (or after a rejoin resumes, with the user's latest training) the joined race's
+        /// training, single user or studio, and shows the training view.
+        /// </summary>
+        public void startOnlineTraining(bool rejoined)
+        {
+            GARVATRODataModel dm = GARVATROModel.Instance.DataModel;
+            TrainingController.Controller tc = GARVATROModel.Instance.TrainingController;
+            int res;
+            if (dm.StudioModus)
+                res = rejoined ? tc.continueStudioOnlineTraining(dm.StudioUsers) : tc.startStudioOnlineTraining(dm.StudioUsers);
+            else if (rejoined && dm.CurrentUser != null)
+                res = tc.continueSingleUserOnlineTraining(dm.CurrentUser, dm.CurrentDevice, DB.Instance.getUserTrainings(dm.CurrentUser.ID).OrderBy(t => t.ID).LastOrDefault());
+            else
+                res = tc.startSingleUserOnlineTraining(dm.CurrentUser, dm.CurrentDevice);
+            if (res == TrainingController.Controller.START_SUCCESS)
+                NormalTrainingView();
+        }
+
+        /// <summary>
         /// With shutdown true, only the training is stopped, remote clients are hidden, fullscreen
         /// is left and the layouts are saved. Sync, device wake-up and all result and view resets
         /// are skipped, since the application is closing.

@@ -1710,7 +1710,7 @@ namespace GARVATRO
 				GARVATRO.Device.Common.BTDevice dev = cbBTDevice.SelectedItem as GARVATRO.Device.Common.BTDevice;
 				GARVATROModel.Instance.WaitingControl.WaitingAborted += new EventHandler(WaitingControl_WaitingAborted);
 				GARVATROModel.Instance.WaitingControl.showWithAbort("Bluetooth");
-				this.checkBTDevice(dev.PortAddress, dev.IsBTSmartDevice);
+				this.checkBTDevice((ulong)dev.PortAddress, dev.IsBTSmartDevice);
 			}
 		}
 

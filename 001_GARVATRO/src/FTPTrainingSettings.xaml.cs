@@ -280,12 +280,12 @@ namespace GARVATRO
 
                 // For any other training type, the length controls keep whatever visibility they
                 // already had.
-                if (baseCourse.FTPTrainingType == Course.ErgoFitnessFTPTrainingType.Classic)
+                if ((Course.ErgoFitnessFTPTrainingType)baseCourse.FTPTrainingType == Course.ErgoFitnessFTPTrainingType.Classic)
                 {
                     lbLength.Visibility = Visibility.Visible;
                     cbLength.Visibility = Visibility.Visible;
                 }
-                else if (baseCourse.FTPTrainingType == Course.ErgoFitnessFTPTrainingType.Dynamic)
+                else if ((Course.ErgoFitnessFTPTrainingType)baseCourse.FTPTrainingType == Course.ErgoFitnessFTPTrainingType.Dynamic)
                 {
                     lbLength.Visibility = Visibility.Collapsed;
                     cbLength.Visibility = Visibility.Collapsed;

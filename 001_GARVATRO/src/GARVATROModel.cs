@@ -404,7 +404,7 @@ namespace GARVATRO {
             }
         }
 
-        public SyncManager SyncManager {
+        public GARVATRO.DataModel.SyncManager SyncManager {
             get { return DataModel.SyncManager; }
         }
 
@@ -528,7 +528,7 @@ namespace GARVATRO {
         private RLVDownloader _rlvDownloaderControl;
         private ThemeEditor _themeEditor;
         private StartIPNTestControl _StartIPNTestControl;
-        private SyncManager _syncManager;
+        private GARVATRO.DataModel.SyncManager _syncManager;
         private TrainingController.Controller _trainingController;
 
         public Startmenu StartmenuControl {

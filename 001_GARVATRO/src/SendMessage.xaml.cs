@@ -101,7 +101,7 @@ namespace GARVATRO
                     frame.Continue = false;
             }
             else
-                MessageBoxControl.ShowError((string)Application.Current.Resources["Msg_ErrorSendingMessage"]);
+                GARVATRO.Controls.MessageBoxControl.ShowError((string)Application.Current.Resources["Msg_ErrorSendingMessage"]);
         }
 
         private void btAbort_Click(object sender, RoutedEventArgs e)

@@ -1024,10 +1024,10 @@ namespace GARVATRO
                     // is scoped inside the if above.
                     int dPointNumber = -1; int ip = -1; float idist = -1; int irep = 0; String inam = null; String cilo = null; String icode = null;
                     String ibox = Course.RLVCourse.getInfoBox((float)curDistance, destFrame,
-                        out dPointNumber, out ip, out idist, out irep, out inam, out icode);
+                        out dPointNumber, out ip, out idist, out irep);
                     if (!String.IsNullOrWhiteSpace(inam))
                     {
-                        cilo = Course.GetInfoBoxCode(inam);
+                        cilo = icode; // the RLV info block (010) stores no box name or code
                     }
                     // A new info box is shown only when the info point index changes. Entries
                     // whose course code is "onlyaudio" never replace the text.

@@ -429,6 +429,48 @@ namespace GARVATRO.Database
             return theme;
         }
 
+        /// <summary>
+        /// The themes of one format version (Theme.Version).
+        /// </summary>
+        public List<Theme> getThemes(int version)
+        {
+            List<long> ids = new List<long>();
+            if (isOpen() == true)
+            {
+                try
+                {
+                    this.sqlConMutex.WaitOne();
+                    SQLPreparedCommand cmd = this.sqlCon.PrepareCommand("SELECT ID FROM Themes WHERE Version = ?");
+                    if (cmd != null)
+                    {
+                        cmd.Reset();
+                        cmd.BindIntValue(0, version);
+                        SQLDataSet ds = cmd.ExecuteWR();
+                        if (ds != null)
+                        {
+                            while (!ds.Eof())
+                            {
+                                ids.Add(ds.GetInt64Field(0));
+                                ds.NextRow();
+                            }
+                            ds.Dispose();
+                        }
+                        cmd.Dispose();
+                    }
+                }
+                finally
+                {
+                    this.sqlConMutex.ReleaseMutex();
+                }
+            }
+            List<Theme> themes = getThemes().FindAll(t => ids.Contains(t.ID));
+            foreach (Theme t in themes)
+            {
+                t.Version = version;
+            }
+            return themes;
+        }
+
         public List<Theme> getThemes()
         {
             List<Theme> themes = new List<Theme>();

@@ -27,6 +27,7 @@ namespace GARVATRO.Database
 			List<DBTableColumn> columns = new List<DBTableColumn>();
 			columns.Add(new DBTableColumn("ID", "INTEGER", "NULL", true, true));
 			columns.Add(new DBTableColumn("Name", "TEXT", "NULL", false, true));
+			columns.Add(new DBTableColumn("Version", "INTEGER", "0", false, true));
 			Columns = columns;
 		}
 
@@ -54,8 +55,8 @@ namespace GARVATRO.Database
 		public String Name { get { return _name; } set { _name = value; } }
 		public List<ThemeColor> Colors { get { return _colors; } }
 		/// <summary>
-		/// Format version of the theme's colour set (3 for themes made by this program); not a
-		/// column of Themes.
+		/// Format version of the theme's colour set (3 for themes made by this program); stored
+		/// when the theme is first stored, DB.getThemes(version) lists the themes of one version.
 		/// </summary>
 		public int Version { get; set; }
 
@@ -136,6 +137,18 @@ namespace GARVATRO.Database
 						command.Execute();
 						ID = command.GetInsertID();
 						command.Dispose();
+					}
+					if (ID > 0)
+					{
+						command = _db.Connection.PrepareCommand("UPDATE Themes SET Version = ? WHERE ID = ?");
+						if (command != null)
+						{
+							command.Reset();
+							command.BindIntValue(0, Version);
+							command.BindInt64Value(1, ID);
+							command.Execute();
+							command.Dispose();
+						}
 					}
 					// Colours are inserted only if the theme row got a valid ID; otherwise the
 					// colour list is left unsaved.

@@ -1076,6 +1076,7 @@ namespace GARVATRO.Database
         public void getUser(int userID)
         {
             User t = this;
+            flastOpMode = null;
             _db.getUser(userID, ref t);
         }
 
@@ -1234,7 +1235,7 @@ namespace GARVATRO.Database
             return km;
         }
 
-        public double getSpeed(double kmh, bool getBaseValue, int devType)
+        public double getSpeed(double kmh, bool getBaseValue, int devType = 0)
         {
             double speed = (double)kmh;
             if ((double)kmh <= 0)

@@ -208,13 +208,21 @@ namespace GARVATRO.DataModel
                     return _running ?? Task.CompletedTask;
                 }
                 _syncPending = false;
-                _running = Task.Run(() => syncUser(user)).ContinueWith(t =>
+                _running = Task.Run(() =>
                 {
-                    bool again;
-                    lock (_lock)
-                        again = _syncPending && !_trainingControllerIsRunning && !_disposed;
-                    if (again)
-                        DoSync().Wait();
+                    bool again = true;
+                    while (again)
+                    {
+                        syncUser(user);
+                        // a sync asked for meanwhile runs now (for the user of then)
+                        lock (_lock)
+                        {
+                            user = _currentUser;
+                            again = _syncPending && !_trainingControllerIsRunning && !_disposed && user != null && user.SyncUser;
+                            if (again)
+                                _syncPending = false;
+                        }
+                    }
                 });
                 return _running;
             }

@@ -58,6 +58,12 @@ namespace PELLERIX.Common
             return dispatcher.BeginInvoke(d, priority, args);
         }
 
+        /// <summary>The same at normal priority, the arguments given one by one.</summary>
+        public static DispatcherOperation callDispatcherDelegate(Delegate d, params object[] args)
+        {
+            return callDispatcherDelegate(d, args, DispatcherPriority.Normal);
+        }
+
         #endregion
 
         #region Bindings

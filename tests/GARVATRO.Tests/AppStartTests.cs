@@ -1,3 +1,4 @@
+extern alias ELLATOR;
 using System;
 using System.IO;
 using GARVATRO.CourseManager;
@@ -6,6 +7,7 @@ using GARVATRO.DataModel;
 using GARVATRO.Device;
 using PELLERIX.CommonPCL;
 using Xunit;
+using ELLATOR::GARVATRO;
 
 namespace GARVATRO.Tests
 {

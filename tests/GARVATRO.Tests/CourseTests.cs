@@ -434,6 +434,18 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void PowerAndSpeedDistanceCoursesAreDistanceBased()
+        {
+            Course c = new Course();
+            c.CourseType = CourseType.ctPowerDistance;
+            Assert.False(c.IsTimeBased);
+            c.CourseType = CourseType.ctSpeedDistance;
+            Assert.False(c.IsTimeBased);
+            c.CourseType = CourseType.ctFitness;
+            Assert.True(c.IsTimeBased);
+        }
+
+        [Fact]
         public void LiveChangesOfPowerSpeedPitchAndPulse()
         {
             Course c = Program(100, 150);

@@ -387,6 +387,17 @@ namespace GARVATRO.Tests
                 Assert.Equal(0, trainings);
                 Assert.Equal(0, tracks);
 
+                // while a training runs the sync waits until it has ended
+                sm.TrainingControllerIsRunning = true;
+                Training later = new Training();
+                later.create("Later", u);
+                Drain(db);
+                Assert.True(sm.DoSync().IsCompleted);
+                Assert.DoesNotContain(sync.GetTrainingSyncStatus(u), s => s.GUID == later.GUID);
+                sm.TrainingControllerIsRunning = false;
+                WaitFor(() => !sm.IsSyncing, "sync ends");
+                Assert.Contains(sync.GetTrainingSyncStatus(u), s => s.GUID == later.GUID);
+
                 // another computer: its own database, a user linked to the online one
                 Close(db);
                 db.DatabaseFilename = Path.Combine(dir, "second.db");
@@ -408,9 +419,74 @@ namespace GARVATRO.Tests
             }
             finally
             {
+                sm.TrainingControllerIsRunning = false;
                 sm.CurrentUser = null;
                 UseSyncAccount(null);
             }
+        }
+
+        [Fact]
+        public void RaceRankings_FromTheRace_ByPlace_WithTheGapsToTheLeader()
+        {
+            GARVATRO.OnlineClient.Race race = new GARVATRO.OnlineClient.Race(1, "Race", GARVATRO.OnlineClient.RaceTypeEnum.rtAdHoc,
+                GARVATRO.OnlineClient.OnlineDeviceType.odtRadErgo, 1, 4);
+            DateTime now = DateTime.UtcNow;
+            GARVATRO.OnlineClient.RaceUser ahead = new GARVATRO.OnlineClient.RaceUser { id = 10, Username = "Ahead", Distance = 2.0, isRunning = true };
+            // the leader was at 1.5 km 20 s ago and at 1.8 km 10 s ago
+            ahead.timeDist.Add(new GARVATRO.OnlineClient.RaceUserTimeDist { distance = 1.5, Time = now.AddSeconds(-20) });
+            ahead.timeDist.Add(new GARVATRO.OnlineClient.RaceUserTimeDist { distance = 1.8, Time = now.AddSeconds(-10) });
+            GARVATRO.OnlineClient.RaceUser behind = new GARVATRO.OnlineClient.RaceUser { id = 11, Username = "Behind", Distance = 1.6, isRunning = true };
+            GARVATRO.OnlineClient.RaceUser last = new GARVATRO.OnlineClient.RaceUser { id = 12, Username = "Last", Distance = 1.0, isRunning = true };
+            race.addMember(last);
+            race.addMember(behind);
+            race.addMember(ahead);
+            race.calcPlaces();
+
+            List<RaceRanking> rankings = new List<RaceRanking>();
+            for (int i = 0; i < race.UserList.Count; i++)
+            {
+                RaceRanking r = new RaceRanking();
+                r.readFromRaceUser(i, race.UserList[i], ahead);
+                rankings.Add(r);
+            }
+            rankings.Sort(RaceRanking.compare);
+
+            Assert.Equal(new[] { "Ahead", "Behind", "Last" }, rankings.Select(r => r.Username));
+            Assert.Equal(new[] { 1, 2, 3 }, rankings.Select(r => r.Place));
+            Assert.Equal(new[] { 3, 2, 1 }, rankings.Select(r => r.PlayerNumber));
+            Assert.Equal(0, rankings[0].DistanceToFirst);
+            Assert.Equal(0, rankings[0].TimeToFirstMS);
+            Assert.Equal(0.4, rankings[1].DistanceToFirst, 6);
+            // 1.6 km: the first point of the leader at or beyond it is 10 s ago
+            Assert.InRange(rankings[1].TimeToFirstMS, 9500, 11000);
+            Assert.Equal(10, rankings[1].TimeToFirst);
+        }
+
+        [Fact]
+        public void PanelConfiguration_SavedAndLoadedBack_PerDevice()
+        {
+            string file = Path.Combine(dir, "GARVATRO3PanelConfig.xml");
+            PanelConfiguration pc = GARVATRODataModel.Instance.PanelConfiguration;
+            pc.Load(file);
+            // a device without settings
+            Assert.Equal(PanelDirection.pdTop, pc.GetPanelDirection(3));
+            Assert.Equal(GearPanelTypes.None, pc.GetGearPanel(3));
+            Assert.False(pc.GetReverseGearPanel(3));
+
+            pc.SetPanelDirection(3, PanelDirection.pdLeft);
+            pc.SetGearPanel(3, GearPanelTypes.ChangYowGearPanel);
+            pc.SetReverseGearPanel(3, true);
+            pc.SetGearPanel(4, GearPanelTypes.Campa);
+            pc.Save();
+            pc.DeleteHandle(3);
+            Assert.Equal(GearPanelTypes.None, pc.GetGearPanel(3));
+
+            pc.Load(file);
+            Assert.Equal(PanelDirection.pdLeft, pc.GetPanelDirection(3));
+            Assert.Equal(GearPanelTypes.ChangYou, pc.GetGearPanel(3));
+            Assert.True(pc.GetReverseGearPanel(3));
+            Assert.Equal(GearPanelTypes.CampaGearPanel, pc.GetGearPanel(4));
+            Assert.False(pc.GetReverseGearPanel(4));
         }
 
         [Fact]

@@ -245,6 +245,24 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void TheUsersOperationModeIsStored()
+        {
+            User u = new User();
+            u.LastOpMode = 2;
+            u.create("Mode", db.getRoot());
+            User again = new User();
+            again.getUser(u.ID);
+            Assert.Equal(2, again.LastOpMode);
+
+            again.LastOpMode = 3;
+            again.update();
+            u.getUser(u.ID);
+            Assert.Equal(3, u.LastOpMode);
+            // a user that never chose one
+            Assert.Equal(0, NewUser("Plain").LastOpMode);
+        }
+
+        [Fact]
         public void WeightsSettingsAndZones()
         {
             User u = NewUser("Weights");
@@ -357,6 +375,22 @@ namespace GARVATRO.Tests
             Assert.Single(db.getThemes());
             theme.Delete();
             Assert.Empty(db.getThemes());
+        }
+
+        [Fact]
+        public void ThemesAreListedByTheirVersion()
+        {
+            Theme current = new Theme { Name = "Made here", Version = 3 };
+            current.Store();
+            new Theme { Name = "Older" }.Store();
+            // editing it again keeps its version
+            current.Name = "Renamed";
+            current.Store();
+
+            Assert.Equal(2, db.getThemes().Count);
+            Theme listed = Assert.Single(db.getThemes(3));
+            Assert.Equal("Renamed", listed.Name);
+            Assert.Equal(3, listed.Version);
         }
 
         [Fact]

@@ -93,6 +93,7 @@ namespace GARVATRO.Tests
             string info = DeviceFactory.Instance.getGeraeteIDInfo();
             Assert.StartsWith("ID=SE1X0105 VE=3300 KI=SE1X\tC120 CA=0", info);
             Assert.EndsWith("SN=000123", info);
+            Assert.Equal("SE1X0105", DeviceFactory.Instance.getLastDetectionID());
             Assert.Equal(new[] { "VE", "ID", "VE", "KI", "CA", "SN" }, ergo.Received.ToArray());
 
             Assert.Equal(T170, DeviceFactory.Instance.checkDevicePort(TreadmillPort));

@@ -1,3 +1,4 @@
+extern alias ELLATOR;
 using System;
 using System.IO;
 using System.Net;
@@ -9,6 +10,7 @@ using GARVATRO.Device;
 using PELLERIX.CommonPCL;
 using Stubs.Ergometer;
 using Xunit;
+using ELLATOR::GARVATRO;
 
 namespace GARVATRO.Tests
 {

@@ -911,6 +911,11 @@ namespace GARVATRO.CourseManager
 		}
 
 		/// <summary>
+		/// The values FTPTrainingType holds (0: no FTP training).
+		/// </summary>
+		public enum ErgoFitnessFTPTrainingType { None = 0, Classic = 1, Dynamic = 2 }
+
+		/// <summary>
 		/// Liefert den FTP Trainingstyp
 		/// </summary>
 		public int FTPTrainingType {

@@ -363,7 +363,7 @@ namespace GARVATRO.CourseManager
                 List<CourseHeader> headers = Manager.Instance.getCourses(ctype, ptype);
 
                 CourseTreeFolder admin;
-                if (ctype == CourseType.Training)
+                if (ctype == CourseType.ctBrakeLevel)
                 {
                     foreach (CourseHeader h in headers)
                         if (!h.CourseObj.FixTargetPulse)  /* Scenario: No TrainingPrograms Here! */
@@ -390,7 +390,7 @@ namespace GARVATRO.CourseManager
                         // Program-like types also list stored Training headers that use pulse on
                         // all points or a fixed target pulse.
                         case CourseType.CrossInterval: case CourseType.Graviton: case CourseType.Program:
-                            foreach (CourseHeader h in Manager.Instance.getCourses(CourseType.Training, ptype))
+                            foreach (CourseHeader h in Manager.Instance.getCourses(CourseType.ctBrakeLevel, ptype))
                                 if (h.CourseObj.AllPointsWithPulse || h.CourseObj.FixTargetPulse)
                                 {
                                     loadContinuable(h, user);
@@ -430,7 +430,7 @@ namespace GARVATRO.CourseManager
                         CourseTreeFolder all = new CourseTreeFolder(this, admin, u.ToString(), "user");
                         all.IntendLevel = admin.IntendLevel + 1;
 
-                        if (ctype == CourseType.Training)
+                        if (ctype == CourseType.ctBrakeLevel)
                         {
                             foreach (CourseHeader h in headers)
                                 if (h.CourseObj.AllPointsWithWatt && !h.CourseObj.FixTargetPulse)  /* Scenario: No TrainingPrograms Here! */
@@ -450,7 +450,7 @@ namespace GARVATRO.CourseManager
                                 case CourseType.CrossInterval: case CourseType.Graviton: case CourseType.Program:
                                     // These headers are read for the current user, not for u, even
                                     // while listing another user.
-                                    foreach (CourseHeader h in Manager.Instance.getUserCourses(CourseType.Training, user, ptype))
+                                    foreach (CourseHeader h in Manager.Instance.getUserCourses(CourseType.ctBrakeLevel, user, ptype))
                                         if (h.CourseObj.AllPointsWithPulse || h.CourseObj.FixTargetPulse)
                                         {
                                             loadContinuable(h, user);
@@ -849,7 +849,7 @@ namespace GARVATRO.CourseManager
                         // tours it is not.
                         course.ContinueBaseIsTime = course.CourseType == CourseType.Program ||
                             course.CourseType == CourseType.ctCoaching || course.CourseType == CourseType.CrossInterval ||
-                            course.CourseType == CourseType.Training || course.CourseType == CourseType.PulsePreset ||
+                            course.CourseType == CourseType.ctBrakeLevel || course.CourseType == CourseType.PulsePreset ||
                             course.CourseType == CourseType.Speed || course.CourseType == CourseType.Graviton;
 
                         course.CanContinue = true;
@@ -894,7 +894,7 @@ namespace GARVATRO.CourseManager
                 case CourseType.Speed: case CourseType.PulseRange:
                 case CourseType.Watt: return Manager.COURSETYPE_PROGRAMS;
 
-                case CourseType.Training: return Manager.COURSETYPE_TESTS;
+                case CourseType.ctBrakeLevel: return Manager.COURSETYPE_TESTS;
 
                 case CourseType.ctHeightProfile: case CourseType.Virtual: case CourseType.Rower: case CourseType.RowerVirtual:
                 case CourseType.FreeRide: return Manager.COURSETYPE_TOURS;

@@ -374,6 +374,44 @@ namespace GARVATRO.CourseManager
 			finally {fileStream.Dispose ();}
 			return ret;
 		}
+
+		/// <summary>
+		/// Reads the records of a FIT activity as one track (positions in semicircles turned into
+		/// degrees, altitude or NO_ELEVATION_VALUE, time). Error as in importGPX: 1, -3 for no
+		/// positions, -1 for a file that cannot be read.
+		/// </summary>
+		public static ImportFileContent importFIT(String filename) {
+			ImportFileContent ret = new ImportFileContent ();
+			ret.Error = ImportFileContent.ReadError.None;
+			ret.Filename = filename;
+			Stream fileStream = Manager.Platform.OpenFileForReading (filename);
+			try {
+				Dynastream.Fit.Decode decoder = new Dynastream.Fit.Decode ();
+				Dynastream.Fit.FitListener listener = new Dynastream.Fit.FitListener ();
+				decoder.MesgEvent += new Dynastream.Fit.MesgEventHandler (listener.OnMesg);
+				decoder.Read (fileStream);
+				ImportTrack tr = new ImportTrack ();
+				tr.Name = Path.GetFileNameWithoutExtension (filename);
+				foreach (Dynastream.Fit.RecordMesg msg in listener.FitMessages.RecordMesgs) {
+					if (msg.HasField (0) && msg.HasField (1)) {
+						ImportTrackPoint pt = new ImportTrackPoint ();
+						double z = msg.HasField (2) ? (double)msg.GetAltitude ().Value : NO_ELEVATION_VALUE;
+						pt.Coord = new Point3D (msg.GetPositionLong ().Value / 11930465.0, msg.GetPositionLat ().Value / 11930465.0, z);
+						if (msg.HasField (253))
+							pt.Time = msg.GetTimestamp ().GetDateTime ();
+						tr.Points.Add (pt);
+					}
+				}
+				if (tr.Points.Count > 0)
+					ret.Tracks.Add (tr);
+				else
+					ret.Error = ImportFileContent.ReadError.NoData;
+			} catch (Exception) {
+				ret.Error = ImportFileContent.ReadError.Failed;
+			}
+			finally {fileStream.Dispose ();}
+			return ret;
+		}
 	}
 
 	public class ImportFileContent
@@ -400,6 +438,13 @@ namespace GARVATRO.CourseManager
 
 		public List<ImportNetwork> Networks {
 			get { return networks; }
+		}
+
+		/// <summary>The values Error holds.</summary>
+		public static class ReadError {
+			public const int None = 1;
+			public const int NoData = -3;
+			public const int Failed = -1;
 		}
 
 		public int Error {
