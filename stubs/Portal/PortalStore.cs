@@ -1,4 +1,4 @@
-// Stand-in for the online portal's data (users, sessions, messages, tracks, sync data) kept in memory.
+// Stand-in for the online portal's data (users, sessions, messages, tracks, sync data, groups, races) kept in memory.
 // Each handled operation works on what the requests sent; operations no test needs answer ResultCode -1.
 // The activation portal always refuses (ResultCode -2): no licence is ever granted here.
 using System;
@@ -31,6 +31,16 @@ namespace Stubs.Portal
             public DateTime FileDate;
         }
 
+        private class Club
+        {
+            public long ID;
+            public Account Creator;
+            public DateTime CreationDate;
+            public string Title, Description;
+            public bool RequireAgreement;
+            public List<Account> Members = new List<Account>();
+        }
+
         private readonly object sync = new object();
         private readonly List<Account> accounts = new List<Account>();
         private readonly Dictionary<Guid, Account> sessions = new Dictionary<Guid, Account>();
@@ -40,6 +50,8 @@ namespace Stubs.Portal
         private readonly Dictionary<string, Blob> syncTrainings = new Dictionary<string, Blob>();
         private readonly Dictionary<string, Blob> syncTracks = new Dictionary<string, Blob>();
         private readonly HashSet<string> lockedUsers = new HashSet<string>();
+        private readonly List<Club> groups = new List<Club>();
+        private readonly List<EvvoVan.Race.RaceObject> races = new List<EvvoVan.Race.RaceObject>();
         private long syncVersion;
 
         public object Handle(string portal, string op, object req, Type responseType)
@@ -59,7 +71,7 @@ namespace Stubs.Portal
                     dynamic r = req;
                     if (req != null)
                         sessions.TryGetValue((Guid)r.SessionID, out me);
-                    code = User(req, resp, me) ?? Message(req, resp, me) ?? Track(req, resp) ?? Sync(req, resp) ?? -1;
+                    code = User(req, resp, me) ?? Message(req, resp, me) ?? Track(req, resp) ?? Sync(req, resp) ?? Group(req, resp, me) ?? Race(req, resp, me) ?? -1;
                 }
                 resp.ResultCode = code;
             }
@@ -303,6 +315,68 @@ namespace Stubs.Portal
                     resp.CurrentSize = (long)syncUsers.Values.Concat(syncTrainings.Values).Concat(syncTracks.Values).Sum(b => (long)b.Data.Length);
                     resp.StorageSize = 100L * 1024 * 1024;
                     resp.ExpireDate = DateTime.UtcNow.Date.AddYears(1);
+                    return 1;
+            }
+            return null;
+        }
+            private static EvvoVan.Group.UserObject GroupUser(Account a)
+        {
+            return new EvvoVan.Group.UserObject { ID = a.ID, Username = a.Username, Avatar = a.Avatar, Name = a.Name };
+        }
+
+        private static EvvoVan.Group.GroupObject GroupObject(Club g, Account me)
+        {
+            return new EvvoVan.Group.GroupObject
+            {
+                ID = g.ID,
+                Creator = GroupUser(g.Creator),
+                CreationDate = g.CreationDate,
+                Title = g.Title,
+                Description = g.Description,
+                RequireAgreement = g.RequireAgreement,
+                Members = g.Members.Select(m => new EvvoVan.Group.GroupMember { MemberID = m.ID, User = GroupUser(m), JoinDate = g.CreationDate, MembershipAgreed = true }).ToArray(),
+                MemberCount = g.Members.Count,
+                CurrentUserIsGroupMember = g.Members.Contains(me)
+            };
+        }
+
+        private int? Group(object req, dynamic resp, Account me)
+        {
+            switch (req)
+            {
+                case EvvoVan.Group.CreateGroupRequest q:
+                    if (me == null || q.Group == null || string.IsNullOrEmpty(q.Group.Title))
+                        return -1;
+                    Club club = new Club { ID = groups.Count + 1, Creator = me, CreationDate = DateTime.UtcNow, Title = q.Group.Title, Description = q.Group.Description, RequireAgreement = q.Group.RequireAgreement };
+                    club.Members.Add(me);
+                    groups.Add(club);
+                    resp.GroupID = club.ID;
+                    return 1;
+                case EvvoVan.Group.GetMyGroupsRequest:
+                    if (me == null)
+                        return -1;
+                    resp.Groups = groups.Where(g => g.Members.Contains(me)).Select(g => GroupObject(g, me)).ToArray();
+                    return 1;
+            }
+            return null;
+        }
+
+        private int? Race(object req, dynamic resp, Account me)
+        {
+            switch (req)
+            {
+                case EvvoVan.Race.CreateRaceRequest q:
+                    Club club = q.Race == null ? null : groups.FirstOrDefault(g => g.ID == q.Race.GroupID);
+                    if (me == null || club == null)
+                        return -1;
+                    q.Race.ID = races.Count + 1;
+                    q.Race.Author = new EvvoVan.Race.UserObject { ID = me.ID, Username = me.Username, Avatar = me.Avatar };
+                    q.Race.Group = club.Title;
+                    races.Add(q.Race);
+                    resp.RaceID = q.Race.ID;
+                    return 1;
+                case EvvoVan.Race.GetGroupRacesRequest q:
+                    resp.Races = races.Where(r => r.GroupID == q.GroupID).ToArray();
                     return 1;
             }
             return null;
