@@ -15,11 +15,13 @@ namespace GARVATRO.Tests
 {
     /// <summary>
     /// 006's Exporter and Importer (and ExportOption, ImportItem, TrainingDataFilter,
-    /// ReportPWCData beside them) are compiled into this project from 006's own source files:
+    /// ReportPWCData, ReportSingleData with the ChartData it reads beside them) are compiled
+    /// into this project from 006's own source files:
     /// Exporter and Importer are WPF DependencyObjects and read the application's resources, and
     /// WPF does not run on Linux. The few WPF members these files use are provided at the end of
     /// this file (values kept per object, the dispatcher runs a delegate at once, the
-    /// application resources are GARVATRORes' strings).
+    /// application resources are GARVATRORes' strings, brushes draw nothing). ControlsModel is
+    /// 006's own, from GARVATROControls.dll.
     /// </summary>
     [Collection("DB.Instance")]
     public class ExportImportTests : IDisposable
@@ -326,6 +328,48 @@ namespace GARVATRO.Tests
             Assert.Equal("PWC 170", data.ResultMode);
         }
 
+        // The single-session report takes its range areas and continuations from the evaluation
+        // chart data: a hill from 2 s to the first sprint point, a sprint to the last point, and
+        // the continuation at the first point that reaches its start distance.
+        [Fact]
+        public void ReportSingleDataTakesRangesAndContinuations()
+        {
+            Training t = new Training();
+            t.DeviceID = 7;
+            t.import("Hills", new DateTime(2021, 3, 5, 18, 30, 0), user);
+            for (int i = 0; i < 8; i++)
+            {
+                TrainingData d = new TrainingData { PointInTime = i, Power = 100 + 10 * i, Pulse = 120, RPM = 80, Speed = 36, Distance = 0.01 * i };
+                d.RangeType = (int)(i < 2 ? GARVATRO.Database.Common.RangeTypes.rtNone : i < 5 ? GARVATRO.Database.Common.RangeTypes.rtHill : GARVATRO.Database.Common.RangeTypes.rtSprint);
+                t.addPoint(d);
+                if (i == 3)
+                {
+                    Drain();
+                    t.addContinues();
+                }
+            }
+            Drain();
+
+            ControlsModel.Instance.Users.Add(user);
+            try
+            {
+                ReportSingleData data = new ReportSingleData(t);
+                Assert.Equal(2, data.Ranges.Count);
+                AreaData hill = data.Ranges[0], sprint = data.Ranges[1];
+                Assert.Equal(("Hill", 2.0, 5.0, 130.0), (hill.Usage, hill.StartX, hill.EndX, hill.Power.Average));
+                Assert.Equal(("Sprint", 5.0, 7.0, 160.0), (sprint.Usage, sprint.StartX, sprint.EndX, sprint.Power.Average));
+                Assert.Equal(0.03, hill.Distance, 6);
+                TrainingContinuation c = Assert.Single(data.Continuations);
+                Assert.Equal(3, c.PointInTime);
+                Assert.Equal("km", c.DistanceUnit);
+                Assert.Equal("Fitness", data.CourseType);
+            }
+            finally
+            {
+                ControlsModel.Instance.Users.Remove(user);
+            }
+        }
+
         [Fact]
         public void FilterAveragesSamplesOfOneSecond()
         {
@@ -464,4 +508,39 @@ namespace System.Windows.Threading
             method.DynamicInvoke(args);
         }
     }
+}
+
+namespace System.Windows.Media
+{
+    // The brush members that 006's linked ChartData and ReportSingleData name.
+    public class Brush
+    {
+        public void Freeze() { }
+    }
+
+    public class SolidColorBrush : Brush
+    {
+        public SolidColorBrush(Color color) { }
+    }
+
+    public struct Color
+    {
+        public byte A, R, G, B;
+        public static Color FromArgb(byte a, byte r, byte g, byte b) { return new Color { A = a, R = r, G = g, B = b }; }
+    }
+
+    public static class Colors
+    {
+        public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
+    }
+
+    public static class Brushes
+    {
+        public static readonly SolidColorBrush LightGray = new SolidColorBrush(Color.FromArgb(255, 211, 211, 211));
+    }
+}
+
+namespace Infragistics
+{
+    public class BrushCollection : System.Collections.ObjectModel.ObservableCollection<System.Windows.Media.Brush> { }
 }
