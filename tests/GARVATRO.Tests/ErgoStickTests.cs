@@ -8,6 +8,7 @@ using ZendaNix.ErgoStick;
 
 namespace GARVATRO.Tests
 {
+    [Collection("DB.Instance")]
     public class ErgoStickTests : IDisposable
     {
         private readonly string root;

@@ -370,6 +370,68 @@ namespace GARVATRO.Tests
             }
         }
 
+        /// <summary>
+        /// A V2 stick in a folder (as ErgoStickTests writes one) with one session of three samples
+        /// at 1 s on device SH1X (factor 4), imported as TrainingSessionControl does.
+        /// </summary>
+        [Fact]
+        public void ImportsStickSessionAsTrainingWithPoints()
+        {
+            string folder = Path.Combine(dir, "stick", ZendaNix.ErgoStick.StickData.FolderV2);
+            Directory.CreateDirectory(Path.Combine(folder, ZendaNix.ErgoStick.StickData.TrainingFolderV2));
+            File.WriteAllText(Path.Combine(folder, ZendaNix.ErgoStick.StickData.UserFileV2), "<user><name>Bert</name><weight>800</weight></user>");
+            File.WriteAllText(Path.Combine(folder, ZendaNix.ErgoStick.StickData.TrainingFolderV2, "0001.xml"),
+                "<training><id>1</id><interval>1000</interval><starttime>100</starttime><endtime>1900</endtime>" +
+                "<startDate>2024-03-05T10:15:00</startDate><distance>12345</distance><transmission>360</transmission>" +
+                "<deviceCode>SH1X</deviceCode><energy>4.2</energy><imported>0</imported>" +
+                "<log><rpm>60</rpm><pulse>110</pulse><power>100</power><elevation>0</elevation></log>" +
+                "<log><rpm>80</rpm><pulse>120</pulse><power>200</power><elevation>0</elevation></log>" +
+                "<log><rpm>80</rpm><pulse>130</pulse><power>200</power><elevation>0</elevation></log></training>");
+            DeviceFactory.DeviceList = new GARVATRO.DeviceList.DeviceList(new MemoryStream(Encoding.ASCII.GetBytes(
+                "[Class C120]\nType=2\n[Device 7]\nName=C120\nClass=C120\nRSID=SH1X\nKJFactor=4\n")));
+
+            ZendaNix.ErgoStick.StickData.initializeStick();
+            ZendaNix.ErgoStick.StickData stick = new ZendaNix.ErgoStick.StickData();
+            string oldPath = ZendaNix.ErgoStick.StickData.StickPath;
+            ZendaNix.ErgoStick.StickData.StickPath = Path.Combine(dir, "stick");
+            try
+            {
+                Assert.True(stick.findStickV2());
+            }
+            finally
+            {
+                ZendaNix.ErgoStick.StickData.StickPath = oldPath;
+            }
+            ControlsModel model = ControlsModel.Instance;
+            GARVATRO.Controls.DataSourceType oldType = model.DataSourceType;
+            ZendaNix.ErgoStick.StickData oldStick = model.CurrentStickData;
+            model.DataSourceType = GARVATRO.Controls.DataSourceType.dstStickV2;
+            model.CurrentStickData = stick;
+            try
+            {
+                TrainingSessionImport.ImportTrainings(stick.getTrainingSessionsV2(), user, "Stick {0}", null);
+                Drain();
+            }
+            finally
+            {
+                model.DataSourceType = oldType;
+                model.CurrentStickData = oldStick;
+            }
+
+            Training t = OnlyTraining(user);
+            Assert.Equal(("Stick C120", 400, 7, "SH1X", 1800, 80.0), (t.Name, t.SoftwareVersion, t.DeviceID, t.DeviceKI, t.Duration, t.UserWeight));
+            // 0.1 + 0.133 km and (100 + 200) W * 4 * 1 s; the last sample adds nothing
+            Assert.Equal(0.2333, t.Distance, 4);
+            Assert.Equal(1.2, t.EnergyUse, 4);
+            List<TrainingData> points = t.getPoints();
+            Assert.Equal(new[] { 0, 1, 2 }, points.Select(p => p.PointInTime));
+            Assert.Equal(new[] { 360.0, 480.0, 480.0 }, points.Select(p => p.Speed));
+            Assert.Equal(new[] { 110.0, 120.0, 130.0 }, points.Select(p => p.Pulse));
+            Assert.Equal(new[] { 0.0, 0.4, 1.2 }, points.Select(p => Math.Round(p.Energy, 4)));
+            Assert.Equal(0.2333, points[2].Distance, 4);
+            Assert.True(Assert.Single(stick.getTrainingSessionsV2()).IsImported);
+        }
+
         [Fact]
         public void FilterAveragesSamplesOfOneSecond()
         {
