@@ -341,7 +341,7 @@ namespace GARVATRO
             raceRanking.clearMarkers();
         }
 
-        private void Window_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        internal void Window_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Keys configured in the keyboard settings take precedence over the built-in arrow
             // keys. They are passed to the mapper with the second argument true, and they stop
@@ -412,7 +412,7 @@ namespace GARVATRO
             }
         }
 
-        private void Window_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        internal void Window_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Key up mirrors key down, with press=false. Every mapper call therefore has a
             // matching release.

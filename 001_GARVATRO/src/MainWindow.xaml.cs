@@ -73,102 +73,15 @@ namespace GARVATRO
             GARVATROModel.Instance.View.MainAnimationDone(sender, e);
         }
 
+        // The same keys as the fullscreen window: configured keys, key panel and training keys.
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Keys configured in the keyboard settings come first, then the arrow and +/- keys.
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalLeft &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeLeft))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardLeft(true, true);
-                return;
-            }
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalRight &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeRight))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardRight(true, true);
-                return;
-            }
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalUp &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeUp))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardUp(true, true);
-                return;
-            }
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalDown &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeDown))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardDown(true, true);
-                return;
-            }
-
-            if (e.Key == Key.Left)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardLeft(true, false);
-            else if (e.Key == Key.Right)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardRight(true, false);
-            else if (e.Key == Key.Up)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardUp(true, false);
-            else if (e.Key == Key.Down)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardDown(true, false);
-            else if (e.Key == Key.OemMinus || e.Key == Key.Subtract)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardMinus(true);
-            else if (e.Key == Key.OemPlus || e.Key == Key.Add)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardPlus(true);
+            GARVATROModel.Instance.FullScreenWindow.Window_PreviewKeyDown(sender, e);
         }
 
         private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
         {
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalLeft &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeLeft))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardLeft(false, true);
-                return;
-            }
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalRight &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeRight))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardRight(false, true);
-                return;
-            }
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalUp &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeUp))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardUp(false, true);
-                return;
-            }
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalDown &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeDown))
-            {
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardDown(false, true);
-                return;
-            }
-            if (Config.Instance.Keyboard.Activate &&
-                !Config.Instance.Keyboard.BlockGlobalFullscreen &&
-                e.Key == KeyInterop.KeyFromVirtualKey(Config.Instance.Keyboard.KeyCodeFullscreen))
-            {
-                e.Handled = GARVATROModel.Instance.Controller.FullscreenView(false);
-                return;
-            }
-
-            if (e.Key == Key.Left)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardLeft(false, false);
-            else if (e.Key == Key.Right)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardRight(false, false);
-            else if (e.Key == Key.Up)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardUp(false, false);
-            else if (e.Key == Key.Down)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardDown(false, false);
-            else if (e.Key == Key.OemMinus || e.Key == Key.Subtract)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardMinus(false);
-            else if (e.Key == Key.OemPlus || e.Key == Key.Add)
-                e.Handled = GARVATROModel.Instance.DataModel.KeyPanelMapper.keyboardPlus(false);
+            GARVATROModel.Instance.FullScreenWindow.Window_PreviewKeyUp(sender, e);
         }
     }
 }
