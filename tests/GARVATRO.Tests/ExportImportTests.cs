@@ -476,7 +476,7 @@ namespace GARVATRO.Tests
 
 namespace System.Windows
 {
-    // The WPF members that 006's linked Exporter, Importer and ExportOption use.
+    // The WPF members that 006's linked Exporter, Importer and ExportOption and 002's linked DX axis and series use.
 
     public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
 
@@ -496,12 +496,14 @@ namespace System.Windows
 
     public struct DependencyPropertyChangedEventArgs
     {
-        public DependencyPropertyChangedEventArgs(object oldValue, object newValue)
+        public DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
         {
+            Property = property;
             OldValue = oldValue;
             NewValue = newValue;
         }
 
+        public DependencyProperty Property { get; }
         public object OldValue { get; }
         public object NewValue { get; }
     }
@@ -509,6 +511,8 @@ namespace System.Windows
     public sealed class DependencyProperty
     {
         internal PropertyMetadata Metadata;
+
+        public void OverrideMetadata(Type forType, PropertyMetadata typeMetadata) { }
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType)
         {
@@ -538,8 +542,14 @@ namespace System.Windows
         {
             object old = GetValue(dp);
             values[dp] = value;
-            if (!Equals(old, value) && dp.Metadata.PropertyChangedCallback != null)
-                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(old, value));
+            if (!Equals(old, value))
+                OnPropertyChanged(new DependencyPropertyChangedEventArgs(dp, old, value));
+        }
+
+        protected virtual void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            if (e.Property.Metadata.PropertyChangedCallback != null)
+                e.Property.Metadata.PropertyChangedCallback(this, e);
         }
     }
 
@@ -574,7 +584,7 @@ namespace System.Windows.Threading
 
 namespace System.Windows.Media
 {
-    // The brush members that 006's linked ChartData and ReportSingleData name.
+    // The brush members that 006's linked ChartData and ReportSingleData and 002's linked DX axis and gauges name.
     public class Brush
     {
         public void Freeze() { }
@@ -589,16 +599,26 @@ namespace System.Windows.Media
     {
         public byte A, R, G, B;
         public static Color FromArgb(byte a, byte r, byte g, byte b) { return new Color { A = a, R = r, G = g, B = b }; }
+        public static Color FromRgb(byte r, byte g, byte b) { return FromArgb(255, r, g, b); }
     }
 
     public static class Colors
     {
         public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
+        public static Color Lime { get { return Color.FromArgb(255, 0, 255, 0); } }
+        public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
     }
 
     public static class Brushes
     {
         public static readonly SolidColorBrush LightGray = new SolidColorBrush(Color.FromArgb(255, 211, 211, 211));
+        public static readonly SolidColorBrush Black = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
+        public static readonly SolidColorBrush White = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
+        public static readonly SolidColorBrush Lime = new SolidColorBrush(Color.FromArgb(255, 0, 255, 0));
+        public static readonly SolidColorBrush Red = new SolidColorBrush(Color.FromArgb(255, 255, 0, 0));
+        public static readonly SolidColorBrush Green = new SolidColorBrush(Color.FromArgb(255, 0, 128, 0));
+        public static readonly SolidColorBrush Gray = new SolidColorBrush(Color.FromArgb(255, 128, 128, 128));
+        public static readonly SolidColorBrush Transparent = new SolidColorBrush(Color.FromArgb(0, 255, 255, 255));
     }
 }
 
