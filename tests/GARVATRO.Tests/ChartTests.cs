@@ -20,11 +20,11 @@ namespace GARVATRO.Tests
 {
     /// <summary>
     /// PELLERIX.Chart is drawn with WPF and Direct2D, neither of which runs here. Its logic is
-    /// compiled into this project from 002's own files (the DX axis, series, line, program bars and
-    /// strips of the training and course graphs, and the gauges of the training status) over small
-    /// shims of their WPF and render-core bases (bottom of this file and ExportImportTests.cs).
-    /// What stays untested is drawing: the render cores' Direct2D geometry and the root tree's
-    /// canvas series, whose bases (Graph, Axis) are WPF controls.
+    /// compiled into this project from 002's own files (the DX axis, series, line, program bars,
+    /// strips and position markers of the training and course graphs, and the gauges of the
+    /// training status) over small shims of their WPF and render-core bases (bottom of this file
+    /// and ExportImportTests.cs). What stays untested is drawing: the render cores' Direct2D
+    /// geometry and the root tree's canvas series, whose bases (Graph, Axis) are WPF controls.
     /// </summary>
     public class ChartTests
     {
@@ -218,6 +218,30 @@ namespace GARVATRO.Tests
             Assert.Empty(strips.Items);
         }
 
+        // The other riders of a race are markers: moving one only flags it (the course graph checks
+        // the flags and redraws), and clearing the markers frees their images.
+        [Fact]
+        public void PositionMarkers_Riders_FlagMovesAndClearFreesImages()
+        {
+            var riders = new PositionMarkers { Orientation = System.Windows.Controls.Orientation.Vertical };
+            var image = new System.IO.MemoryStream(new byte[16]);
+            var rider = new PositionMarkersItem { Caption = "rider 2", MarkerImageStream = image };
+            int redraws = riders.SceneNode.Invalidations;
+            riders.Markers.Add(rider);
+            Assert.Same(riders, rider.ParentSeries);
+            Assert.Equal(redraws + 1, riders.SceneNode.Invalidations);
+
+            rider.Position = 1200;
+            Assert.True(rider.PositionHasChanged);
+            Assert.Equal(redraws + 1, riders.SceneNode.Invalidations);
+
+            riders.Markers.Clear();
+            Assert.Null(rider.ParentSeries);
+            Assert.Null(rider.MarkerImageStream);
+            Assert.False(image.CanRead);
+            Assert.Empty(riders.Markers);
+        }
+
         private static Canvas ApplyGaugeTemplate(BarGauge2 gauge, double height, out Canvas barCanvas, out Canvas markerCanvas)
         {
             var axisCanvas = new Canvas { ActualHeight = height };
@@ -334,6 +358,12 @@ namespace PELLERIX.Chart.DX
     public sealed class RenderContext2D
     {
         public SharpDX.Direct2D1.DeviceContext DeviceContext { get; set; }
+        public Device2DResources DeviceResources { get; set; }
+    }
+
+    public sealed class Device2DResources
+    {
+        public SharpDX.WIC.ImagingFactory WICImgFactory { get; set; }
     }
 
     public static class BrushExtensions
@@ -379,8 +409,21 @@ namespace PELLERIX.Chart.DX.Elements2D
     }
 }
 
+namespace PELLERIX.Chart.DX.Extensions
+{
+    public static class D2DConverters
+    {
+        public static Model.Scene2D.Orientation ToD2DOrientation(this System.Windows.Controls.Orientation orientation)
+        {
+            return orientation == System.Windows.Controls.Orientation.Horizontal ? Model.Scene2D.Orientation.Horizontal : Model.Scene2D.Orientation.Vertical;
+        }
+    }
+}
+
 namespace PELLERIX.Chart.DX.Model.Scene2D
 {
+    public enum Orientation { Horizontal, Vertical }
+
     public class SceneNode2D
     {
         public int Invalidations { get; private set; }
@@ -423,6 +466,13 @@ namespace PELLERIX.Chart.DX.Model.Scene2D.Chart
     {
         public MultiBarSeriesSceneNode2D(MultiBarSeries series) { }
         public double ProgressPosition { get; set; }
+    }
+
+    public class PositionMarkersSceneNode2D : SceneNode2D
+    {
+        public PositionMarkersSceneNode2D(PositionMarkers markers) { }
+        public Series RelativeSeries { get; set; }
+        public Orientation Orientation { get; set; }
     }
 
     public class StripsSceneNode2D : SceneNode2D
@@ -558,7 +608,6 @@ namespace System.Windows.Controls
 // Namespaces the linked DX files import without using a type of them.
 namespace System.Windows.Media.Media3D { internal static class Unused { } }
 namespace System.Windows.Input.StylusPlugIns { internal static class Unused { } }
-namespace PELLERIX.Chart.DX.Extensions { internal static class Unused { } }
 namespace System.Windows.Markup { internal static class Unused { } }
 namespace System.Windows.Interop { internal static class Unused { } }
 
