@@ -189,8 +189,9 @@ namespace GARVATRO.Tests
 
     /// <summary>
     /// LinePlugIn's route line without its window: loadLine builds the LineActor points on a
-    /// background task, and the height along the line is read from them. (loadGPXFile and
-    /// saveGPXFile show errors in a Windows Forms message box, so they cannot run on Linux.)
+    /// background task, and the height along the line is read from them. loadGPXFile and
+    /// saveGPXFile show their errors in a Windows Forms message box: the tests run them with a
+    /// recording one (tests/FormsMessageBox).
     /// </summary>
     public class BingViewLineTests
     {
@@ -228,6 +229,74 @@ namespace GARVATRO.Tests
             Assert.InRange(actor.Points[1].DistanceFromStart, 755.0, 765.0);
             Assert.InRange(actor.Points[2].DistanceFromStart - actor.Points[1].DistanceFromStart, 1105.0, 1118.0);
             Assert.Equal(1, updates);
+        }
+
+        private static LineActor WaitForPoints(LinePlugIn plugin, int count)
+        {
+            for (int i = 0; i < 500 && (plugin.Actors.Count == 0 || plugin.Actors[0].Points.Count < count); i++)
+                Thread.Sleep(10);
+            return plugin.Actors[0];
+        }
+
+        // A route is saved as a GPX 1.1 track and loaded again: the points keep their place, and
+        // a loaded point sits 5 m above the surface.
+        [Fact]
+        public void RouteIsSavedAndLoadedAsGpx()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".gpx");
+            try
+            {
+                var plugin = new LinePlugIn(new Host());
+                Load(plugin, new[] { Vector(47.0, 11.0, 600), Vector(47.0, 11.01, 610) }, null, null);
+                plugin.saveGPXFile(file);
+
+                var gpx = new System.Xml.XmlDocument();
+                gpx.Load(file);
+                Assert.Equal("1.1", gpx.DocumentElement.GetAttribute("version"));
+                var points = gpx.GetElementsByTagName("trkpt");
+                Assert.Equal(2, points.Count);
+                Assert.Equal("11.01", ((System.Xml.XmlElement)points[1]).GetAttribute("lon"));
+                Assert.Equal(610.0, double.Parse(points[1]["ele"].InnerText, System.Globalization.CultureInfo.InvariantCulture), 6);
+
+                var reloaded = new LinePlugIn(new Host());
+                reloaded.loadGPXFile(file);
+                LineActor actor = WaitForPoints(reloaded, 2);
+                Assert.Equal("LinePlugIn", actor.Name);
+                Assert.Equal(2, actor.Points.Count);
+                Assert.Equal(47.0, actor.Points[1].Position.LatitudeDegrees, 9);
+                Assert.Equal(11.01, actor.Points[1].Position.LongitudeDegrees, 9);
+                Assert.Equal(5.0, actor.Points[1].Position.Altitude, 6);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        // A track point without coordinates is reported in a message box and leaves the line as
+        // it was; an empty line saves nothing.
+        [Fact]
+        public void BrokenGpxIsReportedAndEmptyRouteIsNotSaved()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".gpx");
+            try
+            {
+                var plugin = new LinePlugIn(new Host());
+                plugin.saveGPXFile(file);
+                Assert.False(File.Exists(file));
+
+                File.WriteAllText(file, "<gpx><trk><name>R</name><trkseg><trkpt lat=\"47.0\"/></trkseg></trk></gpx>");
+                int shown = System.Windows.Forms.MessageBox.Shown.Count;
+                Load(plugin, new[] { Vector(47.0, 11.0, 600), Vector(47.0, 11.01, 610) }, null, null);
+                plugin.loadGPXFile(file);
+                Assert.Equal(shown + 1, System.Windows.Forms.MessageBox.Shown.Count);
+                Assert.Equal("Route", plugin.Actors[0].Name);
+                Assert.Equal(2, plugin.Actors[0].Points.Count);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]
