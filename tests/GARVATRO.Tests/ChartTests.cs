@@ -338,7 +338,7 @@ namespace GARVATRO.Tests
 
 namespace PELLERIX.Chart.DX
 {
-    // The members of the DX chart's base classes and render core that the linked Axis and Series
+    // The members of the DX chart's base classes and render core that the linked DX files
     // call. No device exists here: scene nodes hold the values they are given and draw nothing.
 
     public abstract class TextModel2DBase : Elements2D.Element2D
