@@ -203,11 +203,16 @@ namespace GARVATRO.Tests
         private static LineActor Load(LinePlugIn plugin, MPVector3D[] points, bool[] render, double[] distances)
         {
             plugin.loadLine(0, points, render, distances, "Route");
-            LineActor actor = plugin.Actors[0];
-            for (int i = 0; i < 500 && actor.Points.Count < points.Length; i++)
-                Thread.Sleep(10);
+            LineActor actor = WaitForPoints(plugin, points.Length);
             Assert.Equal(points.Length, actor.Points.Count);
             return actor;
+        }
+
+        private static LineActor WaitForPoints(LinePlugIn plugin, int count)
+        {
+            for (int i = 0; i < 500 && (plugin.Actors.Count == 0 || plugin.Actors[0].Points.Count < count); i++)
+                Thread.Sleep(10);
+            return plugin.Actors[0];
         }
 
         [Fact]
@@ -229,13 +234,6 @@ namespace GARVATRO.Tests
             Assert.InRange(actor.Points[1].DistanceFromStart, 755.0, 765.0);
             Assert.InRange(actor.Points[2].DistanceFromStart - actor.Points[1].DistanceFromStart, 1105.0, 1118.0);
             Assert.Equal(1, updates);
-        }
-
-        private static LineActor WaitForPoints(LinePlugIn plugin, int count)
-        {
-            for (int i = 0; i < 500 && (plugin.Actors.Count == 0 || plugin.Actors[0].Points.Count < count); i++)
-                Thread.Sleep(10);
-            return plugin.Actors[0];
         }
 
         // A route is saved as a GPX 1.1 track and loaded again: the points keep their place, and

@@ -476,7 +476,7 @@ namespace GARVATRO.Tests
 
 namespace System.Windows
 {
-    // The WPF members that 006's linked Exporter, Importer and ExportOption and 002's linked DX axis and series use.
+    // The WPF members that 006's linked Exporter, Importer and ExportOption and 002's linked chart files use.
 
     public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
 
@@ -584,7 +584,7 @@ namespace System.Windows.Threading
 
 namespace System.Windows.Media
 {
-    // The brush members that 006's linked ChartData and ReportSingleData and 002's linked DX axis and gauges name.
+    // The brush members that 006's linked ChartData and ReportSingleData and 002's linked chart files name.
     public class Brush
     {
         public void Freeze() { }
