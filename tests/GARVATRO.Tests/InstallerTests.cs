@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -57,6 +58,22 @@ namespace GARVATRO.Tests
         public void Language_SwitchMustBeWholeLowerCaseToken_ElseEmptySoUserIsAsked()
         {
             Assert.Equal("", UserLang("/FR /fr=1 -de", null));
+        }
+
+        /// <summary>
+        /// Burn's managed host reads wix.bootstrapper/host from the BootstrapperCore.config beside the
+        /// UI assembly, loads the assembly it names and creates the class its attribute names.
+        /// </summary>
+        [Fact]
+        public void Host_ConfigBesideAssemblyNamesIt_AndItsAttributeNamesWixUX()
+        {
+            var dir = Path.GetDirectoryName(typeof(WixUX).Assembly.Location);
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "BootstrapperCore.config") };
+            var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            var host = (HostSection)config.GetSection("wix.bootstrapper/host");
+
+            var assembly = Assembly.Load(host.AssemblyName);
+            Assert.Equal(typeof(WixUX), assembly.GetCustomAttribute<BootstrapperApplicationAttribute>().BootstrapperApplicationType);
         }
 
         /// <summary>
