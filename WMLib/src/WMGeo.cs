@@ -6,7 +6,7 @@ namespace WMGeo
 {
 	/// <summary>
 	/// Track operations on lists of points. The list functions that take a property name work on any
-	/// objects whose property of that name is a geographic Point3D (X = longitude, Y = latitude,
+	/// objects whose property or field of that name is a geographic Point3D (X = longitude, Y = latitude,
 	/// Z = height); distances are measured in metres in the UTM zone of the first point.
 	/// </summary>
 	public class WMGeo
@@ -14,17 +14,23 @@ namespace WMGeo
 		/// <summary>Height of a point whose elevation is not known.</summary>
 		public const double NO_ELEVATION_VALUE = -100000;
 
-		private static Point3D getPoint(object o, PropertyInfo prop)
+		private static Point3D getPoint(object o, MemberInfo prop)
 		{
-			return (Point3D)prop.GetValue(o, null);
+			return (Point3D)(prop is FieldInfo field ? field.GetValue(o) : ((PropertyInfo)prop).GetValue(o, null));
 		}
 
-		private static PropertyInfo getProperty(List<object> points, string propertyName)
+		private static void setPoint(object o, MemberInfo prop, Point3D p)
 		{
-			return points[0].GetType().GetProperty(propertyName);
+			if (prop is FieldInfo field) field.SetValue(o, p);
+			else ((PropertyInfo)prop).SetValue(o, p, null);
 		}
 
-		private static List<Point2D> toUTM(List<object> points, PropertyInfo prop, bool geo)
+		private static MemberInfo getProperty(List<object> points, string propertyName)
+		{
+			return (MemberInfo)points[0].GetType().GetProperty(propertyName) ?? points[0].GetType().GetField(propertyName);
+		}
+
+		private static List<Point2D> toUTM(List<object> points, MemberInfo prop, bool geo)
 		{
 			List<Point2D> res = new List<Point2D>(points.Count);
 			int zone = 0;
@@ -113,7 +119,7 @@ namespace WMGeo
 		/// Simplifies a track (Douglas-Peucker) and returns a new List&lt;object&gt; of the kept objects.
 		/// </summary>
 		/// <param name="points">the track's objects</param>
-		/// <param name="propertyName">name of their Point3D property</param>
+		/// <param name="propertyName">name of their Point3D property or field</param>
 		/// <param name="epsilon">greatest distance in metres a dropped point may have from the simplified line</param>
 		/// <param name="heightEpsilon">greatest height difference in metres a dropped point may have from the simplified line</param>
 		/// <param name="geo">true: the points are geographic and are measured in UTM; false: they are metric already</param>
@@ -121,7 +127,7 @@ namespace WMGeo
 		{
 			List<object> res = new List<object>();
 			if (points.Count == 0) return res;
-			PropertyInfo prop = getProperty(points, propertyName);
+			MemberInfo prop = getProperty(points, propertyName);
 			List<Point2D> xy = toUTM(points, prop, geo);
 			List<double> z = new List<double>(points.Count);
 			bool heights = true;
@@ -209,7 +215,7 @@ namespace WMGeo
 		public static void rasterize(List<object> points, string propertyName, double distance, bool dontChangeHeight, List<int> rangeIndex)
 		{
 			if (points.Count < 2 || distance <= 0) return;
-			PropertyInfo prop = getProperty(points, propertyName);
+			MemberInfo prop = getProperty(points, propertyName);
 			List<Point2D> xy = toUTM(points, prop, true);
 
 			List<object> res = new List<object>();
@@ -236,7 +242,7 @@ namespace WMGeo
 					}
 					Point3D p = new Point3D(a.X + (b.X - a.X) * f, a.Y + (b.Y - a.Y) * f, z);
 					object o = Activator.CreateInstance(points[i].GetType());
-					prop.SetValue(o, p, null);
+					setPoint(o, prop, p);
 					res.Add(o);
 				}
 			}
@@ -256,7 +262,7 @@ namespace WMGeo
 		public static void heightSmoothing(List<object> points, string propertyName, double filterWidth)
 		{
 			if (points.Count < 3 || filterWidth <= 0) return;
-			PropertyInfo prop = getProperty(points, propertyName);
+			MemberInfo prop = getProperty(points, propertyName);
 			List<Point2D> xy = toUTM(points, prop, true);
 			int n = points.Count;
 			double[] dist = new double[n];
@@ -286,7 +292,7 @@ namespace WMGeo
 				}
 				Point3D p = getPoint(points[i], prop);
 				p.Z = sum / count;
-				prop.SetValue(points[i], p, null);
+				setPoint(points[i], prop, p);
 			}
 		}
 	}

@@ -295,6 +295,37 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void GpxTrackIsSimplifiedAndRasterizedAsTheMapEditorDoes()
+        {
+            // north for 222 m in a straight line with rising height, then 112 m east
+            string file = Path.Combine(dir, "bend.gpx");
+            File.WriteAllText(file,
+                "<?xml version=\"1.0\"?><gpx version=\"1.1\" creator=\"test\" xmlns=\"http://www.topografix.com/GPX/1/1\"><trk><name>Bend</name><trkseg>" +
+                "<trkpt lat=\"48.0\" lon=\"11.0\"><ele>500</ele><time>2020-05-01T10:00:00Z</time></trkpt>" +
+                "<trkpt lat=\"48.001\" lon=\"11.0\"><ele>505</ele><time>2020-05-01T10:00:30Z</time></trkpt>" +
+                "<trkpt lat=\"48.002\" lon=\"11.0\"><ele>510</ele><time>2020-05-01T10:01:00Z</time></trkpt>" +
+                "<trkpt lat=\"48.002\" lon=\"11.0015\"><ele>510</ele><time>2020-05-01T10:01:30Z</time></trkpt>" +
+                "</trkseg></trk></gpx>");
+            ImportTrack t = Assert.Single(Import.importGPX(file).Tracks);
+
+            // MapEditor's GPX/FIT import with a video (001 MapEditor.cs)
+            List<object> filteredPoints = new List<object>();
+            foreach (ImportTrackPoint it in t.Points)
+                filteredPoints.Add(it);
+            List<object> simplifiedPoints = (List<object>)WMGeo.WMGeo.simplifyShape(filteredPoints, "Coord", 0.5, 20, true);
+            Assert.Equal(new[] { 48.0, 48.002, 48.002 }, simplifiedPoints.ConvertAll(o => ((ImportTrackPoint)o).Coord.Y).ToArray());
+            WMGeo.WMGeo.rasterize(simplifiedPoints, "Coord", 40, true, new List<int>());
+
+            // 222 m in 6 parts, 112 m in 3: 7 new points without time, heights along the line
+            Assert.Equal(10, simplifiedPoints.Count);
+            ImportTrackPoint added = (ImportTrackPoint)simplifiedPoints[3];
+            Assert.Null(added.Time);
+            Assert.Equal(505, added.Coord.Z, 6);
+            Assert.Equal(48.001, added.Coord.Y, 6);
+            Assert.Equal(t.Points[3].Time, ((ImportTrackPoint)simplifiedPoints[9]).Time);
+        }
+
+        [Fact]
         public void ImportOfAFileWithoutGpxElementFails()
         {
             string file = Path.Combine(dir, "other.xml");
@@ -329,6 +360,37 @@ namespace GARVATRO.Tests
             Assert.Equal(150, back.Data[1].Power);
             Assert.Equal(3, back.Data[1].Inclination);
             Assert.Equal(90, back.Data[1].RPM);
+        }
+
+        [Fact]
+        public void SavesAndLoadsProgramFilesOfTheEditorsTypes()
+        {
+            // what the program editor's CSV export hands in: its own course type, all values set
+            string file = Path.Combine(dir, "editor.csv");
+            ProgramFile pf = new ProgramFile();
+            pf.Header.CourseType = CourseType.ctFitness;
+            pf.Header.IncludeInclination = true;
+            pf.Data.Add(new ProgramData { StepLength = 60, Power = 125, Inclination = 2, Speed = 12.5, Pulse = 130, BrakeLevel = 4, RPM = 80 });
+            Assert.True(pf.Save(file));
+            Assert.Contains("StepLength;Power;Inclination\r\n60;125;2\r\n", File.ReadAllText(file));
+            ProgramFile back = new ProgramFile();
+            Assert.True(back.Load(file));
+            Assert.Equal(CourseType.ctFitness, back.Header.CourseType);
+            Assert.Equal(125, back.Data[0].Power);
+            Assert.Equal(2, back.Data[0].Inclination);
+
+            pf.Header.IncludeInclination = false;
+            foreach (CourseType t in new[] { CourseType.ctRunning, CourseType.ctPulse, CourseType.ctBrakeLevel })
+            {
+                pf.Header.CourseType = t;
+                Assert.True(pf.Save(file));
+                back = new ProgramFile();
+                Assert.True(back.Load(file), t.ToString());
+                Assert.Equal(t == CourseType.ctRunning ? 12.5 : 0, back.Data[0].Speed);
+                Assert.Equal(t == CourseType.ctRunning ? 2 : 0, back.Data[0].Inclination);
+                Assert.Equal(t == CourseType.ctPulse ? 130 : 0, back.Data[0].Pulse);
+                Assert.Equal(t == CourseType.ctBrakeLevel ? 4 : 0, back.Data[0].BrakeLevel);
+            }
         }
 
         [Fact]
@@ -488,18 +550,18 @@ namespace GARVATRO.Tests
             Assert.Equal(100, c.Points[2].DistanceFromStart);
         }
 
-        private static CourseSegment Segment(int id, int start, int end, double y0, double y1)
+        /// <summary>A segment through the points (x, y), metres east and north of 500000/5320000.</summary>
+        private static CourseSegment Segment(int id, int start, int end, params double[] xy)
         {
             CourseSegment s = new CourseSegment();
             s.ID = id;
             s.StartID = start;
             s.EndID = end;
-            foreach (double y in new[] { y0, y1 })
+            for (int i = 0; i < xy.Length; i += 2)
             {
                 CoursePoint p = new CoursePoint();
-                p.Position2D = new Point2D(500000, 5320000 + y);
+                p.Position2D = new Point2D(500000 + xy[i], 5320000 + xy[i + 1]);
                 p.Height = 200;
-                p.CourseDistance = Math.Abs(y - y0);
                 s.Points.Add(p);
             }
             return s;
@@ -508,23 +570,21 @@ namespace GARVATRO.Tests
         [Fact]
         public void RoutesOverARouteNetwork()
         {
-            Course c = new Course();
-            c.CourseType = CourseType.ctRouteNetwork;
+            // Built as the map editor builds it (no distances set), saved and loaded again
+            Course built = new Course();
+            built.CourseType = CourseType.ctRouteNetwork;
             foreach (int id in new[] { 1, 2, 3 })
             {
                 CourseRoutePoint rp = new CourseRoutePoint();
                 rp.ID = id;
                 rp.Position2D = new Point2D(500000, 5320000 + 100 * (id - 1));
-                c.RoutePoints.Add(rp);
+                built.RoutePoints.Add(rp);
             }
-            // 1 -> 2 is stored from 2 to 1; the direct road 1 -> 3 is a long detour
-            c.RouteSegments.Add(Segment(10, 2, 1, 100, 0));
-            c.RouteSegments.Add(Segment(20, 2, 3, 100, 200));
-            CourseSegment detour = Segment(30, 1, 3, 0, 200);
-            CoursePoint last = detour.Points[1];
-            last.CourseDistance = 1000;
-            detour.Points[1] = last;
-            c.RouteSegments.Add(detour);
+            // 1 -> 2 is stored from 2 to 1; the direct road 1 -> 3 bends 500 m east (about 1020 m)
+            built.RouteSegments.Add(Segment(10, 2, 1, 0, 100, 0, 0));
+            built.RouteSegments.Add(Segment(20, 2, 3, 0, 100, 0, 200));
+            built.RouteSegments.Add(Segment(30, 1, 3, 0, 0, 500, 100, 0, 200));
+            Course c = CourseLoader.loadPathFromXMLString(CourseLoader.savePathToXMLString(built), "test");
             int changed = 0;
             c.PointsChanged += course => changed++;
 
@@ -532,9 +592,9 @@ namespace GARVATRO.Tests
             c.calculateRoute(1, 3);
 
             Assert.Equal(1, changed);
-            Assert.Equal(new[] { 0.0, 100, 100, 200 }, c.Points.ConvertAll(p => p.Position2D.Y - 5320000).ToArray());
-            Assert.Equal(200, c.getLengthInMeter(), 6);
-            Assert.Equal(200, c.Points[3].DistanceFromStart, 6);
+            Assert.Equal(new[] { 0.0, 100, 100, 200 }, c.Points.ConvertAll(p => Math.Round(p.Position2D.Y - 5320000, 2)).ToArray());
+            Assert.Equal(200, c.getLengthInMeter(), 2);
+            Assert.Equal(200, c.Points[3].DistanceFromStart, 2);
         }
     }
 }

@@ -3711,6 +3711,8 @@ namespace GARVATRO.CourseManager
 				}
 
 				foreach (var s in RouteSegments) {
+					// The edge's length is the distance of the segment's last point from its start.
+					calculateDistances(s.Points);
 					var e = new RouteEdge {
 						End = s.EndID,
 						Start = s.StartID,

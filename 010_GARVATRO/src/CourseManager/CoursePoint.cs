@@ -531,8 +531,7 @@ namespace GARVATRO.CourseManager
         }
 
         /// <summary>
-        /// Setting the value marks it set; CourseSegment reads the last point's value as the
-        /// segment length.
+        /// Setting the value marks it set.
         /// </summary>
         public double CourseDistance
         {

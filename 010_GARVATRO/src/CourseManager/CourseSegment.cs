@@ -75,16 +75,15 @@ namespace GARVATRO.CourseManager
         #endregion
 
         /// <summary>
-        /// Takes the length from the last point's CourseDistance, which assumes the distances run
-        /// from the start of the segment. An empty list gives 0, and so does a last point without a
-        /// course distance.
+        /// Takes the length from the last point's DistanceFromStart, which Course.calculateDistances
+        /// sets for the segment's points from the start of the segment. An empty list gives 0.
         /// </summary>
         public double getLengthInMeter()
         {
             double dist = 0;
             if(_points.Count > 0)
             {
-                dist = _points[_points.Count - 1].CourseDistance;
+                dist = _points[_points.Count - 1].DistanceFromStart;
             }
             return dist;
         }

@@ -110,7 +110,11 @@ namespace GARVATRO.CourseManager
                     // puts cadence at index 3, but at index 2 when inclination is absent.
                     switch (Header.CourseType)
                     {
+                        case CourseType.ctBrakeLevel:
                         case CourseType.CT_SMART: data.BrakeLevel = System.Convert.ToInt32(parts[1].Trim()); break;
+                        case CourseType.ctFitness:
+                        case CourseType.ctPowerDistance:
+                        case CourseType.ctSport:
                         case CourseType.CT_EXERGAMER_2:
                         case CourseType.CT_EXERGAMER_2_1:
                         case CourseType.CT_EXERGAMER_3:
@@ -125,7 +129,11 @@ namespace GARVATRO.CourseManager
                                 data.RPM = System.Convert.ToInt32(parts[2].Trim());
                             
                             break;
+                        case CourseType.ctPulse:
                         case CourseType.CT_PULSEGAMER: data.Pulse = System.Convert.ToInt32(parts[1].Trim()); break;
+                        case CourseType.ctRunning:
+                        case CourseType.ctSpeedDistance:
+                        case CourseType.ctWalking:
                         case CourseType.CT_ERGOSTECH:
                         case CourseType.CT_ERGOFIT:
                         case CourseType.CT_ERGOMETER:
@@ -188,14 +196,22 @@ namespace GARVATRO.CourseManager
                 string header = "StepLength;";
                 switch (Header.CourseType)
                 {
+                    case CourseType.ctBrakeLevel:
                     case CourseType.CT_SMART: header += "BrakeLevel"; break;
+                    case CourseType.ctFitness:
+                    case CourseType.ctPowerDistance:
+                    case CourseType.ctSport:
                     case CourseType.CT_EXERGAMER_2:
                     case CourseType.CT_EXERGAMER_2_1:
                     case CourseType.CT_EXERGAMER_3:
                         // Inclination comes before cadence, the order Load expects.
                         header += "Power" + (Header.IncludeInclination ? ";Inclination" : "") + (Header.IncludeCadence ? ";Cadence" : "");
                         break;
+                    case CourseType.ctPulse:
                     case CourseType.CT_PULSEGAMER: header += "Pulse"; break;
+                    case CourseType.ctRunning:
+                    case CourseType.ctSpeedDistance:
+                    case CourseType.ctWalking:
                     case CourseType.CT_ERGOSTECH:
                     case CourseType.CT_ERGOFIT:
                     case CourseType.CT_ERGOMETER:
@@ -210,7 +226,11 @@ namespace GARVATRO.CourseManager
                     string dataLine = "";
                     switch (Header.CourseType)
                     {
+                        case CourseType.ctBrakeLevel:
                         case CourseType.CT_SMART: dataLine = ((int)data.StepLength).ToString() + ";" + data.BrakeLevel.ToString(); break;
+                        case CourseType.ctFitness:
+                        case CourseType.ctPowerDistance:
+                        case CourseType.ctSport:
                         case CourseType.CT_EXERGAMER_2:
                         case CourseType.CT_EXERGAMER_2_1:
                         case CourseType.CT_EXERGAMER_3:
@@ -220,7 +240,11 @@ namespace GARVATRO.CourseManager
                             if (Header.IncludeCadence)
                                 dataLine += ";" + ((int)data.RPM).ToString();
                             break;
+                        case CourseType.ctPulse:
                         case CourseType.CT_PULSEGAMER: dataLine += ((int)data.StepLength).ToString() + ";" + ((int)data.Pulse).ToString(); break;
+                        case CourseType.ctRunning:
+                        case CourseType.ctSpeedDistance:
+                        case CourseType.ctWalking:
                         case CourseType.CT_ERGOSTECH:
                         case CourseType.CT_ERGOFIT:
                         case CourseType.CT_ERGOMETER:
