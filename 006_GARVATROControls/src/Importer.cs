@@ -450,10 +450,7 @@ namespace GARVATRO.Controls
                         else if (line == "[Trip]")
                         {
                             string tmp = reader.ReadLine();
-                            // The trip value is read in tenths. Integer division by 10 happens
-                            // before the mile correction, so 1234 becomes 123, and with miles set,
-                            // about 198.07.
-                            training.Distance = Convert.ToInt32(tmp) / 10 / (bMPH ? 0.621 : 1);
+                            training.Distance = Convert.ToInt32(tmp) / 10.0 / (bMPH ? 0.621 : 1);
                         }
                         else if (line == "[HRData]")
                         {

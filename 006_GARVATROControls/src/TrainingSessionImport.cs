@@ -126,7 +126,7 @@ namespace GARVATRO.Controls
                     training.DeviceCA = trainings[c].DeviceCalibration;
 
                     training.CourseType = CourseTypes.ctFitness;
-                    training.UserWeight = (double)(profile.Weight / 1000);
+                    training.UserWeight = (double)(profile.Weight / 1000.0);
                     training.UserAge = profile.Age;
 
                     // Points are added, and the session is marked as imported on the device, only

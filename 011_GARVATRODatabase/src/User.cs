@@ -406,7 +406,7 @@ namespace GARVATRO.Database
                             {
                                 Birthday = Convert.ToDateTime(reader.ReadElementContentAsString());
                             }
-                            catch (Exception) { }
+                            catch (Exception) when (reader.ReadState != ReadState.Error) { }
                             break;
                         case "EnergyUnit":
                             EnergyUnit = (Common.EnergyUnit)reader.ReadElementContentAsInt();
@@ -645,7 +645,7 @@ namespace GARVATRO.Database
                                 tr1.Dispose();
                                 ms.Dispose();
                             }
-                            catch (Exception) {}
+                            catch (Exception) when (reader.ReadState != ReadState.Error) {}
                             break;
                         default:
                             reader.Read();

@@ -435,6 +435,26 @@ namespace GARVATRO.Tests
             Assert.Equal(1, bt.IPN.ChainType);
         }
 
+        // A user file cut short inside an element is refused with the reader's error, as a cut
+        // anywhere else is; the read of the birthday does not swallow it and loop on.
+        [Fact]
+        public void UserFromXmlCutShortIsRefused()
+        {
+            User back = new User();
+            System.Threading.Tasks.Task<bool> read = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (XmlReader r = XmlReader.Create(new StringReader("<User><Name>Cut</Name><Birthday>1980-0")))
+                {
+                    r.ReadToFollowing("User");
+                    return back.fromXML(r.ReadSubtree());
+                }
+            });
+            AggregateException e = Assert.Throws<AggregateException>(() => read.Wait(10000));
+            Assert.IsType<XmlException>(e.InnerException);
+            Drain(db);
+            Assert.DoesNotContain(db.getAllUsers(), u => u.Name == "Cut");
+        }
+
         [Fact]
         public void ImportTrainingOverwritesTheStoredPoints()
         {

@@ -214,6 +214,8 @@ namespace GARVATRO.Tests
             Assert.Equal(t.Created, imported.Created);
             Assert.Equal(10, imported.Duration);
             Assert.Equal(75, imported.UserWeight);
+            // [Trip] holds the distance in tenths: 0.1 km
+            Assert.Equal(0.1, imported.Distance, 3);
             // HRM rows carry no distance: it is summed from speed and interval
             AssertSamePoints(t, imported, false);
         }
@@ -278,11 +280,15 @@ namespace GARVATRO.Tests
             Assert.Equal(points.Count, imported.getPoints().Count);
         }
 
-        // Files the importer cannot read stay out of the list; a known type without points is
-        // listed but not importable, and nothing is imported from it.
+        // Files the importer cannot read stay out of the list (an XML export cut short inside its
+        // training too, within the time limit of Import); a known type without points is listed
+        // but not importable, and nothing is imported from it.
         [Fact]
         public void UnreadableFilesAreNotImported()
         {
+            string xml = File.ReadAllText(Export(NewRide(NewUser("Sender")), ExportTypeEnum.etXML, "ride.xml"));
+            string cut = Path.Combine(dir, "cut.xml");
+            File.WriteAllText(cut, xml.Substring(0, xml.IndexOf("<Training>") + 40));
             string unknown = Path.Combine(dir, "notes.txt");
             File.WriteAllText(unknown, "no training");
             string broken = Path.Combine(dir, "broken.fit");
@@ -290,7 +296,7 @@ namespace GARVATRO.Tests
             string empty = Path.Combine(dir, "empty.hrm");
             File.WriteAllText(empty, "[Params]\nVersion=107\nSMode=000000000\nDate=20210305\nStartTime=18:30:00.0\n");
 
-            List<ImportItem> items = Import(user, unknown, broken, empty);
+            List<ImportItem> items = Import(user, unknown, broken, cut, empty);
             ImportItem item = Assert.Single(items);
             Assert.Equal(empty, item.Filename);
             Assert.False(item.CanImport);
@@ -379,7 +385,7 @@ namespace GARVATRO.Tests
         {
             string folder = Path.Combine(dir, "stick", ZendaNix.ErgoStick.StickData.FolderV2);
             Directory.CreateDirectory(Path.Combine(folder, ZendaNix.ErgoStick.StickData.TrainingFolderV2));
-            File.WriteAllText(Path.Combine(folder, ZendaNix.ErgoStick.StickData.UserFileV2), "<user><name>Bert</name><weight>800</weight></user>");
+            File.WriteAllText(Path.Combine(folder, ZendaNix.ErgoStick.StickData.UserFileV2), "<user><name>Bert</name><weight>805</weight></user>");
             File.WriteAllText(Path.Combine(folder, ZendaNix.ErgoStick.StickData.TrainingFolderV2, "0001.xml"),
                 "<training><id>1</id><interval>1000</interval><starttime>100</starttime><endtime>1900</endtime>" +
                 "<startDate>2024-03-05T10:15:00</startDate><distance>12345</distance><transmission>360</transmission>" +
@@ -419,7 +425,7 @@ namespace GARVATRO.Tests
             }
 
             Training t = OnlyTraining(user);
-            Assert.Equal(("Stick C120", 400, 7, "SH1X", 1800, 80.0), (t.Name, t.SoftwareVersion, t.DeviceID, t.DeviceKI, t.Duration, t.UserWeight));
+            Assert.Equal(("Stick C120", 400, 7, "SH1X", 1800, 80.5), (t.Name, t.SoftwareVersion, t.DeviceID, t.DeviceKI, t.Duration, t.UserWeight));
             // 0.1 + 0.133 km and (100 + 200) W * 4 * 1 s; the last sample adds nothing
             Assert.Equal(0.2333, t.Distance, 4);
             Assert.Equal(1.2, t.EnergyUse, 4);
