@@ -94,6 +94,7 @@ namespace GARVATRO {
             Controls.ControlsModel.Instance.SaveTrainingZones = _ViewModel.SaveTrainingZones;
             Controls.ControlsModel.Instance.AppTitle = AppTitle;
             Controls.ControlsModel.Instance.OnNeedSync += new EventHandler(Instance_OnNeedSync);
+            DeviceFactory.Instance.OnANTDeviceNeedsCalibration += new ANTDeviceNeedsCalibrationEvent(Instance_OnANTDeviceNeedsCalibration);
 
             Manager.IPN_WEEK = (string)Application.Current.Resources["IPN_Woche"];
             Manager.COURSE_ONLINE = (string)Application.Current.Resources["COURSE_ONLINE"];
@@ -113,6 +114,18 @@ namespace GARVATRO {
 
         private void Instance_OnNeedSync(object sender, EventArgs e) {
             SyncManager.DoSync();
+        }
+
+        /// <summary>
+        /// A trainer reports (ANT+ FE-C status) that it needs calibrating: its device gets the
+        /// calibration dialog, on the UI thread.
+        /// </summary>
+        private void Instance_OnANTDeviceNeedsCalibration(GARVATRO.Device.ANT.ANTDevice device) {
+            Helper.callDelegate(new Action(() => {
+                DeviceBase dev = DeviceFactory.Instance.Devices.Find(d => d.GetANTDevice() == device);
+                if (dev != null)
+                    DeviceCalibration.ShowCalibration(dev);
+            }));
         }
 
         public event EventHandler NewFirmwareAvailable {

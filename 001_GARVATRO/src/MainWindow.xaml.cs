@@ -43,9 +43,10 @@ namespace GARVATRO
         /// <summary>
         /// Makes the screens that are kept for the whole run, then asks for the licence: without a
         /// valid software licence the program runs only as an activated demo, and when neither is
-        /// given it closes.
+        /// given it closes. Then it asks the update server of the settings for a newer version;
+        /// the update dialog offers one.
         /// </summary>
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
             GARVATROModel.Instance.initControls();
 
@@ -59,8 +60,11 @@ namespace GARVATRO
                 if (!licensed)
                 {
                     Application.Current.Shutdown();
+                    return;
                 }
             }
+            if (await GARVATROModel.Instance.Update.checkUpdate(Config.Instance.UpdateAddress))
+                Update.Show(String.Format(GARVATROModel.GetResource("Msg_UpdateAvailable"), GARVATROModel.Instance.Update.NewVersion), GARVATROModel.Instance.Update.InfoUrl);
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)

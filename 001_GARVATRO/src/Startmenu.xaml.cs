@@ -92,5 +92,9 @@ namespace GARVATRO {
         private void btSettings_Click(object sender, RoutedEventArgs e) {
             GARVATROModel.Instance.Controller.ShowGeneralSettings();
         }
+
+        private void btInfo_Click(object sender, RoutedEventArgs e) {
+            GARVATROInfo.showInfo();
+        }
     }
 }

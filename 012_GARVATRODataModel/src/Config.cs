@@ -606,6 +606,17 @@ namespace GARVATRO.DataModel
             set { _PortalAddress = value; }
         }
 
+        /// <summary>
+        /// Address the updater asks for a newer program version (e.g. "http://127.0.0.1:8080/update");
+        /// empty: no update check.
+        /// </summary>
+        private string _UpdateAddress = "";
+        public string UpdateAddress
+        {
+            get { return _UpdateAddress; }
+            set { _UpdateAddress = value; }
+        }
+
 		private bool _useBetaServer;
 
         private bool _VEDontAskActivation;

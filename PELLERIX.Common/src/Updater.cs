@@ -6,9 +6,10 @@ using System.Threading.Tasks;
 namespace PELLERIX.Common
 {
     /// <summary>
-    /// Downloads the installer of a program update. The product's update key and version identify
-    /// the installation; DownloadUrl names the installer to fetch. Progress, errors and the end of
-    /// the download are reported on the application's main thread.
+    /// Asks the update server for a program update and downloads its installer. The product's
+    /// update key and version identify the installation; checkUpdate sets DownloadUrl, the
+    /// installer to fetch. Progress, errors and the end of the download are reported on the
+    /// application's main thread.
     /// </summary>
     public class Updater
     {
@@ -40,6 +41,12 @@ namespace PELLERIX.Common
         /// <summary>Address of the installer to download.</summary>
         public string DownloadUrl { get; set; }
 
+        /// <summary>Version the update server offers (set by checkUpdate).</summary>
+        public string NewVersion { get; private set; }
+
+        /// <summary>Address of the page that describes the update (set by checkUpdate).</summary>
+        public string InfoUrl { get; private set; }
+
         /// <summary>Full path of the downloaded installer, once the download has completed.</summary>
         public string DownloadedFile { get; private set; }
 
@@ -49,6 +56,41 @@ namespace PELLERIX.Common
         public EventHandler DownloadCompleted { get; set; }
         public DownloadProgress ProgressEvent { get; set; }
         public DownloadError DownloadErrorEvent { get; set; }
+
+        /// <summary>
+        /// Asks the update server at address (GET address?key=UpdateKey&amp;version=Version) whether a
+        /// newer version exists. Its answer is empty when there is none, else three lines: the new
+        /// version, the installer's address and the address of the page that describes it; they set
+        /// NewVersion, DownloadUrl and InfoUrl. True when there is an update; an empty address, an
+        /// unreachable server or an error answer give false.
+        /// </summary>
+        public async Task<bool> checkUpdate(string address)
+        {
+            DownloadUrl = NewVersion = InfoUrl = null;
+            if (string.IsNullOrEmpty(address))
+                return false;
+            try
+            {
+                using (HttpClient client = new HttpClient())
+                {
+                    if (!string.IsNullOrEmpty(UserAgent))
+                        client.DefaultRequestHeaders.UserAgent.ParseAdd(UserAgent);
+                    string answer = await client.GetStringAsync(address + "?key=" + Uri.EscapeDataString(updateKey) + "&version=" + Uri.EscapeDataString(version));
+                    string[] lines = answer.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (lines.Length < 3)
+                        return false;
+                    NewVersion = lines[0];
+                    DownloadUrl = lines[1];
+                    InfoUrl = lines[2];
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine("Updater::checkUpdate: " + ex.Message);
+                return false;
+            }
+        }
 
         /// <summary>
         /// Starts downloading the installer into folder and returns at once.

@@ -36,6 +36,9 @@ namespace Stubs.Portal
 
         public PortalStore Store { get; } = new PortalStore();
 
+        /// <summary>The update server beside the portal (under update/).</summary>
+        public UpdateService Updates { get; } = new UpdateService();
+
         /// <summary>Base address, e.g. http://127.0.0.1:port/ (every path answers; the SOAPAction picks the operation).</summary>
         public string BaseAddress { get; private set; }
 
@@ -118,6 +121,8 @@ namespace Stubs.Portal
         {
             try
             {
+                if (Updates.Answer(ctx, BaseAddress))
+                    return;
                 string action = (ctx.Request.Headers["SOAPAction"] ?? "").Trim('"');
                 if (!operations.TryGetValue(action, out Operation op))
                 {

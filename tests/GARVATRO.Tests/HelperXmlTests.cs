@@ -1,10 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using PELLERIX.Common;
+using Stubs.Portal;
 using Xunit;
 
 namespace GARVATRO.Tests
@@ -140,6 +143,56 @@ namespace GARVATRO.Tests
             doc.LoadXml("<t><Trackpoint id='1'/><Other/><Trackpoint id='2'><Trackpoint id='x'/></Trackpoint><!-- c --><Trackpoint id='3'/></t>");
             List<XmlElement> list = Helper.getElements(doc.DocumentElement, "Trackpoint");
             Assert.Equal(new[] { "1", "2", "3" }, list.ConvertAll(e => e.GetAttribute("id")).ToArray());
+        }
+    }
+
+    /// <summary>
+    /// PELLERIX.Common.Updater made as the program makes it (update key, program version) asks the
+    /// update server beside the portal stand-in on 127.0.0.1 (the program: Config.UpdateAddress).
+    /// </summary>
+    public class UpdaterTests
+    {
+        /// <summary>
+        /// A newer release of the key gives its download address, and the installer downloads from
+        /// it; the same version, or no address in the settings, gives none.
+        /// </summary>
+        [Fact]
+        public async Task NewerVersionGivesTheDownloadAddressTheSameVersionNone()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "UpdaterTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (PortalServer server = new PortalServer())
+            {
+                try
+                {
+                    server.Start();
+                    byte[] installer = Encoding.UTF8.GetBytes("installer of 3.5");
+                    server.Updates.Publish("<update-key>", "3.5.0.0", "Setup.exe", installer);
+                    string address = server.BaseAddress + UpdateService.Path;
+
+                    Updater current = new Updater("<update-key>", "3.5.0.0");
+                    Assert.False(await current.checkUpdate(address));
+                    Assert.Null(current.DownloadUrl);
+                    Assert.False(await current.checkUpdate(""));
+
+                    Updater old = new Updater("<update-key>", "3.4.0.0");
+                    Assert.True(await old.checkUpdate(address));
+                    Assert.Equal("3.5.0.0", old.NewVersion);
+                    Assert.Equal(server.BaseAddress + "update/0/Setup.exe", old.DownloadUrl);
+                    Assert.True(Uri.IsWellFormedUriString(old.InfoUrl, UriKind.Absolute));
+
+                    TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();
+                    old.DownloadCompleted = (sender, e) => done.TrySetResult(true);
+                    old.DownloadErrorEvent = ex => done.TrySetException(ex);
+                    old.downloadUpdate(folder);
+                    await done.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                    Assert.Equal(installer, File.ReadAllBytes(old.DownloadedFile));
+                }
+                finally
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
         }
     }
 }
