@@ -319,7 +319,8 @@ namespace GARVATRO
         }
 
         /// <summary>
-        /// Starts the selected course for the logged-in user (or the studio users), resuming a
+        /// Starts the selected course (an FTP course as set up in the FTP dialog) for the
+        /// logged-in user (or the studio users), asking whether to restart or continue a
         /// continuable training, and shows the training view. The device keeps its operation
         /// mode (no lower layer takes one). True when the training controller started.
         /// </summary>
@@ -329,6 +330,12 @@ namespace GARVATRO
             if (dm.SelectedCourse == null || dm.SelectedCourse.CourseObj == null)
                 return false;
             GARVATRO.CourseManager.Course course = dm.SelectedCourse.CourseObj;
+            if (course.FTPTrainingType != 0)
+            {
+                course = FTPTrainingSettings.GetFTPTrainingCourse(course);
+                if (course == null)
+                    return false;
+            }
             double start = GARVATROModel.Instance.TrainingSelectionControl.StartPosition;
             double target = GARVATROModel.Instance.TrainingSelectionControl.TargetPosition;
             if (!course.IsTimeBased)
@@ -340,7 +347,25 @@ namespace GARVATRO
             if (dm.StudioModus)
                 res = GARVATROModel.Instance.TrainingController.startMultiUserTraining(dm.StudioUsers, course, start, target, false, -1, -1);
             else if (dm.SelectedCourse.CanContinue && dm.SelectedCourse.ContinuableTraining != null)
-                res = GARVATROModel.Instance.TrainingController.continueTraining(dm.CurrentUser, dm.CurrentDevice, course, dm.SelectedCourse.ContinuableTraining);
+            {
+                Training last = dm.SelectedCourse.ContinuableTraining;
+                switch (ContinueTraining.ShowDialog())
+                {
+                    case ContinueTraining.ContinueResult.crContinue:
+                        res = GARVATROModel.Instance.TrainingController.continueTraining(dm.CurrentUser, dm.CurrentDevice, course, last);
+                        break;
+                    case ContinueTraining.ContinueResult.crRestart:
+                        res = GARVATROModel.Instance.TrainingController.startSingleUserTraining(dm.CurrentUser, dm.CurrentDevice, course, start, target, false, -1, -1);
+                        break;
+                    case ContinueTraining.ContinueResult.crContinueWithNewTraining:
+                        // a new training from where the last one stopped (seconds or km, as its start)
+                        res = GARVATROModel.Instance.TrainingController.startSingleUserTraining(dm.CurrentUser, dm.CurrentDevice, course,
+                            (last.StartPosition > -1 ? last.StartPosition : 0) + (course.IsTimeBased ? last.Duration : last.Distance), last.TargetPosition, false, -1, -1);
+                        break;
+                    default:
+                        return false;
+                }
+            }
             else
                 res = GARVATROModel.Instance.TrainingController.startSingleUserTraining(dm.CurrentUser, dm.CurrentDevice, course, start, target, false, -1, -1);
             if (res != TrainingController.Controller.START_SUCCESS)

@@ -193,7 +193,7 @@ namespace GARVATRO
             {
                 Course c = new Course();
                 c.Name = "P" + (list.Count + 1);
-                c.CourseType = GARVATRO.Database.Common.CourseType.Watt;
+                c.CourseType = GARVATRO.Database.Common.CourseType.Program;
                 c.IsDeviceCourse = true;
                 for (int i = start; i < start + STAGES && data[i] > 0; i++)
                 {

@@ -48,7 +48,7 @@ namespace GARVATRO.TrainingController
                 }
 
                 // LastSpeed is in km/h; dividing by 3.6 gives m/s, so with TimeDiff in
-                // milliseconds the step below adds kilometres. Example: 18 km/h for 500 ms adds 5
+                // seconds the step below adds kilometres. Example: 18 km/h for 500 ms adds 5
                 // m/s * 0.5 s = 2.5 m = 0.0025 km.
                 double lastSpeedMS = d.LastSpeed / 3.6;
 
@@ -276,7 +276,7 @@ namespace GARVATRO.TrainingController
                 tdata.Grade = grade;
 
 
-                // Same extrapolation as the ergometer: km/h to m/s, times TimeDiff in ms, divided
+                // Same extrapolation as the ergometer: km/h to m/s, times TimeDiff in s, divided
                 // by 1000 gives km.
                 double lastSpeedMS = d.LastSpeed / 3.6;
 

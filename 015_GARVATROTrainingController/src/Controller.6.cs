@@ -85,8 +85,8 @@ namespace GARVATRO.TrainingController
 
                 #region speed management
 
-                // Speed in m/s times TimeDiff in milliseconds divided by 1000 gives the distance
-                // covered this tick. For example, 36 km/h over 500 ms gives 10 * 500 / 1000 = 5.
+                // Speed in m/s times TimeDiff in seconds divided by 1000 gives the kilometres
+                // covered this tick. For example, 36 km/h over 0.5 s gives 10 * 0.5 / 1000 = 0.005.
                 deltaPedal = (lastBikeSpeedMetersPerSecond*tu.TimeDiff/1000);
 
                 newBikeSpeedMs = er.HeightDistance + deltaPedal;

@@ -166,7 +166,7 @@ namespace GARVATRO.TrainingController
         public int StudioPlace { get; set; }
 
         /// <summary>
-        /// Milliseconds between the last two device samples (set by calculateTimeDiff).
+        /// Seconds between the last two device samples (set by calculateTimeDiff).
         /// </summary>
         public double TimeDiff { get; private set; }
 
@@ -184,7 +184,7 @@ namespace GARVATRO.TrainingController
         public void calculateTimeDiff()
         {
             DateTime now = DateTime.Now;
-            TimeDiff = (now - _lastDataTime).TotalMilliseconds;
+            TimeDiff = (now - _lastDataTime).TotalSeconds;
             _lastDataTime = now;
         }
 

@@ -138,6 +138,26 @@ namespace GARVATRO.Tests
             return c;
         }
 
+        /// <summary>
+        /// A height profile running north, a point every 100 m with the given heights.
+        /// </summary>
+        private static Course HillCourse(params double[] heights)
+        {
+            Course c = new Course();
+            c.ID = 4712;
+            c.Name = "Hill";
+            c.CourseType = DBCommon.CourseType.ctHeightProfile;
+            for (int i = 0; i < heights.Length; i++)
+            {
+                CoursePoint p = new CoursePoint();
+                p.Position2D = new WMGeo.Point2D(500000, 5320000 + 100 * i);
+                p.Height = heights[i];
+                c.addPoint(p);
+            }
+            c.calculateDistances();
+            return c;
+        }
+
         #region jobs
 
         [Fact]
@@ -165,6 +185,47 @@ namespace GARVATRO.Tests
             Assert.True(stored.Duration >= 40);
             Assert.Equal(tu.TrainingDataRecords.Count, stored.getPoints().Count);
             Assert.True(tu.CourseInfoData.Finished);
+        }
+
+        [Fact]
+        public void HillCourse_AdvancesBySpeedTimesTime_AndSetsThePowerOfTheSlopeAtThePosition()
+        {
+            ergo.TimeFactor = 6;
+            DeviceErgoMeter dev = Connect(3);
+            User u = NewUser("Olga", 70);
+            // 1100 m: 10 % for 400 m, then flat; the ride starts 20 m below the crest
+            Course hill = HillCourse(100, 110, 120, 130, 140, 140, 140, 140, 140, 140, 140, 140);
+            Assert.Equal(1, controller.startSingleUserTraining(u, dev, hill, 0.38, -1, false, -1, -1));
+            TrainingUser tu = controller.Users[0];
+            Assert.True(WaitFor(() => tu.IsAtEnd || (tu.TrainingDataRecords.Count > 2 && tu.LastTrainingData.Distance > 0.04), 20000));
+            // the device (400 W at most) leaves its maximum once the rider is over the crest
+            Assert.True(WaitFor(() => ergo.Power < dev.MaxValue));
+            controller.stopTraining(true);
+            Assert.False(tu.IsAtEnd);
+
+            List<TrainingData> rec = tu.TrainingDataRecords;
+            for (int i = 1; i < rec.Count; i++)
+            {
+                // km/h * s: the step of the speed of the tick before over the time between the ticks
+                double seconds = (tu.TimeDist[i].Time - tu.TimeDist[i - 1].Time).TotalSeconds;
+                double step = rec[i - 1].Speed / 3.6 * seconds / 1000;
+                Assert.InRange(rec[i].Distance - rec[i - 1].Distance, step * 0.75, step * 1.25);
+            }
+            foreach (TrainingData d in rec)
+            {
+                int index;
+                CoursePoint p;
+                double pitch;
+                WMGeo.Vector2D dir;
+                Assert.True(hill.calculatePathPoint(0, 0.38 + d.Distance, out index, out p, out pitch, out dir));
+                Assert.Equal(pitch * 100, d.Grade, 6);
+            }
+            TrainingData up = rec.First(), flat = rec.Last();
+            Assert.Equal(10, up.Grade, 6);
+            Assert.Equal(0, flat.Grade, 6);
+            Assert.True(up.TargetPower > flat.TargetPower);
+            // in 5 W steps
+            Assert.InRange(ergo.Power, flat.TargetPower - 5, flat.TargetPower + 5);
         }
 
         [Fact]
