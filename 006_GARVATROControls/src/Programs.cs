@@ -565,7 +565,7 @@ namespace GARVATRO.Controls
             }
             else
             {
-                course.CourseType = CourseTypes.Watt;
+                course.CourseType = CourseTypes.Program;
             }
 
             // 170 is the default when the profile has neither a max pulse nor a birthdate.
