@@ -31,7 +31,7 @@ using System.Net.Security;
 
 namespace GARVATRO {
 	/// <summary>
-	/// The steps of App's constructor that need no window, in the order it runs them.
+	/// The steps of App's start that need no window, in the order it runs them.
 	/// </summary>
 	public static class AppStart {
 		/// <summary>
@@ -83,6 +83,17 @@ namespace GARVATRO {
 			else {
 				return "en";
 			}
+		}
+
+		/// <summary>
+		/// The auto-logout logs the user out with logout (as the menu's Logout does) and ends its
+		/// countdown; every key of a device panel or controller counts as the user's interaction.
+		/// </summary>
+		public static void joinAutoLogout(Action logout) {
+			AutoLogout autoLogout = GARVATRODataModel.Instance.AutoLogoutObject;
+			autoLogout.Logout += (s, e) => { autoLogout.Active = false; logout(); };
+			DeviceFactory.Instance.OnKeyPanel += args => autoLogout.userInteraction();
+			DeviceFactory.Instance.OnControllerEvent += args => autoLogout.userInteraction();
 		}
 	}
 
@@ -403,6 +414,8 @@ namespace GARVATRO {
 			else {
 				GARVATROModel.Instance.DataModel.PanelConfiguration.Load(configFolder + "GARVATRO3PanelConfig.xml");
 			}
+			// the paired remote apps and the program's ID, saved on every pairing
+			RemoteControl.Instance.LoadConfig(configFolder + "GARVATRO3Remote.dat");
 			DB.LABEL_IMPORTED_USERS = (string)Resources["DB_Label_ImportedUsers"];
 			// Without the database the app cannot run, so startup ends with exit code 1.
 			if (!GARVATROModel.Instance.InitGARVATRODatabase()) {
@@ -456,6 +469,10 @@ namespace GARVATRO {
 					Config.Instance.ZoneConfigs.Add(item);
 				}
 			}
+			// the mouse and the keys in any window count as interaction, as the device keys do
+			AppStart.joinAutoLogout(GARVATROModel.Instance.Controller.LogoutUser);
+			EventManager.RegisterClassHandler(typeof(Window), UIElement.PreviewMouseDownEvent, new System.Windows.Input.MouseButtonEventHandler((s, ev) => GARVATRODataModel.Instance.AutoLogoutObject.userInteraction()), true);
+			EventManager.RegisterClassHandler(typeof(Window), UIElement.PreviewKeyDownEvent, new System.Windows.Input.KeyEventHandler((s, ev) => GARVATRODataModel.Instance.AutoLogoutObject.userInteraction()), true);
 			// startup
 			GARVATROModel.Instance.View.startUp();
 			}

@@ -272,26 +272,41 @@ namespace GARVATRO.DataModel
         }
 
         /// <summary>
-        /// The ResultCode of an answer (every portal has its own ResponseBase); -100 for none.
+        /// The ResultCode of an answer (every portal has its own ResponseBase); -99 for none.
         /// </summary>
         private static int code(object response)
         {
             if (response == null)
-                return -100;
+                return -99;
             return (int)response.GetType().GetProperty("ResultCode").GetValue(response);
         }
 
+        // The newest request of each list (its done), so that an older answer arriving later is dropped.
+        private Dictionary<MethodInfo, long> _newest = new Dictionary<MethodInfo, long>();
+        private long _requestCount;
+
+        private long newest(Action<object> done)
+        {
+            lock (_newest)
+                return _newest[done.Method] = ++_requestCount;
+        }
+
         /// <summary>
-        /// Calls the portal in the background and hands a successful answer to done.
+        /// Calls the portal in the background and hands a successful answer to done, when it
+        /// answers the newest request of that list.
         /// </summary>
         private void load(object client, string method, object request, Action<object> done)
         {
+            long number = newest(done);
             Task.Run(() =>
             {
                 object response = call(client, method, request);
-                if (code(response) > 0)
+                lock (_newest)
                 {
-                    done(response);
+                    if (code(response) > 0 && _newest[done.Method] == number)
+                    {
+                        done(response);
+                    }
                 }
             });
         }
@@ -302,12 +317,19 @@ namespace GARVATRO.DataModel
         /// </summary>
         private void load(object client, string method, object request, string loadingProperty, Action<object> done)
         {
+            long number = newest(done);
             GetType().GetProperty(loadingProperty).SetValue(this, true);
             Task.Run(() =>
             {
                 object response = call(client, method, request);
-                done(code(response) > 0 ? response : null);
-                GetType().GetProperty(loadingProperty).SetValue(this, false);
+                lock (_newest)
+                {
+                    if (_newest[done.Method] == number)
+                    {
+                        done(code(response) > 0 ? response : null);
+                        GetType().GetProperty(loadingProperty).SetValue(this, false);
+                    }
+                }
             });
         }
 

@@ -36,6 +36,9 @@ namespace Stubs.Portal
 
         public PortalStore Store { get; } = new PortalStore();
 
+        /// <summary>The error report service on the same host.</summary>
+        public ReportService Reports { get; } = new ReportService();
+
         /// <summary>Base address, e.g. http://127.0.0.1:port/ (every path answers; the SOAPAction picks the operation).</summary>
         public string BaseAddress { get; private set; }
 
@@ -119,6 +122,8 @@ namespace Stubs.Portal
             try
             {
                 string action = (ctx.Request.Headers["SOAPAction"] ?? "").Trim('"');
+                if (Reports.Answer(action, ctx))
+                    return;
                 if (!operations.TryGetValue(action, out Operation op))
                 {
                     ctx.Response.StatusCode = 404;

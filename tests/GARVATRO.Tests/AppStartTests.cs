@@ -1,6 +1,7 @@
 extern alias ELLATOR;
 using System;
 using System.IO;
+using System.Xml.Linq;
 using GARVATRO.CourseManager;
 using GARVATRO.Database;
 using GARVATRO.DataModel;
@@ -8,6 +9,8 @@ using GARVATRO.Device;
 using PELLERIX.CommonPCL;
 using Xunit;
 using ELLATOR::GARVATRO;
+using ELLATOR::GARVATRO.ErrorReport;
+using Stubs.Portal;
 
 namespace GARVATRO.Tests
 {
@@ -81,6 +84,37 @@ namespace GARVATRO.Tests
             finally
             {
                 Config.Instance.Language = language;
+            }
+        }
+
+        [Fact]
+        public void ErrorReport_ReachesThePortalOfTheSettings()
+        {
+            PortalServer portal = new PortalServer();
+            portal.Start();
+            string address = Config.Instance.PortalAddress;
+            try
+            {
+                // App.sendReport's client, with the portal host of the settings
+                Config.Instance.PortalAddress = portal.BaseAddress.TrimEnd('/');
+                Report report = new Report
+                {
+                    Application = new AppInfo { Name = "ELNERIO WORLD TOURS", Version = "3.4" },
+                    ProblemDate = DateTime.Now,
+                    Exception = new ExceptionInfo { ExceptionType = "InvalidOperationException", Message = "broken", InnerException = new ExceptionInfo { Message = "inner" } }
+                };
+                new ReportServiceSoapClient().reportProblem(report);
+
+                XElement got = Assert.Single(portal.Reports.Reports);
+                XNamespace ns = ReportService.Namespace;
+                Assert.Equal("3.4", got.Element(ns + "Application").Element(ns + "Version").Value);
+                Assert.Equal("broken", got.Element(ns + "Exception").Element(ns + "Message").Value);
+                Assert.Equal("inner", got.Element(ns + "Exception").Element(ns + "InnerException").Element(ns + "Message").Value);
+            }
+            finally
+            {
+                Config.Instance.PortalAddress = address;
+                portal.Dispose();
             }
         }
 

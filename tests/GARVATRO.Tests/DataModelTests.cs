@@ -1,3 +1,4 @@
+extern alias ELLATOR;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -333,6 +334,147 @@ namespace GARVATRO.Tests
             Assert.NotNull(state.GetType().GetProperty("Error").GetValue(state));
         }
 
+        [Fact]
+        public void Services_UnreachablePortal_AnswersMinus99_TheCodeOfTheDialogs()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Config.Instance.PortalAddress = "http://127.0.0.1:" + port + "/";
+            ServiceModel services = new ServiceModel();
+            try
+            {
+                // ForgotPassword and RegisterUser show "no server connection" for -99
+                Assert.Equal(-99, services.forgotPassword("anna@example.invalid"));
+            }
+            finally
+            {
+                services.Dispose();
+                Config.Instance.PortalAddress = fx.Portal.BaseAddress;
+            }
+        }
+
+        /// <summary>
+        /// Passes the portal requests on to the portal stand-in, holding those that name the ID 1
+        /// until Release is set.
+        /// </summary>
+        private sealed class HoldingProxy : IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+            private readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+            private readonly string target;
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim(false);
+            public int HeldAnswered;
+            public string Address;
+
+            public HoldingProxy(string target)
+            {
+                this.target = target;
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Address = "http://127.0.0.1:" + port + "/";
+                listener.Prefixes.Add(Address);
+                listener.Start();
+                new Thread(Run) { IsBackground = true }.Start();
+            }
+
+            private void Run()
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try
+                    {
+                        ctx = listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    ThreadPool.QueueUserWorkItem(_ => Pass(ctx));
+                }
+            }
+
+            private void Pass(HttpListenerContext ctx)
+            {
+                try
+                {
+                    MemoryStream body = new MemoryStream();
+                    ctx.Request.InputStream.CopyTo(body);
+                    bool held = Encoding.UTF8.GetString(body.ToArray()).Contains("ID>1<");
+                    if (held)
+                        Release.Wait(10000);
+                    System.Net.Http.HttpRequestMessage request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, target + ctx.Request.Url.AbsolutePath.TrimStart('/'));
+                    request.Content = new System.Net.Http.ByteArrayContent(body.ToArray());
+                    request.Content.Headers.TryAddWithoutValidation("Content-Type", ctx.Request.ContentType);
+                    request.Headers.TryAddWithoutValidation("SOAPAction", ctx.Request.Headers["SOAPAction"]);
+                    System.Net.Http.HttpResponseMessage response = http.Send(request);
+                    byte[] answer = response.Content.ReadAsByteArrayAsync().Result;
+                    ctx.Response.StatusCode = (int)response.StatusCode;
+                    ctx.Response.ContentType = response.Content.Headers.ContentType.ToString();
+                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+                    ctx.Response.Close();
+                    if (held)
+                        Interlocked.Increment(ref HeldAnswered);
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            public void Dispose()
+            {
+                Release.Set();
+                listener.Close();
+                http.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Services_AnOlderAnswerArrivingLast_DoesNotReplaceTheNewestOne()
+        {
+            // accounts 1 and 2 exist
+            ServiceModel fixtureServices = GARVATRODataModel.Instance.Services;
+            for (int i = 0; i < 2; i++)
+            {
+                string name = "rider-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                Assert.Equal(1, fixtureServices.registerNewUser(name, "pw-" + name, name, name + "@example.invalid"));
+            }
+            HoldingProxy proxy = new HoldingProxy(fx.Portal.BaseAddress);
+            Config.Instance.PortalAddress = proxy.Address;
+            ServiceModel services = new ServiceModel();
+            int groupRacesChanged = 0;
+            services.PropertyChanged += (s, e) => { if (e.PropertyName == "GroupRaces") Interlocked.Increment(ref groupRacesChanged); };
+            try
+            {
+                // the answers for group 1 and user 1 are held back until those for 2 were applied
+                services.loadGroupRaces(1);
+                services.loadUserProfile(1);
+                services.loadGroupRaces(2);
+                services.loadUserProfile(2);
+                WaitFor(() => groupRacesChanged == 1 && services.UserProfile != null && !services.UserProfileLoading, "newest answers");
+                List<EvvoVan.Race.RaceObject> races = services.GroupRaces;
+                EvvoVan.User.UserProfileObject profile = services.UserProfile;
+
+                proxy.Release.Set();
+                WaitFor(() => proxy.HeldAnswered == 2, "older answers");
+                Thread.Sleep(500);
+                Assert.Equal(1, groupRacesChanged);
+                Assert.Same(races, services.GroupRaces);
+                Assert.Same(profile, services.UserProfile);
+                Assert.False(services.UserProfileLoading);
+            }
+            finally
+            {
+                services.Dispose();
+                proxy.Dispose();
+                Config.Instance.PortalAddress = fx.Portal.BaseAddress;
+            }
+        }
+
         private static void UseSyncAccount(string name)
         {
             ServiceModel services = GARVATRODataModel.Instance.Services;
@@ -647,6 +789,46 @@ namespace GARVATRO.Tests
             }
         }
 
+        [Fact]
+        public void Remote_PairingSurvivesANewStart_OverTheSameConfigFile()
+        {
+            // as App's start loads it: no file yet
+            string file = Path.Combine(dir, "GARVATRO3Remote.dat");
+            RemoteControl host = RemoteControl.Instance;
+            host.LoadConfig(file);
+            string trainerID = host.MyID;
+            host.DiscoveryActive = true;
+            NewClientWantConnection accept = (id, name) => host.AcceptClient(id);
+            host.OnNewClientWantConnection += accept;
+            RemoteControlClient.Initialize(RemoteControl.Cryptor);
+            RemoteControlClient app = RemoteControlClient.Instance;
+            app.MyID = Guid.NewGuid().ToString();
+            string acceptedBy = null;
+            AcceptEvent onAccept = (ep, id) => acceptedBy = id;
+            app.OnAccept += onAccept;
+            try
+            {
+                app.RemoteIP = GARVATRODataModel.Platform.CreateIPEndPoint(GARVATRODataModel.Platform.CreateIPAddress("127.0.0.1"), 9007);
+                app.Connect();
+                WaitFor(() => acceptedBy != null, "not paired");
+            }
+            finally
+            {
+                app.OnAccept -= onAccept;
+                host.OnNewClientWantConnection -= accept;
+                host.DiscoveryActive = false;
+            }
+
+            // the next start: a new ID and no apps until the same file is loaded
+            RemoteControl restarted = (RemoteControl)Activator.CreateInstance(typeof(RemoteControl), true);
+            Assert.NotEqual(trainerID, restarted.MyID);
+            restarted.LoadConfig(file);
+            Assert.Equal(trainerID, restarted.MyID);
+            RemoteClient paired = Assert.Single(restarted.Clients);
+            Assert.Equal(app.MyID, paired.GUID);
+            Assert.True(paired.Paired);
+        }
+
         #endregion
 
         #region download
@@ -846,6 +1028,42 @@ namespace GARVATRO.Tests
             finally
             {
                 a.Logout -= onLogout;
+                a.Active = false;
+                Config.Instance.AutoLogout = false;
+            }
+        }
+
+        [Fact]
+        public void AutoLogout_AsAppJoinsIt_LogsTheUserOutOnce_AndADeviceKeyRestartsTheCountdown()
+        {
+            AutoLogout a = GARVATRODataModel.Instance.AutoLogoutObject;
+            int logouts = 0;
+            ELLATOR::GARVATRO.AppStart.joinAutoLogout(() => logouts++);
+            Config.Instance.AutoLogout = true;
+            Config.Instance.AutoLogoutTime = 1;
+            try
+            {
+                a.Active = false;
+                a.Active = true;
+                for (int i = 0; i < 59; i++)
+                    fx.AutoLogoutTick(null);
+                DeviceFactory.Instance.emitKeyPanelEvent(new KeyPanelEventArgs(5, 1, true, true, 1, KeyEventSource.kesPanel));
+                DeviceFactory.Instance.emitKeyPanelEvent(new KeyPanelEventArgs(5, 1, false, false, 0, KeyEventSource.kesPanel));
+                Assert.Equal(60, a.Timeout);
+                for (int i = 0; i < 59; i++)
+                    fx.AutoLogoutTick(null);
+                Assert.Equal(0, logouts);
+
+                fx.AutoLogoutTick(null);
+                Assert.Equal(1, logouts);
+                // logged out once: the countdown has ended
+                Assert.False(a.Active);
+                for (int i = 0; i < 100; i++)
+                    fx.AutoLogoutTick(null);
+                Assert.Equal(1, logouts);
+            }
+            finally
+            {
                 a.Active = false;
                 Config.Instance.AutoLogout = false;
             }

@@ -91,14 +91,20 @@ namespace GARVATRO.ErrorReport {
     }
 
     /// <summary>
-    /// Client of the report web service. The parameterless constructor takes its address from
-    /// EndpointAddress, the setting the program's config gives it; without one no report is sent.
+    /// Client of the report web service. The parameterless constructor takes its address from the
+    /// settings as the portal clients do: ReportService.asmx on the host of Config.PortalAddress;
+    /// without one no report is sent.
     /// </summary>
     public class ReportServiceSoapClient : ClientBase<ReportServiceSoap>, ReportServiceSoap {
-        public static string EndpointAddress { get; set; }
+        public static string EndpointAddress {
+            get {
+                string address = GARVATRO.DataModel.Config.Instance.PortalAddress;
+                return address + (address.EndsWith("/") ? "" : "/") + "ReportService.asmx";
+            }
+        }
 
         public ReportServiceSoapClient() :
-                base(new BasicHttpBinding(), new System.ServiceModel.EndpointAddress(EndpointAddress)) {
+                base(new BasicHttpBinding(EndpointAddress.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None), new System.ServiceModel.EndpointAddress(EndpointAddress)) {
         }
 
         public ReportServiceSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) :
