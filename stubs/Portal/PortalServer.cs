@@ -39,6 +39,9 @@ namespace Stubs.Portal
         /// <summary>The update server beside the portal (under update/).</summary>
         public UpdateService Updates { get; } = new UpdateService();
 
+        /// <summary>The error report service on the same host.</summary>
+        public ReportService Reports { get; } = new ReportService();
+
         /// <summary>Base address, e.g. http://127.0.0.1:port/ (every path answers; the SOAPAction picks the operation).</summary>
         public string BaseAddress { get; private set; }
 
@@ -124,6 +127,8 @@ namespace Stubs.Portal
                 if (Updates.Answer(ctx, BaseAddress))
                     return;
                 string action = (ctx.Request.Headers["SOAPAction"] ?? "").Trim('"');
+                if (Reports.Answer(action, ctx))
+                    return;
                 if (!operations.TryGetValue(action, out Operation op))
                 {
                     ctx.Response.StatusCode = 404;
