@@ -1,7 +1,7 @@
 // Stand-in for the online portal's SOAP web services (the servers behind EvvoVan's 11 portal clients).
 // A plain SOAP 1.1 responder on 127.0.0.1: it reads the SOAPAction, finds the operation in EvvoVan's
 // service contracts, reads the request with the contract's own types and answers with the response type.
-// The answers come from PortalStore; the activation portal always refuses.
+// The answers come from PortalStore; the activation portal always refuses. Videos are served by VideoFiles.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,13 +64,18 @@ namespace Stubs.Portal
             }
         }
 
-        public void Start()
+        /// <summary>Starts on the port given, or on a free one (0).</summary>
+        public void Start(int port = 0)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             BaseAddress = "http://127.0.0.1:" + port + "/";
+            Store.VideoAddress = BaseAddress + "rlv/";
             listener.Prefixes.Add(BaseAddress);
             listener.Start();
             thread = new Thread(Run) { IsBackground = true, Name = "PortalServer" };
@@ -118,6 +123,8 @@ namespace Stubs.Portal
         {
             try
             {
+                if (VideoFiles.Serve(ctx, Store.RLVFolder))
+                    return;
                 string action = (ctx.Request.Headers["SOAPAction"] ?? "").Trim('"');
                 if (!operations.TryGetValue(action, out Operation op))
                 {

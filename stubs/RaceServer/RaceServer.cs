@@ -1,7 +1,9 @@
 // Stand-in for the online race server that GARVATRO.OnlineClient (014) talks to over TCP.
 // A plain server on 127.0.0.1: it reads the client's BinMsgIO messages (MessageTypes of 014), keeps
-// the logged-in users and their races, answers the lists, and relays joins, leaves, chat and race
-// data to the other clients in the same formats that 014's MessageDispatcher reads.
+// the logged-in users (and the studio users logged in on a connection) and their races, answers the
+// lists, and relays joins, leaves, kicks, race updates, bots, countdowns, chat and race data to the
+// other clients in the same formats that 014's MessageDispatcher reads. Logins are checked against the
+// accounts of AddAccount and those FindAccount finds (the portal stand-in's users).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,13 +37,15 @@ namespace Stubs.RaceServer
             public long Birth;
             public double Height, Weight;
             public bool Gender;
+            public List<Account> Studio = new List<Account>();
         }
 
         private class Member
         {
             public Account User;
-            public Connection Conn;     // null while the user is away from a started race
+            public Connection Conn;     // null while the user is away from a started race, and for a bot
             public bool Finished;
+            public bool Bot;
         }
 
         private class GameRace
@@ -60,15 +64,36 @@ namespace Stubs.RaceServer
             public List<Member> Members = new List<Member>();
         }
 
+        /// <summary>The port the program connects to (ServiceModel.GARVATROServerPort).</summary>
+        public const int DefaultPort = 9009;
+        private const long FirstBotID = 1000000;
+
         private readonly object sync = new object();
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener listener;
         private readonly List<Connection> connections = new List<Connection>();
         private readonly List<Account> accounts = new List<Account>();
         private readonly List<GameRace> races = new List<GameRace>();
         private int nextRaceID = 1;
+        private long nextBotID = FirstBotID;
         private bool stopped;
 
+        public RaceServer() : this(DefaultPort)
+        {
+        }
+
+        /// <summary>Listens on the port given, or on a free one (0).</summary>
+        public RaceServer(int port)
+        {
+            listener = new TcpListener(IPAddress.Loopback, port);
+        }
+
         public int Port { get; private set; }
+
+        /// <summary>
+        /// Finds an account that AddAccount did not add: user name to ID, name and password, or null
+        /// (e.g. PortalStore.FindAccount).
+        /// </summary>
+        public Func<string, Tuple<long, string, string>> FindAccount { get; set; }
 
         public string Host { get { return "127.0.0.1"; } }
 
@@ -218,7 +243,7 @@ namespace Stubs.RaceServer
 
         private static void ToMembers(GameRace r, BinMsgIO m, Connection except = null)
         {
-            SendAll(r.Members.Where(mb => mb.Conn != null && mb.Conn != except).Select(mb => mb.Conn), m);
+            SendAll(r.Members.Where(mb => mb.Conn != null && mb.Conn != except).Select(mb => mb.Conn).Distinct(), m);
         }
 
         private static string PasswordHash(string user, string password)
@@ -270,13 +295,13 @@ namespace Stubs.RaceServer
                     Send(c, New(34));
                     break;
                 case 44:
-                    UserList(c, LoggedIn().ToList());
+                    UserList(c, LoggedIn().Select(x => new Member { User = x.User, Conn = x }));
                     break;
                 case 35:
                     if (c.Race == null)
                         Error(c, -8, "not in a race");
                     else
-                        UserList(c, c.Race.Members.Where(m => m.Conn != null).Select(m => m.Conn).ToList());
+                        UserList(c, c.Race.Members.Where(m => m.Conn != null || m.Bot));
                     break;
                 case 58:
                     c.Birth = msg.getInt64Value();
@@ -346,7 +371,28 @@ namespace Stubs.RaceServer
                     }
                     break;
                 case 65:
-                    RaceData(c, msg);
+                case 66:
+                case 67:
+                case 68:
+                    RaceData(c, msg, type);
+                    break;
+                case 11:
+                    UpdateRace(c, msg);
+                    break;
+                case 13:
+                    Kick(c, msg.getInt64Value());
+                    break;
+                case 60:
+                    CallBot(c, msg.getIntValue(), msg.getStringValue(), msg.getInt64Value());
+                    break;
+                case 61:
+                    StudioLogin(c, msg.getStringValue(), msg.getStringValue());
+                    break;
+                case 69:
+                    CountDown(c);
+                    break;
+                case 70:
+                    ChatV2(c, (sbyte)msg.getByteValue(), msg.getInt64Value(), msg.getStringValue());
                     break;
                 case 23:
                     Finished(c, msg.getInt64Value());
@@ -361,15 +407,41 @@ namespace Stubs.RaceServer
             }
         }
 
+        /// <summary>The account of a login, or null when the user is unknown or the password hash is wrong.</summary>
+        private Account Check(string user, string hash)
+        {
+            Account acc;
+            Tuple<long, string, string> found = FindAccount != null ? FindAccount(user) : null;
+            if (found != null)
+            {
+                // kept, so that every login of the user is the same account
+                acc = accounts.FirstOrDefault(a => a.ID == found.Item1);
+                if (acc == null)
+                    accounts.Add(acc = new Account { ID = found.Item1 });
+                acc.Username = found.Item2;
+                acc.Password = found.Item3;
+            }
+            else
+                acc = accounts.FirstOrDefault(a => string.Equals(a.Username, user, StringComparison.OrdinalIgnoreCase));
+            if (acc == null || !string.Equals(PasswordHash(acc.Username, acc.Password), hash, StringComparison.OrdinalIgnoreCase))
+                return null;
+            return acc;
+        }
+
+        private bool InUse(Connection c, Account acc)
+        {
+            return connections.Any(x => x != c && (x.User == acc || x.Studio.Contains(acc)));
+        }
+
         private void Login(Connection c, string user, string hash)
         {
-            Account acc = accounts.FirstOrDefault(a => string.Equals(a.Username, user, StringComparison.OrdinalIgnoreCase));
-            if (acc == null || !string.Equals(PasswordHash(acc.Username, acc.Password), hash, StringComparison.OrdinalIgnoreCase))
+            Account acc = Check(user, hash);
+            if (acc == null)
             {
                 Error(c, -2, "login failed");
                 return;
             }
-            if (connections.Any(x => x != c && x.User == acc))
+            if (InUse(c, acc))
             {
                 Error(c, -13, "name in use");
                 return;
@@ -396,14 +468,15 @@ namespace Stubs.RaceServer
             SendAll(LoggedIn().Where(x => x != c), nu);
         }
 
-        private static void UserList(Connection c, List<Connection> users)
+        private static void UserList(Connection c, IEnumerable<Member> users)
         {
             Send(c, New(36));
-            foreach (Connection u in users)
+            foreach (Member mb in users.ToList())
             {
+                Connection u = mb.Conn ?? new Connection { Ready = true };      // a bot is always ready
                 BinMsgIO m = New(37);
-                m.writeInt64Value(u.User.ID);
-                m.writeStringValue(u.User.Username);
+                m.writeInt64Value(mb.User.ID);
+                m.writeStringValue(mb.User.Username);
                 m.writeBoolValue(u.Ready);
                 m.writeInt64Value(u.Birth);
                 m.writeDoubleValue(u.Height);
@@ -440,6 +513,22 @@ namespace Stubs.RaceServer
             m.writeIntValue(r.Automatic);
             m.writeIntValue(r.TargetPulse);
             m.writeInt64Value(0);
+            m.writeBinMsgIOValue(Course(r));
+            m.writeInt64Value(r.DBID);
+            m.writeBoolValue(r.FixTargetPulse);
+            m.writeFloatValue(r.StartDistance);
+            m.writeFloatValue(r.TargetDistance);
+            m.writeInt64Value(r.StartTime.Ticks);
+            m.writeIntValue(r.RouteStartPointID);
+            m.writeIntValue(r.RouteEndPointID);
+            m.writeFloatValue(r.HeadwindDirection);
+            m.writeFloatValue(r.HeadwindSpeed);
+            m.writeBoolValue(r.DisableWindShadow);
+            return m;
+        }
+
+        private static BinMsgIO Course(GameRace r)
+        {
             BinMsgIO course = new BinMsgIO();
             course.initWriter();
             course.writeMessageType(52);
@@ -456,18 +545,7 @@ namespace Stubs.RaceServer
             course.writeDoubleValue(0);
             course.writeDoubleValue(0);
             course.writeDoubleValue(0);
-            m.writeBinMsgIOValue(course);
-            m.writeInt64Value(r.DBID);
-            m.writeBoolValue(r.FixTargetPulse);
-            m.writeFloatValue(r.StartDistance);
-            m.writeFloatValue(r.TargetDistance);
-            m.writeInt64Value(r.StartTime.Ticks);
-            m.writeIntValue(r.RouteStartPointID);
-            m.writeIntValue(r.RouteEndPointID);
-            m.writeFloatValue(r.HeadwindDirection);
-            m.writeFloatValue(r.HeadwindSpeed);
-            m.writeBoolValue(r.DisableWindShadow);
-            return m;
+            return course;
         }
 
         private void CreateRace(Connection c, BinMsgIO msg)
@@ -552,12 +630,17 @@ namespace Stubs.RaceServer
                 m = new Member { User = c.User };
                 r.Members.Add(m);
             }
-            m.Conn = c;
+            // the studio users of the connection ride along
+            foreach (Account s in c.Studio.Where(s => !r.Members.Any(x => x.User == s)))
+                r.Members.Add(new Member { User = s });
+            foreach (Member x in r.Members.Where(x => x.User == c.User || c.Studio.Contains(x.User)))
+                x.Conn = c;
             c.Race = r;
             c.Ready = false;
             BinMsgIO joined = New(rejoin ? (short)56 : (short)8);
             joined.writeIntValue(r.ID);
             joined.writeInt64Value(c.User.ID);
+            joined.writeStringValue(c.User.Username);
             ToMembers(r, joined);
         }
 
@@ -566,14 +649,17 @@ namespace Stubs.RaceServer
             GameRace r = c.Race;
             c.Race = null;
             c.Ready = false;
-            Member m = r.Members.First(x => x.Conn == c);
             BinMsgIO left = New(10);
             left.writeInt64Value(c.User.ID);
+            left.writeStringValue(c.User.Username);
             ToMembers(r, left);
-            if (r.Started)
-                m.Conn = null;          // keeps the place in the results and for a rejoin
-            else
-                r.Members.Remove(m);
+            foreach (Member m in r.Members.Where(x => x.Conn == c).ToList())
+            {
+                if (r.Started)
+                    m.Conn = null;          // keeps the place in the results and for a rejoin
+                else
+                    r.Members.Remove(m);
+            }
             DeleteIfEmpty(r);
         }
 
@@ -598,11 +684,12 @@ namespace Stubs.RaceServer
                 {
                     // a dropped client keeps its place, so it can come back (reconnect)
                     GameRace r = c.Race;
-                    Member m = r.Members.First(x => x.Conn == c);
-                    m.Conn = null;
+                    foreach (Member m in r.Members.Where(x => x.Conn == c))
+                        m.Conn = null;
                     c.Race = null;
                     BinMsgIO left = New(10);
                     left.writeInt64Value(c.User.ID);
+                    left.writeStringValue(c.User.Username);
                     ToMembers(r, left);
                     DeleteIfEmpty(r);
                 }
@@ -618,7 +705,11 @@ namespace Stubs.RaceServer
             return r.Started ? (int)(DateTime.UtcNow - r.StartTime).TotalMilliseconds : 0;
         }
 
-        private void RaceData(Connection c, BinMsgIO msg)
+        /// <summary>
+        /// Race data of the connection's user (65; 67 from a rower) or of one of its studio users (66; 68
+        /// from a rower), relayed as 65 (67 from a rower) to the other members.
+        /// </summary>
+        private void RaceData(Connection c, BinMsgIO msg, short type)
         {
             GameRace r = c.Race;
             if (r == null || !r.Started)
@@ -626,25 +717,46 @@ namespace Stubs.RaceServer
                 Error(c, -8, "no running race");
                 return;
             }
+            bool rower = type == 67 || type == 68;
+            long userID = type == 66 || type == 68 ? msg.getInt64Value() : c.User.ID;
+            Member me = r.Members.FirstOrDefault(m => m.Conn == c && m.User.ID == userID);
+            if (me == null)
+            {
+                Error(c, -8, "not in the race");
+                return;
+            }
             bool running = msg.getByteValue() != 0;
-            msg.getByteValue();                 // average
+            if (!rower)
+                msg.getByteValue();             // average
             msg.getIntValue();                  // device time
             float distance = msg.getFloatValue();
             float speed = msg.getFloatValue();
-            msg.getShortValue();                // power
-            msg.getShortValue();                // energy
-            msg.getFloatValue();                // grade
-            msg.getShortValue();                // rpm
-            msg.getShortValue();                // pulse
-            msg.getByteValue();                 // gear
+            if (rower)
+            {
+                msg.getShortValue();            // average power
+                msg.getShortValue();            // max power
+                msg.getShortValue();            // strokes per minute
+                msg.getByteValue();             // brake level
+                msg.getShortValue();            // strokes
+                msg.getShortValue();            // energy
+                msg.getShortValue();            // pulse
+            }
+            else
+            {
+                msg.getShortValue();            // power
+                msg.getShortValue();            // energy
+                msg.getFloatValue();            // grade
+                msg.getShortValue();            // rpm
+                msg.getShortValue();            // pulse
+                msg.getByteValue();             // gear
+            }
             msg.getFloatValue();                // pulse percent
             double x = msg.getDoubleValue();
             double y = msg.getDoubleValue();
-            bool inShadow = msg.getByteValue() != 0;
+            bool inShadow = !rower && msg.getByteValue() != 0;
             short rangeType = msg.getShortValue();
-            Member me = r.Members.First(m => m.Conn == c);
-            BinMsgIO m2 = New(65);
-            m2.writeInt64Value(c.User.ID);
+            BinMsgIO m2 = New(rower ? (short)67 : (short)65);
+            m2.writeInt64Value(userID);
             m2.writeBoolValue(running);
             m2.writeBoolValue(false);
             m2.writeBoolValue(me.Finished);
@@ -653,7 +765,8 @@ namespace Stubs.RaceServer
             m2.writeDoubleValue(x);
             m2.writeDoubleValue(y);
             m2.writeIntValue(rangeType);
-            m2.writeBoolValue(inShadow);
+            if (!rower)
+                m2.writeBoolValue(inShadow);
             m2.writeIntValue(0);
             m2.writeIntValue(RaceTimeMS(r));
             ToMembers(r, m2, c);
@@ -681,8 +794,196 @@ namespace Stubs.RaceServer
             fin.writeInt64Value(0);
             fin.writeIntValue(RaceTimeMS(r));
             ToMembers(r, fin);
-            if (r.Members.All(x => x.Finished))
+            if (r.Members.All(x => x.Finished || x.Bot))
                 ToMembers(r, New(26));
+        }
+
+        /// <summary>The connection's race when its user created it; else an error goes back and null.</summary>
+        private GameRace OwnRace(Connection c)
+        {
+            if (c.Race == null)
+                Error(c, -8, "not in a race");
+            else if (c.Race.Creator != c.User)
+                Error(c, -9, "only the creator may do this");
+            else
+                return c.Race;
+            return null;
+        }
+
+        /// <summary>The creator changes the race (11): told to everybody as 12 (group and race type stay on the server).</summary>
+        private void UpdateRace(Connection c, BinMsgIO msg)
+        {
+            GameRace r = OwnRace(c);
+            if (r == null)
+                return;
+            string title = msg.getStringValue();
+            string description = msg.getStringValue();
+            int maxUsers = msg.getIntValue();
+            if (r.Started || title == "" || maxUsers < r.Members.Count || races.Any(x => x != r && x.Title == title))
+            {
+                Error(c, -10, "cannot update race");
+                return;
+            }
+            r.Title = title;
+            r.Description = description;
+            r.MaxUsers = maxUsers;
+            r.CourseID = msg.getUInt64Value();
+            r.Reality = msg.getIntValue();
+            r.GearSet = msg.getIntValue();
+            r.Automatic = msg.getIntValue();
+            r.TargetPulse = msg.getIntValue();
+            r.FixTargetPulse = msg.getBoolValue();
+            r.GroupID = msg.getInt64Value();
+            r.RaceType = msg.getIntValue();
+            r.HeadwindDirection = msg.getFloatValue();
+            r.HeadwindSpeed = msg.getFloatValue();
+            r.DisableWindShadow = msg.getBoolValue();
+            BinMsgIO m = New(12);
+            m.writeIntValue(r.ID);
+            m.writeStringValue(r.Title);
+            m.writeStringValue(r.Description);
+            m.writeIntValue(r.MaxUsers);
+            m.writeUInt64Value(r.CourseID);
+            m.writeIntValue(r.Reality);
+            m.writeIntValue(r.Members.Count);
+            m.writeBoolValue(r.Started);
+            m.writeIntValue(0);
+            m.writeIntValue(r.GearSet);
+            m.writeIntValue(r.Automatic);
+            m.writeIntValue(r.TargetPulse);
+            m.writeInt64Value(0);
+            m.writeBinMsgIOValue(Course(r));
+            m.writeInt64Value(r.DBID);
+            m.writeBoolValue(r.FixTargetPulse);
+            m.writeFloatValue(r.StartDistance);
+            m.writeFloatValue(r.TargetDistance);
+            m.writeInt64Value(r.StartTime.Ticks);
+            m.writeFloatValue(r.HeadwindDirection);
+            m.writeFloatValue(r.HeadwindSpeed);
+            m.writeBoolValue(r.DisableWindShadow);
+            SendAll(LoggedIn(), m);
+        }
+
+        /// <summary>The creator sends a member out (13), with the other users of the member's connection.</summary>
+        private void Kick(Connection c, long userID)
+        {
+            GameRace r = OwnRace(c);
+            if (r == null)
+                return;
+            Member m = r.Members.FirstOrDefault(x => x.User.ID == userID);
+            if (m == null)
+            {
+                Error(c, -8, "not in the race");
+                return;
+            }
+            if (m.Conn == c)
+            {
+                Error(c, -14, "no self kick");
+                return;
+            }
+            BinMsgIO kicked = New(14);
+            kicked.writeInt64Value(userID);
+            kicked.writeStringValue(m.User.Username);
+            ToMembers(r, kicked);
+            if (m.Conn != null)
+            {
+                Connection k = m.Conn;
+                r.Members.RemoveAll(x => x.Conn == k);
+                k.Race = null;
+                k.Ready = false;
+            }
+            else
+                r.Members.Remove(m);
+        }
+
+        /// <summary>
+        /// The creator calls a bot (60) into a race that is no group race and not started: "default" (its
+        /// level) or "recorder" (a recorded ride, dataID). It joins as a member that is always ready.
+        /// </summary>
+        private void CallBot(Connection c, int level, string botType, long dataID)
+        {
+            GameRace r = OwnRace(c);
+            if (r == null)
+                return;
+            if (r.GroupID > 0)
+                Error(c, -24, "no bot in a group race");
+            else if (r.Members.Count >= r.MaxUsers)
+                Error(c, -25, "no more bots");
+            else if (r.Started || (botType != "default" && botType != "recorder"))
+                Error(c, -23, "cannot call bot " + botType);
+            else
+            {
+                Account bot = new Account { ID = nextBotID++, Username = botType == "recorder" ? "Recording " + dataID : "Bot level " + level };
+                r.Members.Add(new Member { User = bot, Bot = true });
+                BinMsgIO joined = New(8);
+                joined.writeIntValue(r.ID);
+                joined.writeInt64Value(bot.ID);
+                joined.writeStringValue(bot.Username);
+                ToMembers(r, joined);
+            }
+        }
+
+        /// <summary>A studio user logs in on the connection (61); it rides in the races the connection joins.</summary>
+        private void StudioLogin(Connection c, string user, string hash)
+        {
+            Account acc = Check(user, hash);
+            if (acc == null || InUse(c, acc))
+            {
+                BinMsgIO error = New(acc == null ? (short)-26 : (short)-27);
+                error.writeStringValue(acc == null ? "studio login failed" : "name in use");
+                error.writeInt64Value(c.User.ID);
+                error.writeStringValue(user);
+                Send(c, error);
+                return;
+            }
+            if (!c.Studio.Contains(acc))
+                c.Studio.Add(acc);
+            BinMsgIO m = New(62);
+            m.writeInt64Value(acc.ID);
+            m.writeStringValue(acc.Username);
+            m.writeInt64Value(-1);
+            m.writeStringValue("");
+            m.writeStringValue("");
+            Send(c, m);
+        }
+
+        /// <summary>The creator counts the race down (69): 3, 2, 1, 0 a second apart, without starting it.</summary>
+        private void CountDown(Connection c)
+        {
+            GameRace r = OwnRace(c);
+            if (r == null)
+                return;
+            new Thread(() =>
+            {
+                for (int n = 3; n >= 0; n--)
+                {
+                    BinMsgIO m = New(55);
+                    m.writeIntValue(n);
+                    lock (sync)
+                        ToMembers(r, m);
+                    if (n > 0)
+                        Thread.Sleep(1000);
+                }
+            }) { IsBackground = true, Name = "RaceServer countdown" }.Start();
+        }
+
+        /// <summary>
+        /// Chat with a target (70), sent on as 71 (sender, target type, target, text): to the target user
+        /// (targetID > 0) and the sender, else like chat (15) to the race or the lobby.
+        /// </summary>
+        private void ChatV2(Connection c, sbyte targetType, long targetID, string text)
+        {
+            BinMsgIO m = New(71);
+            m.writeInt64Value(c.User.ID);
+            m.writeByteValue((byte)targetType);
+            m.writeInt64Value(targetID);
+            m.writeStringValue(text);
+            if (targetID > 0)
+                SendAll(LoggedIn().Where(x => x == c || x.User.ID == targetID || x.Studio.Any(s => s.ID == targetID)), m);
+            else if (c.Race != null)
+                ToMembers(c.Race, m);
+            else
+                SendAll(LoggedIn().Where(x => x.Race == null), m);
         }
     }
 }

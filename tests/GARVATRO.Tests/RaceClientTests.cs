@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.ServiceModel;
 using System.Threading;
+using EvvoVan.User;
 using GARVATRO.OnlineClient;
+using Stubs.Portal;
 using Stubs.RaceServer;
 using Xunit;
 
@@ -11,7 +14,7 @@ namespace GARVATRO.Tests
     /// <summary>The race client (014) against the race server stand-in on 127.0.0.1.</summary>
     public class RaceClientTests : IDisposable
     {
-        private readonly RaceServer server = new RaceServer();
+        private readonly RaceServer server = new RaceServer(0);
         private readonly List<Racer> racers = new List<Racer>();
 
         public RaceClientTests()
@@ -50,6 +53,14 @@ namespace GARVATRO.Tests
                 {
                     e.Message.reset();
                     id = e.Message.getInt64Value();
+                    text = e.Message.getStringValue();
+                }
+                else if (e.Typ == ClientMessageType.mtChatV2)
+                {
+                    e.Message.reset();
+                    id = e.Message.getInt64Value();
+                    e.Message.getByteValue();
+                    e.Message.getInt64Value();
                     text = e.Message.getStringValue();
                 }
                 else if (e.Typ == ClientMessageType.mtError)
@@ -220,6 +231,102 @@ namespace GARVATRO.Tests
             WaitFor(() => bob.Count(ClientMessageType.mtChat, "race") == 1 && alice.Count(ClientMessageType.mtChat, "race") == 1, "chat");
             Assert.Equal("Ready in 5 minutes", bob.Last(ClientMessageType.mtChat).Text);
             Assert.Equal(alice.Client.getMyID(), bob.Last(ClientMessageType.mtChat).Id);
+        }
+
+        /// <summary>Registers a user at the portal stand-in with the portal client (016), as RegisterUser does.</summary>
+        private static void Register(PortalServer portal, string name)
+        {
+            UserPortalSoapClient users = new UserPortalSoapClient(new BasicHttpBinding(), portal.Address("userportal.asmx"));
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            int code = 0;
+            users.registerUserCompleted += (s, e) =>
+            {
+                code = e.Error == null ? e.Result.ResultCode : -100;
+                done.Set();
+            };
+            users.registerUserAsync(new RegisterUserRequest { Username = name, Password = "pw-" + name, Name = name, Email = name + "@example.invalid" });
+            Assert.True(done.Wait(TimeSpan.FromSeconds(15)), "no answer to the registration");
+            Assert.Equal(1, code);
+        }
+
+        [Fact]
+        public void Race_OfPortalUsers_RelaysUpdateChatStudioBotCountdownStudioAndRowerDataAndKick()
+        {
+            using (PortalServer portal = new PortalServer())
+            {
+                portal.Start();
+                server.FindAccount = portal.Store.FindAccount;
+                foreach (string name in new[] { "carol", "dave", "erin" })
+                    Register(portal, name);
+                Racer carol = LoggedIn("carol");
+                Racer dave = LoggedIn("dave");
+
+                // studio mode: dave's client also rides for erin (61)
+                dave.Client.loginStudioUser("erin", "pw-erin");
+                WaitFor(() => dave.Count(ClientMessageType.mtStudioLoggedIn, "main") == 1, "studio login");
+                long erin = dave.Client.getLoginUserIDByUsername("erin");
+                Assert.True(dave.Client.hasStudioUser(erin));
+                dave.Client.loginStudioUser("carol", "pw-carol");
+                WaitFor(() => dave.Count(ClientMessageType.mtStudioError, "main") == 1, "carol is logged in elsewhere");
+
+                int raceID = CreateRace(carol, "Relay race");
+                dave.Client.joinRace(raceID, "");
+                WaitFor(() => carol.Client.JoinedRace.UserList.Count == 3 && dave.Client.JoinedRace != null && dave.Client.JoinedRace.UserList.Count == 3, "dave and erin joined");
+                Assert.NotNull(carol.Client.JoinedRace.getMemberByID(erin));
+
+                // the creator changes the race (11)
+                carol.Client.JoinedRace.Title = "Relay race, 5 riders";
+                carol.Client.JoinedRace.MaxUsers = 5;
+                carol.Client.updateRace();
+                WaitFor(() => dave.Count(ClientMessageType.mtRaceUpdate, "race") == 1, "race update");
+                Assert.Equal("Relay race, 5 riders", dave.Client.JoinedRace.Title);
+                Assert.Equal(5, dave.Client.JoinedRace.MaxUsers);
+
+                // chat to the race (70)
+                dave.Client.sendChatMessageV2(0, -1, "Hello riders");
+                WaitFor(() => carol.Count(ClientMessageType.mtChatV2, "race") == 1 && dave.Count(ClientMessageType.mtChatV2, "race") == 1, "chat");
+                Assert.Equal("Hello riders", carol.Last(ClientMessageType.mtChatV2).Text);
+                Assert.Equal(dave.Client.getMyID(), carol.Last(ClientMessageType.mtChatV2).Id);
+
+                // a bot rides along (60)
+                carol.Client.callBot("default", 2, -1);
+                WaitFor(() => carol.Client.JoinedRace.UserList.Count == 4 && dave.Client.JoinedRace.UserList.Count == 4, "bot joined");
+                Assert.Contains("Bot level 2", dave.Client.JoinedRace.UserList.Select(u => u.Username));
+
+                // countdown without a start (69)
+                carol.Client.startCountDown();
+                WaitFor(() => dave.Count(ClientMessageType.mtRaceCountDown) == 4 && dave.Client.JoinedRace.CountDown == 0, "countdown 3 2 1 0");
+                Assert.True(dave.Client.JoinedRace.InCountDown);
+                Assert.False(dave.Client.JoinedRace.IsStarted);
+
+                carol.Client.startRace();
+                WaitFor(() => dave.Client.JoinedRace.IsStarted && carol.Client.JoinedRace.IsStarted, "race started");
+
+                // dave's client sends erin's ride (66) and dave's own on a rower (67)
+                RaceUser erinRides = dave.Client.getStudioRaceUser(erin);
+                erinRides.isRunning = true;
+                erinRides.Distance = 250.5;
+                erinRides.speed = 20.25;
+                dave.Client.sendStudioRaceData2(erin);
+                WaitFor(() => carol.Count(ClientMessageType.mtRaceData2, "running") == 1, "studio race data");
+                Assert.Equal(250.5, carol.Client.JoinedRace.getMemberByID(erin).Distance);
+                Assert.Equal(20.25, carol.Client.JoinedRace.getMemberByID(erin).speed);
+                RaceUser daveRows = dave.Client.getMyRaceUser();
+                daveRows.isRunning = true;
+                daveRows.Distance = 480.25;
+                daveRows.speed = 12.5;
+                dave.Client.sendMyRaceDataRower();
+                WaitFor(() => carol.Count(ClientMessageType.mtRaceDataRower, "running") == 1, "rower data");
+                Assert.Equal(480.25, carol.Client.JoinedRace.getMemberByID(dave.Client.getMyID()).Distance);
+
+                // the creator sends dave out (13); only the creator may
+                dave.Client.kickRaceUser(carol.Client.getMyID());
+                WaitFor(() => dave.Count(ClientMessageType.mtError, "main") == 1, "not the creator");
+                Assert.Equal(MessageTypes.ERROR_TYPE_NOTRACECREATOR, dave.Last(ClientMessageType.mtError).Id);
+                carol.Client.kickRaceUser(dave.Client.getMyID());
+                WaitFor(() => dave.Client.JoinedRace == null && dave.Count(ClientMessageType.mtKicked, "race") == 1, "dave kicked");
+                WaitFor(() => carol.Count(ClientMessageType.mtKicked, "race") == 1, "carol told");
+            }
         }
 
         [Fact]
