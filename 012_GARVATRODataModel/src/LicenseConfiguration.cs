@@ -7,9 +7,9 @@ namespace GARVATRO.DataModel
 {
     /// <summary>
     /// The activations of this computer (software, demo, Bing maps), kept in the licence file
-    /// (GARVATRO3License.xml in the config folder). Each one is granted only by the activation
-    /// portal; this class only stores what the portal answered. An activation stored for another
-    /// computer (other HWID) does not count.
+    /// (GARVATRO3License.xml in the config folder, encrypted with the program's coder). Each one is
+    /// granted only by the activation portal; this class only stores what the portal answered. A file
+    /// that does not decrypt, or an activation stored for another computer (other HWID), does not count.
     /// </summary>
     public class LicenseConfiguration : PropertyNotifyBase
     {
@@ -54,8 +54,8 @@ namespace GARVATRO.DataModel
         public DateTime BingExpiration { get; set; }
 
         /// <summary>
-        /// Reads the licence file; a missing or unreadable file leaves nothing activated. save()
-        /// writes to the same file.
+        /// Reads the licence file; a missing, unreadable or not decryptable file leaves nothing
+        /// activated. save() writes to the same file, encrypted.
         /// </summary>
         public void load(string filename)
         {
@@ -66,13 +66,20 @@ namespace GARVATRO.DataModel
                 if (!GARVATRODataModel.Platform.FileExists(filename))
                     return;
                 string hwid = null;
+                MemoryStream file = new MemoryStream();
                 using (Stream s = GARVATRODataModel.Platform.OpenFileForReading(filename))
-                using (XmlReader reader = XmlReader.Create(s))
+                    s.CopyTo(file);
+                using (XmlReader reader = XmlReader.Create(new MemoryStream(GARVATRODataModel.Platform.Decrypt(file.ToArray()))))
                 {
-                    while (reader.Read())
+                    // ReadElementContentAs... already moves to the node after its element; other nodes move on with Read
+                    reader.Read();
+                    while (!reader.EOF)
                     {
                         if (reader.NodeType != XmlNodeType.Element)
+                        {
+                            reader.Read();
                             continue;
+                        }
                         switch (reader.Name)
                         {
                             case "HWID": hwid = reader.ReadElementContentAsString(); break;
@@ -85,6 +92,7 @@ namespace GARVATRO.DataModel
                             case "BingActive": BingActive = reader.ReadElementContentAsBoolean(); break;
                             case "BingKey": BingKey = reader.ReadElementContentAsString(); break;
                             case "BingExpiration": BingExpiration = XmlConvert.ToDateTime(reader.ReadElementContentAsString(), XmlDateTimeSerializationMode.RoundtripKind); break;
+                            default: reader.Read(); break;
                         }
                     }
                 }
@@ -102,8 +110,8 @@ namespace GARVATRO.DataModel
         {
             try
             {
-                using (Stream s = GARVATRODataModel.Platform.OpenFileForWriting(_filename))
-                using (XmlWriter writer = XmlWriter.Create(s, new XmlWriterSettings { Indent = true }))
+                MemoryStream xml = new MemoryStream();
+                using (XmlWriter writer = XmlWriter.Create(xml, new XmlWriterSettings { Indent = true }))
                 {
                     writer.WriteStartElement("License");
                     writer.WriteElementString("HWID", HWID);
@@ -118,6 +126,9 @@ namespace GARVATRO.DataModel
                     writer.WriteElementString("BingExpiration", XmlConvert.ToString(BingExpiration, XmlDateTimeSerializationMode.RoundtripKind));
                     writer.WriteEndElement();
                 }
+                byte[] data = GARVATRODataModel.Platform.Encrypt(xml.ToArray());
+                using (Stream s = GARVATRODataModel.Platform.OpenFileForWriting(_filename))
+                    s.Write(data, 0, data.Length);
             }
             catch (Exception ex)
             {

@@ -23,8 +23,9 @@ namespace GARVATRO.Tests
 {
     /// <summary>
     /// The platform the data model gets in the tests: the portable one, but with only the loopback
-    /// interface (so the remote control's UDP services listen on 127.0.0.1 only) and with timers
-    /// that run only when a test ticks them.
+    /// interface (so the remote control's UDP services listen on 127.0.0.1 only), with timers
+    /// that run only when a test ticks them, and with the test coder (DataModelTestCryptor) in
+    /// place of the program's coder (001's Win32PlatformImpl.Encrypt/Decrypt).
     /// </summary>
     public class DataModelTestPlatform : DispatchProxy
     {
@@ -48,6 +49,10 @@ namespace GARVATRO.Tests
                     lock (Timers)
                         Timers.Add((PELLERIX.CommonPCL.TimerCallback)args[0]);
                     return new ManualTimer();
+                case "Encrypt":
+                case "Decrypt":
+                    byte[] data = (byte[])args[0];
+                    return new DataModelTestCryptor().encrypt(data, 0, data.Length);
             }
             try
             {
@@ -533,25 +538,63 @@ namespace GARVATRO.Tests
 
         #region licence
 
+        /// <summary>
+        /// Only a licence that save() wrote (encrypted with the program's coder) for this computer
+        /// activates; a plain hand-written file or one of another computer activates nothing; the
+        /// activation portal refuses every activation.
+        /// </summary>
         [Fact]
-        public void Licence_PortalRefusesActivation_AndAForeignLicenceFileCountsNot()
+        public void Licence_OnlyASavedLicenceOfThisComputerActivates_PortalRefuses()
         {
             GARVATRODataModel dm = GARVATRODataModel.Instance;
+            LicenseConfiguration lc = dm.LicenseConfiguration;
+            byte[] hwid = Encoding.UTF8.GetBytes(lc.HWID);
             DateTime expiration = DateTime.MinValue;
-            int result = dm.Services.activateSoftware(Encoding.UTF8.GetBytes(dm.LicenseConfiguration.HWID), "AAAA-BBBB", "3.0", ref expiration);
-            Assert.True(result < 0);
+            Assert.True(dm.Services.activateSoftware(hwid, "AAAA-BBBB", "3.0", ref expiration) < 0);
+            Assert.True(dm.Services.activateBing(hwid, "AAAA-BBBB", "3.0", ref expiration) < 0);
+            Assert.True(dm.Services.activateDemo(hwid, "3.0", ref expiration) < 0);
+            Assert.True(dm.Services.extendDemo(hwid, "AAAA-BBBB", "3.0", ref expiration) < 0);
             Assert.Equal(DateTime.MinValue, expiration);
             Assert.True(GARVATRODataModel.DemoVersion);
 
             string file = Path.Combine(dir, "GARVATRO3License.xml");
-            File.WriteAllText(file, "<License><HWID>another-computer</HWID><SoftwareActive>true</SoftwareActive>" +
-                "<SoftwareExpiration>2999-01-01T00:00:00Z</SoftwareExpiration><BingActive>true</BingActive></License>");
-            dm.LicenseConfiguration.load(file);
-            dm.updateLicenseBindings();
-            Assert.False(dm.LicenseConfiguration.SoftwareActive);
-            Assert.True(GARVATRODataModel.DemoVersion);
-            Assert.True(dm.NeedDemoActivation);
-            Assert.False(dm.IsBingLicenseValid);
+            string tail = "<SoftwareActive>true</SoftwareActive><SoftwareKey>AAAA-BBBB</SoftwareKey>" +
+                "<SoftwareExpiration>2999-01-01T00:00:00Z</SoftwareExpiration><BingActive>true</BingActive>" +
+                "<BingExpiration>2999-01-01T00:00:00Z</BingExpiration></License>";
+            try
+            {
+                lc.load(file);
+                lc.SoftwareActive = true;
+                lc.SoftwareKey = "AAAA-BBBB";
+                lc.SoftwareExpiration = new DateTime(2999, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                lc.save();
+                lc.load(file);
+                dm.updateLicenseBindings();
+                Assert.False(GARVATRODataModel.DemoVersion);
+                Assert.Equal("AAAA-BBBB", lc.SoftwareKey);
+
+                // any well-formed file loads, also one without whitespace between the elements
+                foreach (string computer in new[] { lc.HWID, "another-computer" })
+                {
+                    File.WriteAllBytes(file, GARVATRODataModel.Platform.Encrypt(Encoding.UTF8.GetBytes("<License><HWID>" + computer + "</HWID>" + tail)));
+                    lc.load(file);
+                    dm.updateLicenseBindings();
+                    Assert.Equal(computer == lc.HWID, lc.SoftwareActive && lc.SoftwareKey == "AAAA-BBBB" && dm.IsBingLicenseValid);
+                }
+
+                File.WriteAllText(file, "<License><HWID>" + lc.HWID + "</HWID>" + tail);
+                lc.load(file);
+                dm.updateLicenseBindings();
+                Assert.False(lc.SoftwareActive);
+                Assert.True(GARVATRODataModel.DemoVersion);
+                Assert.True(dm.NeedDemoActivation);
+                Assert.False(dm.IsBingLicenseValid);
+            }
+            finally
+            {
+                lc.load(Path.Combine(dir, "none.xml"));
+                dm.updateLicenseBindings();
+            }
         }
 
         #endregion
