@@ -361,6 +361,38 @@ namespace GARVATRO.Tests
         }
 
         /// <summary>
+        /// Starts listener on a free port of 127.0.0.1 and hands its requests, one after another, to
+        /// answer on a thread of its own; returns its base address.
+        /// </summary>
+        private static string Listen(HttpListener listener, Action<HttpListenerContext> answer)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string address = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(address);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try
+                    {
+                        ctx = listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    answer(ctx);
+                }
+            }) { IsBackground = true }.Start();
+            return address;
+        }
+
+        /// <summary>
         /// Passes the portal requests on to the portal stand-in, holding those that name the ID 1
         /// until Release is set.
         /// </summary>
@@ -376,31 +408,7 @@ namespace GARVATRO.Tests
             public HoldingProxy(string target)
             {
                 this.target = target;
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Address = "http://127.0.0.1:" + port + "/";
-                listener.Prefixes.Add(Address);
-                listener.Start();
-                new Thread(Run) { IsBackground = true }.Start();
-            }
-
-            private void Run()
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx;
-                    try
-                    {
-                        ctx = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    ThreadPool.QueueUserWorkItem(_ => Pass(ctx));
-                }
+                Address = Listen(listener, ctx => ThreadPool.QueueUserWorkItem(_ => Pass(ctx)));
             }
 
             private void Pass(HttpListenerContext ctx)
@@ -888,63 +896,44 @@ namespace GARVATRO.Tests
             public readonly ManualResetEventSlim Release = new ManualResetEventSlim(false);
             public readonly List<string> Ranges = new List<string>();
             public string Address;
+            private int request;
 
             public FileServer(byte[] data, int breakAfter)
             {
                 this.data = data;
                 this.breakAfter = breakAfter;
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Address = "http://127.0.0.1:" + port + "/video.rlv";
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                new Thread(Run) { IsBackground = true }.Start();
+                Address = Listen(listener, Answer) + "video.rlv";
             }
 
-            private void Run()
+            private void Answer(HttpListenerContext ctx)
             {
-                int request = 0;
-                while (listener.IsListening)
+                request++;
+                string range = ctx.Request.Headers["Range"];
+                lock (Ranges) Ranges.Add(range ?? "");
+                try
                 {
-                    HttpListenerContext ctx;
-                    try
+                    int from = 0;
+                    if (range != null)
                     {
-                        ctx = listener.GetContext();
+                        from = int.Parse(range.Substring(6).Split('-')[0]);
+                        ctx.Response.StatusCode = 206;
                     }
-                    catch (Exception)
+                    ctx.Response.ContentLength64 = data.Length - from;
+                    if (request == 1)
                     {
-                        return;
+                        ctx.Response.OutputStream.Write(data, from, breakAfter);
+                        ctx.Response.OutputStream.Flush();
+                        Release.Wait(5000);
+                        ctx.Response.Abort();
                     }
-                    request++;
-                    string range = ctx.Request.Headers["Range"];
-                    lock (Ranges) Ranges.Add(range ?? "");
-                    try
+                    else
                     {
-                        int from = 0;
-                        if (range != null)
-                        {
-                            from = int.Parse(range.Substring(6).Split('-')[0]);
-                            ctx.Response.StatusCode = 206;
-                        }
-                        ctx.Response.ContentLength64 = data.Length - from;
-                        if (request == 1)
-                        {
-                            ctx.Response.OutputStream.Write(data, from, breakAfter);
-                            ctx.Response.OutputStream.Flush();
-                            Release.Wait(5000);
-                            ctx.Response.Abort();
-                        }
-                        else
-                        {
-                            ctx.Response.OutputStream.Write(data, from, data.Length - from);
-                            ctx.Response.Close();
-                        }
+                        ctx.Response.OutputStream.Write(data, from, data.Length - from);
+                        ctx.Response.Close();
                     }
-                    catch (Exception)
-                    {
-                    }
+                }
+                catch (Exception)
+                {
                 }
             }
 

@@ -16,19 +16,18 @@ using ELLATOR::GARVATRO;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// 001's online screens: the lists that 012's ServiceModel loads from the portal (the stand-in
-    /// on 127.0.0.1, Config.PortalAddress) are handed to OnlineModel. The screens themselves
-    /// (GroupList, GroupControl, GroupRaces) are WPF controls and do not run here: the test makes
-    /// their hand-over (the chosen group and race become OnlineModel's current ones) without them.
+    /// A fresh users database (DB.Instance) in a folder of its own for each test of the online screens.
     /// </summary>
-    [Collection("DB.Instance")]
-    public class OnlineModelTests : IClassFixture<DataModelFixture>, IDisposable
+    public abstract class OnlineDatabaseTests : IDisposable
     {
-        private readonly DB db;
+        protected readonly DataModelFixture fx;
+        protected readonly string dir;
+        protected readonly DB db;
 
-        public OnlineModelTests(DataModelFixture fx)
+        protected OnlineDatabaseTests(DataModelFixture fixture)
         {
-            string dir = Path.Combine(fx.Folder, Guid.NewGuid().ToString("N"));
+            fx = fixture;
+            dir = Path.Combine(fx.Folder, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Manager.SetNativeImplementation(new DataModelNativeProvider());
             Manager.DataFolder = dir;
@@ -44,7 +43,7 @@ namespace GARVATRO.Tests
             Close(db);
         }
 
-        private static void Close(DB d)
+        protected static void Close(DB d)
         {
             for (int i = 0; i < 500 && d.HasWork; i++)
                 Thread.Sleep(10);
@@ -54,11 +53,25 @@ namespace GARVATRO.Tests
             d.ConnectionMutex.ReleaseMutex();
         }
 
-        private static void WaitFor(Func<bool> condition, string what)
+        protected static void WaitFor(Func<bool> condition, string what)
         {
-            for (int i = 0; i < 500 && !condition(); i++)
+            for (int i = 0; i < 1000 && !condition(); i++)
                 Thread.Sleep(10);
             Assert.True(condition(), what);
+        }
+    }
+
+    /// <summary>
+    /// 001's online screens: the lists that 012's ServiceModel loads from the portal (the stand-in
+    /// on 127.0.0.1, Config.PortalAddress) are handed to OnlineModel. The screens themselves
+    /// (GroupList, GroupControl, GroupRaces) are WPF controls and do not run here: the test makes
+    /// their hand-over (the chosen group and race become OnlineModel's current ones) without them.
+    /// </summary>
+    [Collection("DB.Instance")]
+    public class OnlineModelTests : OnlineDatabaseTests, IClassFixture<DataModelFixture>
+    {
+        public OnlineModelTests(DataModelFixture fx) : base(fx)
+        {
         }
 
         [Fact]

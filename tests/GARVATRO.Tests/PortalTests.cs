@@ -147,47 +147,12 @@ namespace GARVATRO.Tests
     /// logged in by becoming the current user, as the user menu does.
     /// </summary>
     [Collection("DB.Instance")]
-    public class PortalServiceTests : IClassFixture<DataModelFixture>, IDisposable
+    public class PortalServiceTests : OnlineDatabaseTests, IClassFixture<DataModelFixture>
     {
-        private readonly DataModelFixture fx;
-        private readonly string dir;
-        private readonly DB db;
         private readonly ServiceModel services = GARVATRODataModel.Instance.Services;
 
-        public PortalServiceTests(DataModelFixture fixture)
+        public PortalServiceTests(DataModelFixture fixture) : base(fixture)
         {
-            fx = fixture;
-            dir = Path.Combine(fx.Folder, Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Manager.SetNativeImplementation(new DataModelNativeProvider());
-            Manager.DataFolder = dir;
-            db = DB.Instance;
-            Close(db);
-            db.DatabaseFilename = Path.Combine(dir, "users.db");
-            db.openDB();
-        }
-
-        public void Dispose()
-        {
-            GARVATRODataModel.Instance.CurrentUser = null;
-            Close(db);
-        }
-
-        private static void Close(DB d)
-        {
-            for (int i = 0; i < 500 && d.HasWork; i++)
-                Thread.Sleep(10);
-            Thread.Sleep(20);
-            d.ConnectionMutex.WaitOne();
-            d.closeDB();
-            d.ConnectionMutex.ReleaseMutex();
-        }
-
-        private static void WaitFor(Func<bool> condition, string what)
-        {
-            for (int i = 0; i < 1000 && !condition(); i++)
-                Thread.Sleep(10);
-            Assert.True(condition(), what);
         }
 
         /// <summary>A new portal account (RegisterUser) for a user of the program.</summary>
