@@ -972,7 +972,8 @@ namespace GARVATRO.Tests
                 resumed.DownloadFinished += (s, e) => finished = true;
                 resumed.DownloadFailed += (s, e) => { };
                 Assert.True(resumed.Start());
-                WaitFor(() => finished, "resumed download did not finish");
+                // the task reports the end before it closes the file: wait for its last bytes too
+                WaitFor(() => finished && new FileInfo(target).Length == video.Length, "resumed download did not finish");
 
                 long partial = new FileInfo(target).Length;
                 Assert.Equal("bytes=49999-200000", server.Ranges[1]);

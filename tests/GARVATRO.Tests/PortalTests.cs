@@ -390,7 +390,8 @@ namespace GARVATRO.Tests
                 string target = Path.Combine(dir, "Video", "ride.avi");
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 DownloadManager.Instance.AddTask(item.GUID, item.VideoFile, target, (long)item.FileSize);
-                WaitFor(() => File.Exists(target) && !File.Exists(target + ".info"), "download finished");
+                // the task removes the info file before it closes the file: wait for its last bytes too
+                WaitFor(() => File.Exists(target) && !File.Exists(target + ".info") && new FileInfo(target).Length == video.Length, "download finished");
                 Assert.Equal(video, File.ReadAllBytes(target));
             }
             finally
