@@ -57,6 +57,14 @@ namespace PELLERIX.Common
         public DownloadProgress ProgressEvent { get; set; }
         public DownloadError DownloadErrorEvent { get; set; }
 
+        private HttpClient newClient()
+        {
+            HttpClient client = new HttpClient();
+            if (!string.IsNullOrEmpty(UserAgent))
+                client.DefaultRequestHeaders.UserAgent.ParseAdd(UserAgent);
+            return client;
+        }
+
         /// <summary>
         /// Asks the update server at address (GET address?key=UpdateKey&amp;version=Version) whether a
         /// newer version exists. Its answer is empty when there is none, else three lines: the new
@@ -71,10 +79,8 @@ namespace PELLERIX.Common
                 return false;
             try
             {
-                using (HttpClient client = new HttpClient())
+                using (HttpClient client = newClient())
                 {
-                    if (!string.IsNullOrEmpty(UserAgent))
-                        client.DefaultRequestHeaders.UserAgent.ParseAdd(UserAgent);
                     string answer = await client.GetStringAsync(address + "?key=" + Uri.EscapeDataString(updateKey) + "&version=" + Uri.EscapeDataString(version));
                     string[] lines = answer.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     if (lines.Length < 3)
@@ -108,10 +114,8 @@ namespace PELLERIX.Common
                     throw new InvalidOperationException("No update to download.");
                 Uri uri = new Uri(DownloadUrl);
                 string file = Path.Combine(folder, Path.GetFileName(uri.LocalPath));
-                using (HttpClient client = new HttpClient())
+                using (HttpClient client = newClient())
                 {
-                    if (!string.IsNullOrEmpty(UserAgent))
-                        client.DefaultRequestHeaders.UserAgent.ParseAdd(UserAgent);
                     using (HttpResponseMessage response = await client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead))
                     {
                         response.EnsureSuccessStatusCode();
