@@ -181,13 +181,7 @@ namespace GARVATRO.DataModel
         /// </summary>
         public void setIntValue(ValueKey key, int userIndex, int value, bool automatic)
         {
-            TrainingUserValue uv = userValue(key, userIndex);
-            if (uv != null)
-            {
-                uv.Value = value.ToString();
-                uv.DoubleValue = value;
-                uv.Automatic = automatic;
-            }
+            setValue(key, userIndex, value.ToString(), value, automatic);
         }
 
         /// <summary>
@@ -208,13 +202,7 @@ namespace GARVATRO.DataModel
 
         public void setDoubleValue(ValueKey key, int userIndex, double value, bool automatic)
         {
-            TrainingUserValue uv = userValue(key, userIndex);
-            if (uv != null)
-            {
-                uv.Value = value.ToString(format(key));
-                uv.DoubleValue = value;
-                uv.Automatic = automatic;
-            }
+            setValue(key, userIndex, value.ToString(format(key)), value, automatic);
         }
 
         public void setPercentValue(ValueKey key, int userIndex, double value)
@@ -224,13 +212,7 @@ namespace GARVATRO.DataModel
 
         public void setPercentValue(ValueKey key, int userIndex, double value, bool automatic)
         {
-            TrainingUserValue uv = userValue(key, userIndex);
-            if (uv != null)
-            {
-                uv.Value = value.ToString("F1");
-                uv.DoubleValue = value;
-                uv.Automatic = automatic;
-            }
+            setValue(key, userIndex, value.ToString("F1"), value, automatic);
         }
 
         /// <summary>
@@ -253,12 +235,7 @@ namespace GARVATRO.DataModel
 
         public void setIntAverage(ValueKey key, int userIndex, int value, bool automatic)
         {
-            TrainingUserValue uv = userValue(key, userIndex);
-            if (uv != null)
-            {
-                uv.Average = value.ToString();
-                uv.Automatic = automatic;
-            }
+            setAverage(key, userIndex, value.ToString(), automatic);
         }
 
         public void setDoubleAverage(ValueKey key, int userIndex, double value)
@@ -268,12 +245,7 @@ namespace GARVATRO.DataModel
 
         public void setDoubleAverage(ValueKey key, int userIndex, double value, bool automatic)
         {
-            TrainingUserValue uv = userValue(key, userIndex);
-            if (uv != null)
-            {
-                uv.Average = value.ToString(format(key));
-                uv.Automatic = automatic;
-            }
+            setAverage(key, userIndex, value.ToString(format(key)), automatic);
         }
 
         public void setPercentAverage(ValueKey key, int userIndex, double value)
@@ -283,12 +255,7 @@ namespace GARVATRO.DataModel
 
         public void setPercentAverage(ValueKey key, int userIndex, double value, bool automatic)
         {
-            TrainingUserValue uv = userValue(key, userIndex);
-            if (uv != null)
-            {
-                uv.Average = value.ToString("F1");
-                uv.Automatic = automatic;
-            }
+            setAverage(key, userIndex, value.ToString("F1"), automatic);
         }
 
         public void setTimeAverage(ValueKey key, int userIndex, int seconds)
@@ -347,6 +314,27 @@ namespace GARVATRO.DataModel
             TrainingUserValue uv = userValue(ValueKey.vkPulse, userIndex);
             if (uv != null)
                 uv.Pulsing = on;
+        }
+
+        private void setValue(ValueKey key, int userIndex, string text, double value, bool automatic)
+        {
+            TrainingUserValue uv = userValue(key, userIndex);
+            if (uv != null)
+            {
+                uv.Value = text;
+                uv.DoubleValue = value;
+                uv.Automatic = automatic;
+            }
+        }
+
+        private void setAverage(ValueKey key, int userIndex, string text, bool automatic)
+        {
+            TrainingUserValue uv = userValue(key, userIndex);
+            if (uv != null)
+            {
+                uv.Average = text;
+                uv.Automatic = automatic;
+            }
         }
 
         private string format(ValueKey key)
