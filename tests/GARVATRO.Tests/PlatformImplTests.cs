@@ -11,6 +11,7 @@ using PELLERIX.CommonPCL;
 using Stubs.Ergometer;
 using Xunit;
 using ELLATOR::GARVATRO;
+using static GARVATRO.Tests.PseudoTerminal;
 
 namespace GARVATRO.Tests
 {
@@ -24,67 +25,6 @@ namespace GARVATRO.Tests
     public class PlatformImplTests
     {
         private readonly Win32PlatformImpl platform = new Win32PlatformImpl();
-
-        #region pseudo-terminal
-
-        private const int O_RDWR = 2;
-        private const int O_NOCTTY = 0x100;
-        private const short POLLIN = 1;
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct PollFd
-        {
-            public int fd;
-            public short events;
-            public short revents;
-        }
-
-        [DllImport("libc", SetLastError = true)] private static extern int posix_openpt(int flags);
-        [DllImport("libc", SetLastError = true)] private static extern int grantpt(int fd);
-        [DllImport("libc", SetLastError = true)] private static extern int unlockpt(int fd);
-        [DllImport("libc", SetLastError = true)] private static extern int ptsname_r(int fd, byte[] buf, nuint len);
-        [DllImport("libc", SetLastError = true)] private static extern nint read(int fd, byte[] buf, nuint count);
-        [DllImport("libc", SetLastError = true)] private static extern nint write(int fd, byte[] buf, nuint count);
-        [DllImport("libc", SetLastError = true)] private static extern int poll(ref PollFd fds, nuint nfds, int timeout);
-        [DllImport("libc", SetLastError = true)] private static extern int close(int fd);
-
-        /// <summary>
-        /// Opens a pseudo-terminal; returns the master and the slave's path.
-        /// </summary>
-        private static int openPty(out string slave)
-        {
-            int master = posix_openpt(O_RDWR | O_NOCTTY);
-            Assert.True(master >= 0);
-            Assert.Equal(0, grantpt(master));
-            Assert.Equal(0, unlockpt(master));
-            byte[] name = new byte[128];
-            Assert.Equal(0, ptsname_r(master, name, (nuint)name.Length));
-            slave = Encoding.ASCII.GetString(name, 0, Array.IndexOf(name, (byte)0));
-            return master;
-        }
-
-        /// <summary>
-        /// Reads from the master side until expected bytes arrived or 2 s passed.
-        /// </summary>
-        private static string readMaster(int fd, int expected)
-        {
-            StringBuilder sb = new StringBuilder();
-            byte[] buf = new byte[256];
-            DateTime end = DateTime.UtcNow.AddSeconds(2);
-            while (sb.Length < expected && DateTime.UtcNow < end)
-            {
-                PollFd p = new PollFd { fd = fd, events = POLLIN };
-                if (poll(ref p, 1, 100) > 0)
-                {
-                    nint n = read(fd, buf, (nuint)buf.Length);
-                    if (n <= 0) break;
-                    sb.Append(Encoding.ASCII.GetString(buf, 0, (int)n));
-                }
-            }
-            return sb.ToString();
-        }
-
-        #endregion
 
         [Fact]
         public void SerialPortImpl_OpensAPortThroughObveRia()
