@@ -11,6 +11,7 @@ using GARVATRO.TrainingController;
 using Stubs.Ergometer;
 using Xunit;
 using DBCommon = GARVATRO.Database.Common;
+using static GARVATRO.Tests.TestDB;
 
 namespace GARVATRO.Tests
 {
@@ -71,16 +72,6 @@ namespace GARVATRO.Tests
             DeviceFactory.killInstance();
             Thread.Sleep(150);
             Close(db);
-        }
-
-        private static void Close(DB d)
-        {
-            for (int i = 0; i < 500 && d.HasWork; i++)
-                Thread.Sleep(10);
-            Thread.Sleep(20);
-            d.ConnectionMutex.WaitOne();
-            d.closeDB();
-            d.ConnectionMutex.ReleaseMutex();
         }
 
         private static void Drain(DB d)

@@ -10,6 +10,7 @@ using GARVATRO.RLV;
 using WMGeo;
 using Xunit;
 using static GARVATRO.Database.Common;
+using static GARVATRO.Tests.TestDB;
 
 namespace GARVATRO.Tests
 {
@@ -19,36 +20,6 @@ namespace GARVATRO.Tests
     [Collection("DB.Instance")]
     public class CourseTests : IDisposable
     {
-        /// <summary>
-        /// What the program hands in (001's NativeProvider_Windows): deflate for zip, no coders.
-        /// </summary>
-        private class TestNativeProvider : INativeProvider
-        {
-            public byte[] zip(byte[] src, out int resultLen)
-            {
-                MemoryStream ms = new MemoryStream();
-                using (DeflateStream d = new DeflateStream(ms, CompressionMode.Compress, true)) d.Write(src, 0, src.Length);
-                resultLen = (int)ms.Length;
-                return ms.GetBuffer();
-            }
-            public byte[] unzip(byte[] src, out int resultLen)
-            {
-                MemoryStream ms = new MemoryStream();
-                using (DeflateStream d = new DeflateStream(new MemoryStream(src), CompressionMode.Decompress)) d.CopyTo(ms);
-                resultLen = (int)ms.Length;
-                return ms.GetBuffer();
-            }
-            public byte[] writezippedCDATA(byte[] data) { int n; byte[] z = zip(data, out n); return Encoding.ASCII.GetBytes(Convert.ToBase64String(z, 0, n)); }
-            public byte[] readzippedCDATA(byte[] data) { int n; byte[] u = unzip(Convert.FromBase64String(Encoding.ASCII.GetString(data)), out n); Array.Resize(ref u, n); return u; }
-            public void initCoder(string handle, byte[] key, byte[] iv) { }
-            public byte[] encrypt(string handle, byte[] data, int offset, int length) { return null; }
-            public byte[] decrypt(string handle, byte[] data, int offset, int length) { return null; }
-            public byte[] encrypt_ECB(string handle, byte[] data, int offset, int length) { return null; }
-            public byte[] decrypt_ECB(string handle, byte[] data, int offset, int length) { return null; }
-            public void uninitCoder(string handle) { }
-            public void ClearCourseThumbRequest() { }
-        }
-
         private readonly string dir;
         private readonly string dbFile;
         private readonly DB db;
@@ -57,7 +28,7 @@ namespace GARVATRO.Tests
         {
             dir = Path.Combine(Path.GetTempPath(), "garvatro-courses-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            Manager.SetNativeImplementation(new TestNativeProvider());
+            Manager.SetNativeImplementation(new DataModelNativeProvider());
             Manager.DataFolder = dir;
             CoordConvert.CurrentUTMZone = 32;
             dbFile = Path.Combine(dir, "users.db");
@@ -72,15 +43,6 @@ namespace GARVATRO.Tests
         {
             Close(db);
             Directory.Delete(dir, true);
-        }
-
-        private static void Close(DB d)
-        {
-            for (int i = 0; i < 500 && d.HasWork; i++)
-                Thread.Sleep(10);
-            d.ConnectionMutex.WaitOne();
-            d.closeDB();
-            d.ConnectionMutex.ReleaseMutex();
         }
 
         private static void Reload()

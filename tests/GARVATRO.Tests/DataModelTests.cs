@@ -19,6 +19,7 @@ using WMGeo;
 using Xunit;
 using static GARVATRO.Device.Common;
 using DBCommon = GARVATRO.Database.Common;
+using static GARVATRO.Tests.TestDB;
 
 namespace GARVATRO.Tests
 {
@@ -197,14 +198,6 @@ namespace GARVATRO.Tests
                 Thread.Sleep(10);
             // an item taken from the queue runs under the connection mutex
             Thread.Sleep(20);
-        }
-
-        private static void Close(DB d)
-        {
-            Drain(d);
-            d.ConnectionMutex.WaitOne();
-            d.closeDB();
-            d.ConnectionMutex.ReleaseMutex();
         }
 
         private static void WaitFor(Func<bool> condition, string what)

@@ -8,6 +8,7 @@ using GARVATRO.Database;
 using PELLERIX.BinaryPCL;
 using PELLERIX.DAL;
 using Xunit;
+using static GARVATRO.Tests.TestDB;
 
 namespace GARVATRO.Tests
 {
@@ -59,27 +60,6 @@ namespace GARVATRO.Tests
         {
             Close(db);
             File.Delete(file);
-        }
-
-        /// <summary>
-        /// Waits for the background queue and for a transaction in flight, then closes.
-        /// </summary>
-        private static void Close(DB d)
-        {
-            Drain(d);
-            d.ConnectionMutex.WaitOne();
-            d.closeDB();
-            d.ConnectionMutex.ReleaseMutex();
-        }
-
-        private static void Drain(DB d)
-        {
-            for (int i = 0; i < 500 && d.HasWork; i++)
-                Thread.Sleep(10);
-            // an item taken from the queue runs under the connection mutex
-            Thread.Sleep(20);
-            d.ConnectionMutex.WaitOne();
-            d.ConnectionMutex.ReleaseMutex();
         }
 
         private static object Scalar(string dbFile, string sql)
@@ -530,6 +510,36 @@ namespace GARVATRO.Tests
                 map.close();
                 File.Delete(mapFile);
             }
+        }
+    }
+
+    /// <summary>
+    /// How the tests close DB.Instance (or another DB) before they reopen it on another file.
+    /// </summary>
+    internal static class TestDB
+    {
+        /// <summary>
+        /// Waits for the background queue and for a transaction in flight, then closes.
+        /// </summary>
+        internal static void Close(DB d)
+        {
+            Drain(d);
+            d.ConnectionMutex.WaitOne();
+            d.closeDB();
+            d.ConnectionMutex.ReleaseMutex();
+        }
+
+        /// <summary>
+        /// Waits for the background queue and for a transaction in flight.
+        /// </summary>
+        internal static void Drain(DB d)
+        {
+            for (int i = 0; i < 500 && d.HasWork; i++)
+                Thread.Sleep(10);
+            // an item taken from the queue runs under the connection mutex
+            Thread.Sleep(20);
+            d.ConnectionMutex.WaitOne();
+            d.ConnectionMutex.ReleaseMutex();
         }
     }
 }

@@ -10,6 +10,7 @@ using GARVATRO.Controls;
 using GARVATRO.Database;
 using GARVATRO.Device;
 using Xunit;
+using static GARVATRO.Tests.TestDB;
 
 namespace GARVATRO.Tests
 {
@@ -53,16 +54,6 @@ namespace GARVATRO.Tests
             DeviceFactory.DeviceList = oldDevices;
             Close(db);
             Directory.Delete(dir, true);
-        }
-
-        private static void Close(DB d)
-        {
-            for (int i = 0; i < 500 && d.HasWork; i++)
-                Thread.Sleep(10);
-            Thread.Sleep(20);
-            d.ConnectionMutex.WaitOne();
-            d.closeDB();
-            d.ConnectionMutex.ReleaseMutex();
         }
 
         private void Drain()

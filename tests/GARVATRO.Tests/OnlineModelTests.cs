@@ -12,6 +12,7 @@ using GARVATRO.Database;
 using GARVATRO.DataModel;
 using Xunit;
 using ELLATOR::GARVATRO;
+using static GARVATRO.Tests.TestDB;
 
 namespace GARVATRO.Tests
 {
@@ -41,16 +42,6 @@ namespace GARVATRO.Tests
         {
             GARVATRODataModel.Instance.CurrentUser = null;
             Close(db);
-        }
-
-        protected static void Close(DB d)
-        {
-            for (int i = 0; i < 500 && d.HasWork; i++)
-                Thread.Sleep(10);
-            Thread.Sleep(20);
-            d.ConnectionMutex.WaitOne();
-            d.closeDB();
-            d.ConnectionMutex.ReleaseMutex();
         }
 
         protected static void WaitFor(Func<bool> condition, string what)
