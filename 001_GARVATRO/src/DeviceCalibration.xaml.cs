@@ -23,6 +23,7 @@ namespace GARVATRO
         public DeviceCalibration()
         {
             InitializeComponent();
+            this.Resources.MergedDictionaries.Add(App.Current.Resources);
         }
 
         public override void OnApplyTemplate()
