@@ -1,6 +1,7 @@
 // Stand-in for the error report web service (ReportService.asmx, the server behind 001's ReportServiceSoapClient).
-// Its one operation, reportProblem, keeps the report it was sent (the report element as the client wrote it)
-// and answers the empty reportProblemResponse.
+// Its one operation, reportProblem, keeps the report it was sent (the report element as the client wrote it),
+// prints its program and the type and message of each exception in it, and answers the empty reportProblemResponse.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -31,6 +32,11 @@ namespace Stubs.Portal
             {
                 lock (reports)
                     reports.Add(report);
+                XNamespace ns = Namespace;
+                XElement app = report.Element(ns + "Application");
+                Console.WriteLine("report from " + (string)app?.Element(ns + "Name") + " " + (string)app?.Element(ns + "Version") + ":");
+                for (XElement e = report.Element(ns + "Exception"); e != null && e.HasElements; e = e.Element(ns + "InnerException"))
+                    Console.WriteLine("    " + (string)e.Element(ns + "ExceptionType") + ": " + (string)e.Element(ns + "Message"));
             }
             byte[] bytes = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" +
                 "<reportProblemResponse xmlns=\"" + Namespace + "\"/></s:Body></s:Envelope>");

@@ -38,7 +38,7 @@ namespace Stubs.Portal
         /// </summary>
         public bool Answer(HttpListenerContext ctx, string baseAddress)
         {
-            string[] parts = ctx.Request.Url.AbsolutePath.Trim('/').Split('/');
+            string[] parts = Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).Trim('/').Split('/');
             if (parts[0] != Path)
                 return false;
             byte[] body = new byte[0];
