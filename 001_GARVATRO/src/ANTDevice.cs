@@ -134,9 +134,9 @@ namespace GARVATRO
                }
 
                _channel.assignChannel(ChannelType.BASE_Slave_Receive_0x00, 0);
-               // A device number of 0 searches for any device of the type. The second argument is
-               // true only when a specific number is set.
-               if (_channel.setChannelID(DeviceNumber, ((DeviceNumber > 0)), DeviceType, TransmissionType, 500))
+               // A device number of 0 searches for any device of the type. The second argument,
+               // the pairing flag, stays false so senders without pairing set also match.
+               if (_channel.setChannelID(DeviceNumber, false, DeviceType, TransmissionType, 500))
                {
                   _channel.setChannelFreq(57, 500);
                   _channel.setChannelPeriod(ChannelPeriod, 500);
