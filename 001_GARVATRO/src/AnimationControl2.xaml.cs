@@ -1772,9 +1772,9 @@ namespace GARVATRO
                 }
 
 
-                // X is passed as latitude here, which is the opposite order to the labels, which
+                // Y is passed as latitude here, the same order as the labels, which
                 // use Y as latitude.
-                map3D.SetDriver(playerNum, LatLonAlt.CreateUsingDegrees(pos.X, pos.Y, 0), markerBitmap, avatarBitmap, labelBitmap);
+                map3D.SetDriver(playerNum, LatLonAlt.CreateUsingDegrees(pos.Y, pos.X, 0), markerBitmap, avatarBitmap, labelBitmap);
             }
         }
 
