@@ -173,7 +173,13 @@ namespace GARVATRO
                 GARVATROModel.Instance.AnimationControl.Map3D.CallOnDispatcher(() =>
                 {
                     List<WMGeo.Point3D> pSend = points;
-                    GetHeightValues(ref pSend);
+                    try
+                    {
+                        GetHeightValues(ref pSend);
+                    }
+                    catch (Exception)
+                    {
+                    }
                     Helper.callDispatcherDelegate(callback, pSend, state);
                 });
             }
@@ -182,7 +188,13 @@ namespace GARVATRO
                 Task.Factory.StartNew(() =>
                 {
                     List<WMGeo.Point3D> pSend = points;
-                    GetHeightValues(ref pSend);
+                    try
+                    {
+                        GetHeightValues(ref pSend);
+                    }
+                    catch (Exception)
+                    {
+                    }
                     Helper.callDispatcherDelegate(callback, pSend, state);
                 });
             }
