@@ -272,7 +272,7 @@ namespace GARVATRO
 
                         UserControl oldView = GARVATROModel.Instance.View.CurrentView;
                         GARVATROModel.Instance.View.ShowView(ControlsModel.Instance.PacerListControl);
-                        GARVATRO.CourseManager.Course course = GARVATROModel.Instance.TrainingController.CurrentCourse;
+                        GARVATRO.CourseManager.Course course = GARVATROModel.Instance.DataModel.SelectedCourse.CourseObj;
                         double start = GARVATROModel.Instance.TrainingSelectionControl.StartPosition;
                         // -1 means no start position is set and is passed on unchanged.
                         // Distance-based courses are converted from the stored unit to thousands
