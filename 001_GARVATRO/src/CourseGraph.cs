@@ -1389,7 +1389,7 @@ namespace GARVATRO {
         /// </summary>
         private void DataModel_PropertyChanged(object sender, PropertyChangedEventArgs e) {
             if (e.PropertyName == "UserPositions") {
-                if (_PositionOverlays.Count != GARVATROModel.Instance.DataModel.UserPositions.Count)
+                if (ShowPositions && _PositionOverlays.Count != GARVATROModel.Instance.DataModel.UserPositions.Count)
                     addPositionOverlay();
                 rerangeAxis();
             }
@@ -1898,7 +1898,8 @@ namespace GARVATRO {
                             LengthMember = "StepLength",
                             MinMember = "MinRPM",
                             MaxMember = "MaxRPM",
-                            XAxis = _xTimeAxis,
+                            XMemberConverter = DistanceConverter.Instance,
+                            XAxis = _xAxis,
                             YAxis = _yAxis3,
                             BarFillBrush = mpc,
                             BarBorderThickness = 0
