@@ -1958,18 +1958,19 @@ namespace GARVATRO
                         Brush __Brush = new SolidColorBrush(Color.FromArgb(145, 170, 170, 255));
                         __Brush.Freeze();
 
-                        // The cadence band here is placed on the time axis, although the bars of
-                        // this course use the distance axis.
+                        // The cadence band here is placed on the distance axis, like the bars of
+                        // this course.
                         WideLineSeries __WideLineSeries = new WideLineSeries
                         {
                             Data = _course.Points,
                             DataMutex = _course.PointsMutex,
                             XMember = "DistanceFromStart",
+                            XMemberConverter = DistanceConverter.Instance,
                             YMember = "Pulse",
                             LengthMember = "StepLength",
                             MinMember = "MinRPM",
                             MaxMember = "MaxRPM",
-                            XAxis = _xTimeAxis,
+                            XAxis = _xAxis,
                             YAxis = _yAxis3,
                             Fill = __Brush,
                             StrokeThickness = 0.0
