@@ -79,6 +79,9 @@ namespace GARVATRO
             cr._targetDistance = -1;
             cr._cancel = true;
             cr.btCreate.IsEnabled = false;
+            cr.tbTitle.Text = "";
+            cr.tbDesc.Text = "";
+            cr.pbPassword.Password = "";
 
             DateTime start = DateTime.Now.AddMinutes(15);
             // Seconds are dropped, so 14:07:42 plus 15 minutes becomes 14:22:00.
@@ -197,6 +200,9 @@ namespace GARVATRO
             cr._targetDistance = -1;
             cr._cancel = true;
             cr.btCreate.IsEnabled = false;
+            cr.tbTitle.Text = "";
+            cr.tbDesc.Text = "";
+            cr.pbPassword.Password = "";
 
             // Seconds are kept here, unlike createRace.
             cr.dpStart.Value = DateTime.Now.AddMinutes(15);
