@@ -32,7 +32,7 @@ namespace GARVATRO
             {
                 SelectTheme(result.ID);
             }
-            else
+            else if (selected != null)
             {
                 SelectTheme(selected.ID);
             }
