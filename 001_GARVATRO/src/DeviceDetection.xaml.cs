@@ -356,6 +356,11 @@ namespace GARVATRO
                     // No Device detected...
                     lbNoDeviceError.Visibility = Visibility.Visible;
                     this.comNoDeviceVisible = true;
+                    if (!inSearchDevice)
+                    {
+                        GARVATROModel.Instance.WaitingControl.hideWaiting();
+                        Mouse.OverrideCursor = null;
+                    }
                 }
 			}
 			else if (result > 0)
@@ -1412,6 +1417,8 @@ namespace GARVATRO
 					// no device there:
 					lbNoDeviceError.Visibility = Visibility.Visible;
 					this.btNoDeviceVisible = true;
+					GARVATROModel.Instance.WaitingControl.hideWaiting();
+					Mouse.OverrideCursor = null;
 				}
 			}
 			else if (result > 0)
@@ -1872,6 +1879,8 @@ namespace GARVATRO
 					// no device there:
 					lbNoDeviceError.Visibility = Visibility.Visible;
 					this.antNoDeviceVisible = true;
+					GARVATROModel.Instance.WaitingControl.hideWaiting();
+					Mouse.OverrideCursor = null;
 				}
 			}
 			else if (result > 0)
