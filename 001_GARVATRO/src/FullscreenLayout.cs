@@ -130,6 +130,11 @@ namespace GARVATRO
                             height = width;
                         }
                     }
+                    else
+                    {
+                        width = availableSize.Width;
+                        height = availableSize.Height;
+                    }
                     break;
                 case FullscreenLayoutSizeType.stByContent:
                     // Content-sized children get the full available size and report their own
@@ -250,6 +255,11 @@ namespace GARVATRO
                                 childW = r.Width * MAX_WIDTH;
                                 childH = childW;
                             }
+                        }
+                        else
+                        {
+                            childW = child.DesiredSize.Width;
+                            childH = child.DesiredSize.Height;
                         }
                         break;
                     case FullscreenLayoutSizeType.stByContent:
@@ -397,6 +407,11 @@ namespace GARVATRO
                                 childW = r.Width * MAX_WIDTH;
                                 childH = childW;
                             }
+                        }
+                        else
+                        {
+                            childW = child.DesiredSize.Width;
+                            childH = child.DesiredSize.Height;
                         }
                         break;
                     case FullscreenLayoutSizeType.stByContent:
