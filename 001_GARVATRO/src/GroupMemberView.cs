@@ -90,7 +90,7 @@ namespace GARVATRO
                 if (_avatar is PELLERIX.Controls.AnimatedImage)
                 {
                     // The GIF branch uses System.Drawing so AnimatedImage can play all frames.
-                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
+                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(new System.IO.MemoryStream(ms.ToArray()));
                     (_avatar as PELLERIX.Controls.AnimatedImage).AnimatedBitmap = bmp;
                     (_avatar as PELLERIX.Controls.AnimatedImage).StartAnimate();
                 }
