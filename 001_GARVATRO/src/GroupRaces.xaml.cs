@@ -759,6 +759,11 @@ namespace GARVATRO
                     if ((url.Success && !mail.Success) || (url.Success && url.Index < mail.Index))
                     {
                         string match = url.Value;
+                        Uri navUri;
+                        if (!Uri.TryCreate(match, UriKind.Absolute, out navUri))
+                        {
+                            continue;
+                        }
                         string current = (result[i] as Run).Text;
                         string pre = current.Substring(0, current.IndexOf(match));
                         string post = current.Substring(current.IndexOf(match) + match.Length);
@@ -766,9 +771,9 @@ namespace GARVATRO
                         result.RemoveAt(i);
                         result.Insert(i, getStyledRun(post));
                         Hyperlink t = new Hyperlink(new Run(match));
-                        // The URL text runs up to the next space, so it must form a valid absolute
-                        // Uri here.
-                        t.NavigateUri = new Uri(match);
+                        // The URL text runs up to the next space. Text that is not a valid absolute
+                        // Uri stays plain text.
+                        t.NavigateUri = navUri;
                         t.RequestNavigate += new System.Windows.Navigation.RequestNavigateEventHandler(hl_RequestNavigate);
                         result.Insert(i, t);
                         result.Insert(i, getStyledRun(pre));
