@@ -488,6 +488,7 @@ namespace GARVATRO
             gChart.Series.Add(_HeightSeries);
 
             _HeightSeries.MousePosition += _HeightSeries_MousePosition;
+            gChart.MouseLeftButtonUp -= _HeightSeries_MouseLeftButtonUp;
             gChart.MouseLeftButtonUp += _HeightSeries_MouseLeftButtonUp;
 
             _RangeStartPosition = new PELLERIX.Chart.PositionMarker();
@@ -997,7 +998,7 @@ namespace GARVATRO
                                             Point2D p = CoordConvert.GeoToUTM(new Point2D(pNew.Coord.X, pNew.Coord.Y), utmZone);
 
                                             double distToOld = (p - pO).getNorm();
-                                            double distToNext = (pN - pO).getNorm();
+                                            double distToNext = (pN - p).getNorm();
                                             TimeSpan timeToNext = pNext.Time.Value - pOld.Time.Value;
                                             double secs = timeToNext.TotalSeconds;
                                             // The average speed is taken over both neighbour gaps.
@@ -2291,7 +2292,7 @@ namespace GARVATRO
         /// </summary>
         private void BtThreadmillHeights_Click(object sender, RoutedEventArgs e)
         {
-            if (map.SelectedObject.IsLine)
+            if (map.SelectedObject != null && map.SelectedObject.IsLine)
             {
                 LineObject l = map.SelectedObject as LineObject;
                 if (l.PointCount > 0)
