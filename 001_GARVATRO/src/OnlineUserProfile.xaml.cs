@@ -148,7 +148,7 @@ namespace GARVATRO
 
                 if (avatarImage is AnimatedImage)
                 {
-                    System.Drawing.Bitmap img = new System.Drawing.Bitmap(ms);
+                    System.Drawing.Bitmap img = new System.Drawing.Bitmap(new System.IO.MemoryStream(avatarData));
                     (avatarImage as AnimatedImage).AnimatedBitmap = img;
                     (avatarImage as AnimatedImage).StartAnimate();
                 }
