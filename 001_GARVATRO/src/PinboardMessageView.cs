@@ -107,8 +107,8 @@ namespace GARVATRO
         }
 
         /// <summary>
-        /// Receives the downloaded avatar bytes. This method always disposes the stream, even when
-        /// decoding fails, so callers must not use it afterwards.
+        /// Receives the downloaded avatar bytes. This method disposes the stream, even when
+        /// decoding fails, unless an animated GIF bitmap keeps it, so callers must not use it afterwards.
         /// </summary>
         public void AvatarReady(System.IO.MemoryStream ms)
         {
@@ -124,6 +124,8 @@ namespace GARVATRO
                     System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
                     (_avatar as PELLERIX.Controls.AnimatedImage).AnimatedBitmap = bmp;
                     (_avatar as PELLERIX.Controls.AnimatedImage).StartAnimate();
+                    // The bitmap reads its frames from the stream, so the stream stays open.
+                    return;
                 }
                 else
                 {
