@@ -89,7 +89,7 @@ namespace GARVATRO
                 ms.Position = 0;
                 if (_avatar is AnimatedImage)
                 {
-                    System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(ms);
+                    System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(new MemoryStream(ms.ToArray()));
                     (_avatar as AnimatedImage).AnimatedBitmap = bitmap;
                     (_avatar as AnimatedImage).StartAnimate();
                 }
