@@ -169,7 +169,7 @@ namespace GARVATRO {
                     // If the race is no longer listed, the screen goes back to where it was opened
                     // from.
                     GARVATROModel.Instance.OnlineView.CurrentRaceObject = null;
-                    GARVATROModel.Instance.OnlineView.CurrentView = prevControl;
+                    GARVATROModel.Instance.OnlineView.CurrentView = prevControl ?? GARVATROModel.Instance.OnlineView.GroupListControl;
                 }
             }
         }
