@@ -188,9 +188,10 @@ namespace GARVATRO
             // enter pressed
             else if (e.Key == Key.Enter || e.Key == Key.Return)
             {
-                // With nothing selected, SelectedItem is null and the field is set to null text.
+                // With nothing selected, SelectedItem is null and the typed text is kept.
                 string name = (string)lbUsers.SelectedItem;
-                this.tbToName.Text = name;
+                if (name != null)
+                    this.tbToName.Text = name;
 
                 popupUsers.IsOpen = false;
             }
