@@ -74,6 +74,7 @@ namespace GARVATRO
         {
             // The chart is refreshed after any settings change, not only the two target area
             // settings.
+            if (_intern == null) return;
             if (e.PropertyName == "ShowTargetPulseArea") _intern.ShowTargetPulseAreaChanged();
             else if (e.PropertyName == "ShowTargetRPMArea") _intern.ShowTargetRPMAreaChanged();
 
@@ -82,6 +83,7 @@ namespace GARVATRO
 
         void TrainingController_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            if (_intern == null) return;
             if (e.PropertyName == "CurrentCourse")
                 _intern.CurrentCourseChanged();
         }
@@ -90,6 +92,7 @@ namespace GARVATRO
         {
             // In studio mode no data change reaches the chart.
             if (GARVATROModel.Instance.DataModel.StudioModus) return;
+            if (_intern == null) return;
 
             if (e.PropertyName == "SingleUserTrainingData")
                 _intern.SingleUserTrainingDataChanged();
