@@ -406,11 +406,15 @@ namespace GARVATRO
             }
             dataContext.TargetDistanceOn = false;
             // An empty field or a value of zero both turn the goal off. Text that is not a number
-            // throws from Convert and the save stops partway through.
+            // also turns the goal off.
             if (tbDistance.Text != "")
             {
-                dataContext.TargetDistanceOn = true;
-                dataContext.TargetDistance = Convert.ToDouble(tbDistance.Text);
+                double distance;
+                dataContext.TargetDistanceOn = double.TryParse(tbDistance.Text, out distance);
+                if (dataContext.TargetDistanceOn)
+                {
+                    dataContext.TargetDistance = distance;
+                }
                 if (dataContext.TargetDistance == 0.0)
                 {
                     dataContext.TargetDistanceOn = false;
@@ -419,10 +423,15 @@ namespace GARVATRO
             dataContext.TargetDurationOn = false;
             if (tbTimeHour.Text != "" || tbTimeMinute.Text != "")
             {
-                dataContext.TargetDurationOn = true;
+                int hours = 0;
+                int minutes = 0;
+                dataContext.TargetDurationOn = (tbTimeHour.Text == "" || int.TryParse(tbTimeHour.Text, out hours)) && (tbTimeMinute.Text == "" || int.TryParse(tbTimeMinute.Text, out minutes));
                 // Hours and minutes are turned into seconds, and either one may be empty; 1 h and
                 // 30 min store 5400.
-                dataContext.TargetDuration = (tbTimeHour.Text != "" ? Convert.ToInt32(tbTimeHour.Text) * 3600 : 0) + (tbTimeMinute.Text != "" ? Convert.ToInt32(tbTimeMinute.Text) * 60 : 0);
+                if (dataContext.TargetDurationOn)
+                {
+                    dataContext.TargetDuration = hours * 3600 + minutes * 60;
+                }
                 if (dataContext.TargetDuration == 0)
                 {
                     dataContext.TargetDurationOn = false;
@@ -431,8 +440,12 @@ namespace GARVATRO
             dataContext.TargetEnergyOn = false;
             if (tbEnergy.Text != "")
             {
-                dataContext.TargetEnergyOn = true;
-                dataContext.TargetEnergy = Convert.ToInt32(tbEnergy.Text);
+                int energy;
+                dataContext.TargetEnergyOn = int.TryParse(tbEnergy.Text, out energy);
+                if (dataContext.TargetEnergyOn)
+                {
+                    dataContext.TargetEnergy = energy;
+                }
                 if (dataContext.TargetEnergy == 0)
                 {
                     dataContext.TargetEnergyOn = false;
