@@ -1551,16 +1551,15 @@ namespace GARVATRO
                             lastPowerFactor = GARVATROModel.Instance.Configuration.StudioPowerFactor;
                             lastCrossPowerFactor = GARVATROModel.Instance.Configuration.StudioPowerFactor;
                             lastGearset = (GearSet)GARVATROModel.Instance.Configuration.StudioGearSet;
-                            // At most one pending check at a time; while one is queued, further
-                            // changes are dropped. The queued lambda reads the configuration again
+                            // At most one pending check at a time; a newer change replaces a
+                            // queued one. The queued lambda reads the configuration again
                             // when it runs, so it still uses the newest gear set and factor.
-                            if (checkTourOperation == null || checkTourOperation.Status != DispatcherOperationStatus.Pending)
+                            if (checkTourOperation != null && checkTourOperation.Status == DispatcherOperationStatus.Pending)
+                                checkTourOperation.Abort();
+                            checkTourOperation = this.Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                checkTourOperation = this.Dispatcher.BeginInvoke(new Action(() =>
-                                {
-                                    GARVATROModel.Instance.DataModel.SelectedCourseWarning = GARVATROModel.Instance.TrainingController.checkTour(course, device, u, (GearSet)GARVATROModel.Instance.Configuration.StudioGearSet, GARVATROModel.Instance.Configuration.StudioPowerFactor);
-                                }), DispatcherPriority.Background);
-                            }
+                                GARVATROModel.Instance.DataModel.SelectedCourseWarning = GARVATROModel.Instance.TrainingController.checkTour(course, device, u, (GearSet)GARVATROModel.Instance.Configuration.StudioGearSet, GARVATROModel.Instance.Configuration.StudioPowerFactor);
+                            }), DispatcherPriority.Background);
                         }
                     }
                 }
@@ -1590,16 +1589,15 @@ namespace GARVATRO
                             // devices use the normal one.
                             int powerFactor = GARVATROModel.Instance.DataModel.CurrentDevice.IsCrossErgometer ? lastCrossPowerFactor : lastPowerFactor;
 
-                            if (checkTourOperation == null || checkTourOperation.Status != DispatcherOperationStatus.Pending)
+                            if (checkTourOperation != null && checkTourOperation.Status == DispatcherOperationStatus.Pending)
+                                checkTourOperation.Abort();
+                            checkTourOperation = this.Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                checkTourOperation = this.Dispatcher.BeginInvoke(new Action(() =>
-                                {
-                                    // Reads CurrentDevice and CurrentUser again when executed, not
-                                    // the values captured at queue time; only course and
-                                    // powerFactor are captured.
-                                    GARVATROModel.Instance.DataModel.SelectedCourseWarning = GARVATROModel.Instance.TrainingController.checkTour(course, GARVATROModel.Instance.DataModel.CurrentDevice, GARVATROModel.Instance.DataModel.CurrentUser, GARVATROModel.Instance.DataModel.CurrentUser.GearSet, powerFactor);
-                                }), DispatcherPriority.Background);
-                            }
+                                // Reads CurrentDevice and CurrentUser again when executed, not
+                                // the values captured at queue time; only course and
+                                // powerFactor are captured.
+                                GARVATROModel.Instance.DataModel.SelectedCourseWarning = GARVATROModel.Instance.TrainingController.checkTour(course, GARVATROModel.Instance.DataModel.CurrentDevice, GARVATROModel.Instance.DataModel.CurrentUser, GARVATROModel.Instance.DataModel.CurrentUser.GearSet, powerFactor);
+                            }), DispatcherPriority.Background);
                         }
                 }
             }
