@@ -99,7 +99,8 @@ namespace GARVATRO
             }
         }
         /// <summary>
-        /// Takes ownership of the stream and always disposes it, even when decoding fails.
+        /// Takes ownership of the stream and disposes it, even when decoding fails; an animated
+        /// bitmap keeps the stream open because it reads frames from it later.
         /// </summary>
         public void setAvatarImage(Object User, System.IO.MemoryStream ms)
         {
@@ -113,6 +114,7 @@ namespace GARVATRO
                     System.Drawing.Bitmap b = new System.Drawing.Bitmap(ms);
                     (avatarImage as PELLERIX.Controls.AnimatedImage).AnimatedBitmap = b;
                     (avatarImage as PELLERIX.Controls.AnimatedImage).StartAnimate();
+                    return;
                 }
                 else
                 {
