@@ -70,7 +70,7 @@ namespace GARVATRO {
             try {
                 ms.Position = 0;
                 if (_avatar is AnimatedImage) {
-                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
+                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(new MemoryStream(ms.ToArray()));
                     (_avatar as AnimatedImage).AnimatedBitmap = bmp;
                     (_avatar as AnimatedImage).StartAnimate();
                 } else {
