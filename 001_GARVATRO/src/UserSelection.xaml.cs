@@ -37,6 +37,8 @@ namespace GARVATRO
 
             public int GroupID { get; set; }
 
+            public UserGroup Group { get; set; }
+
             public TileUserGroup Parent { get; set; }
 
             public bool IsSelected { get; set; }
@@ -411,6 +413,7 @@ namespace GARVATRO
             tileGroup.Parent = parent;
             tileGroup.Name = root.Name;
             tileGroup.GroupID = root.ID;
+            tileGroup.Group = root;
             // Children is replaced here rather than appended to, so the section starts with only
             // this group's direct users before AddUsers adds the merged ones.
             tileGroup.Children = root.getUsers();
@@ -1283,7 +1286,8 @@ namespace GARVATRO
             selectedUser = null;
             if (e.NewSelection != null)
             {
-                selectedGroup = (e.NewSelection as FrameworkElement).DataContext as GARVATRO.Database.UserGroup;
+                TileUserGroup tileGroup = (e.NewSelection as FrameworkElement).DataContext as TileUserGroup;
+                selectedGroup = tileGroup != null ? tileGroup.Group : null;
             }
             else
             {
