@@ -44,12 +44,15 @@ namespace GARVATRO
                 _parent.ThreadDispatcher.BeginInvoke((Action)(() =>
                 {
                     // Single() throws if the image has more than one frame; that exception and a
-                    // decode error are raised inside the dispatched action, not in this try block.
+                    // decode error are raised inside the dispatched action and are caught here.
+                    try {
                     WriteableBitmap bm = new WriteableBitmap(System.Windows.Media.Imaging.BitmapDecoder.Create(ms, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.None).Frames.Single());
                     bm.Freeze();
                     pm.SetImage(bm);
                     // The material is replaced so the brush picks up the new image drawn by pm.
                     model.Material = new System.Windows.Media.Media3D.DiffuseMaterial(new System.Windows.Media.VisualBrush(pm));
+                    }
+                    catch (Exception) { }
                 }), new Object[] { });
             }
             catch (Exception) { } 
