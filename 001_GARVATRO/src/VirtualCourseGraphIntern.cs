@@ -2155,11 +2155,12 @@ namespace GARVATRO
                             Data = _course.Points,
                             DataMutex = _course.PointsMutex,
                             XMember = "DistanceFromStart",
+                            XMemberConverter = DistanceConverter.Instance,
                             YMember = "Pulse",
                             LengthMember = "StepLength",
                             MinMember = "MinRPM",
                             MaxMember = "MaxRPM",
-                            XAxis = _xTimeAxis,
+                            XAxis = _xAxis,
                             YAxis = _yAxis3,
                             BarFillBrush = rpmColor,
                             BarBorderThickness = 0
