@@ -37,9 +37,10 @@ namespace GARVATRO
 				System.Collections.Generic.List<System.Windows.Threading.DispatcherOperation> operations = null;
 				// The first change of a property starts an empty slot list; it is stored back at
 				// the end of the method.
-				if (pendingOperations.ContainsKey(propertyName))
+				string key = propertyName ?? string.Empty;
+				if (pendingOperations.ContainsKey(key))
 				{
-					operations = pendingOperations[propertyName];
+					operations = pendingOperations[key];
 				}
 				else
 				{
@@ -81,7 +82,7 @@ namespace GARVATRO
 
 				// The dictionary is never pruned, so it holds one entry per property name ever
 				// raised.
-				pendingOperations[propertyName] = operations;
+				pendingOperations[key] = operations;
 			}
 		}
 	}
