@@ -413,6 +413,8 @@ namespace GARVATRO
 
         internal void loadFormData()
         {
+            this.changedDataFolder = null;
+            this.changedAdminPassword = null;
             fillDeviceList();
 
             this.eOnlineServer.Visibility = GARVATRODataModel.EventVersion ? Visibility.Visible : Visibility.Collapsed;
@@ -733,7 +735,9 @@ namespace GARVATRO
             {
                 DeviceBase dev = (this.lvDevices.SelectedItem as DeviceConfigItem).Device;
                 DeviceFactory.Instance.removeDevice(dev.Handle);
+                GARVATROModel.Instance.DataModel.PanelConfiguration.DeleteHandle(dev.Handle);
                 fillDeviceList();
+                GARVATROModel.Instance.DataModel.UpdateDeviceList();
             }
         }
 
