@@ -426,7 +426,7 @@ namespace GARVATRO
             {
                     // For MediaElement the file is opened at speed 0, so it loads and shows the
                     // first frame without advancing. _trigger sets the real rate.
-                    _mediaElement.Source = new Uri(filename, UriKind.Relative);
+                    _mediaElement.Source = new Uri(filename, UriKind.Absolute);
                     _mediaElement.SpeedRatio = 0.0;
                     _mediaElement.Play();
             }
@@ -1003,10 +1003,10 @@ namespace GARVATRO
                         }
                         else if (_vlcmediaElement != null)
                         {
-                            // For VLC, Play is called again while it is Playing and cs is above 0.
+                            // For VLC, Play is called when it is not Playing and cs is above 0.
                             // Volume is then forced back to 0 after that call. A rate of 0 is
                             // followed by Pause.
-                            if (cs > 0 && _vlcmediaElement.State == PELLERIX.VideoWrapper.Presentation.MediaElementState.Playing)
+                            if (cs > 0 && _vlcmediaElement.State != PELLERIX.VideoWrapper.Presentation.MediaElementState.Playing)
                             {
                                 _vlcmediaElement.Play();
                                 _vlcmediaElement.Volume = 0;
