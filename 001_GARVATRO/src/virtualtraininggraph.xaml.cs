@@ -45,6 +45,9 @@ namespace GARVATRO
         {
             // After disposal _intern is null, so AppClosed is meant to be the last call on this
             // control.
+            GARVATROModel.Instance.DataModel.PropertyChanged -= DataModel_PropertyChanged;
+            GARVATROModel.Instance.TrainingController.PropertyChanged -= TrainingController_PropertyChanged;
+            GARVATROModel.Instance.DataModel.Settings.PropertyChanged -= Settings_PropertyChanged;
             _intern.Dispose();
             _intern = null;
         }
