@@ -31,7 +31,8 @@ namespace PELLERIX.Chart
         {
             // The owner is notified before the items are removed, and removing them raises
             // CollectionChanged, which notifies it again.
-            this._parent.UpdateAxis();
+            if (this._parent != null)
+                this._parent.UpdateAxis();
             base.Clear();
         }
 
