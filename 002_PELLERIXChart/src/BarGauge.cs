@@ -539,12 +539,13 @@ namespace PELLERIX.Chart
 
             // Ticks every ScaleStep/5. Example: step 25 puts a tick at 0, 5, 10 ... 100, and 0,
             // 25, 50 ... are drawn as major ticks.
+            int tickIndex = 0;
             for (double v = Minimum; v <= Maximum; v += ScaleStep / 5)
             {
                 double val = AxisBottom - ValueToPixel(v, AxisHeight);
-                // A tick is major when the integer part of v divides evenly by the integer part of
-                // ScaleStep.
-                if (((int)v % (int)ScaleStep) == 0)
+                // Every fifth tick, counting from Minimum, is major, so major ticks line up with
+                // the labels.
+                if ((tickIndex++ % 5) == 0)
                 {
                     var elipse = new Rectangle();
                     elipse.Height = 3;
