@@ -239,8 +239,8 @@ namespace PELLERIX.Chart
 
                 // A second pixel is taken off where the segment starts on a whole ScaleStep,
                 // giving a wider gap at each labelled mark. The test casts to int, so a ScaleStep
-                // below 1 gives a division by zero.
-                if (((int)i % (int)ScaleStep) == 0 && rect.Height >= 1)
+                // below 1 gives no wider gaps.
+                if ((int)ScaleStep != 0 && ((int)i % (int)ScaleStep) == 0 && rect.Height >= 1)
                     rect.Height -= 1;
 
 
