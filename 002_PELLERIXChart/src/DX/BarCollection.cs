@@ -70,8 +70,9 @@ namespace PELLERIX.Chart.DX
                 {
                     _parent.removeBar(ee);
                 }
-                _parent.DoAutoRefresh();
             }
+            // The Reset raised here runs the single refresh.
+            base.Clear();
         }
     }
 }
