@@ -80,9 +80,9 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
                             {
                                 // Main interval test compares values scaled by 1000 as integers,
                                 // so it works to three decimals; e.g. value 20 with main interval
-                                // 10 gives 20000 % 10000 = 0. MainInterval is truncated to int, so
-                                // a main interval below 1 yields modulo by zero.
-                                if (pi.ShowMainInterval && axisMainIntBrush != null && ((int)(val * 1000) % ((int)pi.MainInterval * 1000)) == 0)
+                                // 10 gives 20000 % 10000 = 0. MainInterval is scaled by 1000 before
+                                // truncation to int as well.
+                                if (pi.ShowMainInterval && axisMainIntBrush != null && ((int)(val * 1000) % (int)(pi.MainInterval * 1000)) == 0)
                                     context.DeviceContext.DrawLine(new RawVector2(0, (float)pos), new RawVector2(layoutWidth, (float)pos), axisMainIntBrush, (float)pi.GridThickness);
                                 else if (axisGridBrush != null)
                                     context.DeviceContext.DrawLine(new Vector2(0, (float)pos), new Vector2(layoutWidth, (float)pos), axisGridBrush, (float)pi.GridThickness, _strokeStyle);
@@ -97,7 +97,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
                             float pos = (float)pi.GetScaled(val);
                             if (pos >= 0 && pos <= layoutWidth)
                             {
-                                if (pi.ShowMainInterval && axisMainIntBrush != null && (int)(val * 1000) % ((int)pi.MainInterval * 1000) == 0)
+                                if (pi.ShowMainInterval && axisMainIntBrush != null && (int)(val * 1000) % (int)(pi.MainInterval * 1000) == 0)
                                     context.DeviceContext.DrawLine(new RawVector2((float)pos, 0), new RawVector2((float)pos, layoutHeight), axisMainIntBrush, (float)pi.GridThickness);
                                 else if (axisGridBrush != null)
                                     context.DeviceContext.DrawLine(new Vector2((float)pos, 0), new Vector2((float)pos, layoutHeight), axisGridBrush, (float)pi.GridThickness, _strokeStyle);
