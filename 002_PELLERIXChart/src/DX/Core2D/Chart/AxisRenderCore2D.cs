@@ -113,7 +113,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
                         // half of height plus text length centres it vertically.
                         var translation = Matrix3x2.Translation(0, (this.LayoutBound.Height + textLayout.Metrics.Width) / 2);
                         var rotation = Matrix3x2.Rotation(-(float)(Math.PI / 2.0));
-                        var mt =(Matrix3x2) (rotation * translation);
+                        var mt = (Matrix3x2)(rotation * translation * new Matrix3x2(currentTransform.M11, currentTransform.M12, currentTransform.M21, currentTransform.M22, currentTransform.M31, currentTransform.M32));
                         context.DeviceContext.Transform = mt;
                         context.DeviceContext.DrawTextLayout(new Vector2(0, 0), textLayout, ForegroundBrush );
                         // The previous transform is restored so later drawing is not rotated.
@@ -125,7 +125,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
                         currentTransform = context.DeviceContext.Transform;
                         translation = Matrix3x2.Translation(this.LayoutBound.Right - textLayout.Metrics.Height, (this.LayoutBound.Height + textLayout.Metrics.Width) / 2);
                         rotation = Matrix3x2.Rotation(-(float)(Math.PI / 2.0));
-                        mt = (Matrix3x2)(rotation * translation);
+                        mt = (Matrix3x2)(rotation * translation * new Matrix3x2(currentTransform.M11, currentTransform.M12, currentTransform.M21, currentTransform.M22, currentTransform.M31, currentTransform.M32));
                         context.DeviceContext.Transform = mt;
                         context.DeviceContext.DrawTextLayout(new Vector2(0, 0), textLayout, ForegroundBrush);
                         context.DeviceContext.Transform = currentTransform;
