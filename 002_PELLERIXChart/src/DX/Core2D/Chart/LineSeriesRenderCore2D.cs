@@ -181,7 +181,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 									sink.Close();
 								}
 
-								path2 = Collect(new PathGeometry(context.DeviceContext.Factory));
+								path2 = new PathGeometry(context.DeviceContext.Factory);
 								using (var sink = path2.Open())
 								{
 									sink.SetFillMode(FillMode.Winding);
