@@ -19,7 +19,7 @@ namespace PELLERIX.Chart.DX
     {
         private Viewport2DX viewport;
         private Canvas2D canvas;
-        private EffectsManager eManager;
+        private static EffectsManager eManager;
         /// <summary>
         /// Static, so it is shared by every Graph: it goes up once per construction and down once
         /// per disposal.
@@ -101,9 +101,10 @@ namespace PELLERIX.Chart.DX
                     if (eManagerUsage == 0)
                     {
                         // Copied into a local because the ref parameter needs an IDisposable
-                        // variable; the eManager field keeps its reference.
+                        // variable; the eManager field is cleared afterwards.
                         var oldEm = (IDisposable)eManager;
                         Disposer.RemoveAndDispose(ref oldEm);
+                        eManager = null;
                     }
                 }
                 disposedValue = true;
