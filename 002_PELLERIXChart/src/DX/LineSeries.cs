@@ -195,13 +195,22 @@ namespace PELLERIX.Chart.DX
             if (this.HeightCache == null || DataChanged)
             {
                 HeightCache = new List<Point>();
-                foreach (var item in Data)
+                try
                 {
-                    var x = (double)getValue(item, _xMemberProperty);
-                    if (XMemberConverter != null) x = (double)XMemberConverter.Convert(x, typeof(double), null, null);
-                    var y = (double)getValue(item, _yMemberProperty);
-                    if (_yMemberConverter != null) y = (double)_yMemberConverter.Convert(y, typeof(double), null, null);
-                    this.HeightCache.Add(new Point(x, y));
+                    foreach (var item in Data)
+                    {
+                        var x = (double)getValue(item, _xMemberProperty);
+                        if (XMemberConverter != null) x = (double)XMemberConverter.Convert(x, typeof(double), null, null);
+                        var y = (double)getValue(item, _yMemberProperty);
+                        if (_yMemberConverter != null) y = (double)_yMemberConverter.Convert(y, typeof(double), null, null);
+                        this.HeightCache.Add(new Point(x, y));
+                    }
+                }
+                catch
+                {
+                    HeightCache = null;
+                    ReleaseData();
+                    throw;
                 }
             }
             foreach (var item in this.HeightCache)
@@ -290,6 +299,8 @@ namespace PELLERIX.Chart.DX
             (node as LineSeriesSceneNode2D).ProgressPosition = this.ProgressPosition;
             (node as LineSeriesSceneNode2D).ReduceSameXValues = this.ReduceSameXValues;
             (node as LineSeriesSceneNode2D).FillArea = this.FillArea;
+            (node as LineSeriesSceneNode2D).FillGradientMin = this.FillGradientMin;
+            (node as LineSeriesSceneNode2D).FillGradientMax = this.FillGradientMax;
         }
     }
 }
