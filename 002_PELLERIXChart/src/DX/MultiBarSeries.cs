@@ -314,6 +314,8 @@ namespace PELLERIX.Chart.DX
                 if (lengthProperty != null)
                 {
                     double xpos = 0;
+                    try
+                    {
                     foreach (object o in Data)
                     {
                         double xlen = (double)getValue(o, lengthProperty);
@@ -352,6 +354,12 @@ namespace PELLERIX.Chart.DX
                         // widths summing to less than 1 leave gaps and more than 1 overlap the
                         // next item.
                         xpos += xlen;
+                    }
+                    }
+                    catch
+                    {
+                        ReleaseData();
+                        throw;
                     }
                 }
             }
