@@ -49,13 +49,15 @@ namespace PELLERIX.Chart.DX
         }
 
         /// <summary>
-        /// Defaults to a member named "Y2"; changing it only triggers a refresh, and the cached
-        /// property is re-resolved when CheckPropertyInfo finds it missing.
+        /// Defaults to a member named "Y2"; changing it clears the cached property and triggers a refresh,
+        /// and the property is re-resolved when CheckPropertyInfo finds it missing.
         /// </summary>
         public static readonly DependencyProperty Y2MemberProperty =
             DependencyProperty.Register("Y2Member", typeof(string), typeof(PolygonSeries),
             new PropertyMetadata((string)"Y2", (o, e) =>
             {
+                (o as PolygonSeries)._y2MemberProperty = null;
+                (o as PolygonSeries).HardRefresh = true;
                 (o as PolygonSeries).DoAutoRefresh();
             }));
         protected override void chartCanvas_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
