@@ -126,6 +126,7 @@ namespace PELLERIX.Chart.DX
       internal void AttachTo(PositionMarkers pm)
       {
          this.ParentSeries = pm;
+         this.MarkerBitmapChanged = true;
       }
 
       /// <summary>
