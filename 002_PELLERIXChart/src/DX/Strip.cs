@@ -24,7 +24,8 @@ namespace PELLERIX.Chart.DX
             DependencyProperty.Register("MinSize", typeof(float), typeof(Strip),
                 new PropertyMetadata(0f, (o, e) =>
                 {
-                    (o as Strip).StripScene.MinSize = (float)e.NewValue;
+                    var scene = (o as Strip).StripScene;
+                    if (scene != null) scene.MinSize = (float)e.NewValue;
                 }));
 
         /// <summary>
@@ -41,7 +42,8 @@ namespace PELLERIX.Chart.DX
             DependencyProperty.Register("Orientation", typeof(System.Windows.Controls.Orientation), typeof(Strip),
                 new PropertyMetadata(System.Windows.Controls.Orientation.Horizontal, (o, e) =>
                 {
-                    (o as Strip).StripScene.Orientation = ((Orientation)e.NewValue).ToD2DOrientation();
+                    var scene = (o as Strip).StripScene;
+                    if (scene != null) scene.Orientation = ((Orientation)e.NewValue).ToD2DOrientation();
                 }));
 
         /// <summary>
@@ -59,7 +61,8 @@ namespace PELLERIX.Chart.DX
             DependencyProperty.Register("StartPosition", typeof(double), typeof(Strip),
                 new PropertyMetadata(0.0, (o, e) =>
                 {
-                    (o as Strip).StripScene.StartPosition = (double)e.NewValue;
+                    var scene = (o as Strip).StripScene;
+                    if (scene != null) scene.StartPosition = (double)e.NewValue;
                 }));
 
         /// <summary>
@@ -77,7 +80,8 @@ namespace PELLERIX.Chart.DX
             DependencyProperty.Register("EndPosition", typeof(double), typeof(Strip),
                 new PropertyMetadata(0.0, (o, e) =>
                 {
-                    (o as Strip).StripScene.EndPosition = (double)e.NewValue;
+                    var scene = (o as Strip).StripScene;
+                    if (scene != null) scene.EndPosition = (double)e.NewValue;
                 }));
 
         public double EndPosition
@@ -91,7 +95,8 @@ namespace PELLERIX.Chart.DX
             DependencyProperty.Register("Caption", typeof(string), typeof(Strip),
                 new PropertyMetadata("", (o, e) =>
                 {
-                    (o as Strip).StripScene.Caption = (string)e.NewValue;
+                    var scene = (o as Strip).StripScene;
+                    if (scene != null) scene.Caption = (string)e.NewValue;
                 }));
 
         /// <summary>
