@@ -42,6 +42,8 @@ namespace PELLERIX.Chart.Helix
 
         private HelixToolkit.Wpf.SharpDX.EffectsManager eManager;
 
+        private static HelixToolkit.Wpf.SharpDX.EffectsManager sharedEManager;
+
         #region Implementazione IDisposable
 
         private bool disposedValue = false; // Per rilevare chiamate ridondanti
@@ -66,6 +68,7 @@ namespace PELLERIX.Chart.Helix
                     {
                         IDisposable e = eManager;
                         Disposer.RemoveAndDispose(ref e);
+                        sharedEManager = null;
                     }
                 }
 
@@ -157,10 +160,11 @@ namespace PELLERIX.Chart.Helix
             // gestures, so the view stays fixed like the camera options above.
             this.viewport.InputBindings.Clear();
 
-            if (eManager == null)
+            if (sharedEManager == null)
             {
-                this.eManager = new DefaultEffectsManager();
+                sharedEManager = new DefaultEffectsManager();
             }
+            this.eManager = sharedEManager;
             this.viewport.EffectsManager = this.eManager;
             eManagerUsage++;
             this.viewport.Camera = new HelixToolkit.Wpf.SharpDX.OrthographicCamera();
