@@ -129,7 +129,9 @@ namespace PELLERIX.Chart.Helix
                     double dx = x - old_x;
                     // Both branches perform the same linear interpolation. For (0,10) to (10,30)
                     // at position 5: 10 + 20*5/10 = 20. For (0,30) to (10,10): 10 + 20*5/10 = 20.
-                    if (y > old_y)
+                    if (dx == 0)
+                        currh = y;
+                    else if (y > old_y)
                     {
                         double dy = y - old_y;
                         double ds = position - old_x;
