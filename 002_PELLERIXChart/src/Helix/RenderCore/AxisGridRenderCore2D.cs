@@ -91,7 +91,7 @@ namespace PELLERIX.Chart.Helix.RenderCore
 
                         // Values that are whole multiples of MainInterval get the solid main
                         // brush; everything else gets the dashed grid brush.
-                        if (axis.ShowMainInterval && mainIntervalBrush != null && (int) value*1000 % ((int) axis.MainInterval*1000) == 0)
+                        if (axis.ShowMainInterval && mainIntervalBrush != null && (long) Math.Round(value*1000) % (long) Math.Round(axis.MainInterval*1000) == 0)
                         {
                             context.DeviceContext.DrawLine(new RawVector2(0, v), new RawVector2(cw, v), mainIntervalBrush,(float) axis.GridThickness);
                         }
@@ -113,7 +113,7 @@ namespace PELLERIX.Chart.Helix.RenderCore
                         }
 
                         
-                        if (axis.ShowMainInterval && mainIntervalBrush != null && (int) value*1000 % ((int) axis.MainInterval*1000) == 0)
+                        if (axis.ShowMainInterval && mainIntervalBrush != null && (long) Math.Round(value*1000) % (long) Math.Round(axis.MainInterval*1000) == 0)
                         {
                             context.DeviceContext.DrawLine(new RawVector2(v, 0), new RawVector2(v, ch), mainIntervalBrush,
                                 (float) axis.GridThickness);
