@@ -43,6 +43,8 @@ namespace PELLERIX.Chart.Helix.RenderCore
             // The data is locked for the whole loop and released only after it, so the loop must
             // not return early.
             model.LockData();
+            try
+            {
 
             double cumulated = 0;
 
@@ -77,8 +79,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
 
                 cumulated += v;
             }
-
-            model.ReleaseData();
+            }
+            finally
+            {
+                model.ReleaseData();
+            }
         }
     }
 }
