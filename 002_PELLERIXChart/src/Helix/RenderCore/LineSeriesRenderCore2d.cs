@@ -75,10 +75,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
                         // line path, which only appends.
                         if (model.DataChanged)
                         {
-                            // The data is locked while it is enumerated and released only after
-                            // DataChanged is reset; an exception between them would leave it
-                            // locked.
+                            // The data is locked while it is enumerated and released after
+                            // DataChanged is reset, or when reading fails.
                             model.LockData();
+                            try
+                            {
                             cachedPoints.Clear();
                             foreach (var item in model.Data)
                             {
@@ -95,7 +96,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
                                 cachedPoints.Add(new Point(x, y));
                             }
                             model.DataChanged = false;
-                            model.ReleaseData();
+                            }
+                            finally
+                            {
+                                model.ReleaseData();
+                            }
                         }
                         // At least two points are needed to enclose an area.
                         if (cachedPoints.Count > 1)
@@ -156,8 +161,7 @@ namespace PELLERIX.Chart.Helix.RenderCore
                                 suggestedPointsGeometryPath1 = new PathGeometry(context.DeviceContext.Factory);
                                 using (GeometrySink pts = suggestedPointsGeometryPath1.Open())
                                 {
-                                    // Path1 is the fill minus the area left of the marker, yet it
-                                    // is painted with the passed brush.
+                                    // Path1 is the fill minus the area left of the marker.
                                     suggestedPointsGeometryFill.Combine(suggestedPointsRectangle1, CombineMode.Exclude, pts);
                                     pts.Close();
                                 }
@@ -186,7 +190,7 @@ namespace PELLERIX.Chart.Helix.RenderCore
                                         lgb.StartPoint = new RawVector2(0, y1);
                                         lgb.EndPoint = new RawVector2(0, y2);
                                     }
-                                    context.DeviceContext.FillGeometry(suggestedPointsGeometryPath1, this.PassedFillBrush);
+                                    context.DeviceContext.FillGeometry(suggestedPointsGeometryPath2, this.PassedFillBrush);
                                 }
                                 if (this.FillBrush != null && suggestedPointsGeometryPath2 != null)
                                 {
@@ -198,7 +202,7 @@ namespace PELLERIX.Chart.Helix.RenderCore
                                         lgb.StartPoint = new RawVector2(0, y1);
                                         lgb.EndPoint = new RawVector2(0, y2);
                                     }
-                                    context.DeviceContext.FillGeometry(suggestedPointsGeometryPath2, this.FillBrush);
+                                    context.DeviceContext.FillGeometry(suggestedPointsGeometryPath1, this.FillBrush);
                                 }
                                 if (StrokeWidth > 0 && StrokeBrush != null && suggestedPointsGeometryStroke != null)
                                 {
@@ -240,6 +244,8 @@ namespace PELLERIX.Chart.Helix.RenderCore
                         if (model.DataChanged)
                         {
                             model.LockData();
+                            try
+                            {
                             var data2 = (IList)model.Data;
                             // The cache is cleared when data shrank or a hard refresh is
                             // requested; otherwise only new items past the cached count are read,
@@ -261,7 +267,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
                                 cachedPoints.Add(new Point(x, y));
                             }
                             model.DataChanged = false;
-                            model.ReleaseData();
+                            }
+                            finally
+                            {
+                                model.ReleaseData();
+                            }
                         }
 
                         if (allowedDiff <= 1)
