@@ -85,6 +85,8 @@ namespace PELLERIX.Chart.Helix.RenderCore
 				// The data stays locked while the cache is brought up to date and is released at
 				// the end of the block.
 				this.model.LockData();
+				try
+				{
 				var dataList = (System.Collections.IList)this.model.Data;
 
 				// The cache can only grow by appending, so a shrunken list causes a full rebuild;
@@ -127,7 +129,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
 				}
 
 				this.model.DataChanged = false;
-				this.model.ReleaseData();
+				}
+				finally
+				{
+					this.model.ReleaseData();
+				}
 			}
 
 			double valueSum = 0.0;
