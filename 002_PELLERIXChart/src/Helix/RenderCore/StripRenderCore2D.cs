@@ -118,9 +118,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
 				if (this.model.YAxis != null)
 				{
 					float startScaled = (float)this.model.YAxis.GetScaled(start);
-					// Abs keeps the size positive. The rectangle still starts at startScaled, so
-					// when end scales above start the strip covers the wrong side.
-					float height = Math.Abs((float)this.model.YAxis.GetScaled(end) - startScaled);
+					float endScaled = (float)this.model.YAxis.GetScaled(end);
+					// Abs keeps the size positive. The rectangle starts at the smaller of the two
+					// scaled positions, so it always spans from start to end.
+					float height = Math.Abs(endScaled - startScaled);
+					startScaled = Math.Min(startScaled, endScaled);
 
 					// MinSize keeps narrow strips visible. Example: a scaled height of 0.5 with
 					// MinSize 2 is drawn 2 tall.
