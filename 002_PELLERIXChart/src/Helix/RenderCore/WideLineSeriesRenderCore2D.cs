@@ -28,9 +28,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
         {
             if (model.Data != null && model.XAxis != null && model.YAxis != null && model.CheckPropertyInfo())
             {
-                // Data stays locked for the whole loop; an exception before ReleaseData would
-                // leave it locked.
+                // Data stays locked for the whole loop; it is released in finally even if
+                // the loop throws.
                 model.LockData();
+                try
+                {
                 float x = 0;
                 int i = 0;
                 foreach (var item in model.Data)
@@ -85,7 +87,11 @@ namespace PELLERIX.Chart.Helix.RenderCore
                     x += (float)wx;
                     i++;
                 }
+                }
+                finally
+                {
                 model.ReleaseData();
+                }
             }
         }
     }
