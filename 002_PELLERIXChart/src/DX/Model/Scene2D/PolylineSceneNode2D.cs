@@ -62,7 +62,7 @@ namespace PELLERIX.Chart.DX.Model.Scene2D
         {
             // The cast holds because CreateShapeRenderCore always returns a PathRenderCore2D.
             var core = RenderCore as PathRenderCore2D;
-            core.Figures.Clear();
+            core.Figures = new List<Figure>();
             // An empty collection leaves the core with no figures, so nothing is drawn.
             if (points != null && points.Count > 0)
             {
@@ -73,7 +73,7 @@ namespace PELLERIX.Chart.DX.Model.Scene2D
                 {
                     figure.AddSegment(new LineSegment(points[i].ToVector2()));
                 }
-                // A new list is assigned rather than adding to the cleared one, so the core sees a
+                // A new list is assigned rather than adding to the existing one, so the core sees a
                 // replaced Figures value.
                 core.Figures = new List<Figure> { figure };
             }
