@@ -179,7 +179,9 @@ namespace PELLERIX.Chart.Helix
         /// </summary>
         public override bool CheckPropertyInfo()
         {
-            if (_yMemberProperty == null || LengthProp == null || ((!string.IsNullOrEmpty(MinMember) && (minProp == null)) || !string.IsNullOrEmpty(MaxMember) && (maxProp == null)))
+            if (_yMemberProperty == null || LengthProp == null || ((!string.IsNullOrEmpty(MinMember) && (minProp == null)) || !string.IsNullOrEmpty(MaxMember) && (maxProp == null))
+                || _yMemberProperty.Name != YMember || LengthProp.Name != LengthMember
+                || (minProp != null && minProp.Name != MinMember) || (maxProp != null && maxProp.Name != MaxMember))
             {
                 updatePropertyInfos();
             }
