@@ -312,7 +312,7 @@ namespace PELLERIX.Chart {
         if (xx > position) {
           var ny = yy;
           var width = xx - lastx;
-          if (yy > lasty) {
+          if (width == 0) ny = yy; else if (yy > lasty) {
             var height = yy - lasty;
             var pos = position - lastx;
             ny = lasty + (height*pos/width);
