@@ -356,6 +356,8 @@ namespace PELLERIX.Chart
             // counting negative values as 0. Returns 0 for empty data, and the last bar's height
             // when position lies beyond every bar.
             LockData();
+            try
+            {
             IEnumerator e = Data.GetEnumerator();
             e.Reset();
             PropertyInfo x = null;
@@ -439,6 +441,12 @@ namespace PELLERIX.Chart
             ReleaseData();
 
             return result;
+            }
+            catch
+            {
+                ReleaseData();
+                throw;
+            }
         }
 
 
@@ -495,7 +503,7 @@ namespace PELLERIX.Chart
             }
 
             /// <summary>
-            /// Hides the base Clear: it only detaches the bars while the items stay in the list. A
+            /// Hides the base Clear: it detaches the bars and then empties the list. A
             /// call through an ObservableCollection reference runs the base method instead.
             /// </summary>
             public new void Clear()
@@ -508,6 +516,7 @@ namespace PELLERIX.Chart
                     }
                     _parent.DoAutoRefresh();
                 }
+                base.Clear();
             }
         }
 
@@ -594,7 +603,10 @@ namespace PELLERIX.Chart
                     else
                     {
                         // Returning here still runs the finally block, so the data lock is
-                        // released; the old rectangles stay on screen.
+                        // released; the old rectangles are removed first.
+                        foreach (Rectangle rect in _rectangles)
+                            chartCanvas.Children.Remove(rect);
+                        _rectangles.Clear();
                         return;
                     }
                     int i = 0;
