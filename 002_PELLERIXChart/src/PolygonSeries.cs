@@ -91,6 +91,8 @@ namespace PELLERIX.Chart
     public static readonly DependencyProperty Y2MemberProperty = DependencyProperty.Register("Y2Member", typeof(string), typeof(Series), new PropertyMetadata("Y", (DependencyObject o, DependencyPropertyChangedEventArgs e) =>
     {
       (o as PolygonSeries).updatePropertyInfos();
+      (o as PolygonSeries).cachedPoints.Clear();
+      (o as PolygonSeries).DataChanged = true;
       (o as PolygonSeries).DoAutoRefresh();
     }));
     public string Y2Member
@@ -354,6 +356,11 @@ namespace PELLERIX.Chart
                   position4 = x;
                 }
               }
+              else
+              {
+                this.upperline.Points.Add(new Point(Math.Round(this.XAxis.GetScaled(x)), Math.Round(this.YAxis.GetScaled(y))));
+                this.lowerline.Points.Add(new Point(Math.Round(this.XAxis.GetScaled(x)), Math.Round(this.YAxis.GetScaled(y2))));
+              }
             } // end for this.cachedPoints
           } // end if (minX4 <= 1)
           else
@@ -413,6 +420,11 @@ namespace PELLERIX.Chart
                   this.upperline.Points.Add(new Point(Math.Round(screenPosX), Math.Round(screenPosY)));
                   this.lowerline.Points.Add(new Point(Math.Round(screenPosX), Math.Round(screenPosY2)));
                 }
+              }
+              else if (x >= this.XAxis.Minimum - this.XAxis.Interval && x <= this.XAxis.Maximum + this.XAxis.Interval)
+              {
+                this.upperline.Points.Add(new Point(Math.Round(this.XAxis.GetScaled(x)), Math.Round(this.YAxis.GetScaled(y))));
+                this.lowerline.Points.Add(new Point(Math.Round(this.XAxis.GetScaled(x)), Math.Round(this.YAxis.GetScaled(y2))));
               }
             }
           }
