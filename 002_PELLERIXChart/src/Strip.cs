@@ -228,7 +228,7 @@ namespace PELLERIX.Chart
 								strip.StrokeThickness = 0;
 
 								Canvas.SetLeft( strip, 0 );
-								Canvas.SetTop( strip, t0 );
+								Canvas.SetTop( strip, Math.Min( t0, t1 ) );
 
 								label.Content = Caption;
 								label.Padding = new Thickness( 0 );
@@ -237,10 +237,10 @@ namespace PELLERIX.Chart
 								label.FontSize = FontSize;
 								label.FontWeight = FontWeight;
 								// Measured against the band so the caption can be centred in it: a
-								// 40 px band and a 16 px caption put it 12 px below t0.
+								// 40 px band and a 16 px caption put it 12 px below the band's top.
 								label.Measure( new Size( strip.Width, strip.Height ) );
 								Canvas.SetLeft( label, 15 );
-								Canvas.SetTop( label, t0 + (strip.Height - label.DesiredSize.Height) / 2);
+								Canvas.SetTop( label, Math.Min( t0, t1 ) + (strip.Height - label.DesiredSize.Height) / 2);
 							}
 						}
 						else
