@@ -217,6 +217,10 @@ namespace PELLERIX.Chart
 							startValue = val;
 						}
 						val = startValue + newVal;
+						if (YMemberConverter != null)
+						{
+							val = (double)YMemberConverter.ConvertBack( val, typeof( double ), null, null );
+						}
 
 						// Written back by reflection; the record's property must accept a double.
 						YProp.SetValue( obj, val, null );
@@ -304,6 +308,8 @@ namespace PELLERIX.Chart
 				{
 					// Both return paths after this release the data again.
 					LockData();
+					try
+					{
 					var enumerator = Data.GetEnumerator();
 					// Data's enumerator must support Reset.
 					enumerator.Reset();
@@ -313,6 +319,7 @@ namespace PELLERIX.Chart
 						// are expected to share it.
 						var type = enumerator.Current.GetType();
 
+						LengthProp = YProp = minProp = maxProp = null;
 						PropertyInfo[] props = type.GetProperties();
 
 						foreach (PropertyInfo p in props)
@@ -418,6 +425,12 @@ namespace PELLERIX.Chart
 						}
 					}
 
+					}
+					catch
+					{
+						ReleaseData();
+						throw;
+					}
 					ReleaseData();
 
 				}
