@@ -120,6 +120,7 @@ namespace ObveRia
 			if (disposing)
 			{
 				NativeModule.delete((void *)this.coder, 1UL);
+				this.coder = null;
 			}
 		}
 
@@ -200,6 +201,7 @@ namespace ObveRia
 			{
 				NativeModule.SerialPortDestruct(ptr);
 				NativeModule.delete((void *)ptr, 96UL);
+				this.port = null;
 			}
 		}
 
@@ -442,6 +444,7 @@ namespace ObveRia
 			if (disposing)
 			{
 				NativeModule.delete((void *)this.coder, 1UL);
+				this.coder = null;
 			}
 		}
 
