@@ -46,7 +46,11 @@ namespace PELLERIX.InstallerUX
                 p.StartInfo.FileName = uri;
                 p.StartInfo.UseShellExecute = true;
                 p.StartInfo.Verb = "open";
-                p.StartInfo.WorkingDirectory = new FileInfo(uri).DirectoryName;
+                Uri parsed;
+                if (!Uri.TryCreate(uri, UriKind.Absolute, out parsed) || parsed.IsFile)
+                {
+                    p.StartInfo.WorkingDirectory = new FileInfo(uri).DirectoryName;
+                }
                 p.Start();
             }
             finally
