@@ -155,6 +155,8 @@ namespace GARVATRO.Controls
 
             enableMenuButtons(false);
             this.btWriteCard.IsEnabled = false;
+            this.lbTrainingSessions.Content = "";
+            this.lbUserName.Content = "";
             if (currentData != null && returnStatus == tdeElnerioCardErrors.KC_NO_ERROR)
             {
                 UserProfile profile = currentData.ProfileData;
