@@ -1483,7 +1483,7 @@ namespace GARVATRO.Controls
                             InfoStrip info = new InfoStrip();
                             info.StartX = tcd.Start;
                             info.EndX = tcd.End;
-                            info.StartY = (_xAxis as NumericXAxis).MaximumValue;
+                            info.StartY = (_yAxis as NumericYAxis).MaximumValue;
                             info.EndY = 0;
                             info.Usage = "CD";
                             info.Label = (string)Resources["CoolDownLabel"];
