@@ -80,11 +80,13 @@ namespace GARVATRO.Controls
         #region Private Methods
 
         /// <summary>
-        /// An empty or null result keeps the icon. isQueued is cleared in every case, so a later
-        /// render pass will enqueue the item again if no bytes are held.
+        /// An empty or null result keeps the icon. A result for an item other than the current Item
+        /// is ignored. Otherwise isQueued is cleared, so a later render pass will enqueue the item
+        /// again if no bytes are held.
         /// </summary>
         void onRendererCallback(CourseTreeItem item,byte[] img)
         {
+            if(item != Item) return;
             if(img != null && img.Length > 0)
             {
                 image = img;
