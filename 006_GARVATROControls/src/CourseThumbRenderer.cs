@@ -479,7 +479,7 @@ namespace GARVATRO.Controls
                             posX += rectSpeed.Width;
                             
                             Rectangle rectInc = new Rectangle();
-                            rectInc.Height = containerHeight / max2 * p.Inclination;
+                            rectInc.Height = containerHeight / max2 * System.Math.Max(0, p.Inclination);
                             rectInc.Width = ratioWidthLength * (p.StepLength / lengthDivisor) * 0.4;
                             rectInc.Fill = System.Windows.Media.Brushes.Purple;
                             rectInc.Stroke = null;
@@ -775,9 +775,15 @@ namespace GARVATRO.Controls
                     // items do not keep a thread alive.
                     if (DateTime.UtcNow.Ticks - lastTick > 100000000)
                     {
-                        Terminate = true;
-                        if (_parent.threads.Contains(this))
-                            _parent.threads.Remove(this);
+                        lock (_parent.threads)
+                        {
+                            if (_parent._queue.IsEmpty)
+                            {
+                                Terminate = true;
+                                if (_parent.threads.Contains(this))
+                                    _parent.threads.Remove(this);
+                            }
+                        }
                     }
                 }
             }
@@ -797,8 +803,11 @@ namespace GARVATRO.Controls
             ritem.Item = item;
             ritem.CallbackEvent = callback;
             Instance._queue.Enqueue(ritem);
-            if (Instance.threads.Count < Instance.maxThreads)
-                Instance.threads.Add(new LoaderThread(Instance));
+            lock (Instance.threads)
+            {
+                if (Instance.threads.Count < Instance.maxThreads)
+                    Instance.threads.Add(new LoaderThread(Instance));
+            }
         }
         /// <summary>
         /// ConcurrentQueue cannot remove arbitrary entries, so matching items are only flagged.
