@@ -491,6 +491,7 @@ namespace GARVATRO.Controls
 
             // Re-enables the guarded handlers only after every control has its final state.
             isLoaded = true;
+            cbGraphType_SelectionChanged(cbGraphType, null);
         }
 
         private void loadStatData()
