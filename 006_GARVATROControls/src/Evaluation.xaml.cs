@@ -241,6 +241,10 @@ namespace GARVATRO.Controls
 			public double RPM { get; set; }
 			public double PowerPulse { get; set; }
 		}
+		private static DateTime weekStartOf(DateTime d)
+		{
+			return d.Date.AddDays(-(((int)d.DayOfWeek + 6) % 7));
+		}
 		private void loadTrendChart()
 		{
 			if (this.isMultiUser)
@@ -389,21 +393,21 @@ namespace GARVATRO.Controls
 						BottomAxisCaption.Text = (string)Resources["Trend_XWeeks"];
 						selected = DateTime.Now - TimeSpan.FromDays(91);
 						// The loop steps 7 days from 91 days back, which gives 14 buckets. Each
-						// label is the ISO-style week number of that sample day, using Monday
-						// start and first-four-day weeks.
+						// label and year are taken from the Monday of that sample day's week, using
+						// Monday start and first-four-day weeks.
 						for (DateTime i = selected; i <= DateTime.Now; i += TimeSpan.FromDays(7))
 						{
 							TrendData td = new TrendData();
-							td.Category = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(i, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday).ToString();
+							td.Category = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(weekStartOf(i), CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday).ToString();
 							td.Month = i.Month;
-							td.Year = i.Year;
+							td.Year = weekStartOf(i).Year;
 							// Week 53 is folded into week 1 of the next year. The matching code
 							// for trainings applies the same fold, so both sides produce the same
 							// key.
 							if (td.Category == "53")
 							{ 
 								td.Category = "1";
-								td.Year = i.Year + 1;
+								td.Year = weekStartOf(i).Year + 1;
 							}
 							TrendSource.Add(td);
 						}
@@ -552,7 +556,8 @@ namespace GARVATRO.Controls
 							}
 							else if (timespan == 4)
 							{
-								DateTime = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(training.Created, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday).ToString();
+								Year = weekStartOf(training.Created).Year;
+								DateTime = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(weekStartOf(training.Created), CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday).ToString();
 								// This must mirror the week-53 fold used when building the
 								// buckets; if the two differ, trainings in that week find no
 								// bucket.
