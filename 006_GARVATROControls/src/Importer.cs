@@ -36,6 +36,7 @@ namespace GARVATRO.Controls
         private TraceChannel tracer = new TraceChannel("FIT");
         public Importer()
         {
+            ImportItems = new ObservableCollection<ImportItem>();
         }
         public void Dispose()
         {
