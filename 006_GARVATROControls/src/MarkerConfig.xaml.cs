@@ -161,7 +161,8 @@ namespace GARVATRO.Controls
                                     try
                                     {
                                         MemoryStream stream = CourseLoader.readZippedCDATA(xElem.InnerText);
-                                        bitmapSmall = new System.Drawing.Bitmap(stream);
+                                        using (System.Drawing.Bitmap loaded = new System.Drawing.Bitmap(stream))
+                                            bitmapSmall = new System.Drawing.Bitmap(loaded);
                                         stream.Dispose();
                                     }
                                     catch (Exception) { }
@@ -170,7 +171,8 @@ namespace GARVATRO.Controls
                                     try
                                     {
                                         MemoryStream stream = CourseLoader.readZippedCDATA(xElem.InnerText);
-                                        bitmap2D = new System.Drawing.Bitmap(stream);
+                                        using (System.Drawing.Bitmap loaded = new System.Drawing.Bitmap(stream))
+                                            bitmap2D = new System.Drawing.Bitmap(loaded);
                                         stream.Dispose();
                                     }
                                     catch (Exception) { }
