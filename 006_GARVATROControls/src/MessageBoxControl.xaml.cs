@@ -314,6 +314,10 @@ namespace GARVATRO.Controls
             {
                 tbCaption.Text = _caption;
             }
+            if (bCaptionBorder != null)
+            {
+                bCaptionBorder.Visibility = string.IsNullOrEmpty(_caption) ? Visibility.Collapsed : Visibility.Visible;
+            }
         }
 
         public void setMessage(string msg)
