@@ -351,7 +351,8 @@ namespace GARVATRO.Controls
                 encoder.Save(ms);
                 ms.Position = 0;
 
-                convertedbm = new System.Drawing.Bitmap(ms);
+                using (System.Drawing.Bitmap decoded = new System.Drawing.Bitmap(ms))
+                    convertedbm = new System.Drawing.Bitmap(decoded);
             }
             catch (Exception ex)
             {
@@ -963,7 +964,9 @@ namespace GARVATRO.Controls
             encoder.Save(ms);
             ms.Position = 0;
 
-            System.Drawing.Bitmap convertedbm = new System.Drawing.Bitmap(ms);
+            System.Drawing.Bitmap convertedbm;
+            using (System.Drawing.Bitmap decoded = new System.Drawing.Bitmap(ms))
+                convertedbm = new System.Drawing.Bitmap(decoded);
             // The stream is disposed right after the Bitmap is built from it.
             ms.Dispose();
 
