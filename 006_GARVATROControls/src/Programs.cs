@@ -110,6 +110,9 @@ namespace GARVATRO.Controls
                 lbDevType.Visibility = Visibility.Visible;
                 cbDevType.Visibility = Visibility.Visible;
 
+                if (profile == null)
+                    return;
+
                 // Every card item is shown for an empty program list, but the getDeviceTypes
                 // checks that follow set each item's visibility again either way.
                 if (profile.Programs.Count == 0)
@@ -587,6 +590,9 @@ namespace GARVATRO.Controls
                     uProfile = ControlsModel.Instance.CurrentStickData.getUserProfileV2();
             }
 
+            if (uProfile == null)
+                uProfile = profile;
+
             if (uProfile != null)
             {
                 if (uProfile.MaxPulse > 0)
@@ -599,7 +605,7 @@ namespace GARVATRO.Controls
                     // example, born in 1990 with the birthday not yet reached in 2024 gives 33 and
                     // maxPulse 187.
                     int age = DateTime.Now.Year - ((DateTime)uProfile.Birthdate).Year;
-                    DateTime bd = new DateTime(DateTime.Now.Year, ((DateTime)uProfile.Birthdate).Month, ((DateTime)uProfile.Birthdate).Day);
+                    DateTime bd = ((DateTime)uProfile.Birthdate).Date.AddYears(age);
                     if ((DateTime.Now - bd).TotalDays < 0)
                         age--;
 
