@@ -332,7 +332,9 @@ namespace GARVATRO.Controls
                             }
                             else
                             {
-                                ReportTraining.Title = "[" + ReportTraining.Training.Parent + "] " + ReportTraining.Title;
+                                string parentPrefix = "[" + ReportTraining.Training.Parent + "] ";
+                                if (ReportTraining.Title == null || !ReportTraining.Title.StartsWith(parentPrefix, StringComparison.Ordinal))
+                                    ReportTraining.Title = parentPrefix + ReportTraining.Title;
                             }
 
                             // Names is a shared list that is filled per training just before
