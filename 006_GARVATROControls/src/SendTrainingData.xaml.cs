@@ -211,6 +211,7 @@ namespace GARVATRO.Controls {
                                 writer.WriteEndElement();
                                 writer.WriteEndElement();
                                 writer.WriteEndDocument();
+                                writer.Flush();
                                 memstream.Position = 0;
                                 byte[] buf = new byte[(int)memstream.Length];
                                 memstream.Read(buf, 0, (int)memstream.Length);
@@ -372,7 +373,7 @@ namespace GARVATRO.Controls {
                                     } else {
                                         ok = -4;
                                     }
-                                } else {
+                                } else if (reader.NodeType == XmlNodeType.Element) {
                                     ok = -5;
                                 }
                             }
