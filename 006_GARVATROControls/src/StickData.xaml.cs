@@ -232,7 +232,7 @@ namespace GARVATRO.Controls
                     cbNameVersions.Items.Add(
                         new ComboBoxItem() {
                             Content = (
-                                (profileV1.Name == "" || profileV1.Name == null) 
+                                (profileV1 == null || profileV1.Name == "" || profileV1.Name == null) 
                                 ? currentData.stickInfo().VolumeLabel 
                                 : profileV1.Name)
                             }
@@ -240,7 +240,7 @@ namespace GARVATRO.Controls
                     cbNameVersions.Items.Add(
                         new ComboBoxItem() {
                             Content = (
-                                profileV2.Name)
+                                profileV2 != null ? profileV2.Name : "")
                             }
                         );
                     if (sel >= 0)
