@@ -100,11 +100,14 @@ namespace GARVATRO.Controls
                 // is the DeviceCode.
                 if (ControlsModel.Instance.DataSourceType == DataSourceType.dstStickV2)
                 {
-                    // Stick V2 codes are split at the first space, so this branch needs a
-                    // DeviceCode that holds a space; otherwise IndexOf gives -1 and Substring
-                    // throws.
-                    return deviceList.getDeviceByRSID(DeviceCode.Substring(
-                        0, DeviceCode.IndexOf(" "))).DeviceName;
+                    // Stick V2 codes are split at the first space; a null code or one
+                    // without a space is kept whole.
+                    string dC = DeviceCode;
+                    if (dC != null && dC.IndexOf(" ") >= 0)
+                    {
+                        dC = dC.Substring(0, dC.IndexOf(" "));
+                    }
+                    return deviceList.getDeviceByRSID(dC).DeviceName;
                 }
                 else
                 {
