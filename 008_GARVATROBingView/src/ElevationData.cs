@@ -159,22 +159,26 @@ namespace GARVATRO.BingView
             {
                 HttpWebRequest request = (HttpWebRequest) WebRequest.Create(uri);
                 request.Method = "GET";
-                HttpWebResponse response = (HttpWebResponse) request.GetResponse();
-                if (response.Headers["X-VE-Tile-Info"] == "no-tile")
+                using (HttpWebResponse response = (HttpWebResponse) request.GetResponse())
                 {
-                    return null;
+                    if (response.Headers["X-VE-Tile-Info"] == "no-tile")
+                    {
+                        return null;
+                    }
+                    using (Stream responseStream = response.GetResponseStream())
+                    {
+                        stream = new MemoryStream();
+                        do
+                        {
+                            byte[] buffer = new byte[0x1000];
+                            count = responseStream.Read(buffer, 0, 0x1000);
+                            stream.Write(buffer, 0, count);
+                        }
+                        while (count > 0);
+                        stream.Position = 0L;
+                        return stream;
+                    }
                 }
-                Stream responseStream = response.GetResponseStream();
-                stream = new MemoryStream();
-                do
-                {
-                    byte[] buffer = new byte[0x1000];
-                    count = responseStream.Read(buffer, 0, 0x1000);
-                    stream.Write(buffer, 0, count);
-                }
-                while (count > 0);
-                stream.Position = 0L;
-                return stream;
             }
             catch (Exception)
             {
