@@ -102,9 +102,8 @@ namespace GARVATRO.BingView
         }
         public virtual void LocationChanged(double groundElevation, double objectElevation)
         {
-            // The point is placed 1.5 m above the object elevation. The ElevationOffset property
-            // plays no part here.
-            this.position.Altitude = objectElevation + 1.5;
+            // The point is placed ElevationOffset metres above the object elevation.
+            this.position.Altitude = objectElevation + _elevationOffset;
             this.parent.updatePoint(this.index,true);
         }
         public virtual TileLevelOfDetail MaxLod
