@@ -227,7 +227,7 @@ namespace GARVATRO.BingView
                             }
                             else
                             {
-                                int num3 = num - line1.Points.Count;
+                                int num3 = num - line1.Points.Count + 2;
                                 num3 = ((num3 >= 0) ? num3 : 0);
                                 if (num3 < line2.Points.Count)
                                 {
