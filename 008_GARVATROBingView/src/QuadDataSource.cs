@@ -148,14 +148,17 @@ namespace GARVATRO.BingView
             HttpWebRequest request = (HttpWebRequest) WebRequest.Create(tileRequestData.fname);
             request.Timeout = 5000;
             request.UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 6.0; Trident/5.0)";
-            HttpWebResponse response = (HttpWebResponse) request.GetResponse();
-            long contentLength = response.ContentLength;
-            // Reads exactly ContentLength bytes, so the response must report its length for the
-            // image to decode.
-            MemoryStream memoryStream = new MemoryStream(new BinaryReader(response.GetResponseStream()).ReadBytes((int) contentLength));
-            bitmap = (Bitmap) Image.FromStream(memoryStream);
-            if (memoryStream != null)
-              memoryStream.Dispose();
+            using (HttpWebResponse response = (HttpWebResponse) request.GetResponse())
+            {
+              long contentLength = response.ContentLength;
+              // Reads exactly ContentLength bytes, so the response must report its length for the
+              // image to decode.
+              MemoryStream memoryStream = new MemoryStream(new BinaryReader(response.GetResponseStream()).ReadBytes((int) contentLength));
+              using (Image image = Image.FromStream(memoryStream))
+                bitmap = new Bitmap(image);
+              if (memoryStream != null)
+                memoryStream.Dispose();
+            }
           }
           catch (Exception ex)
           {
@@ -257,6 +260,16 @@ namespace GARVATRO.BingView
       {
         bitmap = this.cache[str];
         this.cache.Remove(str);
+      }
+      // The download may have used another subdomain, so the same tile is looked up under each.
+      for (int sub = 0; bitmap == null && sub < this.fmaxSubdomain; ++sub)
+      {
+        string key = string.Format(this.fbaseUrlMask, (object) set.getName(), (object) sub);
+        if (this.cache.ContainsKey(key))
+        {
+          bitmap = this.cache[key];
+          this.cache.Remove(key);
+        }
       }
       this.mutexCache.ReleaseMutex();
       if (bitmap == null)
