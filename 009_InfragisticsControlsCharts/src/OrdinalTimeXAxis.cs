@@ -194,7 +194,7 @@ namespace Infragistics.Controls.Charts
 				return;
 			}
 			// If the min and max DateTimes do not currently equal the first and last DateTimes.
-			if (ActualMinimumValue != DateTimeColumn[0] && 
+			if (ActualMinimumValue != DateTimeColumn[0] || 
 				ActualMaximumValue != DateTimeColumn[this.DateTimeColumn.Count - 1])
 			{
 				// Cache the old values.
