@@ -66,7 +66,7 @@ namespace Infragistics.Controls.Charts
 					// Steps that do not fit within the headroom yield DateTime.MaxValue instead of
 					// a later date.
 					if (max > TimeSpan.FromTicks((int)Interval))
-						return start.AddSeconds(Interval / 10000);
+						return start.AddSeconds(Interval / TimeSpan.TicksPerSecond);
 					return DateTime.MaxValue;
 				case TimeAxisIntervalType.Milliseconds:
 					if (max > TimeSpan.FromMilliseconds(Interval))
