@@ -233,9 +233,9 @@ namespace Infragistics.Controls.Charts
 
 			if ( this.IsInverted )
 			{
-				// Inversion is undone in window space, the mirror of measuring from the right edge
+				// Inversion is undone within the window, the mirror of measuring from the right edge
 				// when scaling.
-				windowPosition = 1 - windowPosition;
+				windowPosition = 2 * p.WindowRect.Left + p.WindowRect.Width - windowPosition;
 			}
 
 
@@ -1269,12 +1269,12 @@ namespace Infragistics.Controls.Charts
 
 			if ( previousIdx < 0 )
 			{
-			    return nextIdx;
+			    return SortedDateTimeIndices[ nextIdx ];
 			}
 
 			if ( nextIdx >= sortingAxis.SortedIndices.Count )
 			{
-				return previousIdx;
+				return SortedDateTimeIndices[ previousIdx ];
 			}
 
 			DateTime previousDate = view[ previousIdx ];
@@ -1435,8 +1435,8 @@ namespace Infragistics.Controls.Charts
 				return TimeSpan.Zero;
 			}
 
-			// Only the first five sorted points are sampled. The first gap is zero because
-			// previous starts as the first point.
+			// Only the first five sorted points are sampled, using the gaps between neighbouring
+			// points.
 			int samples = Math.Min( 5, this.DateTimeColumn.Count );
 
 			DateTime previous = this.DateTimeColumn[ this.SortedDateTimeIndices[ 0 ] ];
@@ -1444,7 +1444,7 @@ namespace Infragistics.Controls.Charts
 
 			int bestCount = 0;
 			TimeSpan bestRange = TimeSpan.Zero;
-			for ( int i = 0; i < samples; i++ )
+			for ( int i = 1; i < samples; i++ )
 			{
 				DateTime current = this.DateTimeColumn[ this.SortedDateTimeIndices[ i ] ];
 				TimeSpan range = current - previous;
