@@ -288,17 +288,17 @@ namespace GARVATRO.CourseManager
 													while (!trkptEx.EOF) {
 														if (trkptEx.NodeType == XmlNodeType.Element) {
 															if (trkptEx.Name == "ID") {
-																tr.ID = Convert.ToInt32 (trksegReader.ReadElementContentAsString ());
+																tr.ID = Convert.ToInt32 (trkptEx.ReadElementContentAsString ());
 															} else if (trkptEx.Name == "StartID") {
-																tr.StartID = Convert.ToInt32 (trksegReader.ReadElementContentAsString ());
+																tr.StartID = Convert.ToInt32 (trkptEx.ReadElementContentAsString ());
 															} else if (trkptEx.Name == "EndID") {
-																tr.EndID = Convert.ToInt32 (trksegReader.ReadElementContentAsString ());
+																tr.EndID = Convert.ToInt32 (trkptEx.ReadElementContentAsString ());
 															} else if (trkptEx.Name == "IsRouting") {
-																tr.IsRouting = (Convert.ToInt32 (trksegReader.ReadElementContentAsString ()) == 1);
+																tr.IsRouting = (Convert.ToInt32 (trkptEx.ReadElementContentAsString ()) == 1);
 															} else if (trkptEx.Name == "Stroke") {
-																tr.Stroke = Convert.ToUInt32 (trksegReader.ReadElementContentAsString ());
+																tr.Stroke = Convert.ToUInt32 (trkptEx.ReadElementContentAsString ());
 															} else if (trkptEx.Name == "Thickness") {
-																tr.Thickness = Convert.ToDouble (trksegReader.ReadElementContentAsString (), provider);
+																tr.Thickness = Convert.ToDouble (trkptEx.ReadElementContentAsString (), provider);
 															} else if (trkptEx.Name == "Ranges") {
 																if (!trkptEx.IsEmptyElement) {
 																	XmlReader rgReader = trkptEx.ReadSubtree ();
