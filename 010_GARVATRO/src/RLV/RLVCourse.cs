@@ -249,6 +249,7 @@ namespace GARVATRO.RLV
 
                                     infoBoxes[j].Frame = (int) infb.Frame;
                                     infoBoxes[j].Command = (int) infb.Cmd;
+                                    infoBoxes[j].Distance = -1.0f;
                                     // The loader only stores Frame and Command. Text starts empty
                                     // and must be filled by the caller, otherwise getInfoBox
                                     // returns an empty string.
@@ -304,12 +305,17 @@ namespace GARVATRO.RLV
                                     }
                                 }
                             }
+                            else
+                            {
+                                fs.Position += (long)block.RecordCount * block.RecordSize;
+                            }
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
+                valid = false;
                 Manager.Platform.TraceWriteLine(ex.Message);
             }
 
