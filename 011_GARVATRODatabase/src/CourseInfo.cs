@@ -102,7 +102,7 @@ namespace GARVATRO.Database
             }
             catch (Exception)
             {
-                // empty
+                throw;
             }
             finally
             {
