@@ -813,20 +813,42 @@ namespace GARVATRO.Database
                                             ownqueue[i].execute();
                                         }
 
-                                        // Each item is marked as handled once its operation
-                                        // returns.
-                                        ownqueue[i].Operation = QueueObject.QueueOperation.qoNone;
                                     }
 
                                     t.Commit();
+
+                                    // Items are marked as handled once the batch is committed.
+                                    for (int i = 0; i < ownqueue.Count; i++)
+                                    {
+                                        ownqueue[i].Operation = QueueObject.QueueOperation.qoNone;
+                                    }
                                 }
                                 catch (Exception ex)
                                 {
-                                    // On an error the batch is aborted and the loop goes on with
-                                    // the next batch. The failed items are not put back into the
-                                    // queue.
+                                    // On an error the batch is aborted. Each item is then run
+                                    // again in its own transaction, so only failing items are
+                                    // dropped. Failed items are not put back into the queue.
                                     t.Abort();
                                     writeLog("Error: " + ex.Message);
+
+                                    if (ownqueue.Count > 1)
+                                    {
+                                        foreach (QueueObject item in ownqueue)
+                                        {
+                                            SQLTransaction st = sqlCon.BeginTransaction();
+                                            try
+                                            {
+                                                runQueueObject(item);
+                                                st.Commit();
+                                                item.Operation = QueueObject.QueueOperation.qoNone;
+                                            }
+                                            catch (Exception itemEx)
+                                            {
+                                                st.Abort();
+                                                writeLog("Error: " + itemEx.Message);
+                                            }
+                                        }
+                                    }
                                 }
                             }
                             finally
@@ -869,6 +891,29 @@ namespace GARVATRO.Database
             // This is set only after the loop exits, which means canWork was cleared and the queue
             // was empty.
             workerEnded = true;
+        }
+
+        /// <summary>
+        /// Run the operation of a single queue object
+        /// </summary>
+        private void runQueueObject(QueueObject qo)
+        {
+            if (qo.Operation == QueueObject.QueueOperation.qoDelete)
+            {
+                qo.deleteObject();
+            }
+            else if (qo.Operation == QueueObject.QueueOperation.qoInsert)
+            {
+                qo.insert();
+            }
+            else if (qo.Operation == QueueObject.QueueOperation.qoUpdate)
+            {
+                qo.update();
+            }
+            else if (qo.Operation == QueueObject.QueueOperation.qoQuery)
+            {
+                qo.execute();
+            }
         }        
         #endregion
     }
