@@ -195,18 +195,27 @@ namespace GARVATRO.Database
 		// Delete specific course
 		override public void deleteObject()
 		{
-			SQLPreparedCommand command;
-
-			command = _db.Connection.PrepareCommand("DELETE FROM PortalTracks WHERE CourseID = ?");
-			if (command != null)
+			try
 			{
-				command.Reset();
-				command.BindUInt64Value(0, CourseID);
-				command.Execute();
-				command.Dispose();
-				// Resetting CourseID to 0 makes Valid false after a delete, but only when the
-				// command could be prepared.
-				CourseID = 0;
+				this._db.ConnectionMutex.WaitOne();
+
+				SQLPreparedCommand command;
+
+				command = _db.Connection.PrepareCommand("DELETE FROM PortalTracks WHERE CourseID = ?");
+				if (command != null)
+				{
+					command.Reset();
+					command.BindUInt64Value(0, CourseID);
+					command.Execute();
+					command.Dispose();
+					// Resetting CourseID to 0 makes Valid false after a delete, but only when the
+					// command could be prepared.
+					CourseID = 0;
+				}
+			}
+			finally
+			{
+				_db.ConnectionMutex.ReleaseMutex();
 			}
 		}
 
