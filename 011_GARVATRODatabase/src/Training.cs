@@ -50,6 +50,7 @@ namespace GARVATRO.Database {
             fRecStart = training.fRecStart;
             fRecEnd = training.fRecEnd;
             fRecDiff = training.fRecDiff;
+            _raceDatabaseID = training._raceDatabaseID;
             fstartPosition = training.fstartPosition;
             ftargetPosition = training.ftargetPosition;
             withIPN = training.withIPN;
@@ -347,6 +348,7 @@ namespace GARVATRO.Database {
          */
         public void fromXml(XmlReader reader) {
             bool hasCreatedUTC = false;
+            string notice = null;
             List<TrainingData> points = new List<TrainingData>();
             List<ContinuedTraining> continues = new List<ContinuedTraining>();
             List<TrainingCoolDown> cooldown = new List<TrainingCoolDown>();
@@ -504,7 +506,7 @@ namespace GARVATRO.Database {
                             HeadwindSpeed = reader.ReadElementContentAsDouble();
                             break;
                         case "Notice":
-                            reader.ReadElementContentAsString();
+                            notice = reader.ReadElementContentAsString();
                             break;
                         case "TrainingData":
                             TrainingData td = new TrainingData(_db);
@@ -540,6 +542,7 @@ namespace GARVATRO.Database {
             // importing machine.
             if (!hasCreatedUTC) fcreatedUTC = fcreated.ToUniversalTime();
             import(Name, Created, Parent);
+            if (notice != null) Notice = notice;
             
             // Set points
             foreach (TrainingData data in points) {
