@@ -237,11 +237,11 @@ namespace GARVATRO.Database
                 writer.WriteElementString("Name", this.PortalUsername);
                 writer.WriteElementString("FirstName", "");
             }
-            if (!minimizeData || City != "")
+            if (!anonymize && (!minimizeData || City != ""))
             {
                 writer.WriteElementString("City", City);
             }
-            if (!minimizeData || Street != "")
+            if (!anonymize && (!minimizeData || Street != ""))
             {
                 writer.WriteElementString("Street", Street);
             }
@@ -304,7 +304,10 @@ namespace GARVATRO.Database
                 writer.WriteElementString("ExternalKey", this.externalKey);
                 writer.WriteElementString("HeartRateDevice", this.heartRateDevice);
                 writer.WriteElementString("HeartRateDeviceAsSingleSource", this.heartRateDeviceAsSingleSource.ToString());
-                writer.WriteElementString("Alias", this.falias);
+                if (!anonymize)
+                {
+                    writer.WriteElementString("Alias", this.falias);
+                }
                 writer.WriteElementString("FunctionalThresholdPowerErgo", this.functionalThresholdPowerErgo.ToString());
                 writer.WriteElementString("FunctionalThresholdPowerCross", this.functionalThresholdPowerCross.ToString());
                 writer.WriteElementString("FunctionalThresholdPowerRower", this.functionalThresholdPowerRower.ToString());
@@ -573,12 +576,12 @@ namespace GARVATRO.Database
                                         }
                                         else
                                         {
-                                            reader.Read();
+                                            sub.Read();
                                         }
                                     }
                                     else
                                     {
-                                        reader.Read();
+                                        sub.Read();
                                     }
                                 }
                                 sub.Dispose();
