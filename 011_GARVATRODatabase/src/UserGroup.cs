@@ -266,7 +266,10 @@ namespace GARVATRO.Database
 								ug.ParentID = ID;
 								// ReadSubtree limits the child to its own element; the recursive
 								// call disposes that subtree reader.
-								ug.fromXML(reader.ReadSubtree());
+								XmlReader sub = reader.ReadSubtree();
+								sub.Read();
+								sub.Read();
+								ug.fromXML(sub);
 							}
 							break;
 
