@@ -193,7 +193,7 @@ namespace GARVATRO.DataModel
                     // Resumes one byte before the end of the existing file, so the last byte on
                     // disk is fetched again and overwritten; e.g. a 5000-byte file resumes at
                     // offset 4999.
-                    TotalRead = fi.Length - 1;
+                    TotalRead = Math.Max(0L, fi.Length - 1);
                     // Requests the range from totalRead to fileSize; when the target doesn't exist
                     // no range is set and totalRead keeps its current value.
                     GARVATRODataModel.Platform.SetAddRange(ref req, totalRead, fileSize);
