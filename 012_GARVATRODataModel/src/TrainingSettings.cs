@@ -175,10 +175,31 @@ namespace GARVATRO.DataModel
                     ret= true;
                 }
             }
-            // Without stored settings, only the display and target switches are reset; the numeric
-            // values keep whatever they held before.
+            // Without stored settings, the display and target switches and the numeric values are
+            // reset to the defaults.
             if (!ret)
             {
+                MaxPulseOn = false;
+                MaxPulseValue = 0;
+                TargetPulseValue = 0;
+                MaxTargetRPM = 0;
+                MinTargetRPM = 0;
+                MaxTargetPulse = 0;
+                MinTargetPulse = 0;
+                TargetDuration = 0;
+                TargetDistance = 0.0;
+                TargetEnergy = 0;
+                CoolDownTarget = 25;
+                PlayMaxPulseSound = false;
+                MaxPulseSoundFile = "Media\\notify.wav";
+                MaxPitch = 15.0;
+                MaxSpeed = 20.0;
+                StartSpeed = 2.0;
+                StartPower = 25;
+                StartBrakeLevel = 1;
+                MinPower = 25;
+                StartWithLastValue = false;
+                RecoveryAfterTraining = false;
                 TargetDurationOn = false;
                 TargetDistanceOn = false;
                 TargetEnergyOn = false;
