@@ -91,24 +91,13 @@ namespace GARVATRO.DataModel
         public event RecievedUDPMessage OnRecievedMessage { add { _onRecievedMessage += value; } remove { _onRecievedMessage -= value; } }
 
         /// <summary>
-        /// Sets Stop first so that the callback fired by EndReceive does not post another receive.
+        /// Sets Stop so that the callback of a pending receive does not post another receive.
         /// </summary>
         public void Stop()
         {
             foreach (Client client in _clients)
             {
                 client.Stop = true;
-                if (client.Recieving && client.RecieveAsyncResult != null)
-                {
-                    try
-                    {
-                        IIPEndPoint remote = client.EndPoint;
-                        client.UDPClient.EndReceive(client.RecieveAsyncResult, ref remote);
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
             }
         }
 
@@ -117,6 +106,10 @@ namespace GARVATRO.DataModel
             foreach (Client client in _clients)
             {
                 client.Stop = false;
+                if (client.Recieving)
+                {
+                    continue;
+                }
                 client.RecieveAsyncResult = client.UDPClient.BeginReceive(receiveCallback, client);
                 if (client.RecieveAsyncResult != null)
                 {
