@@ -354,12 +354,12 @@ namespace GARVATRO.Device.ANT
                                     #endregion
                                     // Needs _id, _ca and _ve to be set. _id is only set by a
                                     // StationaryBike general data page, _ca by the manufacturer
-                                    // page and _ve by the product page. GeneralFEDataPage must not
-                                    // be null here, or the exception ends the worker. On failure
+                                    // page and _ve by the product page. GeneralFEDataPage is null
+                                    // after a reconnect until its page arrives again. On failure
                                     // initSteps stays DoneCapabilities, so this check repeats
                                     // every loop.
                                     initDone = !string.IsNullOrEmpty(_id) && !string.IsNullOrEmpty(_ca) && !string.IsNullOrEmpty(_ve)
-                                                        && GeneralFEDataPage.EquipmentType == searchedEquipment;
+                                                        && GeneralFEDataPage != null && GeneralFEDataPage.EquipmentType == searchedEquipment;
                                     if (!initDone)
                                     {
                                         DeviceFactory.Platform.TraceWriteLine("Failed to INIT FEC Device!");
@@ -398,6 +398,7 @@ namespace GARVATRO.Device.ANT
                                         break;
                                 }
                                 fecAfterInitDone++;
+                                lastCalculation = DateTime.Now.Ticks;
                             }
                             else
                             {
@@ -443,8 +444,11 @@ namespace GARVATRO.Device.ANT
                     else if (!_antDevice.Pending)
                     {
                         // Once disconnected with nothing pending, all pages are cleared and init
-                        // restarts from Start. initDone and fecAfterInitDone are not reset here.
+                        // restarts from Start, followed by the warm-up and a new target power.
                         ResetFEC();
+                        initDone = false;
+                        fecAfterInitDone = 0;
+                        _power = 0;
                     }
                     DeviceFactory.Platform.Sleep(10);
                 }//while (canWork)
@@ -795,9 +799,11 @@ namespace GARVATRO.Device.ANT
                                 string ts = (d / 60).ToString("D2") + ":" + (d % 60).ToString("D2");
                                 int status = 111;
                                 // TrainerPage can still be null if no trainer page has arrived,
-                                // which throws here. SpeedTooLow maps to 0, SpeedTooHigh to 511,
+                                // which keeps 111. SpeedTooLow maps to 0, SpeedTooHigh to 511,
                                 // anything else to 111.
-                                switch (TrainerPage.TargetPowerLimits)
+                                var trainerPage = TrainerPage;
+                                if (trainerPage != null)
+                                switch (trainerPage.TargetPowerLimits)
                                 {
                                     case TargetPowerLimits.SpeedTooLow:
                                         status = 0;
