@@ -247,11 +247,11 @@ namespace GARVATRO.Device.ANT.FEC
 
                 // Track
                 case 0x33:
-                    Data = new TrackResistanceCommandStatusData(raw);
+                    if (Data != null) Array.Copy(Data.Data, 0, raw, 4, Math.Min(Data.Data.Length, 4));
                     break;
 
                 default:
-                    Data = new CommandStatusData(raw);
+                    if (Data != null) Array.Copy(Data.Data, 0, raw, 4, Math.Min(Data.Data.Length, 4));
                     break;
 
             }
