@@ -86,7 +86,7 @@ namespace GARVATRO.Device.ANT.FEC
             // The offset must fit in 4 bits, or it spills into the weight nibble.
             raw[4] = (byte)(BicycleWheelDiameterOffset + (byte)((bwTemp & 0x0F)<<4));
             raw[5] = (byte)((bwTemp & 0xFF0)>>4);
-            raw[6] = (byte)(BicycleWheelDiameter / 0.01); //m LSB
+            raw[6] = (byte)Math.Round(BicycleWheelDiameter / 0.01); //m LSB
             raw[7] = (byte)(GearRatio / 0.03);
 
 	        return raw;
