@@ -260,21 +260,21 @@ namespace GARVATRO.Device
         }
 
         /// <summary>
-        /// Returns true if any entry of the list matches. bIsVEtoOld is overwritten on each pass,
-        /// so with bIgnoreVE it reflects only the last entry in the list, not whichever entry
-        /// matched.
+        /// Returns true if any entry of the list matches. With bIgnoreVE an entry that matches
+        /// except for an old VE counts as well.
         /// </summary>
         Boolean FindAktInfosinGeraeteListe(List<GARVATRO.DeviceList.Device> ParErgos, Boolean bAllowKIfallback, Boolean bIgnoreVE = false)
         {
             Boolean ret;
-            Boolean bIsVEtoOld;
+            Boolean bIsVEtoOld, bVEtoOldJ = false;
             int j;
 
             ret = false;
             bIsVEtoOld = false;
             for (j = 0; j < ParErgos.Count; j++)
             {
-                ret = ret || TesteGeraeteID2aktInfosVE(ParErgos, j, bAllowKIfallback, out bIsVEtoOld);
+                ret = ret || TesteGeraeteID2aktInfosVE(ParErgos, j, bAllowKIfallback, out bVEtoOldJ);
+                bIsVEtoOld = bIsVEtoOld || bVEtoOldJ;
             }
 
             if (bIgnoreVE)
@@ -629,13 +629,15 @@ namespace GARVATRO.Device
             if (!bIsVEtoOld)
             {
                 // Scans every ID from 0 to 254. IDs without a list entry resolve to a negative
-                // index and fail the test. bIsVEtoOld ends up holding the result for ID 254 only.
+                // index and fail the test. bIsVEtoOld ends up set if any ID reported an old VE.
                 for (j = 0; j <= 254; j++)
                 {
-                    if (TesteGeraeteID2aktInfosVE(DeviceFactory.DeviceList.Devices, DeviceFactory.DeviceList.getDeviceIndexByID(j), true, out bIsVEtoOld) == true)
+                    Boolean bVEtoOldJ;
+                    if (TesteGeraeteID2aktInfosVE(DeviceFactory.DeviceList.Devices, DeviceFactory.DeviceList.getDeviceIndexByID(j), true, out bVEtoOldJ) == true)
                     {
                         this.iSearchErgArr.Add(j);
                     }
+                    bIsVEtoOld = bIsVEtoOld || bVEtoOldJ;
                 }
             }
 
@@ -1801,10 +1803,10 @@ namespace GARVATRO.Device
             iRetVal = 0;
             if (this.TestKursfeature(DeviceFactory.DeviceList.Devices[this.iParErgoIndex].Features.DeviceCoursesXMLFormat) == false)
             {
-                // A true result from the write is returned as -1, which replaces an earlier -21.
+                // A missing feature returns -21 and no write is sent.
                 iRetVal = -21;
             }
-            if (this.RS232.SchreibeXMLGeraeteKurs(psDatei, Buffer, DataLen, ConnectionList.getInstance().CallbackPointer) == true)
+            else if (this.RS232.SchreibeXMLGeraeteKurs(psDatei, Buffer, DataLen, ConnectionList.getInstance().CallbackPointer) == false)
             {
                 iRetVal = -1;
             }
