@@ -666,11 +666,12 @@ namespace GARVATRO.Device
 
         public void setCourseData(short[] data)
         {
-            if (this.getCourseBlockSize() > 0)
+            int cbs = this.getCourseBlockSize();
+            if (cbs > 0)
             {
-                // The length passed is always 384, whatever the reported block size or data.Length
-                // is. The block size is only used to decide whether a write happens at all.
-                baseInt.writeKursDaten(fhandle, data, 384);
+                // The length passed is the smaller of the reported block size and data.Length.
+                // A non-positive block size means no write happens at all.
+                baseInt.writeKursDaten(fhandle, data, Math.Min(cbs, data.Length));
             }
         }
 
