@@ -265,15 +265,14 @@ namespace GARVATRO.Device
                 else
                 {
                     int index2 = index;
-                    // On an invalid handle the error is set, but the switch below still runs with
-                    // the same index.
+                    // On an invalid handle the error is set and the switch below is skipped.
                     if (index2 < 0 || index2 >= ConnectionList.getInstance().list.Count)
                     {
                         Globals.SetError(ERR_HANDLE);
                     }
                     // Values from 10 to 12 that are not listed fall through and return an empty
                     // string, with no error set.
-                    switch ((int)iTSIT_InfoNr)
+                    else switch ((int)iTSIT_InfoNr)
                     {
                         case TSIT_GeraetIDinfo:
                             ret = ConnectionList.getInstance().GetItem(index2).GetRS232().InfoString(true, false);
@@ -715,11 +714,10 @@ namespace GARVATRO.Device
 
         public void DeleteConnected(int Handle)
         {
-            if (InitFkt("DeleteConnected ", Handle))
+            if (InitFkt("DeleteConnected ", Handle) && Handle > 0)
             {
                 // Removing an entry shifts every later handle down by one, so callers must re-read
-                // handles after a delete. Handle 0 passes InitFkt and would remove the search
-                // slot.
+                // handles after a delete. Handle 0, the search slot, is never removed.
                 ConnectionList.getInstance().list.RemoveAt(Handle);
                 ConnectionList.getInstance().SaveKonfig();
         		ConnectionList.getInstance().FreeUnusedPorts();
