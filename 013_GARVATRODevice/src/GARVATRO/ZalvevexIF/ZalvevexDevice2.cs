@@ -236,6 +236,10 @@ namespace GARVATRO.ZalvevexIF
                             sport.close();
                             DeviceFactory.Instance.emitCommunicationLog(sport.getPortName(), 0, true, "Update content empty");
                             if (updateDoneEvent != null) Helper.CallDelegateOnMainThread(updateDoneEvent, new object[] { -13 });
+                            doUpdate = false;
+                            authenticated = false;
+                            inGARVATROMode = false;
+                            initDone = false;
                             return;
                         }
                         else
@@ -968,8 +972,9 @@ namespace GARVATRO.ZalvevexIF
                                         }
                                         else
                                         {
-                                            // doUpdate is not cleared on this path, so the next
-                                            // pass sends command 19 again.
+                                            // doUpdate is cleared on this path, so command 19 is
+                                            // not sent again until a new request.
+                                            doUpdate = false;
                                             if(updateDoneEvent != null) Helper.CallDelegateOnMainThread(updateDoneEvent, new object[] { -3 });
                                         }
                                     }
@@ -2376,6 +2381,10 @@ namespace GARVATRO.ZalvevexIF
                     }
                     else if (sub2 == "CM")
                     {
+                        if (!inCM)
+                        {
+                            lastCalculation = DateTime.Now.Ticks;
+                        }
                         inCM = true;
                         response = "ACK\r\n";
                     }
