@@ -134,9 +134,14 @@ namespace GARVATRO.Device
         public override int searchGeraet(int Port, Boolean biOnlyComTest)
         {
             blockThread();
-            int ret = dll.searchGeraet(Port, biOnlyComTest);
-            releaseThread();
-            return ret;
+            try
+            {
+                return dll.searchGeraet(Port, biOnlyComTest);
+            }
+            finally
+            {
+                releaseThread();
+            }
         }
 
         /// <summary>
