@@ -1300,6 +1300,7 @@ namespace GARVATRO.Device
                     g.setTrainingStartEnergy(0);
 
                     int pTraining;
+                    g.setPositionInPoints(0);
                     pTraining = g.getPositionInPoints();
                     p = g.getPoint(++pTraining);
 
