@@ -1142,6 +1142,7 @@ namespace GARVATRO.Device
                                         // Without a tab, the characters from index 6 on become
                                         // sGeraeteKItest, and the first 5 characters of KI become
                                         // the test ID.
+                                        this.sGeraeteKItest = "";
                                         if (this.sGeraeteKI.Length >  0x06)
                                         {
                                             this.sGeraeteKItest = this.sGeraeteKI.Substring( 0x06);
@@ -1175,6 +1176,7 @@ namespace GARVATRO.Device
                             {
                                 // On this path the KI split is at index 5, and the test ID takes
                                 // up to 4 characters of KI.
+                                this.sGeraeteKItest = "";
                                 if (this.sGeraeteKI.Length > 5)
                                 {
                                     this.sGeraeteKItest = this.sGeraeteKI.Substring(5);
@@ -2259,18 +2261,24 @@ namespace GARVATRO.Device
                             {
                                 if (keyboardByName.UseKR)
                                 {
-                                    int num2 = 0;
-                                    // For KR the integer before the first space is the bit state.
-                                    // A reply without a space must be one whole integer.
-                                    if (sAFEmpfang.IndexOf(" ") > -1)
+                                    try
                                     {
-                                        num2 = Convert.ToInt32(sAFEmpfang.Substring(0, sAFEmpfang.IndexOf(" ")));
+                                        int num2 = 0;
+                                        // For KR the integer before the first space is the bit state.
+                                        // A reply without a space must be one whole integer.
+                                        if (sAFEmpfang.IndexOf(" ") > -1)
+                                        {
+                                            num2 = Convert.ToInt32(sAFEmpfang.Substring(0, sAFEmpfang.IndexOf(" ")));
+                                        }
+                                        else
+                                        {
+                                            num2 = Convert.ToInt32(sAFEmpfang);
+                                        }
+                                        this.KRBitState = num2;
                                     }
-                                    else
+                                    catch (Exception)
                                     {
-                                        num2 = Convert.ToInt32(sAFEmpfang);
                                     }
-                                    this.KRBitState = num2;
                                 }
                                 else if (keyboardByName.UseSI)
                                 {
@@ -2949,13 +2957,12 @@ namespace GARVATRO.Device
                         {
                             this.FRecovery = 1;
                         }
+                        int num10 = this.FWerte[2];
+                        int num11 = this.FWerte[11];
                         for (int n = 0; n < 0x16; n++)
                         {
                             this.FWerte[n] = 0;
                         }
-
-                        int num10 = this.FWerte[2];
-                        int num11 = this.FWerte[11];
                         for (num = 0; num < 10; num++)
                         {
                             // An entry of -1 in Consts.cRSMAPPING_LB drops that raw value.
