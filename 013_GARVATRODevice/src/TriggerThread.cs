@@ -15,10 +15,10 @@ namespace GARVATRO.Device
         bool keyPanelActive;
         Task thread;
         /// <summary>
-        /// Static, so every instance shares one abort flag: constructing a new instance clears it,
-        /// and disposing any instance stops every running loop.
+        /// Each instance has its own abort flag: constructing a new instance does not touch another
+        /// instance's flag, and disposing an instance stops only its own loop.
         /// </summary>
-        static bool abortThread;
+        bool abortThread;
         PELLERIX.CommonPCL.IMutex mutex;
 
 
