@@ -64,7 +64,7 @@ namespace GARVATRO.OnlineClient
             description = desc;
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return title;
         }
