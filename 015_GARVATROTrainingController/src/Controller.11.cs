@@ -593,8 +593,10 @@ namespace GARVATRO.TrainingController
                             // the first sample at or beyond the user's distance gives the moment
                             // the leader was where the user is now.
                             if (user.UserData.ID != leader.UserData.ID) {
-                                // Both branches use the user's FinishTime as the reference time.
-                                DateTime leaderTime = user.FinishTime;
+                                // An unfinished user uses the current time (UTC, as the
+                                // leader's samples) as the reference time, a finished user uses
+                                // the FinishTime.
+                                DateTime leaderTime = DateTime.UtcNow;
                                 if (user.IsAtEnd == true) {
                                     leaderTime = user.FinishTime;
                                 }
