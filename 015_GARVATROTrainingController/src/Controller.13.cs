@@ -93,6 +93,12 @@ namespace GARVATRO.TrainingController
                             newCameraIndexP = Config.Instance.CameraPositions.Count - 1;
                         }
                     }
+                    // With the 3D map disabled the 3D positions are never selected; the wrap goes
+                    // to the highest available view instead (2D map, then video, then camera 0).
+                    if (newCameraIndexP >= 0 && Config.Instance.EnableBingMaps3D == false)
+                    {
+                        newCameraIndexP = Config.Instance.EnableBingMaps2D ? -1 : (GARVATRODataModel.Instance.HasVideo ? -2 : 0);
+                    }
                     GARVATRODataModel.Instance.CurrentCamera = newCameraIndexP;
 
                     if (!GARVATRODataModel.Instance.TrainingValues.InTraining)
