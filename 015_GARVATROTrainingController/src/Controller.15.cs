@@ -196,15 +196,16 @@ namespace GARVATRO.TrainingController
                 startDist = _courseStartPosition;
             }
             // The target height defaults to the full course height and is only narrowed for
-            // distance-limited, non-time-based courses. This call also overwrites courseIndex,
-            // which the markers then use as LastCourseIndex.
+            // distance-limited, non-time-based courses. The markers keep the start courseIndex
+            // as LastCourseIndex.
             _courseTargetHeightUp = _course.HeightUp;
             if (_courseTargetPosition > -1 && !_course.IsTimeBased)
             {
                 double left = 0;
                 CoursePoint cpTarget;
                 Vector2D v;
-                if (_course.calculatePathPoint(0, _courseTargetPosition, out courseIndex, out cpTarget, out left, out v))
+                int targetIndex;
+                if (_course.calculatePathPoint(0, _courseTargetPosition, out targetIndex, out cpTarget, out left, out v))
                 {
                     _courseTargetHeightUp = cpTarget.HeightUpFromStart;
                 }
@@ -469,6 +470,8 @@ namespace GARVATRO.TrainingController
 
                 // Init player positions
                 GARVATRODataModel.Instance.UserPositionsMutex.AcquireWriterLock(-1);
+                try
+                {
                 GARVATRODataModel.Instance.UserPositions.Clear();
                 Point2D pos0 = course.Points[0].GeoPosition;
                 Point3D pos3d = course.Points[0].Position3D;
@@ -497,7 +500,8 @@ namespace GARVATRO.TrainingController
                     double left = 0;
                     CoursePoint cpTarget;
                     Vector2D v;
-                    if (_course.calculatePathPoint(0, _courseTargetPosition, out courseIndex, out cpTarget, out left, out v))
+                    int targetIndex;
+                    if (_course.calculatePathPoint(0, _courseTargetPosition, out targetIndex, out cpTarget, out left, out v))
                     {
                         _courseTargetHeightUp = cpTarget.HeightUpFromStart;
                     }
@@ -517,7 +521,11 @@ namespace GARVATRO.TrainingController
                     }
                     GARVATRODataModel.Instance.UserPositions.Add(pos);
                 }
-                GARVATRODataModel.Instance.UserPositionsMutex.ReleaseWriterLock();
+                }
+                finally
+                {
+                    GARVATRODataModel.Instance.UserPositionsMutex.ReleaseWriterLock();
+                }
 
                 // Start the device
                 var memorySlot = trainingUser.UserData.MemorySlot;
