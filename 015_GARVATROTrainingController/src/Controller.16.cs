@@ -533,7 +533,7 @@ namespace GARVATRO.TrainingController
                         courseInfo.insert();
                     }
 
-                    if (i == 0)
+                    if (normSpeedAt60RPM < 0)
                     {
                         if (device.IsCrossErgometer)
                         {
