@@ -535,8 +535,8 @@ namespace GARVATRO.TrainingController
 
                                 // q1tp is the pulse of the first record at wlpwc (within ±1 W) and
                                 // q2tp is the pulse of the last record from that point on. If
-                                // these two are equal, the interpolation below divides by zero and
-                                // gives a non-finite result.
+                                // these two are equal, the interpolation below is skipped and
+                                // wlpwc is used as the power at the target.
                                 for (int i = 0; i < tu.TrainingDataRecords.Count; i++)
                                 {
                                     if (!w3 && tu.TrainingDataRecords[i].Power < wlpwc + 1
@@ -594,7 +594,7 @@ namespace GARVATRO.TrainingController
 
                                 // Linear interpolation. Example: wlpwc 100, hrpwc 125, target 130,
                                 // q1tp 120, q2tp 140 gives 100 + 25·10/20 = 112.5 W.
-                                double ptps = wlpwc + (hrpwc - wlpwc) * (targethr - q1tp) / (q2tp - q1tp);
+                                double ptps = q2tp != q1tp ? wlpwc + (hrpwc - wlpwc) * (targethr - q1tp) / (q2tp - q1tp) : wlpwc;
                                 double ls = 1;
                                 PWCResultMode resultMode;
 
@@ -1179,7 +1179,7 @@ namespace GARVATRO.TrainingController
                                 }
                                 else if (!p2s)
                                 {
-                                    if (p1 != power)
+                                    if (p1 != (int)power)
                                     {
                                         p2 = i;
                                         p2s = true;
@@ -1190,7 +1190,7 @@ namespace GARVATRO.TrainingController
                             GARVATRODataModel.Instance.PWC.StepHeight = p1;
                             GARVATRODataModel.Instance.PWC.StepWidth = p2;
 
-                            double ptps = wlpwc + (hrpwc - wlpwc) * (targethr - q1tp) / (q2tp - q1tp);
+                            double ptps = q2tp != q1tp ? wlpwc + (hrpwc - wlpwc) * (targethr - q1tp) / (q2tp - q1tp) : wlpwc;
                             double ls = 1;
                             PWCResultMode resultMode;
 
