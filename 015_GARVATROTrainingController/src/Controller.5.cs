@@ -224,7 +224,7 @@ namespace GARVATRO.TrainingController
                         if (coursePos == _course.getNumberOfPoints(0) - 1)
                         {
                             // Check whether the stride has been passed, then extend the course
-                            if (heightDistance * 1000 - _course.getPoint(0, coursePos).DistanceFromStart >= _course.getPoint(0, coursePos).StepLength - 50)
+                            if ((heightDistance + (_courseStartPosition > -1 ? _courseStartPosition : 0)) * 1000 - _course.getPoint(0, coursePos).DistanceFromStart >= _course.getPoint(0, coursePos).StepLength - 50)
                             {
                                 CoursePoint kp = _course.getPoint(0, coursePos);
                                 // Last course position is too long, split them in two steps
@@ -343,7 +343,7 @@ namespace GARVATRO.TrainingController
                         if (coursePos == _course.getNumberOfPoints(0) - 1)
                         {
                             // Check whether the stride has been passed, then extend the course
-                            if (heightDistance * 1000 - _course.getPoint(0, coursePos).DistanceFromStart >= _course.getPoint(0, coursePos).StepLength - 15)
+                            if ((heightDistance + (_courseStartPosition > -1 ? _courseStartPosition : 0)) * 1000 - _course.getPoint(0, coursePos).DistanceFromStart >= _course.getPoint(0, coursePos).StepLength - 15)
                             {
                                 CoursePoint kp = _course.getPoint(0, coursePos);
                                 // Last course position is too long, split them in two steps
