@@ -100,7 +100,7 @@ namespace GARVATRO.TrainingController
                     {
                         // Only the last course point is checked, and only after it has been
                         // running for at least StepLength minus 5 units of rower time.
-                        if ((timeCount - _course.getPoint(0,i).DistanceFromStart) >= (_course.getPoint(0, i).StepLength - 5.0))
+                        if (((timeCount + (_courseStartPosition > -1 ? _courseStartPosition : 0)) - _course.getPoint(0,i).DistanceFromStart) >= (_course.getPoint(0, i).StepLength - 5.0))
                         {
                             var cp = _course.getPoint(0, i);
                             // A last step shorter than 300 is lengthened by 5 in place; once it
