@@ -696,7 +696,7 @@ namespace GARVATRO.TrainingController
                             // special views -1 and -2 are taken as they are.
                             if (currentView > 0)
                             {
-                                int loopCheck = GARVATRODataModel.Instance.CurrentCamera;
+                                int loopCheck = currentView;
                                 bool vFound = false;
                                 while (vFound == false)
                                 {
