@@ -182,8 +182,7 @@ namespace GARVATRO.TrainingController
   #region Public Constructor
   /// <summary>
   /// Subscribes to the remote control, key panel, online client and voice events, then starts the
-  /// long-running execute task. Nothing here unsubscribes these handlers, so the singletons keep
-  /// this instance reachable after Dispose.
+  /// long-running execute task. Dispose unsubscribes these handlers again.
   /// </summary>
   public Controller() {
       // The remote control handler is attached only when remote control is activated at
@@ -243,10 +242,30 @@ namespace GARVATRO.TrainingController
   }    
   
   /// <summary>
-  /// Only sets the flag that execute polls. It does not wait for the task to finish, and event
-  /// handlers can still fire on this instance afterwards.
+  /// Sets the flag that execute polls and unsubscribes the event handlers. It does not wait for
+  /// the task to finish.
   /// </summary>
-  public void Dispose() { terminate = true; }
+  public void Dispose() {
+      terminate = true;
+
+      if (GARVATRODataModel.ActivateRemoteControl) {
+          RemoteControl.Instance.OnUserAction -= RemoteControl_UserAction;
+      }
+
+      if (keyExec != null) {
+          keyExec.ButtonDownPressed -= new ButtonPressEvent(ButtonDownPressed);
+          keyExec.ButtonLeftPressed -= new ButtonPressEvent(ButtonLeftPressed);
+          keyExec.ButtonRightPressed -= new ButtonPressEvent(ButtonRightPressed);
+          keyExec.ButtonUpPressed -= new ButtonPressEvent(ButtonUpPressed);
+          keyExec.ButtonMinusPressed -= new ButtonPressEvent(ButtonMinusPressed);
+          keyExec.ButtonPlusPressed -= new ButtonPressEvent(ButtonPlusPressed);
+          keyExec.OnControllerEvent -= new DeviceControllerEvent(ControllerEvent);
+      }
+
+      GARVATRODataModel.Instance.OnlineClient.RunningRaceMessage -= new GARVATRO.OnlineClient.ClientMessageEvent(RaceClientEvents);
+
+      GARVATRODataModel.Instance.Voice.SpeakCompleted -= speakCompleted;
+  }
   #endregion
   
   #region Device Parameter
