@@ -480,6 +480,8 @@ namespace PELLERIX.BinaryPCL
 				bw.Dispose();
 				ms.Dispose();
 
+				stream.buffer.Position = messageLen;
+
 				return messageLen + 8;
 			}
 
