@@ -519,6 +519,8 @@ namespace PELLERIX.BinaryPCL
 
 				memStr.Dispose();
 
+				this.stream.buffer.Position = this.messageLen;
+
 				return this.messageLen + 8;
 			}
 			else
