@@ -205,6 +205,8 @@ namespace PELLERIX.BinaryPCL
 
 				this.stream.buffer.Position = 6;
 				this.stream.buffer.Write(dec, 0, dec.Length);
+				this.stream.buffer.SetLength(6 + dec.Length);
+				this.messageLen = (uint)(6 + dec.Length);
 
 				this.reset();
 			}
@@ -627,6 +629,7 @@ namespace PELLERIX.BinaryPCL
 
 				byte[] dec = this.cryptor.decrypt(buf, 6, len - 6);
 				this.stream.buffer.Write(dec, 0, dec.Length);
+				this.messageLen = (uint)(6 + dec.Length);
 			}
 			else
 			{
