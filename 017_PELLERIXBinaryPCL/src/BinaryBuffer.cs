@@ -42,7 +42,7 @@ namespace PELLERIX.BinaryPCL
 
 		public void InitReader()
 		{
-			buffer = null;
+			buffer = new MemoryStream();
 		}
 
         public int AddReaderBuf(byte[] buf)
@@ -57,8 +57,9 @@ namespace PELLERIX.BinaryPCL
 			if (buffer != null)
 				buffer.Dispose();
 
-			buffer = new MemoryStream(io.buffer.ToArray());
-			buffer.Position = io.buffer.Position;
+			buffer = io.buffer != null ? new MemoryStream(io.buffer.ToArray()) : null;
+			if (buffer != null)
+				buffer.Position = io.buffer.Position;
 		}
     }
 }
