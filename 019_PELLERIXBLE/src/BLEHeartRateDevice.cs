@@ -47,7 +47,7 @@ namespace PELLERIX.BLE
                     // the pulse is the single byte after the flags; for example, bytes 00 48 give
                     // 72 BPM.
                     if ((data[0] & 0x1) != 0)
-                        returnValue = (short)((data[1] * 256) + data[2]);
+                        returnValue = (short)(data[1] + (data[2] * 256));
                     else
                         returnValue = (short)(data[1]);
 
