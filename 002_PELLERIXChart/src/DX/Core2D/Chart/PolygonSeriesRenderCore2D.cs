@@ -36,7 +36,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 		}
 		/// <summary>
 		/// Converted points are kept between renders. Only items beyond the cached count are added;
-		/// the cache is rebuilt only when the list shrinks.
+		/// the cache is rebuilt when the list shrinks or HardRefresh is set.
 		/// </summary>
 		private List<DataPoint> cachedPoints = new List<DataPoint>();
 
@@ -66,9 +66,11 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 				if (model.DataChanged)
 				{
 					model.LockData();
+					try
+					{
 					var cdata = model.Data as System.Collections.IList;
 
-					if (cachedPoints.Count > cdata.Count)
+					if (cachedPoints.Count > cdata.Count || model.HardRefresh)
 					{
 						cachedPoints.Clear();
 					}
@@ -99,7 +101,12 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 					}
 
 					model.DataChanged = false;
-					model.ReleaseData();
+					model.HardRefresh = false;
+					}
+					finally
+					{
+						model.ReleaseData();
+					}
 				}
 
 				double xValue = 0, yValue1 = 0, yValue2 = 0;
