@@ -37,9 +37,11 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
         {
             if (model.Data != null && model.XAxis != null && model.YAxis != null && model.CheckPropertyInfo())
             {
-                // Data is locked for the whole pass and released at the end; an exception in the
-                // loop would skip the release.
+                // Data is locked for the whole pass and released in finally, even when the loop
+                // throws.
                 model.LockData();
+                try
+                {
                 // Running X position; each bar starts where the previous ended, e.g. lengths 2, 3
                 // give bars at 0 and 2.
                 double currpos = 0;
@@ -63,7 +65,11 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 
                     currpos += lengthVal;
                 }
-                model.ReleaseData();
+                }
+                finally
+                {
+                    model.ReleaseData();
+                }
             }
         }
 
