@@ -40,6 +40,8 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
             {
                 // The data stays locked for the whole loop and is released after it.
                 model.LockData();
+                try
+                {
                 // Running start position in data units, beginning at -XOffset. For example,
                 // XOffset 10 with lengths 3 and 4 puts the bars at -10 and -7.
                 float basex = -(float)model.XOffset;
@@ -118,7 +120,11 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 
                     i++;
                 }
-                model.ReleaseData();
+                }
+                finally
+                {
+                    model.ReleaseData();
+                }
             }
         }
     }
