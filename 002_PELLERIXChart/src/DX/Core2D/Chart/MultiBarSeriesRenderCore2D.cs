@@ -41,6 +41,8 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 				int cnt = 0;
 				// Every item is read on each render while the data is locked; nothing is cached.
 				model.LockData();
+				try
+				{
 				double sumx = 0;
 				foreach (var item in model.Data)
 				{
@@ -150,7 +152,11 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 					sumx += lengthProperty;
 				}
 
-				model.ReleaseData();
+				}
+				finally
+				{
+					model.ReleaseData();
+				}
 			}
 		}
 	}
