@@ -107,6 +107,8 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 						if (model.DataChanged)
 						{
 							model.LockData();
+							try
+							{
 
 							// The fill path re-reads every item on each data change, unlike the
 							// line path, which appends only new items.
@@ -127,7 +129,11 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 							}
 
 							model.DataChanged = false;
-							model.ReleaseData();
+							}
+							finally
+							{
+								model.ReleaseData();
+							}
 						}
 
 						// At least two points are needed to enclose an area.
@@ -301,6 +307,8 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 						if (model.DataChanged)
 						{
 							model.LockData();
+							try
+							{
 							var cdata = model.Data as System.Collections.IList;
 
 							// Only items past the cached count are converted, which assumes
@@ -328,7 +336,11 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
 							}
 
 							model.DataChanged = false;
-							model.ReleaseData();
+							}
+							finally
+							{
+								model.ReleaseData();
+							}
 						}
 
 						Figure fg = null;
