@@ -286,6 +286,7 @@ namespace PELLERIX.Chart {
       // The point cache is rebuilt while DataChanged is set, and only Refresh clears that flag.
       if (HeightCache == null || DataChanged) {
         HeightCache = new List<Point>();
+        try {
         foreach (var d in Data) {
           var xv = (double) getValue(d, _xMemberProperty);
           if (XMemberConverter != null) {
@@ -296,6 +297,11 @@ namespace PELLERIX.Chart {
             yv = (double) _yMemberConverter.Convert(yv, typeof (double), null, null);
           }
           HeightCache.Add(new Point(xv, yv));          
+        }
+        } catch {
+          HeightCache = null;
+          ReleaseData();
+          throw;
         }
       }      
       foreach (var dd in HeightCache) {
