@@ -299,7 +299,7 @@ namespace PELLERIX.Chart
 
                 var line = new Line() { StrokeThickness = GridThickness, IsHitTestVisible = false };
                 // Grid lines on a main interval are solid in their own brush, the others dashed.
-                if (ShowMainInterval && MainIntervalBrush != null && ((int)(val * 1000) % ((int)MainInterval * 1000)) == 0)
+                if (ShowMainInterval && MainIntervalBrush != null && ((int)(val * 1000) % (int)(MainInterval * 1000)) == 0)
                 {
                     line.Stroke = MainIntervalBrush;
                 }
