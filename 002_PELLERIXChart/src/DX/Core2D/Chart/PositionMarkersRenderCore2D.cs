@@ -152,7 +152,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
                                     yoffset + yvalue - 10 - (mi.MarkerBitmap!=null? mi.MarkerBitmap.Size.Height + 5: 0));
                                 // Rotation of -90 degrees makes the caption read upward along the
                                 // marker.
-                                var newTransform = Matrix3x2.Rotation(-(float)(Math.PI * 90 / 180)) * tran;
+                                var newTransform = Matrix3x2.Rotation(-(float)(Math.PI * 90 / 180)) * tran * previousTransform;
                                 context.DeviceContext.Transform = newTransform;
                                 context.DeviceContext.DrawTextLayout(new RawVector2(0, 0), layout, ForegroundBrush);
                                 context.DeviceContext.Transform = previousTransform;
