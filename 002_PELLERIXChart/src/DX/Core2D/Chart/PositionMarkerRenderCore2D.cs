@@ -212,7 +212,7 @@ namespace PELLERIX.Chart.DX.Core2D.Chart
                             yoffset + yvalue - 10 - (MarkerBitmap != null ? MarkerBitmap.Size.Height + 5 : 0));
                         // Rotating by -90 degrees before translating makes the text run upward
                         // from the anchor.
-                        var newTransform = Matrix3x2.Rotation(-(float)(Math.PI * 90 / 180)) * tran;
+                        var newTransform = Matrix3x2.Rotation(-(float)(Math.PI * 90 / 180)) * tran * previousTransform;
                         context.DeviceContext.Transform = newTransform;
                         context.DeviceContext.DrawTextLayout(new RawVector2(0, 0), layout, ForegroundBrush);
                         // The previous transform is restored so later drawing is unaffected; if
