@@ -128,9 +128,11 @@ namespace PELLERIX.Chart.DX
 
         public override bool CheckPropertyInfo()
         {
-            // Re-resolves if Y or length is unresolved, or if a min/max name is set but
-            // unresolved. Min and max are optional, so only Y and length decide the result.
-            if (_yMemberProperty == null || LengthProp == null || (!string.IsNullOrEmpty(MinMember) && minProp == null || !string.IsNullOrEmpty(MaxMember) && maxProp == null))
+            // Re-resolves if Y or length is unresolved, if a min/max name is set but unresolved,
+            // or if a member name changed since. Min and max are optional, so only Y and length
+            // decide the result.
+            if (_yMemberProperty == null || LengthProp == null || (!string.IsNullOrEmpty(MinMember) && minProp == null || !string.IsNullOrEmpty(MaxMember) && maxProp == null)
+                || LengthProp.Name != LengthMember || (minProp != null && minProp.Name != MinMember) || (maxProp != null && maxProp.Name != MaxMember))
                 updatePropertyInfos();
             return _yMemberProperty != null && LengthProp != null;
         }
