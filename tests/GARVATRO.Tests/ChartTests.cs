@@ -11,6 +11,7 @@ using System.Windows.Shapes;
 using PELLERIX.Chart.DX;
 using PELLERIX.Chart.DX.Model.Scene2D;
 using Xunit;
+using BarGauge = PELLERIX.Chart.BarGauge;
 using BarGauge2 = PELLERIX.Chart.BarGauge2;
 using BarGauge2Marker = PELLERIX.Chart.BarGauge2Marker;
 using BarGaugeRange = PELLERIX.Chart.BarGaugeRange;
@@ -242,7 +243,7 @@ namespace GARVATRO.Tests
             Assert.Empty(riders.Markers);
         }
 
-        private static Canvas ApplyGaugeTemplate(BarGauge2 gauge, double height, out Canvas barCanvas, out Canvas markerCanvas)
+        private static Canvas ApplyGaugeTemplate(Control gauge, double height, out Canvas barCanvas, out Canvas markerCanvas)
         {
             var axisCanvas = new Canvas { ActualHeight = height };
             barCanvas = new Canvas();
@@ -285,6 +286,19 @@ namespace GARVATRO.Tests
             gauge.Markers[0].Visible = false;
             Assert.Empty(markerCanvas.Children);
             Assert.Equal(0.0, markerCanvas.Width);
+        }
+
+        // A scale in steps below 1 (0..1 in halves): every fifth tick from Minimum is a major
+        // one, so they sit on the labels at 0, 0.5 and 1.
+        [Fact]
+        public void BarGauge_StepBelowOne_MajorTicksOnTheLabels()
+        {
+            var gauge = new BarGauge { Minimum = 0, Maximum = 1, ScaleStep = 0.5 };
+            Canvas barCanvas, markerCanvas;
+            ApplyGaugeTemplate(gauge, 100, out barCanvas, out markerCanvas);
+
+            var majors = barCanvas.Children.OfType<Rectangle>().Where(r => r.Height == 3);
+            Assert.Equal(new[] { 100.0, 50.0, 0.0 }, majors.Select(r => Math.Round(Canvas.GetTop(r) + 1.5)));
         }
 
         // Segments take the colour of the first range holding their lower value, else BarColor;
