@@ -301,6 +301,18 @@ namespace GARVATRO.Tests
             Assert.Equal(new[] { 100.0, 50.0, 0.0 }, majors.Select(r => Math.Round(Canvas.GetTop(r) + 1.5)));
         }
 
+        // With a step below 1 (0..1 in halves) no segment starts on a whole step, so all are cut
+        // by the one-pixel gap only.
+        [Fact]
+        public void BarGauge2_StepBelowOne_DrawsItsSegments()
+        {
+            var gauge = new BarGauge2 { Minimum = 0, Maximum = 1, ScaleStep = 0.5 };
+            Canvas barCanvas, markerCanvas;
+            ApplyGaugeTemplate(gauge, 100, out barCanvas, out markerCanvas);
+
+            Assert.Equal(Enumerable.Repeat(9.0, 11), barCanvas.Children.Select(c => c.Height));
+        }
+
         // Segments take the colour of the first range holding their lower value, else BarColor;
         // values past the scale are clamped (the last segment, past Maximum, stays dim), and below
         // zero the bar is lit from zero downward.
