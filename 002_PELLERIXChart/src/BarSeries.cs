@@ -121,6 +121,8 @@ namespace PELLERIX.Chart
                 // Data is locked for the whole pass. The early return on empty data releases it as
                 // well, so every path out keeps the lock balanced.
                 this.LockData();
+                try
+                {
 
                 System.Collections.IEnumerator iter = this.Data.GetEnumerator();
                 iter.Reset();
@@ -188,6 +190,12 @@ namespace PELLERIX.Chart
 
 
 
+                }
+                catch
+                {
+                    ReleaseData();
+                    throw;
+                }
                 this.ReleaseData();
             }
         }
