@@ -419,6 +419,7 @@ namespace PELLERIX.Chart {
           }
         }
         LockData();
+        try {
         // Without axes or resolved member properties, all point lists are emptied.
         if (XAxis != null && YAxis != null && _xMemberProperty != null && _yMemberProperty != null) {
           if (FillArea) {
@@ -642,6 +643,10 @@ namespace PELLERIX.Chart {
           filledPoly.Points.Clear();
           restLineSegment.Points.Clear();
           passedLineSegment.Points.Clear();
+        }
+        } catch {
+          ReleaseData();
+          throw;
         }
         ReleaseData();
         // Both flags are cleared only after a full pass, so the next Refresh reuses the built
