@@ -263,6 +263,8 @@ namespace PELLERIX.Chart
         }
 
         this.LockData();
+        try
+        {
 
         if (this.XAxis != null && this.YAxis != null && this._xMemberProperty != null && this._yMemberProperty != null && this._y2MemberProperty != null)
         {
@@ -441,6 +443,12 @@ namespace PELLERIX.Chart
               this.areapolygon.Points.Add(this.lowerline.Points[i]);
             }
           }
+        }
+        }
+        catch
+        {
+          this.ReleaseData();
+          throw;
         }
         this.ReleaseData();
         // The flag is cleared after drawing, so later refreshes reuse the cache until new data is
