@@ -795,15 +795,14 @@ namespace GARVATRO
 		/// <summary>
 		/// Age is the difference in years, minus one if this year's birthday is still ahead. For
 		/// example, 40 gives a maximum pulse of 220 − 40 = 180. This reads DisplayDate, not
-		/// SelectedDate. A date that cannot be built in the current year, such as 29 February in a
-		/// non-leap year, throws, and the labels keep their old text.
+		/// SelectedDate. 29 February counts as 28 February in a non-leap year.
 		/// </summary>
 		private void dpBirthdate_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
 		{
 			try
 			{
 				int age = DateTime.Now.Year - dpBirthdate.DisplayDate.Year;
-				DateTime bday = new DateTime(DateTime.Now.Year, dpBirthdate.DisplayDate.Month, dpBirthdate.DisplayDate.Day);
+				DateTime bday = dpBirthdate.DisplayDate.Date.AddYears(age);
 				if ((DateTime.Now - bday).TotalDays < 0)
 					age--;
 				int maxAgePulse = 220 - age;
