@@ -124,6 +124,20 @@ namespace GARVATRO.Tests
         }
 
         #endregion
+
+        [Fact]
+        public void SerialPortAndCoders_DisposeTwiceFreesOnce()
+        {
+            SerialPort port = new SerialPort("/dev/no-such-port-garvatro", 9600, SerialPort.ParityEnum.pNone, 8, SerialPort.StopBitsEnum.sbOne);
+            port.Dispose();
+            port.Dispose();
+            Base64Coder base64 = new Base64Coder();
+            base64.Dispose();
+            base64.Dispose();
+            ZLibCoder zlib = new ZLibCoder();
+            zlib.Dispose();
+            zlib.Dispose();
+        }
     }
 
     /// <summary>
