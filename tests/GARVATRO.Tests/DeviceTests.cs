@@ -111,6 +111,14 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void ADeviceWithAnOldVersionIsReportedAsTooOld()
+        {
+            // -15: the C120 answers VE 500, below its MinVE of 1000
+            ports.Attach(6, new SimulatedErgometer(ErgometerKind.Ergometer, "SE1X0105", "500", "SE1X\tC120", "0", "000789"));
+            Assert.Equal(-15, DeviceFactory.Instance.checkDevicePort(6));
+        }
+
+        [Fact]
         public void ADifferentDeviceOnThePortIsNotStarted()
         {
             int handle = DeviceFactory.Instance.connectDevice(T170, ErgoPort, 0, 0);
