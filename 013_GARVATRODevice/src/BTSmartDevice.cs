@@ -810,7 +810,7 @@ namespace GARVATRO.Device
             // the single byte that follows.
             if ((value[0] & 0x01) == 1)
             {
-                result = value[1] * 256 + value[2];
+                result = value[2] * 256 + value[1];
             }
             else
             {
