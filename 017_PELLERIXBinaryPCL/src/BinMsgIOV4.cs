@@ -546,6 +546,7 @@ namespace PELLERIX.BinaryPCL
 					memStr.Write(this.magic, 0, this.magic.Length);
 					memStr.Write(this.stream.buffer.ToArray(), 0, 6);
 					memStr.Write(enc, 0, enc.Length);
+					this.stream.buffer.Position = unc.Length;
 				}
 				else
 				{
