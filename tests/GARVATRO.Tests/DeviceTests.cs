@@ -159,6 +159,14 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void ADeviceThatAnswersErrorToKIConnects()
+        {
+            // an older device that does not know KI: the detection goes on with an empty KI
+            ports.Attach(6, new SimulatedErgometer(ErgometerKind.Ergometer, "SE1X0105", "3300", "ERROR", "0", "000789"));
+            Connect(C120, 6);
+        }
+
+        [Fact]
         public void ConnectsAndReadsValues()
         {
             ergo.Pulse = 120;
