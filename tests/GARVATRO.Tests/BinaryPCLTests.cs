@@ -61,7 +61,29 @@ namespace GARVATRO.Tests
             Assert.Equal(-5, r.getIntValue());
             Assert.Equal("secret", r.getStringValue());
         }
-    
+
+
+        [Fact]
+        public void BinMsgIOV4_DecryptedMessageEndsAfterItsLastField()
+        {
+            var c = new AesCryptor();
+            c.setKey(new byte[16] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 }, new byte[16]);
+            var w = new BinMsgIOV4 { Cryptor = c };
+            w.initWriter();
+            w.writeMessageType(3);
+            w.writeIntValue(-5);
+            byte[] buf;
+            int len = w.getBuffer(out buf, true, true);
+
+            var r = new BinMsgIOV4 { Cryptor = c };
+            r.initReader();
+            r.addReaderBuf(buf, 0, len);
+            r.decryptData();
+            Assert.Equal(3, r.getMessageType());
+            Assert.Equal(-5, r.getIntValue());
+            Assert.True(r.eof());
+            Assert.Equal(0, r.getIntValue());
+        }    
 
         [Fact]
         public void BinMsgIOV4_PlainFrameCarriesItsLength()
