@@ -154,6 +154,7 @@ namespace GARVATRO.Device
                         initDone = false;
                         fecInitDone = false;
                         fecAfterInitDone = 0;
+                        _power = 0;
                         _deviceType = "";
                         _deviceName = "";
                         _sn = "";
@@ -526,6 +527,7 @@ namespace GARVATRO.Device
                                 }
 
                                 fecAfterInitDone++;
+                                lastCalculation = DateTime.Now.Ticks;
 
                             }
                             else
