@@ -274,7 +274,7 @@ namespace GARVATRO.TrainingController
         public void endTraining()
         {
             IsAtEnd = true;
-            FinishTime = DateTime.Now;
+            FinishTime = DateTime.UtcNow;
         }
 
         /// <summary>
