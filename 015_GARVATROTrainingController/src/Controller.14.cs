@@ -172,9 +172,8 @@ namespace GARVATRO.TrainingController
 
                     Vector2D dir;
 
-                    // pointIndex is passed by ref and is left at the start point's index. The
-                    // target lookup below reuses the same variable, so after a target lookup it
-                    // holds the target index, and that value is what ends up in LastCourseIndex.
+                    // pointIndex is left at the start point's index, and that value is what
+                    // ends up in LastCourseIndex; the target lookup below has its own index.
                     if (_course.calculatePathPoint(0, _courseStartPosition, out pointIndex, out startPoint, out pointDist, out dir))
                     {
                         _courseStartHeightUp = startPoint.HeightUpFromStart;
@@ -200,7 +199,8 @@ namespace GARVATRO.TrainingController
 
                         Vector2D dir;
 
-                        if (_course.calculatePathPoint(0, _courseTargetPosition, out pointIndex, out endPoint, out pointDist, out dir))
+                        int targetIndex;
+                        if (_course.calculatePathPoint(0, _courseTargetPosition, out targetIndex, out endPoint, out pointDist, out dir))
                         {
                             _courseTargetHeightUp = endPoint.HeightUpFromStart;
                         }
@@ -388,7 +388,8 @@ namespace GARVATRO.TrainingController
                         CoursePoint endPoint;
 
                         // The target is always looked up on line 0, not on the user's own line.
-                        if (_course.calculatePathPoint(0, _courseTargetPosition, out pointIndex, out endPoint, out pointDist, out dir))
+                        int targetIndex;
+                        if (_course.calculatePathPoint(0, _courseTargetPosition, out targetIndex, out endPoint, out pointDist, out dir))
                         {
                             _courseTargetHeightUp = endPoint.HeightUpFromStart;
                         }
@@ -751,7 +752,8 @@ namespace GARVATRO.TrainingController
                     {
                         double pointDist = 0;
                         Vector2D dir;
-                        if (_course.calculatePathPoint(0, _courseTargetPosition, out pointIndex, out endPoint, out pointDist, out dir))
+                        int targetIndex;
+                        if (_course.calculatePathPoint(0, _courseTargetPosition, out targetIndex, out endPoint, out pointDist, out dir))
                         {
                             _courseTargetHeightUp = endPoint.HeightUpFromStart;
                         }
