@@ -103,8 +103,7 @@ namespace GARVATRO.TrainingController
             // so list position i here is the value index of _users[i].
             List<int> ownUserIndex = new List<int>();
 
-            // Passed by ref to every path lookup so each search can continue from the last index
-            // found; its final value also seeds every UserPosition.
+            // Set by the start lookup; its final value also seeds every UserPosition.
             int lastCourseIndex = 0;
             double userStartPos = 0;
             for (int i = 0; i < users.Count; i++)
@@ -142,7 +141,8 @@ namespace GARVATRO.TrainingController
                     Vector2D targetOutPathVec = new Vector2D();
                     // The target height is always measured on the main line (index 0), whatever
                     // line the rider uses.
-                    if (_course.calculatePathPoint(0, _courseTargetPosition, out lastCourseIndex, out targetPathPoint, out targetDistanceInMeter, out targetOutPathVec))
+                    int targetIndex;
+                    if (_course.calculatePathPoint(0, _courseTargetPosition, out targetIndex, out targetPathPoint, out targetDistanceInMeter, out targetOutPathVec))
                     {
                         _courseTargetHeightUp = targetPathPoint.HeightUpFromStart;
                     }
@@ -509,7 +509,8 @@ namespace GARVATRO.TrainingController
                     double targetDistanceInMeter = 0;
                     CoursePoint targetPathPoint = new CoursePoint();
                     Vector2D targetOutPathVec = new Vector2D();
-                    if (_course.calculatePathPoint(0, _courseTargetPosition, out lastCourseIndex, out targetPathPoint, out targetDistanceInMeter, out targetOutPathVec))
+                    int targetIndex;
+                    if (_course.calculatePathPoint(0, _courseTargetPosition, out targetIndex, out targetPathPoint, out targetDistanceInMeter, out targetOutPathVec))
                     {
                         _courseTargetHeightUp = targetPathPoint.HeightUpFromStart;
                     }
