@@ -268,7 +268,7 @@ namespace GARVATRO.TrainingController
                     if (_course.NoEnd && pointIndex == _course.getNumberOfPoints(0) - 1)
                     {
                         // only add a new point once the current point is about to end
-                        if (time - _course.getPoint(0, pointIndex).DistanceFromStart >= _course.getPoint(0, pointIndex).StepLength - 5)
+                        if (time + (_courseStartPosition > -1 ? _courseStartPosition : 0) - _course.getPoint(0, pointIndex).DistanceFromStart >= _course.getPoint(0, pointIndex).StepLength - 5)
                         {
                             CoursePoint lastCoursePoint = _course.getPoint(0, pointIndex);
                             if (lastCoursePoint.StepLength >= 300)
@@ -386,7 +386,7 @@ namespace GARVATRO.TrainingController
                     if (_course.NoEnd && pointIndex == _course.getNumberOfPoints(0) - 1)
                     {
                         // only add a new point once the current point is about to end
-                        if (time - _course.getPoint(0, pointIndex).DistanceFromStart >= _course.getPoint(0, pointIndex).StepLength - 5)
+                        if (time + (_courseStartPosition > -1 ? _courseStartPosition : 0) - _course.getPoint(0, pointIndex).DistanceFromStart >= _course.getPoint(0, pointIndex).StepLength - 5)
                         {
                             CoursePoint lastCoursePoint = _course.getPoint(0, pointIndex);
                             if (lastCoursePoint.StepLength >= 300)
