@@ -373,7 +373,7 @@ namespace GARVATRO.TrainingController
                                 }
                                 tu.targetPulse().trigger(pulse, time);
                                 int newPower = (int)tu.targetPulse().getPower();
-                                double len = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
+                                double len = (double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0.0) - _course.getPoint(0, pathIndex).DistanceFromStart;
 
                                 if (len >= 5 && hrcPower != newPower)
                                 {
@@ -406,7 +406,7 @@ namespace GARVATRO.TrainingController
                                 // 300, then a new point with the current power is appended.
                                 if (pathIndex == _course.getNumberOfPoints(0) - 1)
                                 {
-                                    double len2 = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
+                                    double len2 = (double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0.0) - _course.getPoint(0, pathIndex).DistanceFromStart;
 
                                     if (len2 >= _course.getPoint(0, pathIndex).StepLength - 5)
                                     {
@@ -997,7 +997,7 @@ namespace GARVATRO.TrainingController
                             double newSpeed = tu.targetPulse().getSpeed();
                             double newIncline = tu.targetPulse().getPitch();
 
-                            double len = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
+                            double len = (double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0.0) - _course.getPoint(0, pathIndex).DistanceFromStart;
 
                             // Unlike the ergometer, a change within the first 5 seconds also
                             // overwrites the current point, as with unchanged values.
@@ -1038,7 +1038,7 @@ namespace GARVATRO.TrainingController
 
                             if (pathIndex == _course.getNumberOfPoints(0) - 1)
                             {
-                                double len2 = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
+                                double len2 = (double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0.0) - _course.getPoint(0, pathIndex).DistanceFromStart;
 
                                 if (len2 >= _course.getPoint(0, pathIndex).StepLength - 5)
                                 {
@@ -1493,7 +1493,7 @@ namespace GARVATRO.TrainingController
                             tu.targetPulse().trigger(pulse, time);
                             int newPower = tu.targetPulse().getBrakeLevel();
 
-                            double len = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
+                            double len = (double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0.0) - _course.getPoint(0, pathIndex).DistanceFromStart;
 
                             // Adaptive brake-level course, with the same split, overwrite and
                             // extension rules as the ergometer, using BrakeLevel.
@@ -1522,7 +1522,7 @@ namespace GARVATRO.TrainingController
 
                             if (pathIndex == _course.getNumberOfPoints(0) - 1)
                             {
-                                double len2 = (double)time - _course.getPoint(0, pathIndex).DistanceFromStart;
+                                double len2 = (double)time + (_courseStartPosition > -1 ? _courseStartPosition : 0.0) - _course.getPoint(0, pathIndex).DistanceFromStart;
 
                                 if (len2 >= _course.getPoint(0, pathIndex).StepLength - 5)
                                 {
