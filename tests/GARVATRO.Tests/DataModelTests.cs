@@ -976,6 +976,23 @@ namespace GARVATRO.Tests
             }
         }
 
+        [Fact]
+        public void Download_EmptyTargetFile_IsRequestedFromTheStart()
+        {
+            byte[] video = new byte[1000];
+            string target = Path.Combine(dir, "empty.rlv");
+            File.WriteAllBytes(target, new byte[0]);
+            using (FileServer server = new FileServer(video, video.Length))
+            {
+                DownloadTask task = new DownloadTask("rlv-2", server.Address, target, video.Length);
+                task.DownloadFailed += (s, e) => { };
+                task.DownloadFinished += (s, e) => { };
+                Assert.True(task.Start());
+                WaitFor(() => server.Ranges.Count > 0, "nothing requested");
+                Assert.Equal("bytes=0-1000", server.Ranges[0]);
+            }
+        }
+
         #endregion
 
         #region voice
