@@ -1289,6 +1289,29 @@ namespace GARVATRO.Tests
             }
         }
 
+        [Fact]
+        public void Settings_OfAUserWithoutStoredOnes_AreTheDefaultsNotThePreviousUsers()
+        {
+            GARVATRODataModel dm = GARVATRODataModel.Instance;
+            User ann = NewUser("Ann");
+            ann.TrainingSettings = new UserTrainingSettings();
+            ann.TrainingSettings.MaxPulseValue = 175;
+            ann.updateTrainingSettings();
+            Drain(db);
+            User bob = NewUser("Bob");
+            try
+            {
+                dm.CurrentUser = ann;
+                Assert.Equal(175, dm.Settings.MaxPulseValue);
+                dm.CurrentUser = bob;
+                Assert.Equal(0, dm.Settings.MaxPulseValue);
+            }
+            finally
+            {
+                dm.CurrentUser = null;
+            }
+        }
+
         #endregion
 
         #region course selection
