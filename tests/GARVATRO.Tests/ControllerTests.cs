@@ -495,6 +495,34 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void MinusKey_WithThe3DMapOff_GoesBackToThe2DMap()
+        {
+            DeviceErgoMeter dev = Connect(3);
+            User u = NewUser("Nina", 70);
+            Assert.Equal(1, controller.startSingleUserTraining(u, dev, HillCourse(100, 100, 100), -1, -1, false, -1, -1));
+            controller.stopTraining(true);
+            GARVATRODataModel.Instance.HasVideo = false;
+            GARVATRODataModel.Instance.CurrentCamera = -1;
+            List<CameraPosition> cameras = new List<CameraPosition>(Config.Instance.CameraPositions);
+            Config.Instance.CameraPositions.Add(new CameraPosition());
+            Config.Instance.CameraPositions.Add(new CameraPosition());
+            Config.Instance.EnableBingMaps3D = false;
+            try
+            {
+                // all cameras are 3D ones: none is left, the 2D map stays
+                System.Threading.Tasks.Task press = System.Threading.Tasks.Task.Run(() => controller.ButtonMinusPressed(false));
+                Assert.True(press.Wait(5000));
+                Assert.Equal(-1, GARVATRODataModel.Instance.CurrentCamera);
+            }
+            finally
+            {
+                Config.Instance.EnableBingMaps3D = true;
+                Config.Instance.CameraPositions.Clear();
+                Config.Instance.CameraPositions.AddRange(cameras);
+            }
+        }
+
+        [Fact]
         public void StopTraining_DeletesARunOfTenPointsOrLess()
         {
             ergo.TimeFactor = 6;
