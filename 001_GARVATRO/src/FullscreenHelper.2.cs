@@ -1,9 +1,0 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media.Animation;
-
-using PELLERIX.Trace;
-
-namespace GARVATRO
-{
-}
