@@ -771,21 +771,21 @@ namespace BingViewWPF
             // The marker bitmaps come from embedded resources. A missing resource gives a null
             // stream, the next call throws, and the exception ends GlobeInitialized.
             s = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("BingViewWPF.res.Information_big.png");
-            courseMarkerImage = (Bitmap)Bitmap.FromStream(s);
+            courseMarkerImage = new Bitmap(Bitmap.FromStream(s));
             s.Close();
             s = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("BingViewWPF.res.Information_big_hover.png");
-            courseMarkerHoverImage = (Bitmap)Bitmap.FromStream(s);
+            courseMarkerHoverImage = new Bitmap(Bitmap.FromStream(s));
             s.Close();
 
             s = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("BingViewWPF.res.RoutePoint.png");
-            routePointImage = (Bitmap)Bitmap.FromStream(s);
+            routePointImage = new Bitmap(Bitmap.FromStream(s));
             s.Close();
             s = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("BingViewWPF.res.RoutePoint_hover.png");
-            routePointHoverImage = (Bitmap)Bitmap.FromStream(s);
+            routePointHoverImage = new Bitmap(Bitmap.FromStream(s));
             s.Close();
 
             s = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("BingViewWPF.res.wind.png");
-            bm = (Bitmap)Bitmap.FromStream(s);
+            bm = new Bitmap(Bitmap.FromStream(s));
             s.Close();
             // The resource image is drawn at half its pixel size. The starting x assumes the
             // control width; resized() later moves the actor to the right edge of the globe image.
@@ -795,7 +795,7 @@ namespace BingViewWPF
 
 
             s = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("BingViewWPF.res.compass.png");
-            bm = (Bitmap)Bitmap.FromStream(s);
+            bm = new Bitmap(Bitmap.FromStream(s));
             s.Close();
             compassActor = new CompassActor(globeControl.Host, bm, new System.Drawing.Point((int)this.ActualWidth - bm.Width / 2 - 210, 0), new System.Drawing.Size(bm.Width / 2, bm.Height / 2), null);
             globeControl.Host.Actors.Add(compassActor);
