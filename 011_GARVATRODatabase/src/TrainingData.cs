@@ -276,14 +276,22 @@ namespace GARVATRO.Database
 
 		public override void deleteObject()
 		{
-			SQLPreparedCommand cmd = _db.Connection.PrepareCommand("DELETE FROM TrainingData WHERE ID = ?");
-			if (cmd != null)
+			try
 			{
-				cmd.Reset();
-				cmd.BindInt64Value(0, fid);
-				cmd.Execute();
-				cmd.Dispose();
-				fid = -1;
+				_db.ConnectionMutex.WaitOne();
+				SQLPreparedCommand cmd = _db.Connection.PrepareCommand("DELETE FROM TrainingData WHERE ID = ?");
+				if (cmd != null)
+				{
+					cmd.Reset();
+					cmd.BindInt64Value(0, fid);
+					cmd.Execute();
+					cmd.Dispose();
+					fid = -1;
+				}
+			}
+			finally
+			{
+				_db.ConnectionMutex.ReleaseMutex();
 			}
 		}
 		
