@@ -436,6 +436,38 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void UserWithZonesFromXml()
+        {
+            User u = NewUser("Zoned");
+            for (int i = 0; i < 5; i++)
+                u.Zones.Add(new UserZone { Number = i, Name = "Z" + i, Minimum = i * 10, Maximum = i * 10 + 9, Show = true });
+            u.updateZones();
+            StringBuilder sb = new StringBuilder();
+            using (XmlWriter w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("User");
+                u.toXml(w);
+                w.WriteEndElement();
+            }
+
+            u.deleteUser();
+            Drain(db);
+            User back = new User();
+            System.Threading.Tasks.Task<bool> read = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
+                {
+                    r.ReadToFollowing("User");
+                    return back.fromXML(r.ReadSubtree());
+                }
+            });
+            Assert.True(read.Wait(10000));
+            Assert.True(read.Result);
+            Assert.Equal(5, back.Zones.Count);
+            Assert.Equal("Z4", back.Zones[4].Name);
+        }
+
+        [Fact]
         public void ImportTrainingOverwritesTheStoredPoints()
         {
             User u = NewUser("Import");
