@@ -468,6 +468,24 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void AnonymizedUserXmlLeavesOutTheAddress()
+        {
+            User u = NewUser("Private");
+            u.City = "Bern";
+            u.Street = "Marktgasse 1";
+            u.update();
+            StringBuilder sb = new StringBuilder();
+            using (XmlWriter w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("User");
+                u.toXml(w, null, true, true);
+                w.WriteEndElement();
+            }
+            Assert.DoesNotContain("Bern", sb.ToString());
+            Assert.DoesNotContain("Marktgasse", sb.ToString());
+        }
+
+        [Fact]
         public void ImportTrainingOverwritesTheStoredPoints()
         {
             User u = NewUser("Import");
