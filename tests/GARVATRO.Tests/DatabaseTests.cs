@@ -338,6 +338,28 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void AFailingQueuedWriteKeepsTheOthersOfItsBatch()
+        {
+            PortalTrack lake = new PortalTrack();
+            lake.CourseID = 1;
+            lake.Title = "Lake";
+            db.insertPortalTrackAsync(lake);
+            Drain(db);
+
+            // queued together: the second insert of course 1 fails, the insert of course 2 does not
+            PortalTrack again = new PortalTrack();
+            again.CourseID = 1;
+            again.Title = "Lake";
+            PortalTrack hill = new PortalTrack();
+            hill.CourseID = 2;
+            hill.Title = "Hill";
+            db.insertPortalTrackAsync(again);
+            db.insertPortalTrackAsync(hill);
+            Drain(db);
+            Assert.Contains(db.getPortalTracks(), t => t.Title == "Hill");
+        }
+
+        [Fact]
         public void Themes()
         {
             Theme theme = new Theme();
