@@ -432,6 +432,33 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void VideoCourseSkipsUnknownBlocksAndInfoBoxesWaitForTheirFrame()
+        {
+            string file = Path.Combine(dir, "boxes.rlv");
+            using (BinaryWriter w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write((short)2000);
+                w.Write((short)100);
+                w.Write(2);
+                Block(w, 2050, 2, 4);
+                w.Write(1); w.Write(2);
+                Block(w, 2030, 1, 8);
+                w.Write(100); w.Write(0);
+            }
+            RLVCourse rlv = new RLVCourse();
+            rlv.load(file);
+
+            Assert.True(rlv.Valid);
+            Assert.Single(rlv.InfoBoxes);
+            int index, frame, command;
+            float distance;
+            rlv.getInfoBox(0f, 10, out index, out frame, out distance, out command);
+            Assert.Equal(-1, index);
+            rlv.getInfoBox(0f, 100, out index, out frame, out distance, out command);
+            Assert.Equal(0, index);
+        }
+
+        [Fact]
         public void CourseGeometryAlongThePath()
         {
             Course c = Tour("Hill", "", 100, 104, 101);
