@@ -237,7 +237,7 @@ namespace GARVATRO.TrainingController
             var opt = ((course.CourseType == Database.Common.CourseType.DistanceBased || course.CourseType == Database.Common.CourseType.IntervalTraining
                 || course.CourseType == Database.Common.CourseType.RouteBased) && (device.IsTreadmill)) ? 2 : 0;
 
-            device.SetUserConfiguration(trainingUser.UserData.Weight, Controller.DeviceWeight, Controller.DeviceWheelDiameter, 1);
+            device.SetUserConfiguration(trainingUser.UserData.Weight, Controller.DeviceWeight, Controller.DeviceWheelDiameter, Controller.DeviceGearRatio);
             if (device.startTraining((int)memorySlot, opt))
             {
                 trainingUser.startTraining(course);
@@ -532,7 +532,7 @@ namespace GARVATRO.TrainingController
                 var opt = ((course.CourseType == Database.Common.CourseType.DistanceBased || course.CourseType == Database.Common.CourseType.IntervalTraining
                     || course.CourseType == Database.Common.CourseType.RouteBased) && (device.IsTreadmill)) ? 2 : 0;
 
-                device.SetUserConfiguration(trainingUser.UserData.Weight, Controller.DeviceWeight, Controller.DeviceWheelDiameter, 1);
+                device.SetUserConfiguration(trainingUser.UserData.Weight, Controller.DeviceWeight, Controller.DeviceWheelDiameter, Controller.DeviceGearRatio);
                 if (device.startTraining((int)memorySlot, opt))
                 {
                     trainingUser.iUser = (int)memorySlot;

@@ -263,7 +263,7 @@ namespace GARVATRO.TrainingController
                 // Mode 2 is used only for treadmills on distance, short distance or route courses;
                 // every other case starts with 0.
                 int iOpt = (_course.CourseType == CourseType.CourseTypeErgometerDistance || _course.CourseType == CourseType.CourseTypeShortDistances || _course.CourseType == CourseType.CourseTypeRoute) && device.IsTreadmill ? 2 : 0;
-                device.SetUserConfiguration(tmpTUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, 1);
+                device.SetUserConfiguration(tmpTUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, DeviceGearRatio);
                 startOk = device.startTraining(iUser, iOpt);
                     
                 if (startOk)
@@ -631,7 +631,7 @@ namespace GARVATRO.TrainingController
                     int iUser = (int)tmpTUser.UserData.MemorySlot;
 
                     int iOpt = (_course.CourseType == CourseType.CourseTypeErgometerDistance || _course.CourseType == CourseType.CourseTypeShortDistances || _course.CourseType == CourseType.CourseTypeRoute) && device.IsTreadmill ? 2 : 0;
-                    device.SetUserConfiguration(tmpTUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, 1);
+                    device.SetUserConfiguration(tmpTUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, DeviceGearRatio);
                     startOk = device.startTraining(iUser, iOpt);
 
                     if (startOk)

@@ -233,7 +233,7 @@ namespace GARVATRO.TrainingController
 
                     // User configuration is sent before startTraining so the machine starts with
                     // this user's weight.
-                    device.SetUserConfiguration(trainingUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, 1.0);
+                    device.SetUserConfiguration(trainingUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, DeviceGearRatio);
 
                     // Model state and the running flag are set only after the machine has accepted
                     // the start. On refusal IsRunning stays unchanged.
@@ -543,7 +543,7 @@ namespace GARVATRO.TrainingController
                         }
                     }
 
-                    device.SetUserConfiguration(trainingUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, 1.0);
+                    device.SetUserConfiguration(trainingUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, DeviceGearRatio);
 
                     if (device.startTraining(memorySlot, deviceMode))
                     {
@@ -780,7 +780,7 @@ namespace GARVATRO.TrainingController
                         }
                     }
 
-                    device.SetUserConfiguration(trainingUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, 1.0);
+                    device.SetUserConfiguration(trainingUser.UserData.Weight, DeviceWeight, DeviceWheelDiameter, DeviceGearRatio);
 
                     if (device.startTraining(memorySlot, deviceMode))
                     {

@@ -31,7 +31,7 @@ namespace GARVATRO.CourseManager
 			// Error stays 1 unless something fails. It becomes -3 when no gpx element is found and
 			// -1 for any exception, including a malformed number or date. Items already added
 			// before an exception remain in the result.
-			ret.Error = 1;
+			ret.Error = ImportFileContent.ReadError.None;
 			ret.Filename = filename;
 			try {
 				XmlReader reader = XmlReader.Create (fileStream);
@@ -40,7 +40,7 @@ namespace GARVATRO.CourseManager
 				// and then Name does not match.
 				reader.ReadToFollowing ("gpx");
 				if (reader.Name != "gpx") {
-					ret.Error = -3;
+					ret.Error = ImportFileContent.ReadError.NoData;
 					return ret;
 				}
 
@@ -369,7 +369,7 @@ namespace GARVATRO.CourseManager
 					} else reader.Read();
 				} CourseLoader.CloseReader (reader);
 			} catch (Exception) {
-				ret.Error = -1;
+				ret.Error = ImportFileContent.ReadError.Failed;
 			}
 			finally {fileStream.Dispose ();}
 			return ret;
