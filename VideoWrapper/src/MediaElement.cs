@@ -197,7 +197,7 @@ namespace PELLERIX.VideoWrapper.Presentation
                 if (_player == null || _media == null)
                     return null;
                 long t = _player.Time;
-                return t < 0 ? (TimeSpan?)null : TimeSpan.FromMilliseconds(t);
+                return t < 0 ? null : TimeSpan.FromMilliseconds(t);
             }
             set
             {

@@ -445,7 +445,7 @@ namespace Stubs.Portal
                     resp.NewVersion = ++syncVersion;
                     return 1;
                 case EvvoVan.Sync.GetStorageSizeRequest:
-                    resp.CurrentSize = (long)syncUsers.Values.Concat(syncTrainings.Values).Concat(syncTracks.Values).Sum(b => (long)b.Data.Length);
+                    resp.CurrentSize = syncUsers.Values.Concat(syncTrainings.Values).Concat(syncTracks.Values).Sum(b => (long)b.Data.Length);
                     resp.StorageSize = 100L * 1024 * 1024;
                     resp.ExpireDate = DateTime.UtcNow.Date.AddYears(1);
                     return 1;

@@ -259,7 +259,7 @@ namespace GARVATRO.Tests
         {
             Training t = NewRide(user);
             t.CourseType = GARVATRO.Database.Common.CourseType.ctHeightProfile;
-            ((QueueObject)t).update();
+            t.update();
             List<TrainingData> points = t.getPoints();
             Drain();
             string file = Export(t, ExportTypeEnum.etFIT, "outdoor.fit");

@@ -120,8 +120,7 @@ namespace GARVATRO.Device.ANT.HR
 
         override public byte[] Encode()
         {
-            byte[] raw = new byte[] { DataPageNumber, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, (byte)_SportMode };
-            return raw;
+            return new byte[] { DataPageNumber, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, (byte)_SportMode };
         }
     }
 }
