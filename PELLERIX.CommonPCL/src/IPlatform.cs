@@ -7,7 +7,7 @@ namespace PELLERIX.CommonPCL
 {
 	/// <summary>
 	/// Platform services the portable libraries call. Each application hands in its own implementation
-	/// (001's Win32PlatformImpl); PELLERIX.Platform.Platform is the plain .NET one.
+	/// (ELLATOR's Win32PlatformImpl); PELLERIX.Platform.Platform is the plain .NET one.
 	/// </summary>
 	public interface IPlatform
 	{

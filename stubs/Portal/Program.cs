@@ -12,7 +12,7 @@ namespace Stubs.Portal
 {
     public static class Program
     {
-        // the update key the program sends: the value of 001's Settings.GARVATRO_UpdateKey (a placeholder)
+        // the update key the program sends: the value of ELLATOR's Settings.GARVATRO_UpdateKey (a placeholder)
         private const string UpdateKey = "<update-key>";
 
         public static void Main(string[] args)

@@ -1,4 +1,4 @@
-// Stand-in for the error report web service (ReportService.asmx, the server behind 001's ReportServiceSoapClient).
+// Stand-in for the error report web service (ReportService.asmx, the server behind ELLATOR's ReportServiceSoapClient).
 // Its one operation, reportProblem, keeps the report it was sent (the report element as the client wrote it),
 // prints its program and the type and message of each exception in it, and answers the empty reportProblemResponse.
 using System;

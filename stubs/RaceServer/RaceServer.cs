@@ -1,8 +1,8 @@
-// Stand-in for the online race server that GARVATRO.OnlineClient (014) talks to over TCP.
-// A plain server on 127.0.0.1: it reads the client's BinMsgIO messages (MessageTypes of 014), keeps
+// Stand-in for the online race server that GARVATRO.OnlineClient talks to over TCP.
+// A plain server on 127.0.0.1: it reads the client's BinMsgIO messages (MessageTypes of GARVATRO.OnlineClient), keeps
 // the logged-in users (and the studio users logged in on a connection) and their races, answers the
 // lists, and relays joins, leaves, kicks, race updates, bots, countdowns, chat and race data to the
-// other clients in the same formats that 014's MessageDispatcher reads. Logins are checked against the
+// other clients in the same formats that GARVATRO.OnlineClient's MessageDispatcher reads. Logins are checked against the
 // accounts of AddAccount and those FindAccount finds (the portal stand-in's users).
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,7 @@ using Stubs.Portal;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// The steps of App's start that need no window (AppStart in 001's App.cs): the platform is
+    /// The steps of App's start that need no window (AppStart in ELLATOR's App.cs): the platform is
     /// handed to every library before anything loads through it, the config loads through it, and
     /// without a saved config the lang.* marker files choose the language. The libraries' statics
     /// are put back afterwards, so the other tests of the collection keep their own.

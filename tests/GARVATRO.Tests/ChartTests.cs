@@ -21,7 +21,7 @@ namespace GARVATRO.Tests
 {
     /// <summary>
     /// PELLERIX.Chart is drawn with WPF and Direct2D, neither of which runs here. Its logic is
-    /// compiled into this project from 002's own files (the DX axis, series, line, program bars,
+    /// compiled into this project from PELLERIX.Chart's own files (the DX axis, series, line, program bars,
     /// strips and position markers of the training and course graphs, and the gauges of the
     /// training status) over small shims of their WPF and render-core bases (bottom of this file
     /// and ExportImportTests.cs). What stays untested is drawing: the render cores' Direct2D

@@ -16,7 +16,7 @@ using static GARVATRO.Tests.TestDB;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// The training controller (015) on the data model of DataModelFixture, a database on a
+    /// The training controller on the data model of DataModelFixture, a database on a
     /// temporary file and simulated ergometers (stubs/Ergometer) on COM3 and COM6. The devices'
     /// clocks run 6 times faster than real time: the device layer takes a new time only when it
     /// moved on by 1 to 4 s since the last poll (every 0.5 s).

@@ -15,7 +15,7 @@ using static GARVATRO.Tests.TestDB;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// The course library (010) on a temporary data folder and a temporary DB.Instance.
+    /// The course library on a temporary data folder and a temporary DB.Instance.
     /// </summary>
     [Collection("DB.Instance")]
     public class CourseTests : IDisposable
@@ -270,7 +270,7 @@ namespace GARVATRO.Tests
                 "</trkseg></trk></gpx>");
             ImportTrack t = Assert.Single(Import.importGPX(file).Tracks);
 
-            // MapEditor's GPX/FIT import with a video (001 MapEditor.cs)
+            // MapEditor's GPX/FIT import with a video (ELLATOR MapEditor.cs)
             List<object> filteredPoints = new List<object>();
             foreach (ImportTrackPoint it in t.Points)
                 filteredPoints.Add(it);

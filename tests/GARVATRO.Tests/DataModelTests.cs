@@ -27,7 +27,7 @@ namespace GARVATRO.Tests
     /// The platform the data model gets in the tests: the portable one, but with only the loopback
     /// interface (so the remote control's UDP services listen on 127.0.0.1 only), with timers
     /// that run only when a test ticks them, and with the test coder (DataModelTestCryptor) in
-    /// place of the program's coder (001's Win32PlatformImpl.Encrypt/Decrypt).
+    /// place of the program's coder (ELLATOR's Win32PlatformImpl.Encrypt/Decrypt).
     /// </summary>
     public class DataModelTestPlatform : DispatchProxy
     {
@@ -68,7 +68,7 @@ namespace GARVATRO.Tests
     }
 
     /// <summary>
-    /// The program's native provider (001's NativeProvider_Windows) for the tests: deflate for zip,
+    /// The program's native provider (ELLATOR's NativeProvider_Windows) for the tests: deflate for zip,
     /// coders that leave the data as it is.
     /// </summary>
     public class DataModelNativeProvider : INativeProvider
@@ -99,7 +99,7 @@ namespace GARVATRO.Tests
     }
 
     /// <summary>
-    /// The remote control's coder (001's RemoteControlCryptor) for the tests: xor with one byte.
+    /// The remote control's coder (ELLATOR's RemoteControlCryptor) for the tests: xor with one byte.
     /// </summary>
     public class DataModelTestCryptor : PELLERIX.BinaryPCL.ICryptor
     {
@@ -1339,7 +1339,7 @@ namespace GARVATRO.Tests
         [Fact]
         public void SelectingACourseType_BuildsTheCourseTreeOfThatType()
         {
-            // what the panel menu and the course selection (001) do: set the type, then list it
+            // what the panel menu and the course selection do: set the type, then list it
             SavedCourse("Alpe", DBCommon.CourseType.ctHeightProfile);
             SavedCourse("Intervals", DBCommon.CourseType.ctFitness);
             Manager.Instance.ReloadCourseInformations();

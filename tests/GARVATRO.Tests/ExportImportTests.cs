@@ -15,14 +15,14 @@ using static GARVATRO.Tests.TestDB;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// 006's Exporter and Importer (and ExportOption, ImportItem, TrainingDataFilter,
+    /// GARVATROControls' Exporter and Importer (and ExportOption, ImportItem, TrainingDataFilter,
     /// ReportPWCData, ReportSingleData with the ChartData it reads beside them) are compiled
-    /// into this project from 006's own source files:
+    /// into this project from GARVATROControls' own source files:
     /// Exporter and Importer are WPF DependencyObjects and read the application's resources, and
     /// WPF does not run on Linux. The few WPF members these files use are provided at the end of
     /// this file (values kept per object, the dispatcher runs a delegate at once, the
     /// application resources are GARVATRORes' strings, brushes draw nothing). ControlsModel is
-    /// 006's own, from GARVATROControls.dll.
+    /// GARVATROControls' own, from GARVATROControls.dll.
     /// </summary>
     [Collection("DB.Instance")]
     public class ExportImportTests : IDisposable
@@ -453,7 +453,7 @@ namespace GARVATRO.Tests
 
     /// <summary>
     /// The strings of GARVATRORes' dictionary (copied beside the tests) as the application
-    /// resources of the linked 006 sources.
+    /// resources of the linked GARVATROControls sources.
     /// </summary>
     internal static class ControlsResources
     {
@@ -473,7 +473,7 @@ namespace GARVATRO.Tests
 
 namespace System.Windows
 {
-    // The WPF members that 006's linked Exporter, Importer and ExportOption and 002's linked chart files use.
+    // The WPF members that GARVATROControls' linked Exporter, Importer and ExportOption and PELLERIX.Chart's linked chart files use.
 
     public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
 
@@ -581,7 +581,7 @@ namespace System.Windows.Threading
 
 namespace System.Windows.Media
 {
-    // The brush members that 006's linked ChartData and ReportSingleData and 002's linked chart files name.
+    // The brush members that GARVATROControls' linked ChartData and ReportSingleData and PELLERIX.Chart's linked chart files name.
     public class Brush
     {
         public void Freeze() { }

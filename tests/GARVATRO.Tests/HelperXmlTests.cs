@@ -13,8 +13,8 @@ using Xunit;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// PELLERIX.Common.Helper's XML helpers, as the TCX exporter and importer (006) and the stick
-    /// data (007) use them.
+    /// PELLERIX.Common.Helper's XML helpers, as the TCX exporter and importer and the stick
+    /// data use them.
     /// </summary>
     public class HelperXmlTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// The installer's language choice (004): WixUX.getUserLang through the real Model and the real
+    /// The installer's language choice: WixUX.getUserLang through the real Model and the real
     /// BootstrapperCore Engine. Burn is not here: a small engine behind IBootstrapperEngine holds
     /// the variables, and the bootstrapper is wired the way Burn's factory does it (Engine and
     /// Command set on the BootstrapperApplication, Model created as WixUX.Run does). Run itself

@@ -53,7 +53,7 @@ namespace GARVATRO.Tests
     }
 
     /// <summary>
-    /// 001's online screens: the lists that 012's ServiceModel loads from the portal (the stand-in
+    /// ELLATOR's online screens: the lists that GARVATRO.DataModel's ServiceModel loads from the portal (the stand-in
     /// on 127.0.0.1, Config.PortalAddress) are handed to OnlineModel. The screens themselves
     /// (GroupList, GroupControl, GroupRaces) are WPF controls and do not run here: the test makes
     /// their hand-over (the chosen group and race become OnlineModel's current ones) without them.

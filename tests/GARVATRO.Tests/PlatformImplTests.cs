@@ -16,7 +16,7 @@ using static GARVATRO.Tests.PseudoTerminal;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// The program's platform classes (001) as the libraries call them: Win32PlatformImpl's
+    /// The program's platform classes as the libraries call them: Win32PlatformImpl's
     /// portable members, the serial port the device layer opens through ObveRia (on a
     /// pseudo-terminal), and device detection through ConnectionInterfacesImpl. The device factory
     /// and the native provider are process-wide, so these tests join the serial collection.

@@ -21,7 +21,7 @@ using Xunit;
 
 namespace GARVATRO.Tests
 {
-    /// <summary>The generated portal clients (016) against the portal stand-in on 127.0.0.1.</summary>
+    /// <summary>The generated portal clients against the portal stand-in on 127.0.0.1.</summary>
     public class PortalTests : IDisposable
     {
         private readonly PortalServer server = new PortalServer();
@@ -142,7 +142,7 @@ namespace GARVATRO.Tests
     }
 
     /// <summary>
-    /// The portal's jobs as the online screens call them: 012's ServiceModel (the data model's
+    /// The portal's jobs as the online screens call them: GARVATRO.DataModel's ServiceModel (the data model's
     /// Services) against the portal stand-in of DataModelFixture (Config.PortalAddress), each user
     /// logged in by becoming the current user, as the user menu does.
     /// </summary>

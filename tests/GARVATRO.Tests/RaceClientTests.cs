@@ -11,7 +11,7 @@ using Xunit;
 
 namespace GARVATRO.Tests
 {
-    /// <summary>The race client (014) against the race server stand-in on 127.0.0.1.</summary>
+    /// <summary>The race client against the race server stand-in on 127.0.0.1.</summary>
     public class RaceClientTests : IDisposable
     {
         private readonly RaceServer server = new RaceServer(0);
@@ -233,7 +233,7 @@ namespace GARVATRO.Tests
             Assert.Equal(alice.Client.getMyID(), bob.Last(ClientMessageType.mtChat).Id);
         }
 
-        /// <summary>Registers a user at the portal stand-in with the portal client (016), as RegisterUser does.</summary>
+        /// <summary>Registers a user at the portal stand-in with the portal client, as RegisterUser does.</summary>
         private static void Register(PortalServer portal, string name)
         {
             UserPortalSoapClient users = new UserPortalSoapClient(new BasicHttpBinding(), portal.Address("userportal.asmx"));

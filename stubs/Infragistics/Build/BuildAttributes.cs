@@ -1,5 +1,5 @@
 // Stand-in for the Infragistics WPF controls 18.1 (not served): the build attributes the chart
-// source of 009_InfragisticsControlsCharts carries for Infragistics' own code generators. They
+// source of InfragisticsWPF.Controls.Charts.XamDataChart.Parts carries for Infragistics' own code generators. They
 // only mark code and do nothing.
 using System.Runtime.CompilerServices;
 

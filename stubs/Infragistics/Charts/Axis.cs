@@ -1,5 +1,5 @@
 // Stand-in for the Infragistics WPF controls 18.1 (not served): the axes of the XamDataChart
-// family and the axis machinery the chart source of 009_InfragisticsControlsCharts builds on.
+// family and the axis machinery the chart source of InfragisticsWPF.Controls.Charts.XamDataChart.Parts builds on.
 // Axes hold their settings (DependencyProperties where XAML sets or binds them), scale values
 // linearly over the chart's window and viewport, and draw nothing.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the Infragistics WPF controls 18.1 (not served): supporting types of the chart
-// library that the chart source of 009_InfragisticsControlsCharts names in its signatures and
+// library that the chart source of InfragisticsWPF.Controls.Charts.XamDataChart.Parts names in its signatures and
 // helpers (event data, rendering and interaction data, utilities).
 using System;
 using System.Collections.Generic;

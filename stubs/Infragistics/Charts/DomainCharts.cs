@@ -1,5 +1,5 @@
 // Stand-in for the Infragistics WPF controls 18.1 (not served): the domain-chart framework the
-// category, scatter and shape charts of 009_InfragisticsControlsCharts derive from (XYChart,
+// category, scatter and shape charts of InfragisticsWPF.Controls.Charts.XamDataChart.Parts derive from (XYChart,
 // CartesianChart, the public XamCategoryChart/XamScatterChart/XamShapeChart wrappers) and its
 // data adapter. The chart builds its series from the data adapter's data series into a
 // XamDataChart; the stand-in's data adapter analyses nothing, so it suggests no data series.

@@ -1,6 +1,6 @@
 // Stand-in for the Infragistics WPF controls 18.1 (not served): the series of the XamDataChart
 // family (scatter, category, overlay and shape series) with the members the chart source of
-// 009_InfragisticsControlsCharts builds on. Series hold their settings and read their data
+// InfragisticsWPF.Controls.Charts.XamDataChart.Parts builds on. Series hold their settings and read their data
 // columns from ItemsSource; rendering computes nothing visible.
 using System;
 using System.Collections;
