@@ -235,7 +235,7 @@ namespace GARVATRO.BingView
       byte Z = lod.Value;
       Point2D geoCoord = new Point2D(latLong.LongitudeDegrees, latLong.LatitudeDegrees);
       Point2D merecatorCoord = CoordConvert.GeoToMercator(geoCoord);
-      QuadTile64 set = QuadTile64.getSet(Module1.bb, merecatorCoord, (int) Z);
+      QuadTile64 set = QuadTile64.getSet(MercatorWorld.Bounds, merecatorCoord, (int) Z);
       string str = "";
       try
       {

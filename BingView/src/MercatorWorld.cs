@@ -6,8 +6,8 @@ namespace GARVATRO.BingView
   /// The tiled world in the Mercator plane of WMGeo (the square -180..180, as CoordConvert.GeoToMercator
   /// gives it), which QuadTile64 divides into quad tiles.
   /// </summary>
-  internal static class Module1
+  internal static class MercatorWorld
   {
-    public static readonly Box2D bb = new Box2D(new Point2D(-180.0, -180.0), new Point2D(180.0, 180.0));
+    public static readonly Box2D Bounds = new Box2D(new Point2D(-180.0, -180.0), new Point2D(180.0, 180.0));
   }
 }
