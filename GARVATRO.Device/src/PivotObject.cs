@@ -270,8 +270,8 @@ namespace GARVATRO.Device
                 rPort.FiAktBaud = Baudrate;
                 return rPort.bIsOpen;
             }
-            bool flag = true;
-            string str = "garnix";
+            bool success = true;
+            string portName = "garnix";
             try
             {
                 this.ClosePortIntern(ref rPort);
@@ -290,7 +290,7 @@ namespace GARVATRO.Device
                     }
                     this.InitDaten();
                 }
-                str = @"\\.\COM" + ComPort.ToString();
+                portName = @"\\.\COM" + ComPort.ToString();
                 if (ComPort < 1)
                 {
                     rPort.serialPort = null;
@@ -298,7 +298,7 @@ namespace GARVATRO.Device
                 else
                 {
                     DeviceFactory.Instance.emitCommunicationLog("COM" + ComPort.ToString(), 0L, true, "Try to open port...");
-                    rPort.serialPort = DeviceFactory.ConnectionInterfaces.CreateSerialPort(str, Baudrate, Parity.pNone, 8, StopBits.sbOne);
+                    rPort.serialPort = DeviceFactory.ConnectionInterfaces.CreateSerialPort(portName, Baudrate, Parity.pNone, 8, StopBits.sbOne);
                     rPort.serialPort.setReadTimeout(uint.MaxValue);
                     uint lastError;
                     rPort.serialPort.open(out lastError);
@@ -306,7 +306,7 @@ namespace GARVATRO.Device
                 if (!rPort.serialPort.isOpen())
                 {
                     DeviceFactory.Instance.emitCommunicationLog("COM" + ComPort.ToString(), 0L, true, "Failed to open");
-                    flag = false;
+                    success = false;
                 }
                 else
                 {
@@ -321,9 +321,9 @@ namespace GARVATRO.Device
             catch (Exception)
             {
                 // Any exception reports failure.
-                flag = false;
+                success = false;
             }
-            return flag;
+            return success;
         }
 
         private void RTSDTRintern(ref TportParam rPort, bool bRTS, bool bDTR)
@@ -360,14 +360,14 @@ namespace GARVATRO.Device
         {
             // 80 below is 0x50, meaning bits 0x10 and 0x40. When either is set a second read is
             // ORed in, so a bit seen in either read counts.
-            int num = this.RohSignals(1);
-            if ((num & 80L) > 0L)
+            int signals = this.RohSignals(1);
+            if ((signals & 80L) > 0L)
             {
-                num |= this.RohSignals(2);
+                signals |= this.RohSignals(2);
             }
             if (this.rPort.bRIspezial)
             {
-                if ((num & 0x40L) > 0L)
+                if ((signals & 0x40L) > 0L)
                 {
                     if (this.bAdapterTest)
                     {
@@ -393,45 +393,45 @@ namespace GARVATRO.Device
                         DeviceFactory.Platform.Sleep(2);
                         if ((this.RohSignals(4) & 0x40L) == 0L)
                         {
-                            num &= ~0x40;
+                            signals &= ~0x40;
                         }
                     }
                 }
                 // 0x10 together with 0x40 latches the 0x40 state, which is then reported until
                 // 0x10 goes away.
-                if ((num & 80L) == 80L)
+                if ((signals & 80L) == 80L)
                 {
                     this.rPort.bRIaktiv = true;
                 }
-                if ((num & 0x10L) == 0L)
+                if ((signals & 0x10L) == 0L)
                 {
                     this.rPort.bRIaktiv = false;
                 }
                 if (this.rPort.bRIaktiv)
                 {
-                    num |= 0x40;
+                    signals |= 0x40;
                 }
             }
             // With DTR high, a reading that has bits but no 0x40 masks 0x40 from then on, and a
             // reading of 0 or exactly 0x40 lifts the mask. Example: after 0x10, a reading of 0x50
             // returns 0x10.
-            if ((num == 0) && this.rPort.bAktDTR)
+            if ((signals == 0) && this.rPort.bAktDTR)
             {
                 this.rPort.bnoRIaktiv = false;
             }
-            if ((num == 0x40L) && this.rPort.bAktDTR)
+            if ((signals == 0x40L) && this.rPort.bAktDTR)
             {
                 this.rPort.bnoRIaktiv = false;
             }
-            if (((num > 0) && this.rPort.bAktDTR) && ((num & 0x40L) == 0L))
+            if (((signals > 0) && this.rPort.bAktDTR) && ((signals & 0x40L) == 0L))
             {
                 this.rPort.bnoRIaktiv = true;
             }
             if (this.rPort.bnoRIaktiv)
             {
-                num &= ~0x40;
+                signals &= ~0x40;
             }
-            return num;
+            return signals;
         }
 
         /// <summary>
@@ -440,36 +440,36 @@ namespace GARVATRO.Device
         /// </summary>
         private int RohKabelSignals2Tasten(int iRohSignals)
         {
-            int num = 0;
-            int num2 = iRohSignals;
+            int keys = 0;
+            int signals = iRohSignals;
             if ((iRohSignals & 0x80) > 0)
             {
-                num |= 1;
+                keys |= 1;
             }
-            if ((num2 & 0x50) == 0x10)
+            if ((signals & 0x50) == 0x10)
             {
-                num |= 2;
+                keys |= 2;
             }
-            if ((num2 & 0x50) == 80)
+            if ((signals & 0x50) == 80)
             {
-                num |= 4;
+                keys |= 4;
             }
-            if ((num2 & 0x20) > 0)
+            if ((signals & 0x20) > 0)
             {
-                num |= 8;
+                keys |= 8;
             }
-            return num;
+            return keys;
         }
 
         private int RohFunkSignalverarbeitung()
         {
             // When 0x40 or 0x80 is set a second read is ORed in.
-            int num = this.RohSignals(1);
-            if ((num & 0xc0L) > 0L)
+            int signals = this.RohSignals(1);
+            if ((signals & 0xc0L) > 0L)
             {
-                num |= this.RohSignals(2);
+                signals |= this.RohSignals(2);
             }
-            return num;
+            return signals;
         }
 
         /// <summary>
@@ -478,25 +478,25 @@ namespace GARVATRO.Device
         /// </summary>
         private int RohFunkSignals2Tasten(int iRohSignals)
         {
-            int num = 0;
-            int num2 = iRohSignals;
+            int keys = 0;
+            int signals = iRohSignals;
             if ((iRohSignals & 0xc0) == 0x80)
             {
-                num |= 1;
+                keys |= 1;
             }
-            if ((num2 & 0x10) > 0)
+            if ((signals & 0x10) > 0)
             {
-                num |= 2;
+                keys |= 2;
             }
-            if ((num2 & 0xc0) == 0xc0)
+            if ((signals & 0xc0) == 0xc0)
             {
-                num |= 4;
+                keys |= 4;
             }
-            if ((num2 & 0x20) > 0)
+            if ((signals & 0x20) > 0)
             {
-                num |= 8;
+                keys |= 8;
             }
-            return num;
+            return keys;
         }
 
         /// <summary>
@@ -525,32 +525,32 @@ namespace GARVATRO.Device
                 this.eAck = eRsACK.ER_BUSY;
                 if (this.rPort.isBluetoothDevice)
                 {
-                    string str2 = "";
+                    string leftover = "";
                     // Leftover input is read and dropped until a read comes back empty, so the
                     // next reply starts clean.
                     do
                     {
-                        str2 = this.zalvevexDevice.ReadFile();
+                        leftover = this.zalvevexDevice.ReadFile();
                     }
-                    while (str2 != "");
+                    while (leftover != "");
                 }
                 else if (this.rPort.isBluetoothSmartDevice)
                 {
-                    string str3 = "";
+                    string leftover = "";
                     do
                     {
-                        str3 = this.smartDevice.ReadFile();
+                        leftover = this.smartDevice.ReadFile();
                     }
-                    while (str3 != "");
+                    while (leftover != "");
                 }
                 else if (this.rPort.isANT)
                 {
-                    string str4 = "";
+                    string leftover = "";
                     do
                     {
-                        str4 = this.antDevice.ReadFile();
+                        leftover = this.antDevice.ReadFile();
                     }
-                    while (str4 != "");
+                    while (leftover != "");
                 }
                 else
                 {
@@ -671,16 +671,16 @@ namespace GARVATRO.Device
         /// </summary>
         private string GetAntwort()
         {
-            string str = "";
+            string reply = "";
             if (this.eAck > eRsACK.ER_DATENTOMUCH)
             {
                 int index = this.sEmpfang.IndexOf("\r");
                 if (index > 0)
                 {
-                    str = this.sEmpfang.Substring(0, index);
+                    reply = this.sEmpfang.Substring(0, index);
                 }
             }
-            return str;
+            return reply;
         }
 
         private void SetSleep(int iTimeMS)
@@ -693,8 +693,8 @@ namespace GARVATRO.Device
         /// </summary>
         private bool WaitSleep()
         {
-            bool flag = this.iSleepEndTick != 0;
-            if (flag)
+            bool sleeping = this.iSleepEndTick != 0;
+            if (sleeping)
             {
                 DeviceFactory.Platform.Sleep(1);
                 uint tickCount = Globals.GetTickCount();
@@ -707,7 +707,7 @@ namespace GARVATRO.Device
                     this.iSleepEndTick = 0;
                 }
             }
-            return flag;
+            return sleeping;
         }
 
         /// <summary>
@@ -723,34 +723,34 @@ namespace GARVATRO.Device
             if (this.rPort.bIsOpen && this.bBusy)
             {
                 this.sEmpfang.Length.ToString();
-                int num;
+                int bytesRead;
                 // Wireless links replace sEmpfang with what ReadFile returns. The serial link
                 // appends, so one line can arrive over several reads.
                 if (this.rPort.isBluetoothDevice)
                 {
                     this.sEmpfang = this.zalvevexDevice.ReadFile();
-                    num = this.sEmpfang.Length;
+                    bytesRead = this.sEmpfang.Length;
                 }
                 else if (this.rPort.isBluetoothSmartDevice)
                 {
                     this.sEmpfang = this.smartDevice.ReadFile();
-                    num = this.sEmpfang.Length;
+                    bytesRead = this.sEmpfang.Length;
                 }
                 else if (this.rPort.isANT)
                 {
                     this.sEmpfang = this.antDevice.ReadFile();
-                    num = this.sEmpfang.Length;
+                    bytesRead = this.sEmpfang.Length;
                 }
                 else
                 {
                     byte[] buffer = new byte[0xff];                                 
-                    this.rPort.serialPort.read(ref buffer, 0xff, out num);
-                    if (num > 0)
+                    this.rPort.serialPort.read(ref buffer, 0xff, out bytesRead);
+                    if (bytesRead > 0)
                     {
-                        this.sEmpfang = this.sEmpfang + System.Text.Encoding.UTF8.GetString(buffer, 0, num);
+                        this.sEmpfang = this.sEmpfang + System.Text.Encoding.UTF8.GetString(buffer, 0, bytesRead);
                     }
                 }
-                if (num > 0)
+                if (bytesRead > 0)
                 {
                     // Every read with data restarts the timeout, so iParTimeout is the allowed
                     // silence, not the total time. Example: with 700, a slow reply stays open as
@@ -761,7 +761,7 @@ namespace GARVATRO.Device
                 // A reply counts as complete once sEmpfang holds a '\n'. RUN or ACK followed by
                 // '\r' gives ER_ACK, ERROR gives ER_ERROR, and any other text gives ER_DATEN. A
                 // text containing both ACK and ERROR counts as ER_ACK.
-                if ((num > 0) && (this.sEmpfang.IndexOf('\n') > -1))
+                if ((bytesRead > 0) && (this.sEmpfang.IndexOf('\n') > -1))
                 {
                     // Only serial traffic is logged, with the same TI/KR rule as for sending.
                     if ((!this.rPort.isBluetoothDevice && !this.rPort.isBluetoothSmartDevice) && !this.rPort.isANT && (this.emitKRTI || ((this.lastCmd.Length >= 2) && (this.lastCmd.Substring(0, 2) != "TI") && (this.lastCmd.Substring(0, 2) != "KR"))))
@@ -827,7 +827,7 @@ namespace GARVATRO.Device
             }
             if (!this.WaitSleep())
             {
-                int num = 0;
+                int nextStep = 0;
                 switch (this.iErkennungStep)
                 {
                     case 1:
@@ -840,40 +840,40 @@ namespace GARVATRO.Device
                         // wireless links go straight to reading the ID.
                         if ((!this.hasFixedBaudrate() && !this.isBluetoothDevice()) && (!this.isBluetoothSmartDevice() && !this.isANTDevice()))
                         {
-                            num = this.iErkennungStep + 1;
+                            nextStep = this.iErkennungStep + 1;
                         }
                         else
                         {
-                            num = 20;
+                            nextStep = 20;
                         }
                         break;
                     case 2:
                         {
                             this.AFsetzen(eRsAF.EAF_TESTnoCNT, "VE", 1);
-                            num = this.iErkennungStep + 1;
+                            nextStep = this.iErkennungStep + 1;
                             break;
                         }
                     case 3:
                         {
                             if (!this.AFisBusy(eRsAF.EAF_TESTnoCNT))
                             {
-                                string str2 = this.AFgetAntwort(eRsAF.EAF_TESTnoCNT);
+                                string veReply = this.AFgetAntwort(eRsAF.EAF_TESTnoCNT);
                                 // A valid VE value means the device already answers at this rate,
                                 // so the CM probe is skipped.
-                                if ((this.AFgetResult(eRsAF.EAF_TESTnoCNT) == eRsACK.ER_TO) || (Globals.iExtractVEwert(str2) < 0))
+                                if ((this.AFgetResult(eRsAF.EAF_TESTnoCNT) == eRsACK.ER_TO) || (Globals.iExtractVEwert(veReply) < 0))
                                 {
-                                    num = this.iErkennungStep + 1;
+                                    nextStep = this.iErkennungStep + 1;
                                 }
                                 else
                                 {
-                                    num = 20;
+                                    nextStep = 20;
                                 }
                             }
                             break;
                         }
                     case 4:
                         this.AFsetzen(eRsAF.EAF_TEST, "CM", 1);
-                        num = this.iErkennungStep + 1;
+                        nextStep = this.iErkennungStep + 1;
                         break;
 
                     case 5:
@@ -884,17 +884,17 @@ namespace GARVATRO.Device
                             // Otherwise the port falls back to 9600 and detection fails with 0x61.
                             if (this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_ACK)
                             {
-                                num = this.iErkennungStep + 1;
+                                nextStep = this.iErkennungStep + 1;
                             }
                             else if ((this.AktBaudrate() <= 0x2580) && (iHighBaudIdx > 0))
                             {
                                 this.SetBaud(Consts.iBaudArr[iHighBaudIdx]);
-                                num = 1;
+                                nextStep = 1;
                             }
                             else
                             {
                                 this.SetBaud(0x2580);
-                                num = 0x61;
+                                nextStep = 0x61;
                             }
                         }
                         break;
@@ -902,7 +902,7 @@ namespace GARVATRO.Device
                     case 6:
                         {
                             this.AFsetzen(eRsAF.EAF_TESTnoCNT, "ID", 1);
-                            num = this.iErkennungStep + 1;
+                            nextStep = this.iErkennungStep + 1;
                             break;
                         }
                     case 7:
@@ -915,11 +915,11 @@ namespace GARVATRO.Device
                                 if ((this.AFgetResult(eRsAF.EAF_TESTnoCNT) == eRsACK.ER_TO) || ((this.AFgetResult(eRsAF.EAF_TESTnoCNT) == eRsACK.ER_DATEN) && (this.AFgetAntwort(eRsAF.EAF_TESTnoCNT).Length > 0x0f)))
                                 {
                                     this.sLocGeraeteID = "-";
-                                    num = 0x63;
+                                    nextStep = 0x63;
                                 }
-                                if (num == 0)
+                                if (nextStep == 0)
                                 {
-                                    num = 0x61;
+                                    nextStep = 0x61;
                                 }
                             }
                             break;
@@ -927,7 +927,7 @@ namespace GARVATRO.Device
                     case 20:
                         {
                             this.AFsetzen(eRsAF.EAF_TEST, "ID", 2);
-                            num = this.iErkennungStep + 1;
+                            nextStep = this.iErkennungStep + 1;
                             break;
                         }
                     case 0x15:
@@ -937,11 +937,11 @@ namespace GARVATRO.Device
                                 if (this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_DATEN)
                                 {
                                     this.sLocGeraeteID = this.AFgetAntwort(eRsAF.EAF_TEST);
-                                    num = this.iErkennungStep + 1;
+                                    nextStep = this.iErkennungStep + 1;
                                 }
                                 else
                                 {
-                                    num = 0x61;
+                                    nextStep = 0x61;
                                 }
                             }
                             break;
@@ -949,7 +949,7 @@ namespace GARVATRO.Device
                     case 0x16:
                         {
                             this.AFsetzen(eRsAF.EAF_TEST, "VE", 2);
-                            num = this.iErkennungStep + 1;
+                            nextStep = this.iErkennungStep + 1;
                             break;
                         }
                     case 0x17:
@@ -960,18 +960,18 @@ namespace GARVATRO.Device
                                 // non-data reply or an invalid VE value makes detection fail.
                                 if (this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_ERROR)
                                 {
-                                    num = 0x63;
+                                    nextStep = 0x63;
                                 }
                                 else
                                 {
                                     this.sLocGeraeteVE = this.AFgetAntwort(eRsAF.EAF_TEST);
                                     if ((this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_DATEN) && (Globals.iExtractVEwert(this.sLocGeraeteVE) >= 0))
                                     {
-                                        num = this.iErkennungStep + 1;
+                                        nextStep = this.iErkennungStep + 1;
                                     }
                                     else
                                     {
-                                        num = 0x61;
+                                        nextStep = 0x61;
                                     }
                                 }
                             }
@@ -979,7 +979,7 @@ namespace GARVATRO.Device
                         }
                     case 0x18:
                         this.AFsetzen(eRsAF.EAF_TEST, "KI", 2);
-                        num = this.iErkennungStep + 1;
+                        nextStep = this.iErkennungStep + 1;
                         break;
 
                     case 0x19:
@@ -990,16 +990,16 @@ namespace GARVATRO.Device
                                 // to CA.
                                 if (this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_ERROR)
                                 {
-                                    num = this.iErkennungStep + 1;
+                                    nextStep = this.iErkennungStep + 1;
                                 }
                                 else if (this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_DATEN)
                                 {
                                     this.sLocGeraeteKI = this.AFgetAntwort(eRsAF.EAF_TEST);
-                                    num = this.iErkennungStep + 1;
+                                    nextStep = this.iErkennungStep + 1;
                                 }
                                 else
                                 {
-                                    num = 0x61;
+                                    nextStep = 0x61;
                                 }
                             }
                             break;
@@ -1007,7 +1007,7 @@ namespace GARVATRO.Device
                     case 0x1a:
                         {
                             this.AFsetzen(eRsAF.EAF_TEST, "CA", 2);
-                            num = this.iErkennungStep + 1;
+                            nextStep = this.iErkennungStep + 1;
                             break;
                         }
                     case 0x1b:
@@ -1016,18 +1016,18 @@ namespace GARVATRO.Device
                             {
                                 if (this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_ERROR)
                                 {
-                                    num = 0x63;
+                                    nextStep = 0x63;
                                 }
                                 else
                                 {
                                     this.sLocGeraeteCA = this.AFgetAntwort(eRsAF.EAF_TEST);
                                     if ((this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_DATEN) && (Globals.iExtractCAwert(this.sLocGeraeteCA) >= 0))
                                     {
-                                        num = 0x1c;
+                                        nextStep = 0x1c;
                                     }
                                     else
                                     {
-                                        num = 0x61;
+                                        nextStep = 0x61;
                                     }
                                 }
                             }
@@ -1036,7 +1036,7 @@ namespace GARVATRO.Device
                     case 0x1c:
                         // SN gets one attempt, and any answer to it ends the sequence.
                         this.AFsetzen(eRsAF.EAF_TEST, "SN", 0);
-                        num = this.iErkennungStep + 1;
+                        nextStep = this.iErkennungStep + 1;
                         break;
 
                     case 0x1d:
@@ -1045,12 +1045,12 @@ namespace GARVATRO.Device
                             {
                                 if (this.AFgetResult(eRsAF.EAF_TEST) == eRsACK.ER_ERROR)
                                 {
-                                    num = 0x63;
+                                    nextStep = 0x63;
                                 }
                                 else
                                 {
                                     this.sLocGeraeteSN = this.AFgetAntwort(eRsAF.EAF_TEST);
-                                    num = 0x63;
+                                    nextStep = 0x63;
                                 }
                             }
                             break;
@@ -1072,8 +1072,8 @@ namespace GARVATRO.Device
 
                     case 0x63:
                         {
-                            num = 0;
-                            int num2 = 0;
+                            nextStep = 0;
+                            int caSum = 0;
                             this.sGeraeteID = this.sLocGeraeteID;
                             this.sGeraeteVE = this.sLocGeraeteVE;
                             this.sGeraeteKI = this.sLocGeraeteKI;
@@ -1085,33 +1085,33 @@ namespace GARVATRO.Device
                             // differs. An empty result never overwrites a saved value.
                             if ((((this.savedID != this.sLocGeraeteID) || (this.savedKI != this.sLocGeraeteKI)) || (this.savedCA != this.sLocGeraeteCA)) || ((this.savedVE != this.sLocGeraeteVE) || (this.savedSN != this.sLocGeraeteSN)))
                             {
-                                bool flag5 = false;
+                                bool changed = false;
                                 if (this.sLocGeraeteID != "")
                                 {
                                     this.savedID = this.sLocGeraeteID;
-                                    flag5 = true;
+                                    changed = true;
                                 }
                                 if (this.sLocGeraeteKI != "")
                                 {
                                     this.savedKI = this.sLocGeraeteKI;
-                                    flag5 = true;
+                                    changed = true;
                                 }
                                 if (this.sLocGeraeteCA != "")
                                 {
                                     this.savedCA = this.sLocGeraeteCA;
-                                    flag5 = true;
+                                    changed = true;
                                 }
                                 if (this.sLocGeraeteVE != "")
                                 {
                                     this.savedVE = this.sLocGeraeteVE;
-                                    flag5 = true;
+                                    changed = true;
                                 }
                                 if (this.sLocGeraeteSN != "")
                                 {
                                     this.savedSN = this.sLocGeraeteSN;
-                                    flag5 = true;
+                                    changed = true;
                                 }
-                                if (flag5)
+                                if (changed)
                                 {
                                     ConnectionList.getInstance().SaveKonfig();
                                 }
@@ -1192,17 +1192,17 @@ namespace GARVATRO.Device
                             {
                                 if ((this.sGeraeteIDtest == "MA") || (this.sGeraeteIDtest == "MAP"))
                                 {
-                                    num2 = 0;
+                                    caSum = 0;
                                     string lParameter = this.sGeraeteID;
                                     for (int i = 0; i <= 3; i++)
                                     {
-                                        string str3 = Globals.Get1Parameter(ref lParameter, '\t');
+                                        string idField = Globals.Get1Parameter(ref lParameter, '\t');
                                         if (i > 0)
                                         {
-                                            num2 += Globals.iExtractVEwert(str3);
+                                            caSum += Globals.iExtractVEwert(idField);
                                         }
                                     }
-                                    this.iGeraeteCA = num2;
+                                    this.iGeraeteCA = caSum;
                                 }
                             }
                             this.iErkennungStep = -1;
@@ -1213,11 +1213,11 @@ namespace GARVATRO.Device
                         break;
                 }
                 // A step that names a successor runs it at once by recursion, so a send step and
-                // its first check happen in the same call. A step that is still waiting leaves num
+                // its first check happen in the same call. A step that is still waiting leaves nextStep
                 // at 0 and is tried again on the next call.
-                if (num > 0)
+                if (nextStep > 0)
                 {
-                    this.iErkennungStep = num;
+                    this.iErkennungStep = nextStep;
                     this.HandleGeraeteErkennung();
                 }
             }
@@ -1300,25 +1300,25 @@ namespace GARVATRO.Device
                     {
                         iHighBaudIdx--;
                     }
-                    string str2 = "BR" + Consts.iBaudArr[iHighBaudIdx].ToString();
-                    this.AFsetzen(eRsAF.EAF_INIT5, str2, 1);
+                    string baudCommand = "BR" + Consts.iBaudArr[iHighBaudIdx].ToString();
+                    this.AFsetzen(eRsAF.EAF_INIT5, baudCommand, 1);
                 }
-                bool flag = true;
-                bool flag2 = true;
+                bool allDone = true;
+                bool allNone = true;
                 for (int j = 2; j <= 6; j++)
                 {
                     // This relies on eRsACK order: every result declared from ER_ACK on counts as
                     // finished, whatever it was.
                     if (this.AFgetResult((eRsAF)j) < eRsACK.ER_ACK)
                     {
-                        flag = false;
+                        allDone = false;
                     }
                     if (this.AFgetResult((eRsAF)j) != eRsACK.ER_NONE)
                     {
-                        flag2 = false;
+                        allNone = false;
                     }
                 }
-                if (flag && this.bNeedInitAktiv)
+                if (allDone && this.bNeedInitAktiv)
                 {
                     this.bNeedInitAktiv = false;
                     // A request that came in while the sequence ran is dropped here as well.
@@ -1326,7 +1326,7 @@ namespace GARVATRO.Device
                 }
                 // Finished results are reset to ER_NONE so the next pass does not count them as
                 // done again.
-                if (flag && !flag2)
+                if (allDone && !allNone)
                 {
                     for (int k = 2; k <= 6; k++)
                     {
@@ -1375,16 +1375,16 @@ namespace GARVATRO.Device
 
         public int GetTasterInfos()
         {
-            int num = 0;
+            int infos = 0;
             if (this.rPort.bRIspezial)
             {
-                num |= 1;
+                infos |= 1;
             }
             if (this.rPort.bFunkPanel)
             {
-                num |= 4;
+                infos |= 4;
             }
-            return num;
+            return infos;
         }
 
         public void SetTasterInfos(int iWert)
@@ -1454,22 +1454,22 @@ namespace GARVATRO.Device
 
         public string getBluetoothName()
         {
-            string str = "";
+            string name = "";
             // When more than one device object exists, ANT wins over Bluetooth Smart, which wins
             // over classic Bluetooth.
             if (this.zalvevexDevice != null)
             {
-                str = this.zalvevexDevice.BTDeviceName;
+                name = this.zalvevexDevice.BTDeviceName;
             }
             if (this.smartDevice != null)
             {
-                str = this.smartDevice.BTDeviceName;
+                name = this.smartDevice.BTDeviceName;
             }
             if (this.antDevice != null)
             {
-                str = this.antDevice.DeviceName;
+                name = this.antDevice.DeviceName;
             }
-            return str;
+            return name;
         }
 
         public byte getWheelState()
@@ -1653,32 +1653,32 @@ namespace GARVATRO.Device
         public int RohSignals(int iCall)
         {
             uint lpModemStat;
-            int num = 0;
+            int signals = 0;
             // Keeps only the upper four status bits (240 = 0xF0). Returns 0 when the port is
             // closed or GetCommModemStatus returns 0.
             if (this.rPort.bIsOpen && (this.rPort.serialPort.GetCommModemStatus(out lpModemStat) != 0))
             {
-                num = ((int)lpModemStat) & 240;
+                signals = ((int)lpModemStat) & 240;
             }
-            return num;
+            return signals;
         }
 
         public int Signals()
         {
-            int num = 0;
+            int keys = 0;
             if (this.rPort.bFunkPanel)
             {
-                num = this.RohFunkSignals2Tasten(this.RohFunkSignalverarbeitung());
+                keys = this.RohFunkSignals2Tasten(this.RohFunkSignalverarbeitung());
             }
             else
             {
-                num = this.RohKabelSignals2Tasten(this.RohKabelSignalverarbeitung());
+                keys = this.RohKabelSignals2Tasten(this.RohKabelSignalverarbeitung());
             }
-            if (num != this.rPort.iLastSignal)
+            if (keys != this.rPort.iLastSignal)
             {
-                this.rPort.iLastSignal = num;
+                this.rPort.iLastSignal = keys;
             }
-            return num;
+            return keys;
         }
 
         public void RTSDTR(bool bRTS, bool bDTR)
@@ -1759,8 +1759,8 @@ namespace GARVATRO.Device
                     --iHighBaudIdx;
                 }
 
-                string str = "BR" + Consts.iBaudArr[iHighBaudIdx].ToString();
-                this.AFsetzen(eRsAF.EAF_BD9600, str, 1);
+                string baudCommand = "BR" + Consts.iBaudArr[iHighBaudIdx].ToString();
+                this.AFsetzen(eRsAF.EAF_BD9600, baudCommand, 1);
                 // Unlocks first, because while locked no queued command starts and the wait below
                 // would not end.
                 this.AFsperren(false);
@@ -1779,8 +1779,8 @@ namespace GARVATRO.Device
         {
             Daten = new short[0x180];
             int index = 0;
-            int num2 = 0;
-            int num3 = -2147483647;
+            int fieldEnd = 0;
+            int lastPercent = -2147483647;
             if (!this.rPort.bIsOpen)
             {
                 this.eAck = eRsACK.ER_NOTOPEN;
@@ -1798,16 +1798,16 @@ namespace GARVATRO.Device
                         do
                         {
                             // Values are tab separated, and the last one ends at '\r'.
-                            num2 = this.sEmpfang.IndexOf('\t');
-                            if (num2 <= -1)
+                            fieldEnd = this.sEmpfang.IndexOf('\t');
+                            if (fieldEnd <= -1)
                             {
-                                num2 = this.sEmpfang.IndexOf('\r');
-                                if ((num2 == 0) && (index == 0x180))
+                                fieldEnd = this.sEmpfang.IndexOf('\r');
+                                if ((fieldEnd == 0) && (index == 0x180))
                                 {
-                                    num2 = 0;
+                                    fieldEnd = 0;
                                 }
                             }
-                            if (num2 > -1)
+                            if (fieldEnd > -1)
                             {
                                 // A value past 384 sets ER_DATENTOMUCH, an empty field
                                 // ER_DATENERR1 and a negative value ER_DATENERR2. Any of these
@@ -1816,36 +1816,36 @@ namespace GARVATRO.Device
                                 {
                                     this.eAck = eRsACK.ER_DATENTOMUCH;
                                 }
-                                else if (num2 == 0)
+                                else if (fieldEnd == 0)
                                 {
                                     this.eAck = eRsACK.ER_DATENERR1;
                                 }
                                 else
                                 {
-                                    int num4 = Convert.ToInt32(this.sEmpfang.Substring(0, num2));
-                                    if (num4 < 0)
+                                    int value = Convert.ToInt32(this.sEmpfang.Substring(0, fieldEnd));
+                                    if (value < 0)
                                     {
                                         this.eAck = eRsACK.ER_DATENERR2;
                                     }
                                     else
                                     {
-                                        Daten[index] = (short)num4;
+                                        Daten[index] = (short)value;
                                     }
                                     index++;
                                 }
-                                this.sEmpfang = this.sEmpfang.Substring(num2 + 1);
+                                this.sEmpfang = this.sEmpfang.Substring(fieldEnd + 1);
                             }
                         }
-                        while ((num2 > -1) && (this.eAck == eRsACK.ER_DATEN));
+                        while ((fieldEnd > -1) && (this.eAck == eRsACK.ER_DATEN));
                         // Progress is the percentage of 384 values, reported only when it changes.
                         // Example: 192 values give 50. The start value int.MinValue + 1 forces the
                         // first report.
-                        int num5 = (index * 100) / 0x180;
-                        if ((num5 != num3) && (ProcCallBack != null))
+                        int percent = (index * 100) / 0x180;
+                        if ((percent != lastPercent) && (ProcCallBack != null))
                         {
-                            ProcCallBack(num5);
+                            ProcCallBack(percent);
                         }
-                        num3 = num5;
+                        lastPercent = percent;
                     }
                     while (this.bBusy && ((this.eAck == eRsACK.ER_DATEN) || (this.eAck == eRsACK.ER_BUSY)));
                 }
@@ -1855,16 +1855,16 @@ namespace GARVATRO.Device
                 // The queue is unlocked after an exception as well.
                 this.AFsperren(false);
             }
-            int num6 = 0;
+            int result = 0;
             if (this.eAck == eRsACK.ER_DATEN)
             {
-                num6 = index;
+                result = index;
             }
             else
             {
-                num6 = -1;
+                result = -1;
             }
-            return num6;
+            return result;
         }
 
         /// <summary>
@@ -1877,7 +1877,7 @@ namespace GARVATRO.Device
             do
             {
                 nProz = Math.Min(0x63, nProz + 1);
-                int num = 1;
+                int pass = 1;
                 do
                 {
                     DeviceFactory.Platform.Sleep(Math.Min(iTimeMS, 500));
@@ -1887,9 +1887,9 @@ namespace GARVATRO.Device
                     {
                         ProcCallBack(nProz);
                     }
-                    num++;
+                    pass++;
                 }
-                while (num < 2);
+                while (pass < 2);
             }
             while (iTimeMS > 0);
         }
@@ -1900,9 +1900,9 @@ namespace GARVATRO.Device
         /// </summary>
         public bool SchreibeGeraeteKurse(short[] Daten, CallbackProgress ProcCallBack, int maxDaten = 384)
         {
-            int num2 = 0;
-            int num4 = 0;
-            int num5 = -2147483647;
+            int percent = 0;
+            int valueIndex = 0;
+            int lastPercent = -2147483647;
             if (!this.rPort.bIsOpen)
             {
                 this.eAck = eRsACK.ER_NOTOPEN;
@@ -1927,22 +1927,22 @@ namespace GARVATRO.Device
                         {
                             // Stops at a negative value, at 384 values or at maxDaten, whichever
                             // comes first.
-                            while (((this.eAck == eRsACK.ER_ACK) && (num4 < 0x180)) && ((num4 < maxDaten) && (Daten[num4] > -1)))
+                            while (((this.eAck == eRsACK.ER_ACK) && (valueIndex < 0x180)) && ((valueIndex < maxDaten) && (Daten[valueIndex] > -1)))
                             {
-                                string str = Daten[num4].ToString();
-                                this.SendCommand(str, false);
+                                string valueText = Daten[valueIndex].ToString();
+                                this.SendCommand(valueText, false);
                                 // Progress runs up to 90 percent while sending, and the waits
                                 // after CL add to it.
-                                num2 = (num4 * 90) / maxDaten;
-                                if ((num2 != num5) && (ProcCallBack != null))
+                                percent = (valueIndex * 90) / maxDaten;
+                                if ((percent != lastPercent) && (ProcCallBack != null))
                                 {
-                                    ProcCallBack(num2);
+                                    ProcCallBack(percent);
                                 }
-                                num5 = num2;
+                                lastPercent = percent;
                                 do
                                 {
                                 } while (!this.DoCheckAntwort(700));
-                                num4++;
+                                valueIndex++;
                             }
                             if (this.eAck == eRsACK.ER_ACK)
                             {
@@ -1952,7 +1952,7 @@ namespace GARVATRO.Device
                                 } while (!this.DoCheckAntwort(700));
                                 if (this.eAck != eRsACK.ER_ACK)
                                 {
-                                    num4 = 0x3e7;
+                                    valueIndex = 0x3e7;
                                 }
                                 else
                                 {
@@ -1960,15 +1960,15 @@ namespace GARVATRO.Device
                                     // (0xbb8). If it needs a reset, RS follows with another
                                     // WaitAfterRS.
                                     Device device = DeviceFactory.DeviceList.Devices[this.iErgoIndex];
-                                    this.DoSleep(ref num2, device.WaitAfterRS, ProcCallBack);
-                                    this.DoSleep(ref num2, 0xbb8, ProcCallBack);
+                                    this.DoSleep(ref percent, device.WaitAfterRS, ProcCallBack);
+                                    this.DoSleep(ref percent, 0xbb8, ProcCallBack);
                                     if (device.Features.NeedsReset)
                                     {
                                         this.SendCommand("RS", false);
                                         do
                                         {
                                         } while (!this.DoCheckAntwort(700));
-                                        this.DoSleep(ref num2, device.WaitAfterRS, ProcCallBack);
+                                        this.DoSleep(ref percent, device.WaitAfterRS, ProcCallBack);
                                     }
                                 }
                             }
@@ -2002,13 +2002,13 @@ namespace GARVATRO.Device
         {
             buffer = new byte[maxDataLen];
             int index = 0;
-            int num2 = 0;
-            int num4 = 0;
-            int num5 = -2147483647;
-            int num6 = 500;
-            int num7 = 0;
+            int percent = 0;
+            int stageIndex = 0;
+            int lastPercent = -2147483647;
+            int progressBase = 500;
+            int replyType = 0;
             int tickCount = 0;
-            bool flag = false;
+            bool success = false;
             if (!this.rPort.bIsOpen)
             {
                 this.eAck = eRsACK.ER_NOTOPEN;
@@ -2032,33 +2032,33 @@ namespace GARVATRO.Device
                     this.DoCheckAntwort(700);
                     // Once more than 40 characters have arrived the reply type is fixed: 1 is a
                     // directory, 2 a course with a stage count, 3 anything else.
-                    if ((num7 == 0) && (this.sEmpfang.Length > 40))
+                    if ((replyType == 0) && (this.sEmpfang.Length > 40))
                     {
                         string lettersLow = this.sEmpfang.ToLower();
                         if (lettersLow.IndexOf("<directory") > -1)
                         {
-                            num7 = 1;
+                            replyType = 1;
                         }
                         else if (lettersLow.IndexOf("<totalstages>") > -1)
                         {
-                            num7 = 2;
+                            replyType = 2;
                             // The stage count plus 1 replaces 500 as the progress base. Example: 9
                             // stages give 10, so index 5 shows 50 percent.
-                            int num8 = Globals.StringToIntBin(lettersLow.Substring(lettersLow.IndexOf("<totalstages>") + 13));
-                            if (num8 > 0)
+                            int totalStages = Globals.StringToIntBin(lettersLow.Substring(lettersLow.IndexOf("<totalstages>") + 13));
+                            if (totalStages > 0)
                             {
-                                num6 = num8 + 1;
+                                progressBase = totalStages + 1;
                             }
                         }
                         else
                         {
-                            num7 = 3;
+                            replyType = 3;
                         }
                     }
                     // Text moves into buffer once the reply has ended, or once more than 40
                     // characters of a known type are waiting. Each char is narrowed to a byte, so
                     // only characters below 256 keep their code.
-                    if ((this.eAck != eRsACK.ER_DATEN) || ((num7 > 0) && (this.sEmpfang.Length > 40)))
+                    if ((this.eAck != eRsACK.ER_DATEN) || ((replyType > 0) && (this.sEmpfang.Length > 40)))
                     {
                         int length = Math.Min(this.sEmpfang.Length, maxDataLen - index);
                         for (int i = 0; i < length; i++)
@@ -2070,19 +2070,19 @@ namespace GARVATRO.Device
                         {
                             this.eAck = eRsACK.ER_DATENTOMUCH;
                         }
-                        if (num7 == 2)
+                        if (replyType == 2)
                         {
                             int startIndex = this.sEmpfang.IndexOf(" index=");
                             if (startIndex > -1)
                             {
-                                num4 = Globals.StringToIntBin(this.sEmpfang.Substring(startIndex + 7));
+                                stageIndex = Globals.StringToIntBin(this.sEmpfang.Substring(startIndex + 7));
                                 // Progress never goes back and stays at most 99.
-                                num2 = Math.Min(0x63, Math.Max(num2, (num4 * 100) / num6));
+                                percent = Math.Min(0x63, Math.Max(percent, (stageIndex * 100) / progressBase));
                             }
                         }
                         else
                         {
-                            num2 = Math.Min(0x63, Math.Max(num2, (index * 100) / num6));
+                            percent = Math.Min(0x63, Math.Max(percent, (index * 100) / progressBase));
                         }
                         this.sEmpfang = "";
                     }
@@ -2090,17 +2090,17 @@ namespace GARVATRO.Device
                     // ERROR, a timeout or a full buffer.
                     this.bBusy = true;
                     // Progress callbacks come at most every 150 ms.
-                    if (((num2 != num5) && (Globals.GetTickCountDiff((uint)tickCount) >= 150)) && (ProcCallBack != null))
+                    if (((percent != lastPercent) && (Globals.GetTickCountDiff((uint)tickCount) >= 150)) && (ProcCallBack != null))
                     {
-                        ProcCallBack(num2);
-                        num5 = num2;
+                        ProcCallBack(percent);
+                        lastPercent = percent;
                         tickCount = (int)Globals.GetTickCount();
                     }
                 }
                 while (this.bBusy && ((this.eAck == eRsACK.ER_DATEN) || (this.eAck == eRsACK.ER_BUSY)));
                 if (this.eAck == eRsACK.ER_ACK)
                 {
-                    flag = true;
+                    success = true;
                     // Moves back to the last 'A' (0x41), so the returned length stops before the
                     // closing ACK.
                     index--;
@@ -2115,16 +2115,16 @@ namespace GARVATRO.Device
                 this.AFsperren(false);
                 this.SetzeBaudrate(false);
             }
-            int num9 = 0;
-            if (flag)
+            int result = 0;
+            if (success)
             {
-                num9 = index;
+                result = index;
             }
             else
             {
-                num9 = -1;
+                result = -1;
             }
-            return num9;
+            return result;
         }
 
         /// <summary>
@@ -2134,12 +2134,12 @@ namespace GARVATRO.Device
         /// </summary>
         public bool SchreibeXMLGeraeteKurs(string psDatei, byte[] buffer, int DataLen, CallbackProgress ProcCallBack)
         {
-            int num;
+            int percent;
             int tickCount = 0;
-            string str = "";
-            bool flag = false;
+            string line = "";
+            bool success = false;
             int index = 0;
-            int num5 = -1;
+            int lastPercent = -1;
             if (!this.rPort.bIsOpen)
             {
                 this.eAck = eRsACK.ER_NOTOPEN;
@@ -2156,26 +2156,26 @@ namespace GARVATRO.Device
                 } while (!this.DoCheckAntwort(700));
                 while ((index < DataLen) && (this.eAck == eRsACK.ER_ACK))
                 {
-                    str = "";
+                    line = "";
                     while ((index < DataLen) && (buffer[index] != 10))
                     {
                         if (buffer[index] != 13)
                         {
-                            str = str + ((char)buffer[index]).ToString();
+                            line = line + ((char)buffer[index]).ToString();
                         }
                         index++;
                     }
                     index++;
-                    this.SendCommand(str, false);
+                    this.SendCommand(line, false);
                     do
                     {
                     } while (!this.DoCheckAntwort(700));
                     // Progress runs up to 99 percent, reported at most every 150 ms.
-                    num = (index * 0x63) / DataLen;
-                    if (((num != num5) && (Globals.GetTickCountDiff((uint)tickCount) >= 150)) && (ProcCallBack != null))
+                    percent = (index * 0x63) / DataLen;
+                    if (((percent != lastPercent) && (Globals.GetTickCountDiff((uint)tickCount) >= 150)) && (ProcCallBack != null))
                     {
-                        ProcCallBack(num);
-                        num5 = num;
+                        ProcCallBack(percent);
+                        lastPercent = percent;
                         tickCount = (int)Globals.GetTickCount();
                     }
                 }
@@ -2185,12 +2185,12 @@ namespace GARVATRO.Device
                 } while (!this.DoCheckAntwort(700));
                 if ((this.sEmpfang.IndexOf("EOF") > -1) && (index >= DataLen))
                 {
-                    flag = true;
+                    success = true;
                 }
                 this.AFsperren(false);
                 this.SetzeBaudrate(false);
             }
-            return flag;
+            return success;
         }
 
         /// <summary>
@@ -2221,13 +2221,13 @@ namespace GARVATRO.Device
                     if (this.ArrAF[i].bAFBusy)
                     {
                         this.iAFaktiv = (eRsAF)i;
-                        tPivotAF local = this.ArrAF[(int)this.iAFaktiv];
-                        local.bAFisActive = true;
+                        tPivotAF slot = this.ArrAF[(int)this.iAFaktiv];
+                        slot.bAFisActive = true;
                         // The command is sent before the slot is marked ER_BUSY. SendCommand
                         // itself first waits for any earlier reply to finish.
-                        this.SendCommand(local.sAFSend, false);
-                        local.eAFAck = eRsACK.ER_BUSY;
-                        this.ArrAF[(int)this.iAFaktiv] = local;
+                        this.SendCommand(slot.sAFSend, false);
+                        slot.eAFAck = eRsACK.ER_BUSY;
+                        this.ArrAF[(int)this.iAFaktiv] = slot;
                         break;
                     }
                 }
@@ -2238,15 +2238,15 @@ namespace GARVATRO.Device
                 // have passed. The slot then takes over the reply text and the result.
                 if (this.DoCheckAntwort(700))
                 {
-                    tPivotAF local2 = this.ArrAF[(int)this.iAFaktiv];
-                    local2.bAFisActive = false;
-                    local2.sAFEmpfang = this.GetAntwort();
-                    local2.bAFBusy = false;
-                    local2.eAFAck = this.eAck;
+                    tPivotAF slot = this.ArrAF[(int)this.iAFaktiv];
+                    slot.bAFisActive = false;
+                    slot.sAFEmpfang = this.GetAntwort();
+                    slot.bAFBusy = false;
+                    slot.eAFAck = this.eAck;
                     // Each finished attempt uses up one try. With iMaxtry 0 or 1 the count ends at
                     // -1 or 0, so the command is sent once and not repeated.
-                    local2.iAFretry--;
-                    this.ArrAF[(int)this.iAFaktiv] = local2;
+                    slot.iAFretry--;
+                    this.ArrAF[(int)this.iAFaktiv] = slot;
                     // Replies in the EAF_ABFR_KR slot are decoded according to the keyboard flags
                     // UseKR, UseSI, UseTIKP or UseKRE of the selected device. The slot index is
                     // then set back to EAF_NONE.
@@ -2263,18 +2263,18 @@ namespace GARVATRO.Device
                                 {
                                     try
                                     {
-                                        int num2 = 0;
+                                        int bitState = 0;
                                         // For KR the integer before the first space is the bit state.
                                         // A reply without a space must be one whole integer.
                                         if (sAFEmpfang.IndexOf(" ") > -1)
                                         {
-                                            num2 = Convert.ToInt32(sAFEmpfang.Substring(0, sAFEmpfang.IndexOf(" ")));
+                                            bitState = Convert.ToInt32(sAFEmpfang.Substring(0, sAFEmpfang.IndexOf(" ")));
                                         }
                                         else
                                         {
-                                            num2 = Convert.ToInt32(sAFEmpfang);
+                                            bitState = Convert.ToInt32(sAFEmpfang);
                                         }
-                                        this.KRBitState = num2;
+                                        this.KRBitState = bitState;
                                     }
                                     catch (Exception)
                                     {
@@ -2299,10 +2299,10 @@ namespace GARVATRO.Device
                                         // EventVersion set, wheel and keys stay 0 and only the
                                         // panels are read.
                                         string s = sAFEmpfang;
-                                        byte num3 = 0;
+                                        byte wheel = 0;
                                         if (!DeviceFactory.Instance.EventVersion)
                                         {
-                                            num3 = Convert.ToByte(s.Substring(0, 2), 16);
+                                            wheel = Convert.ToByte(s.Substring(0, 2), 16);
                                         }
 
                                         byte keys = 0;
@@ -2317,9 +2317,9 @@ namespace GARVATRO.Device
                                             panels = Convert.ToByte(s.Substring(4, 2), 16);
                                         }
 
-                                        if (num3 != this.TIKPWheel)
+                                        if (wheel != this.TIKPWheel)
                                         {
-                                            this.TIKPWheel = num3;
+                                            this.TIKPWheel = wheel;
                                         }
 
                                         if (keys != this.TIKPKeys)
@@ -2342,9 +2342,9 @@ namespace GARVATRO.Device
                                             this.zalvevexDevice.Panels = TIKPPanels;
                                         }
                                     }
-                                    catch (Exception localEx2)
+                                    catch (Exception exception)
                                     {
-                                        DeviceFactory.Platform.TraceWriteLine("PivotObject.AFbearbeiten() -> " + localEx2.Message + "\r\n" + localEx2.StackTrace);
+                                        DeviceFactory.Platform.TraceWriteLine("PivotObject.AFbearbeiten() -> " + exception.Message + "\r\n" + exception.StackTrace);
                                     }
                                 }
                                 else if (keyboardByName.UseKRE)
@@ -2356,12 +2356,12 @@ namespace GARVATRO.Device
                                         // space is "1", and it stays set until getKREIsNew reads
                                         // it. On a parse error, bytes read before the error keep
                                         // their new values.
-                                        string str3 = sAFEmpfang;
+                                        string reply = sAFEmpfang;
                                         for (int j = 0; j < 6; j++)
                                         {
-                                            this.KREBytes[j] = Convert.ToByte(str3.Substring(j * 2, 2), 16);
+                                            this.KREBytes[j] = Convert.ToByte(reply.Substring(j * 2, 2), 16);
                                         }
-                                        this.KREisNew = this.KREisNew || (str3.Substring(str3.IndexOf(" ") + 1, 1) == "1");
+                                        this.KREisNew = this.KREisNew || (reply.Substring(reply.IndexOf(" ") + 1, 1) == "1");
                                     }
                                     catch (Exception)
                                     {
@@ -2450,13 +2450,13 @@ namespace GARVATRO.Device
         /// </summary>
         public void AFsetzen(eRsAF iAF, string sKommando, int iMaxtry)
         {
-            tPivotAF local = this.ArrAF[(int)iAF];
-            local.sAFSend = sKommando;
-            local.sAFEmpfang = "";
-            local.bAFBusy = true;
-            local.eAFAck = eRsACK.ER_WAIT;
-            local.iAFretry = iMaxtry;
-            this.ArrAF[(int)iAF] = local;
+            tPivotAF slot = this.ArrAF[(int)iAF];
+            slot.sAFSend = sKommando;
+            slot.sAFEmpfang = "";
+            slot.bAFBusy = true;
+            slot.eAFAck = eRsACK.ER_WAIT;
+            slot.iAFretry = iMaxtry;
+            this.ArrAF[(int)iAF] = slot;
         }
 
         /// <summary>
@@ -2479,10 +2479,10 @@ namespace GARVATRO.Device
         /// </summary>
         public void AFruecksetzen(eRsAF iAF)
         {
-            tPivotAF local = this.ArrAF[(int)iAF];
-            local.bAFBusy = false;
-            local.eAFAck = eRsACK.ER_NONE;
-            this.ArrAF[(int)iAF] = local;
+            tPivotAF slot = this.ArrAF[(int)iAF];
+            slot.bAFBusy = false;
+            slot.eAFAck = eRsACK.ER_NONE;
+            this.ArrAF[(int)iAF] = slot;
         }
 
         /// <summary>
@@ -2491,10 +2491,10 @@ namespace GARVATRO.Device
         /// </summary>
         public void AFruecksetzen(eRsAF iAF, eRsACK NewErg)
         {
-            tPivotAF local = this.ArrAF[(int)iAF];
-            local.bAFBusy = false;
-            local.eAFAck = NewErg;
-            this.ArrAF[(int)iAF] = local;
+            tPivotAF slot = this.ArrAF[(int)iAF];
+            slot.bAFBusy = false;
+            slot.eAFAck = NewErg;
+            this.ArrAF[(int)iAF] = slot;
         }
 
         /// <summary>
@@ -2530,7 +2530,7 @@ namespace GARVATRO.Device
 
         public bool GeraeteErkennungStarten(char chInfo)
         {
-            bool flag = false;
+            bool started = false;
             // Needs a serial port number above 0 or a wireless link, and is refused while
             // GeraeteErkennungSperren(true) holds. Opens the port if needed (ANT with device
             // number 0), then runs the first detection steps at once.
@@ -2561,11 +2561,11 @@ namespace GARVATRO.Device
                     {
                         this.iErkennungStep = 1;
                         this.HandleGeraeteErkennung();
-                        flag = true;
+                        started = true;
                     }
                 }
             }
-            return flag;
+            return started;
         }
 
         public void GeraeteErkennungStoppen()
@@ -2687,16 +2687,16 @@ namespace GARVATRO.Device
                                 }
                             }
                         }
-                        bool flag = (this.iSollwert[0] > 0) && (this.iSollwert[0] != this.FWerte[2]);
-                        bool flag2 = (this.iSollwert[1] != -127) && (this.iSollwert[1] != this.FWerte[11]);
-                        int num = 0;
+                        bool speedChanged = (this.iSollwert[0] > 0) && (this.iSollwert[0] != this.FWerte[2]);
+                        bool inclineChanged = (this.iSollwert[1] != -127) && (this.iSollwert[1] != this.FWerte[11]);
+                        int inclineOffset = 0;
                         if (device.RSID == "MA")
                         {
-                            num = -1;
+                            inclineOffset = -1;
                         }
                         else
                         {
-                            num = 0;
+                            inclineOffset = 0;
                         }
                         this.bSWsperre[1] = false;
                         // While FWerte[14] is 0 only ST is sent, whatever the targets are.
@@ -2707,24 +2707,24 @@ namespace GARVATRO.Device
                         }
                         // A speed change goes first. An incline change waits for a later cycle,
                         // and bSWsperre holds its last target meanwhile.
-                        if (flag)
+                        if (speedChanged)
                         {
                             string sKommando = "PS " + this.iSollwert[0].ToString();
                             this.AFsetzen(eRsAF.EAF_ABFRAGE, sKommando, 1);
-                            if (flag2)
+                            if (inclineChanged)
                             {
                                 this.bSWsperre[1] = true;
                             }
                         }
                         else
                         {
-                            if (flag2)
+                            if (inclineChanged)
                             {
                                 // iSollwert[1] / 10 is integer division done before Globals.Round,
-                                // and for MA num lowers the result by 1. Example: 50 gives "PI 5",
+                                // and for MA inclineOffset lowers the result by 1. Example: 50 gives "PI 5",
                                 // or "PI 4" for MA.
-                                string str2 = "PI " + ((int)(Globals.Round((double)(this.iSollwert[1] / 10), 0) + num)).ToString();
-                                this.AFsetzen(eRsAF.EAF_ABFRAGE, str2, 1);
+                                string inclineCommand = "PI " + ((int)(Globals.Round((double)(this.iSollwert[1] / 10), 0) + inclineOffset)).ToString();
+                                this.AFsetzen(eRsAF.EAF_ABFRAGE, inclineCommand, 1);
                             }
                             else
                             {
@@ -2741,8 +2741,8 @@ namespace GARVATRO.Device
                         }
                         else
                         {
-                            string str3 = "PW " + this.iSollwert[0].ToString();
-                            this.AFsetzen(eRsAF.EAF_ABFRAGE, str3, 1);
+                            string powerCommand = "PW " + this.iSollwert[0].ToString();
+                            this.AFsetzen(eRsAF.EAF_ABFRAGE, powerCommand, 1);
                         }
                         // ES3 is queued on every cycle, in addition to ST or PW.
                         this.AFsetzen(eRsAF.EAF_ABFR_ES3, "ES3", 1);
@@ -2750,7 +2750,7 @@ namespace GARVATRO.Device
                     }
                     else
                     {
-                        string str4;
+                        string command;
                         if (device.Features.SpeedOverride && this.isBluetoothSmartDevice())
                         {
                             if (this.smartDevice != null)
@@ -2762,8 +2762,8 @@ namespace GARVATRO.Device
                         {
                             // PH sends the incline divided by 10, plus 11. Example: 30 gives "PH
                             // 14" and -50 gives "PH 6".
-                            str4 = "PH " + ((this.iSollwert[1] / 10) - -11).ToString();
-                            this.AFsetzen(eRsAF.EAF_ABFR_ES4, str4, 1);
+                            command = "PH " + ((this.iSollwert[1] / 10) - -11).ToString();
+                            this.AFsetzen(eRsAF.EAF_ABFR_ES4, command, 1);
                         }
                         // Devices with ID "-" or "KX" always get PW, even with a target of 0.
                         if (((this.iSollwert[0] == 0) && (this.sGeraeteID != "-")) && (this.sGeraeteID != "KX"))
@@ -2772,8 +2772,8 @@ namespace GARVATRO.Device
                         }
                         else
                         {
-                            str4 = "PW " + this.iSollwert[0].ToString();
-                            this.AFsetzen(eRsAF.EAF_ABFRAGE, str4, 1);
+                            command = "PW " + this.iSollwert[0].ToString();
+                            this.AFsetzen(eRsAF.EAF_ABFRAGE, command, 1);
                         }
                         if (device.Features.SupportsES1AndES2)
                         {
@@ -2795,22 +2795,22 @@ namespace GARVATRO.Device
                             this.FRegelWert = 0x6f;
                             if ((device.RSID == "-") || (device.RSID == "KX"))
                             {
-                                int num2 = this.FWerte[4];
-                                int num3 = this.FWerte[1];
+                                int power = this.FWerte[4];
+                                int rpm = this.FWerte[1];
                                 // Above 120 (0x78), or above 80 + FWerte[4] * 4 / 5, the value
                                 // becomes 0. Below 20 + FWerte[4] * 71 / 400 it becomes 511
                                 // (0x1FF). Example: FWerte[4] = 25 gives limits of 100 and 24.
-                                if (num3 > 0x78)
+                                if (rpm > 0x78)
                                 {
                                     this.FRegelWert = 0;
                                     return;
                                 }
-                                if (num3 > (80 + ((num2 * 40) / 50)))
+                                if (rpm > (80 + ((power * 40) / 50)))
                                 {
                                     this.FRegelWert = 0;
                                     return;
                                 }
-                                if (num3 < (20 + ((num2 * 0x47) / 400)))
+                                if (rpm < (20 + ((power * 0x47) / 400)))
                                 {
                                     this.FRegelWert = 0x1ff;
                                 }
@@ -2902,13 +2902,13 @@ namespace GARVATRO.Device
             int[] iRohWerte = new int[10];
             int num;
             int index = 0;
-            int num4;
-            int num6;
-            bool flag;
-            bool flag2 = false;
+            int actualValue;
+            int lastValue;
+            bool recovery;
+            bool newData = false;
             string sAktEmpfang;
-            bool flag3 = false;
-            flag = false;
+            bool dataAccepted = false;
+            recovery = false;
             Device device = DeviceFactory.DeviceList.Devices[this.iErgoIndex];
             DeviceClass @class = DeviceFactory.DeviceList.getClassByName(device.ClassName);
             if (this.AFgetResult(eRsAF.EAF_ABFRAGE) == eRsACK.ER_DATEN)
@@ -2919,7 +2919,7 @@ namespace GARVATRO.Device
                 this.AFruecksetzen(eRsAF.EAF_ABFRAGE);
                 // A main data line must hold 7 or 9 values (iMaxRohIndex 8); anything else is
                 // ignored.
-                num = this.ExtractRohwerte(sAktEmpfang, 8, ref iRohWerte, ref index, out flag);
+                num = this.ExtractRohwerte(sAktEmpfang, 8, ref iRohWerte, ref index, out recovery);
                 if (num == -1)
                 {
                     // Rowing machines keep this line in FRohwerteHelp. It is published only after
@@ -2930,13 +2930,13 @@ namespace GARVATRO.Device
                         {
                             this.FRohwerteHelp[m] = iRohWerte[m];
                         }
-                        flag3 = false;
+                        dataAccepted = false;
                         // A power reading that differs from a target at or above MinValue counts
                         // as a miss, and the poll is repeated. The fourth miss in a row requests a
                         // new init and restarts the count at 1; accepted data resets it to 0.
                         if ((this.iSollwert[0] >= @class.MinValue) && (this.iSollwert[0] != iRohWerte[4]))
                         {
-                            flag3 = false;
+                            dataAccepted = false;
                             this.FPowerFehler++;
                             if (this.FPowerFehler > 3)
                             {
@@ -2948,17 +2948,17 @@ namespace GARVATRO.Device
                     }
                     else if (@class.DeviceTypeEnum == Common.DeviceType.dtLaufband)
                     {
-                        flag3 = true;
+                        dataAccepted = true;
                         if (this.FRecovery > 0)
                         {
                             this.FRecovery = 0;
                         }
-                        if (flag)
+                        if (recovery)
                         {
                             this.FRecovery = 1;
                         }
-                        int num10 = this.FWerte[2];
-                        int num11 = this.FWerte[11];
+                        int lastSpeed = this.FWerte[2];
+                        int lastIncline = this.FWerte[11];
                         for (int n = 0; n < 0x16; n++)
                         {
                             this.FWerte[n] = 0;
@@ -3003,37 +3003,37 @@ namespace GARVATRO.Device
                         {
                             if (num == 0)
                             {
-                                num4 = this.FWerte[2];
+                                actualValue = this.FWerte[2];
                             }
                             else
                             {
-                                num4 = this.FWerte[11];
+                                actualValue = this.FWerte[11];
                             }
                             if (num == 0)
                             {
-                                num6 = num10;
+                                lastValue = lastSpeed;
                             }
                             else
                             {
-                                num6 = num11;
+                                lastValue = lastIncline;
                             }
-                            int num7 = -127;
+                            int noTarget = -127;
                             if (num == 0)
                             {
-                                num7 = 0;
+                                noTarget = 0;
                             }
                             // 0 (index 0) and -127 (index 1) are the markers for no target. A
                             // target still held back by bSWsperre is not sent yet, so the device
                             // cannot show it and differing is no manual change.
-                            if (!this.bSWsperre[num] && (((num4 != this.iSollwert[num]) && (this.iSollwert[num] != num7)) || (((this.iSollwertLast[num] != num7) && (this.iSollwert[num] != num7)) && ((num6 != this.iSollwertLast[num]) && (num4 != this.iSollwert[num])))))
+                            if (!this.bSWsperre[num] && (((actualValue != this.iSollwert[num]) && (this.iSollwert[num] != noTarget)) || (((this.iSollwertLast[num] != noTarget) && (this.iSollwert[num] != noTarget)) && ((lastValue != this.iSollwertLast[num]) && (actualValue != this.iSollwert[num])))))
                             {
-                                if ((this.FWerte[14] == 0) && (num4 != 0))
+                                if ((this.FWerte[14] == 0) && (actualValue != 0))
                                 {
-                                    this.iWertEingriff[num] = num4;
+                                    this.iWertEingriff[num] = actualValue;
                                 }
                                 else
                                 {
-                                    this.iWertEingriff[num] = num6;
+                                    this.iWertEingriff[num] = lastValue;
                                 }
                             }
                             // While bSWsperre is set for an index, its last target is not
@@ -3046,12 +3046,12 @@ namespace GARVATRO.Device
                     }
                     else
                     {
-                        flag3 = true;
+                        dataAccepted = true;
                         if (this.FRecovery > 0)
                         {
                             this.FRecovery = 0;
                         }
-                        if (flag)
+                        if (recovery)
                         {
                             this.FRecovery = 1;
                         }
@@ -3065,7 +3065,7 @@ namespace GARVATRO.Device
                         }
                         if ((this.iSollwert[0] >= @class.MinValue) && (this.iSollwert[0] != this.FWerte[4]))
                         {
-                            flag3 = false;
+                            dataAccepted = false;
                             this.FPowerFehler++;
                             if (this.FPowerFehler > 3)
                             {
@@ -3095,20 +3095,20 @@ namespace GARVATRO.Device
                 sAktEmpfang = this.AFgetAntwort(eRsAF.EAF_ABFR_ES3) + "\r";
                 this.AFruecksetzen(eRsAF.EAF_ABFR_ES3);
                 // An ES3 line must hold 8 or 10 values.
-                num = this.ExtractRohwerte(sAktEmpfang, 9, ref iRohWerte, ref index, out flag);
+                num = this.ExtractRohwerte(sAktEmpfang, 9, ref iRohWerte, ref index, out recovery);
                 if ((num == -1) && (@class.DeviceTypeEnum == Common.DeviceType.dtRuderGeraet))
                 {
-                    flag3 = true;
+                    dataAccepted = true;
                     if (this.FRecovery > 0)
                     {
                         this.FRecovery = 0;
                     }
-                    if (flag)
+                    if (recovery)
                     {
                         this.FRecovery = 1;
                     }
-                    int num8 = this.FWerte[18];
-                    int num9 = this.FWerte[2];
+                    int lastStrokes = this.FWerte[18];
+                    int speed = this.FWerte[2];
                     for (int k = 0; k < 0x16; k++)
                     {
                         this.FWerte[k] = 0;
@@ -3118,21 +3118,21 @@ namespace GARVATRO.Device
                         this.FWerte[Consts.cRSMAPPING_RUDER[num]] = iRohWerte[num];
                     }
                     this.FWerte[4] = this.ChkPower2Stufe(this.FRohwerteHelp[4]);
-                    int num12 = this.FWerte[0x15];
-                    // num13 is three times num12 (× 180 / 60). Example: 20 gives 60.
-                    int num13 = (num12 * 180) / 60;
+                    int strokeRate = this.FWerte[0x15];
+                    // strokeSpeed is three times strokeRate (× 180 / 60). Example: 20 gives 60.
+                    int strokeSpeed = (strokeRate * 180) / 60;
                     // A rise of the counter in FWerte[0x12] counts as a new stroke. If the device
-                    // reports 0 for num12, it is instead taken as 60 times the seconds since the
+                    // reports 0 for strokeRate, it is instead taken as 60 times the seconds since the
                     // previous stroke, with DateTime ticks of 100 ns. Example: 2 s gives 120, and
-                    // then num13 is 360.
-                    if (this.FWerte[0x12] > num8)
+                    // then strokeSpeed is 360.
+                    if (this.FWerte[0x12] > lastStrokes)
                     {
-                        if ((num12 == 0) && (this.lastStroke > 0L))
+                        if ((strokeRate == 0) && (this.lastStroke > 0L))
                         {
-                            num12 = (int)Math.Round((double)(((60.0 * (DateTime.Now.Ticks - this.lastStroke))) / 10000000.0));
-                            num13 = (num12 * 180) / 60;
+                            strokeRate = (int)Math.Round((double)(((60.0 * (DateTime.Now.Ticks - this.lastStroke))) / 10000000.0));
+                            strokeSpeed = (strokeRate * 180) / 60;
                         }
-                        num9 = num13;
+                        speed = strokeSpeed;
                         this.lastStroke = DateTime.Now.Ticks;
                     }
                     else if (this.lastStroke > 0L)
@@ -3141,15 +3141,15 @@ namespace GARVATRO.Device
                         // written to FWerte[2] for RUDER400 drops to 0.
                         if ((DateTime.Now.Ticks - this.lastStroke) > 40000000L)
                         {
-                            num9 = 0;
+                            speed = 0;
                         }
                     }
                     // Only RUDER400 uses the derived values. Other rowing classes take FWerte[2]
                     // from the main line.
                     if (@class.Name == "RUDER400")
                     {
-                        this.FWerte[2] = num9;
-                        this.FWerte[0x15] = num12;
+                        this.FWerte[2] = speed;
+                        this.FWerte[0x15] = strokeRate;
                     }
                     else
                     {
@@ -3166,7 +3166,7 @@ namespace GARVATRO.Device
                     }
                 }
             }
-            if (flag3)
+            if (dataAccepted)
             {
                 // A changed pulse value resets the stale counter, except that right after
                 // InitDaten the first changed value is reported as 0. An unchanged value counts up
@@ -3211,7 +3211,7 @@ namespace GARVATRO.Device
                     this.FDaten[11] = this.iSollwert[1];
                 }
                 this.FPowerFehler = 0;
-                flag2 = true;
+                newData = true;
             }
             if (this.AFgetResult(eRsAF.EAF_ABFR_ES4) == eRsACK.ER_DATEN)
             {
@@ -3251,7 +3251,7 @@ namespace GARVATRO.Device
                 num++;
                 this.FRegelWert = Globals.ExtractIntegerValue(ref num, ref sAktEmpfang);
             }
-            return flag2;
+            return newData;
         }
 
         /// <summary>
@@ -3261,18 +3261,18 @@ namespace GARVATRO.Device
         private int GetTasten(PivotObject po)
         {
             int iRohSignals;
-            int num2 = 0;
+            int reading = 0;
             do
             {
-                if (num2 != 0)
+                if (reading != 0)
                 {
                     DeviceFactory.Platform.Sleep(10);
                 }
-                iRohSignals = num2;
-                num2 = po.Signals();
+                iRohSignals = reading;
+                reading = po.Signals();
             }
-            while (num2 != iRohSignals);
-            return num2;
+            while (reading != iRohSignals);
+            return reading;
         }
 
         /// <summary>
@@ -3292,36 +3292,36 @@ namespace GARVATRO.Device
             }
             else if ((((iTasten == 1) || (iTasten == 2)) || (iTasten == 4)) || (iTasten == 8))
             {
-                int num2;
-                int num3 = 0;
+                int code;
+                int expectedCode = 0;
                 if (iTasten == 1)
                 {
-                    num3 = 11;
+                    expectedCode = 11;
                 }
                 if (iTasten == 2)
                 {
-                    num3 = 2;
+                    expectedCode = 2;
                 }
                 if (iTasten == 4)
                 {
-                    num3 = 4;
+                    expectedCode = 4;
                 }
                 if (iTasten == 8)
                 {
-                    num3 = 0x50;
+                    expectedCode = 0x50;
                 }
                 this.RTSDTR(true, false);
                 DeviceFactory.Platform.Sleep(60);
-                int num4 = this.GetTasten(this);
+                int rtsKeys = this.GetTasten(this);
                 this.RTSDTR(false, true);
                 DeviceFactory.Platform.Sleep(60);
-                int num5 = this.GetTasten(this);
+                int dtrKeys = this.GetTasten(this);
                 this.RTSDTR(true, true);
                 DeviceFactory.Platform.Sleep(60);
-                int num6 = this.GetTasten(this);
-                bGueltig = num6 == iTasten;
-                num2 = (num4 * 10) + num5;
-                if (bGueltig && (num2 == num3))
+                int bothKeys = this.GetTasten(this);
+                bGueltig = bothKeys == iTasten;
+                code = (rtsKeys * 10) + dtrKeys;
+                if (bGueltig && (code == expectedCode))
                 {
                     bKorrekt = true;
                 }
@@ -3342,16 +3342,16 @@ namespace GARVATRO.Device
             po.RTSDTR(bRTS, bDTR);
             DeviceFactory.Platform.Sleep(20);
             int iPort = po.RohSignals(11);
-            bool flag = iPort == iSollSignal;
+            bool match = iPort == iSollSignal;
             s = s + " $" + this.dez2Hex2(iPort);
-            if (!flag)
+            if (!match)
             {
                 DeviceFactory.Platform.Sleep(10);
                 iPort = po.RohSignals(12);
-                flag = iPort == iSollSignal;
+                match = iPort == iSollSignal;
                 s = s + "/" + this.dez2Hex2(iPort);
             }
-            return flag;
+            return match;
         }
 
         /// <summary>
@@ -3360,17 +3360,17 @@ namespace GARVATRO.Device
         /// </summary>
         public bool TesteAufFunkPanel()
         {
-            string str = "Funkpaneltest: ";
-            bool flag = false;
-            if (((this.TestSignal(this, ref str, true, false, 0xe0) && this.TestSignal(this, ref str, false, false, 0)) && this.TestSignal(this, ref str, false, true, 0xe0)) && this.TestSignal(this, ref str, true, true, 0))
+            string log = "Funkpaneltest: ";
+            bool passed = false;
+            if (((this.TestSignal(this, ref log, true, false, 0xe0) && this.TestSignal(this, ref log, false, false, 0)) && this.TestSignal(this, ref log, false, true, 0xe0)) && this.TestSignal(this, ref log, true, true, 0))
             {
-                flag = true;
+                passed = true;
                 this.rPort.bRIspezial = false;
                 this.rPort.bFunkPanel = true;
-                str = str + " OK";
+                log = log + " OK";
             }
-            this.TestSignal(this, ref str, true, true, 0);
-            return flag;
+            this.TestSignal(this, ref log, true, true, 0);
+            return passed;
         }
 
         /// <summary>
@@ -3481,19 +3481,19 @@ namespace GARVATRO.Device
 
         public string InfoString(bool bAlles, bool storedInfo = false)
         {
-            string str = "";
+            string info = "";
             if (storedInfo)
             {
-                str = "ID=" + this.savedID + " VE=" + this.savedVE;
+                info = "ID=" + this.savedID + " VE=" + this.savedVE;
                 if (bAlles)
                 {
-                    str = str + " KI=" + this.savedKI + " CA=" + this.savedCA;
+                    info = info + " KI=" + this.savedKI + " CA=" + this.savedCA;
                     if (this.savedSN != "")
                     {
-                        str = str + " SN=" + this.savedSN;
+                        info = info + " SN=" + this.savedSN;
                     }
                 }
-                return str;
+                return info;
             }
             // Waits up to 2 s (20 × 100 ms) for a running detection. After that the current values
             // are returned even if detection is still running.
@@ -3501,16 +3501,16 @@ namespace GARVATRO.Device
             {
                 DeviceFactory.Platform.Sleep(100);
             }
-            str = "ID=" + this.sGeraeteID + " VE=" + this.sGeraeteVE;
+            info = "ID=" + this.sGeraeteID + " VE=" + this.sGeraeteVE;
             if (bAlles)
             {
-                str = str + " KI=" + this.sGeraeteKI + " CA=" + this.sGeraeteCA;
+                info = info + " KI=" + this.sGeraeteKI + " CA=" + this.sGeraeteCA;
                 if (this.sGeraeteSN != "")
                 {
-                    str = str + " SN=" + this.sGeraeteSN;
+                    info = info + " SN=" + this.sGeraeteSN;
                 }
             }
-            return str;
+            return info;
         }
 
         public string InfoID(bool storedInfo = false)
