@@ -80,7 +80,7 @@ namespace ZendaNix.ErgoStick
             {
                 return Program.getDefaultZendaNixProgramm(id);
             }
-            int num2 = 120;
+            int stagesLeft = 120;
             // pdtNone programs and id 0x85 are created with Valid false, so programCount skips
             // them and saveProgram does not write them.
             Program program = new Program
@@ -111,13 +111,13 @@ namespace ZendaNix.ErgoStick
                     program.Filename = program.Filename + "B";
                     break;
             }
-            string str = $"{program.ID:X}";
+            string hexId = $"{program.ID:X}";
             // Pads to two digits only; ids of 0x100 and above give three hex digits.
-            if (str.Length == 1)
+            if (hexId.Length == 1)
             {
-                str = "0" + str;
+                hexId = "0" + hexId;
             }
-            program.Filename = program.Filename + str;
+            program.Filename = program.Filename + hexId;
             // Rowers get 90 scaled stages and every other type 120. The stage list has 120 entries
             // either way.
             if (program.DeviceType == ProgramDeviceType.pdtRower)
@@ -139,9 +139,9 @@ namespace ZendaNix.ErgoStick
                     Elevation = 12
                 };
                 program.Stages.Add(stage);
-                num2--;
+                stagesLeft--;
             }
-            while (num2 > 0);
+            while (stagesLeft > 0);
             return program;
         }
 
@@ -160,35 +160,35 @@ namespace ZendaNix.ErgoStick
                 if (File.Exists(path))
                 {
                     StreamReader reader = new FileInfo(path).OpenText();
-                    string str2 = reader.ReadToEnd();
+                    string rest = reader.ReadToEnd();
                     reader.Close();
                     error.Filename = path;
-                    int num = 0;
-                    int num2 = 0;
-                    int num3 = 0;
-                    int num4 = 0;
-                    int num5 = 0;
+                    int totalStages = 0;
+                    int scaledStages = 0;
+                    int offset = 0;
+                    int warmUpStages = 0;
+                    int coolDownStages = 0;
                     // Drops the tab indentation that saveProgram writes. The slicing below finds
                     // tags with IndexOf and does not depend on where a tag starts in the line.
-                    str2 = str2.Replace("\t", "");
-                    while (str2 != "")
+                    rest = rest.Replace("\t", "");
+                    while (rest != "")
                     {
-                        int num6;
+                        int gap;
                         // Lines are cut only at CRLF, and every line must end in CRLF, including
                         // the last one. Without it IndexOf returns -1 and Substring throws. The
                         // catch then returns the program with Valid still false.
-                        string text = str2.Substring(0, str2.IndexOf("\r\n"));
-                        str2 = str2.Substring(str2.IndexOf("\r\n") + 2);
-                        if (text.Contains("<program "))
+                        string line = rest.Substring(0, rest.IndexOf("\r\n"));
+                        rest = rest.Substring(rest.IndexOf("\r\n") + 2);
+                        if (line.Contains("<program "))
                         {
                             // The id is cut out between `id="` and `">`. For `<program id="128">`
                             // the `id="` marker starts at 9, so the value starts at 13. The `">`
                             // sits at 16, giving a length of 16 - 9 - 4 = 3, which is "128".
-                            int num7 = -4 - text.IndexOf("id=\"");
-                            string s = text.Substring(text.IndexOf("id=\"") + 4, text.IndexOf("\">") + num7);
+                            int negValueStart = -4 - line.IndexOf("id=\"");
+                            string s = line.Substring(line.IndexOf("id=\"") + 4, line.IndexOf("\">") + negValueStart);
                             error.ID = Convert.ToInt32(s);
                         }
-                        else if (text.Contains("<totalStages>"))
+                        else if (line.Contains("<totalStages>"))
                         {
                             // The value length is the gap between the opening and closing tag
                             // minus the opening tag's length. For `<totalStages>120</totalStages>`
@@ -196,77 +196,77 @@ namespace ZendaNix.ErgoStick
                             // so 16 - 13 = 3 characters, "120". The same slicing is used for
                             // offset, scale, warmUpStages, coolDownStages, level and elevation.
                             // Every value therefore has to sit on one line with its closing tag.
-                            num6 = text.IndexOf("</totalStages>") - text.IndexOf("<totalStages>");
-                            string s = text.Substring(text.IndexOf("<totalStages>") + "<totalStages>".Length, (num6 - "<totalStages>".Length));
-                            num = Convert.ToInt32(s);
+                            gap = line.IndexOf("</totalStages>") - line.IndexOf("<totalStages>");
+                            string s = line.Substring(line.IndexOf("<totalStages>") + "<totalStages>".Length, (gap - "<totalStages>".Length));
+                            totalStages = Convert.ToInt32(s);
                         }
-                        else if (text.Contains("<offset>"))
+                        else if (line.Contains("<offset>"))
                         {
-                            num6 = text.IndexOf("</offset>") - text.IndexOf("<offset>");
-                            string s = text.Substring(text.IndexOf("<offset>") + "<offset>".Length, (num6 - "<offset>".Length));
-                            num3 = Convert.ToInt32(s);
+                            gap = line.IndexOf("</offset>") - line.IndexOf("<offset>");
+                            string s = line.Substring(line.IndexOf("<offset>") + "<offset>".Length, (gap - "<offset>".Length));
+                            offset = Convert.ToInt32(s);
                         }
-                        else if (text.Contains("<scale>"))
+                        else if (line.Contains("<scale>"))
                         {
-                            num6 = text.IndexOf("</scale>") - text.IndexOf("<scale>");
-                            string s = text.Substring(text.IndexOf("<scale>") + "<scale>".Length, (num6 - "<scale>".Length));
-                            num2 = Convert.ToInt32(s);
+                            gap = line.IndexOf("</scale>") - line.IndexOf("<scale>");
+                            string s = line.Substring(line.IndexOf("<scale>") + "<scale>".Length, (gap - "<scale>".Length));
+                            scaledStages = Convert.ToInt32(s);
                         }
-                        else if (text.Contains("<warmUpStages>"))
+                        else if (line.Contains("<warmUpStages>"))
                         {
-                            num6 = text.IndexOf("</warmUpStages>") - text.IndexOf("<warmUpStages>");
-                            string s = text.Substring(text.IndexOf("<warmUpStages>") + "<warmUpStages>".Length, (num6 - "<warmUpStages>".Length));
-                            num4 = Convert.ToInt32(s);
+                            gap = line.IndexOf("</warmUpStages>") - line.IndexOf("<warmUpStages>");
+                            string s = line.Substring(line.IndexOf("<warmUpStages>") + "<warmUpStages>".Length, (gap - "<warmUpStages>".Length));
+                            warmUpStages = Convert.ToInt32(s);
                         }
-                        else if (text.Contains("<coolDownStages>"))
+                        else if (line.Contains("<coolDownStages>"))
                         {
-                            num6 = text.IndexOf("</coolDownStages>") - text.IndexOf("<coolDownStages>");
-                            string s = text.Substring(text.IndexOf("<coolDownStages>") + "<coolDownStages>".Length, (num6 - "<coolDownStages>".Length));
-                            num5 = Convert.ToInt32(s);
+                            gap = line.IndexOf("</coolDownStages>") - line.IndexOf("<coolDownStages>");
+                            string s = line.Substring(line.IndexOf("<coolDownStages>") + "<coolDownStages>".Length, (gap - "<coolDownStages>".Length));
+                            coolDownStages = Convert.ToInt32(s);
                         }
-                        else if (text.Contains("<stage "))
+                        else if (line.Contains("<stage "))
                         {
                             // The index text runs from after `index=` to the first `>`, and both
                             // kinds of quotes are stripped, so index=3, index='3' and index="3"
                             // all parse. Stages are still appended in file order; this number does
                             // not choose the list position.
-                            num6 = text.IndexOf(">") - text.IndexOf("index=");
-                            string str5 = text.Substring(text.IndexOf("index=") + "index=".Length, (num6 - "index=".Length));
-                            str5 = str5.Replace("'", "");
-                            str5 = str5.Replace("\"", "");
-                            int num8 = Convert.ToInt32(str5);
-                            int num9 = 0;
+                            gap = line.IndexOf(">") - line.IndexOf("index=");
+                            string indexText = line.Substring(line.IndexOf("index=") + "index=".Length, (gap - "index=".Length));
+                            indexText = indexText.Replace("'", "");
+                            indexText = indexText.Replace("\"", "");
+                            int stageIndex = Convert.ToInt32(indexText);
+                            int level = 0;
                             int elevation = 0;
-                            bool flag2 = false;
+                            bool stageEnd = false;
                             // Reads the stage's own lines until `</stage>`. Level and elevation
                             // stay 0 if their lines are absent. These lines are consumed here, so
                             // the outer loop continues after the closing tag.
-                            while (!flag2)
+                            while (!stageEnd)
                             {
-                                text = str2.Substring(0, str2.IndexOf("\r\n"));
-                                str2 = str2.Substring(str2.IndexOf("\r\n") + 2);
-                                if (text.Contains("<level>"))
+                                line = rest.Substring(0, rest.IndexOf("\r\n"));
+                                rest = rest.Substring(rest.IndexOf("\r\n") + 2);
+                                if (line.Contains("<level>"))
                                 {
-                                    num6 = text.IndexOf("</level>") - text.IndexOf("<level>");
-                                    string s = text.Substring(text.IndexOf("<level>") + "<level>".Length, (num6 - "<level>".Length));
-                                    num9 = Convert.ToInt32(s);
+                                    gap = line.IndexOf("</level>") - line.IndexOf("<level>");
+                                    string s = line.Substring(line.IndexOf("<level>") + "<level>".Length, (gap - "<level>".Length));
+                                    level = Convert.ToInt32(s);
                                     continue;
                                 }
-                                if (text.Contains("<elevation>"))
+                                if (line.Contains("<elevation>"))
                                 {
-                                    num6 = text.IndexOf("</elevation>") - text.IndexOf("<elevation>");
-                                    string s = text.Substring(text.IndexOf("<elevation>") + "<elevation>".Length, (num6 - "<elevation>".Length));
+                                    gap = line.IndexOf("</elevation>") - line.IndexOf("<elevation>");
+                                    string s = line.Substring(line.IndexOf("<elevation>") + "<elevation>".Length, (gap - "<elevation>".Length));
                                     elevation = Convert.ToInt32(s);
                                     continue;
                                 }
-                                if (text.Contains("</stage>"))
+                                if (line.Contains("</stage>"))
                                 {
-                                    flag2 = true;
+                                    stageEnd = true;
                                 }
                             }
                             Stage item = new Stage
                             {
-                                Level = num9,
+                                Level = level,
                                 Elevation = elevation
                             };
                             error.Stages.Add(item);
@@ -277,19 +277,19 @@ namespace ZendaNix.ErgoStick
                     // become 121. A program with 120 or more stages is left as it is.
                     if (error.Stages.Count < 120)
                     {
-                        int num10 = error.Stages.Count;
-                        while (num10 <= 120)
+                        int padIndex = error.Stages.Count;
+                        while (padIndex <= 120)
                         {
-                            Stage stage2 = new Stage(0, 0);
-                            error.Stages.Add(stage2);
-                            num10++;
+                            Stage emptyStage = new Stage(0, 0);
+                            error.Stages.Add(emptyStage);
+                            padIndex++;
                         }
                     }
-                    error.WarmUpStages = num4;
-                    error.CoolDownStages = num5;
-                    error.TotalStages = num;
-                    error.ScaledStages = num2;
-                    error.Offset = num3;
+                    error.WarmUpStages = warmUpStages;
+                    error.CoolDownStages = coolDownStages;
+                    error.TotalStages = totalStages;
+                    error.ScaledStages = scaledStages;
+                    error.Offset = offset;
                     // Stick program files hold no device type, so every loaded program is marked
                     // pdtNone. getProgram returns it only when asked for pdtNone and builds a
                     // default for any other type.
@@ -318,21 +318,21 @@ namespace ZendaNix.ErgoStick
             if (p.Valid)
             {
                 int id = p.ID;
-                string str = "<program id=\"" + id + "\">\r\n";
+                string xml = "<program id=\"" + id + "\">\r\n";
                 // totalStages is always written as 120 and offset as 0, whatever the program
                 // holds, and exactly 120 stages follow.
-                str = str + $"	<totalStages>{120}</totalStages>\r\n";
-                str = str + $"	<offset>{0}</offset>\r\n";
+                xml = xml + $"	<totalStages>{120}</totalStages>\r\n";
+                xml = xml + $"	<offset>{0}</offset>\r\n";
                 int scaledStages = p.ScaledStages;
-                str = str + $"	<scale>{scaledStages}</scale>\r\n";
-                str = str + $"	<warmUpStages>{p.WarmUpStages}</warmUpStages>\r\n";
-                str = str + $"	<coolDownStages>{p.CoolDownStages}</coolDownStages>\r\n";
-                int num2 = 0;
+                xml = xml + $"	<scale>{scaledStages}</scale>\r\n";
+                xml = xml + $"	<warmUpStages>{p.WarmUpStages}</warmUpStages>\r\n";
+                xml = xml + $"	<coolDownStages>{p.CoolDownStages}</coolDownStages>\r\n";
+                int stageIndex = 0;
                 do
                 {
                     // Stick stage indices are 1-based and unquoted. The card format numbers stages
                     // from 0.
-                    str = str + $"<stage index={num2 + 1}>\r\n";
+                    xml = xml + $"<stage index={stageIndex + 1}>\r\n";
                     // Ids below 160 (0xA0) store level and elevation. Ids from 160 up store level
                     // only, so their elevation loads back as 0.
                     if (p.ID < 160)
@@ -340,24 +340,24 @@ namespace ZendaNix.ErgoStick
                         // Stages must hold at least 120 entries. A shorter list throws
                         // ArgumentOutOfRangeException while the text is being built, before any
                         // file is opened.
-                        Stage stage = p.Stages[num2];
-                        str = str + $"	<level>{stage.Level}</level>\r\n";
-                        stage = p.Stages[num2];
-                        str = str + $"	<elevation>{stage.Elevation}</elevation>\r\n";
+                        Stage stage = p.Stages[stageIndex];
+                        xml = xml + $"	<level>{stage.Level}</level>\r\n";
+                        stage = p.Stages[stageIndex];
+                        xml = xml + $"	<elevation>{stage.Elevation}</elevation>\r\n";
                     }
                     else
                     {
-                        Stage stage = p.Stages[num2];
-                        str = str + $"	<level>{stage.Level}</level>\r\n";
+                        Stage stage = p.Stages[stageIndex];
+                        xml = xml + $"	<level>{stage.Level}</level>\r\n";
                     }
-                    str = str + "</stage>\r\n";
-                    num2++;
+                    xml = xml + "</stage>\r\n";
+                    stageIndex++;
                 }
-                while (num2 < 120);
-                str = str + "</program>\r\n";
+                while (stageIndex < 120);
+                xml = xml + "</program>\r\n";
                 // UTF8.GetBytes adds no byte-order mark, and FileMode.Create truncates an existing
                 // file.
-                byte[] bytes = Encoding.UTF8.GetBytes(str);
+                byte[] bytes = Encoding.UTF8.GetBytes(xml);
                 id = p.ID;
                 FileStream stream = new FileStream(Path.Combine(this.basePath, "Program" + id + ".xml"), FileMode.Create);
                 stream.Write(bytes, 0, bytes.Length);
@@ -424,13 +424,13 @@ namespace ZendaNix.ErgoStick
                         // returns true.
                         if (doc.DocumentElement.Name == "userprofile")
                         {
-                            int num;
-                            for (num = 0; num < doc.DocumentElement.ChildNodes.Count; num++)
+                            int childIndex;
+                            for (childIndex = 0; childIndex < doc.DocumentElement.ChildNodes.Count; childIndex++)
                             {
-                                string str;
+                                string dateText;
                                 // Every child is cast to XmlElement, so a comment node among the
                                 // children throws and the load returns false.
-                                XmlElement childNode = (XmlElement)doc.DocumentElement.ChildNodes[num];
+                                XmlElement childNode = (XmlElement)doc.DocumentElement.ChildNodes[childIndex];
                                 if (childNode.Name == "program")
                                 {
                                     // Card programs always get TotalStages 120, not a value from
@@ -444,34 +444,34 @@ namespace ZendaNix.ErgoStick
                                     };
                                     for (int i = 0; i < childNode.ChildNodes.Count; i++)
                                     {
-                                        XmlElement element2 = (XmlElement)childNode.ChildNodes[i];
-                                        if (element2.Name == "stage")
+                                        XmlElement programChild = (XmlElement)childNode.ChildNodes[i];
+                                        if (programChild.Name == "stage")
                                         {
                                             // The index attribute must be present but does not
                                             // place the stage; stages are appended in document
                                             // order.
-                                            int num9 = Convert.ToInt32(element2.Attributes["index"].Value);
+                                            int stageIndex = Convert.ToInt32(programChild.Attributes["index"].Value);
                                             Stage stage = new Stage();
-                                            for (int j = 0; j < element2.ChildNodes.Count; j++)
+                                            for (int j = 0; j < programChild.ChildNodes.Count; j++)
                                             {
-                                                XmlElement element3 = (XmlElement)element2.ChildNodes[j];
+                                                XmlElement stageChild = (XmlElement)programChild.ChildNodes[j];
                                                 // Stage children are matched by element name to
                                                 // private instance fields of Stage, and only int
                                                 // fields are set. Unknown names, empty text and
                                                 // non-int fields are skipped without error. Renaming
                                                 // such a field stops that element from loading, with
                                                 // no error.
-                                                FieldInfo field = typeof(Stage).GetField(element3.Name, BindingFlags.Instance | BindingFlags.NonPublic);
-                                                if (((field != null) && (element3.InnerText != "")) && (field.FieldType == typeof(int)))
+                                                FieldInfo field = typeof(Stage).GetField(stageChild.Name, BindingFlags.Instance | BindingFlags.NonPublic);
+                                                if (((field != null) && (stageChild.InnerText != "")) && (field.FieldType == typeof(int)))
                                                 {
                                                     // The round trip through object keeps the assignment
                                                     // if Stage is a value type. SetValue changes the
                                                     // boxed copy, and that copy is then unboxed back
                                                     // into the local. The same pattern is used for
                                                     // Program and Statistic below.
-                                                    object obj2 = stage;
-                                                    field.SetValue(obj2, Convert.ToInt32(element3.InnerText));
-                                                    stage = (Stage)obj2;
+                                                    object boxedStage = stage;
+                                                    field.SetValue(boxedStage, Convert.ToInt32(stageChild.InnerText));
+                                                    stage = (Stage)boxedStage;
                                                 }
                                             }
                                             item.Stages.Add(stage);
@@ -480,12 +480,12 @@ namespace ZendaNix.ErgoStick
                                         {
                                             // Non-stage children are matched by element name to
                                             // Program's private int fields.
-                                            FieldInfo info2 = typeof(Program).GetField(element2.Name, BindingFlags.Instance | BindingFlags.NonPublic);
-                                            if (((info2 != null) && (element2.InnerText != "")) && (info2.FieldType == typeof(int)))
+                                            FieldInfo programField = typeof(Program).GetField(programChild.Name, BindingFlags.Instance | BindingFlags.NonPublic);
+                                            if (((programField != null) && (programChild.InnerText != "")) && (programField.FieldType == typeof(int)))
                                             {
-                                                object obj3 = item;
-                                                info2.SetValue(obj3, Convert.ToInt32(element2.InnerText));
-                                                item = (Program)obj3;
+                                                object boxedProgram = item;
+                                                programField.SetValue(boxedProgram, Convert.ToInt32(programChild.InnerText));
+                                                item = (Program)boxedProgram;
                                             }
                                         }
                                     }
@@ -495,8 +495,8 @@ namespace ZendaNix.ErgoStick
                                     {
                                         for (int k = item.Stages.Count; k <= 120; k++)
                                         {
-                                            Stage stage2 = new Stage(0, 0);
-                                            item.Stages.Add(stage2);
+                                            Stage emptyStage = new Stage(0, 0);
+                                            item.Stages.Add(emptyStage);
                                         }
                                     }
                                     this.programs.Add(item);
@@ -509,13 +509,13 @@ namespace ZendaNix.ErgoStick
                                         statistic = new Statistic();
                                         for (int i = 0; i < childNode.ChildNodes.Count; i++)
                                         {
-                                            XmlElement element5 = (XmlElement)childNode.ChildNodes[i];
-                                            FieldInfo info3 = typeof(Statistic).GetField(element5.Name, BindingFlags.Instance | BindingFlags.NonPublic);
-                                            if (((info3 != null) && (element5.InnerText != "")) && (info3.FieldType == typeof(int)))
+                                            XmlElement statChild = (XmlElement)childNode.ChildNodes[i];
+                                            FieldInfo statField = typeof(Statistic).GetField(statChild.Name, BindingFlags.Instance | BindingFlags.NonPublic);
+                                            if (((statField != null) && (statChild.InnerText != "")) && (statField.FieldType == typeof(int)))
                                             {
-                                                object obj4 = statistic;
-                                                info3.SetValue(obj4, Convert.ToInt32(element5.InnerText));
-                                                statistic = (Statistic)obj4;
+                                                object boxedStatistic = statistic;
+                                                statField.SetValue(boxedStatistic, Convert.ToInt32(statChild.InnerText));
+                                                statistic = (Statistic)boxedStatistic;
                                             }
                                         }
                                         // Each stats element replaces the previous one, so only
@@ -533,35 +533,35 @@ namespace ZendaNix.ErgoStick
                                         // field unchanged, which is how an empty birthdate or
                                         // fitnessTestDate element keeps a fresh profile's date
                                         // null.
-                                        FieldInfo info4 = typeof(UserProfile).GetField(childNode.Name, BindingFlags.Instance | BindingFlags.NonPublic);
-                                        if ((info4 != null) && (childNode.InnerText != ""))
+                                        FieldInfo profileField = typeof(UserProfile).GetField(childNode.Name, BindingFlags.Instance | BindingFlags.NonPublic);
+                                        if ((profileField != null) && (childNode.InnerText != ""))
                                         {
-                                            if (info4.FieldType == typeof(int))
+                                            if (profileField.FieldType == typeof(int))
                                             {
-                                                info4.SetValue(this, Convert.ToInt32(childNode.InnerText));
+                                                profileField.SetValue(this, Convert.ToInt32(childNode.InnerText));
                                             }
-                                            else if (info4.FieldType == typeof(string))
+                                            else if (profileField.FieldType == typeof(string))
                                             {
-                                                info4.SetValue(this, childNode.InnerText);
+                                                profileField.SetValue(this, childNode.InnerText);
                                             }
-                                            else if (info4.FieldType == typeof(DateTime))
+                                            else if (profileField.FieldType == typeof(DateTime))
                                             {
-                                                str = childNode.InnerText;
+                                                dateText = childNode.InnerText;
                                                 // The date is read by position as yyyy-MM-dd: year
                                                 // from characters 0 to 3, month from 5 to 6, day
                                                 // from 8 to 9. This is the format saveToFile writes,
                                                 // and no culture is involved.
-                                                DateTime time = new DateTime(Convert.ToInt32(str.Substring(0, 4)), Convert.ToInt32(str.Substring(5, 2)), Convert.ToInt32(str.Substring(8, 2)));
-                                                info4.SetValue(this, time);
+                                                DateTime date = new DateTime(Convert.ToInt32(dateText.Substring(0, 4)), Convert.ToInt32(dateText.Substring(5, 2)), Convert.ToInt32(dateText.Substring(8, 2)));
+                                                profileField.SetValue(this, date);
                                             }
-                                            else if (info4.FieldType == typeof(DateTime?))
+                                            else if (profileField.FieldType == typeof(DateTime?))
                                             {
-                                                str = childNode.InnerText;
-                                                if (str != "")
+                                                dateText = childNode.InnerText;
+                                                if (dateText != "")
                                                 {
-                                                    DateTime time2 = new DateTime(Convert.ToInt32(str.Substring(0, 4)), Convert.ToInt32(str.Substring(5, 2)), Convert.ToInt32(str.Substring(8, 2)));
-                                                    DateTime? nullable = new DateTime?(time2);
-                                                    info4.SetValue(this, nullable);
+                                                    DateTime date = new DateTime(Convert.ToInt32(dateText.Substring(0, 4)), Convert.ToInt32(dateText.Substring(5, 2)), Convert.ToInt32(dateText.Substring(8, 2)));
+                                                    DateTime? nullable = new DateTime?(date);
+                                                    profileField.SetValue(this, nullable);
                                                 }
                                             }
                                         }
@@ -573,7 +573,7 @@ namespace ZendaNix.ErgoStick
                     }
                     case DataSourceEnum.dsStickV2:
                     {
-                        Program program3;
+                        Program program;
                         XmlDocument document2 = new XmlDocument();
                         document2.Load(this.profileFilename);
                         // Profile fields are read only under a "user" root. The program files
@@ -670,23 +670,23 @@ namespace ZendaNix.ErgoStick
                             // and the card element use targetPulseManPercent.
                             this.targetPulseManPercent = Helper.getElementIntValue(documentElement, "targetPulseManualPercent");
                             this.targetPulse = Helper.getElementIntValue(documentElement, "targetPulse");
-                            XmlElement element7 = Helper.getElement(documentElement, "stats", false);
+                            XmlElement statsElement = Helper.getElement(documentElement, "stats", false);
                             // Only one Statistic is held, and it is replaced on each load.
                             this.stats.Clear();
                             Statistic item = new Statistic
                             {
-                                TotalRPM = Helper.getElementIntValue(element7, "totalRPM"),
-                                TotalPower = Helper.getElementIntValue(element7, "totalPower"),
-                                TotalPulse = Helper.getElementIntValue(element7, "totalPulse"),
-                                TotalPulseCount = Helper.getElementIntValue(element7, "totalPulseCount"),
-                                AverageRPM = Helper.getElementIntValue(element7, "averageRPM"),
-                                AverageSpeed = Helper.getElementIntValue(element7, "averageSpeed"),
-                                AveragePower = Helper.getElementIntValue(element7, "averagePower"),
-                                AveragePulse = Helper.getElementIntValue(element7, "averagePulse"),
-                                Odometer = Helper.getElementIntValue(element7, "odometer"),
-                                TotalTime = Helper.getElementIntValue(element7, "totalTime"),
-                                TotalSPM = Helper.getElementIntValue(element7, "totalSPM"),
-                                TotalSPM_count = Helper.getElementIntValue(element7, "totalSPMCount")
+                                TotalRPM = Helper.getElementIntValue(statsElement, "totalRPM"),
+                                TotalPower = Helper.getElementIntValue(statsElement, "totalPower"),
+                                TotalPulse = Helper.getElementIntValue(statsElement, "totalPulse"),
+                                TotalPulseCount = Helper.getElementIntValue(statsElement, "totalPulseCount"),
+                                AverageRPM = Helper.getElementIntValue(statsElement, "averageRPM"),
+                                AverageSpeed = Helper.getElementIntValue(statsElement, "averageSpeed"),
+                                AveragePower = Helper.getElementIntValue(statsElement, "averagePower"),
+                                AveragePulse = Helper.getElementIntValue(statsElement, "averagePulse"),
+                                Odometer = Helper.getElementIntValue(statsElement, "odometer"),
+                                TotalTime = Helper.getElementIntValue(statsElement, "totalTime"),
+                                TotalSPM = Helper.getElementIntValue(statsElement, "totalSPM"),
+                                TotalSPM_count = Helper.getElementIntValue(statsElement, "totalSPMCount")
                             };
                             this.stats.Add(item);
                         }
@@ -695,24 +695,24 @@ namespace ZendaNix.ErgoStick
                         // still adds an entry with Valid false. Positions stay the same, and
                         // programCount counts only the valid ones.
                         this.programs.Clear();
-                        program3 = this.loadProgram(0x80);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(0x81);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(130);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(0x83);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(0x84);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(0x85);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(0xa0);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(0xa1);
-                        this.programs.Add(program3);
-                        program3 = this.loadProgram(0xa2);
-                        this.programs.Add(program3);
+                        program = this.loadProgram(0x80);
+                        this.programs.Add(program);
+                        program = this.loadProgram(0x81);
+                        this.programs.Add(program);
+                        program = this.loadProgram(130);
+                        this.programs.Add(program);
+                        program = this.loadProgram(0x83);
+                        this.programs.Add(program);
+                        program = this.loadProgram(0x84);
+                        this.programs.Add(program);
+                        program = this.loadProgram(0x85);
+                        this.programs.Add(program);
+                        program = this.loadProgram(0xa0);
+                        this.programs.Add(program);
+                        program = this.loadProgram(0xa1);
+                        this.programs.Add(program);
+                        program = this.loadProgram(0xa2);
+                        this.programs.Add(program);
                         break;
                     }
                 }
@@ -739,12 +739,12 @@ namespace ZendaNix.ErgoStick
                     case DataSourceEnum.dsCard:
                     {
                         xdoc = new XmlDocument();
-                        FileInfo info = new FileInfo(filename);
+                        FileInfo file = new FileInfo(filename);
                         // An existing card file with a userprofile root is updated in place, so
                         // elements this class does not know keep their content and order. A
                         // missing file, or one with any other root, is rebuilt from scratch below
                         // and overwritten.
-                        if (info.Exists)
+                        if (file.Exists)
                         {
                             xdoc.Load(filename);
                             if (xdoc.DocumentElement.Name == "userprofile")
@@ -789,10 +789,10 @@ namespace ZendaNix.ErgoStick
                                 else
                                 {
                                     this.removeElement(target, "birthdate");
-                                    XmlNodeList list2 = target.GetElementsByTagName("fitnessTestPowerResult");
-                                    if (list2.Count > 0)
+                                    XmlNodeList anchors = target.GetElementsByTagName("fitnessTestPowerResult");
+                                    if (anchors.Count > 0)
                                     {
-                                        target.InsertAfter(xdoc.CreateElement("birthdate"), list2[0]);
+                                        target.InsertAfter(xdoc.CreateElement("birthdate"), anchors[0]);
                                     }
                                     else
                                     {
@@ -825,110 +825,110 @@ namespace ZendaNix.ErgoStick
                                 // stick averages. Only stats[0] is written.
                                 if (this.stats.Count > 0)
                                 {
-                                    XmlElement element2;
-                                    XmlNodeList list3 = target.GetElementsByTagName("stats");
-                                    if (list3.Count > 0)
+                                    XmlElement statsElement;
+                                    XmlNodeList matches = target.GetElementsByTagName("stats");
+                                    if (matches.Count > 0)
                                     {
-                                        element2 = (XmlElement)list3[0];
-                                        this.setElementValue(xdoc, element2, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
-                                        this.setElementValue(xdoc, element2, "totalSpeed", this.stats[0].TotalSpeed.ToString(), "totalRPM");
-                                        this.setElementValue(xdoc, element2, "totalPulse", this.stats[0].TotalPulse.ToString(), "totalSpeed");
-                                        this.setElementValue(xdoc, element2, "totalPower", this.stats[0].TotalPower.ToString(), "totalPulse");
-                                        this.setElementValue(xdoc, element2, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "totalPower");
-                                        this.setElementValue(xdoc, element2, "totalDistance", this.stats[0].TotalDistance.ToString(), "totalPulseCount");
-                                        this.setElementValue(xdoc, element2, "totalTime", this.stats[0].TotalTime.ToString(), "totalDistance");
+                                        statsElement = (XmlElement)matches[0];
+                                        this.setElementValue(xdoc, statsElement, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
+                                        this.setElementValue(xdoc, statsElement, "totalSpeed", this.stats[0].TotalSpeed.ToString(), "totalRPM");
+                                        this.setElementValue(xdoc, statsElement, "totalPulse", this.stats[0].TotalPulse.ToString(), "totalSpeed");
+                                        this.setElementValue(xdoc, statsElement, "totalPower", this.stats[0].TotalPower.ToString(), "totalPulse");
+                                        this.setElementValue(xdoc, statsElement, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "totalPower");
+                                        this.setElementValue(xdoc, statsElement, "totalDistance", this.stats[0].TotalDistance.ToString(), "totalPulseCount");
+                                        this.setElementValue(xdoc, statsElement, "totalTime", this.stats[0].TotalTime.ToString(), "totalDistance");
                                     }
                                     else
                                     {
-                                        element2 = xdoc.CreateElement("stats");
-                                        this.addElement(xdoc, element2, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
-                                        this.addElement(xdoc, element2, "totalSpeed", this.stats[0].TotalSpeed.ToString(), "");
-                                        this.addElement(xdoc, element2, "totalPulse", this.stats[0].TotalPulse.ToString(), "");
-                                        this.addElement(xdoc, element2, "totalPower", this.stats[0].TotalPower.ToString(), "");
-                                        this.addElement(xdoc, element2, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "");
-                                        this.addElement(xdoc, element2, "totalDistance", this.stats[0].TotalDistance.ToString(), "");
-                                        this.addElement(xdoc, element2, "totalTime", this.stats[0].TotalTime.ToString(), "");
-                                        list3 = target.GetElementsByTagName("energyDisplayMode");
-                                        if (list3.Count > 0)
+                                        statsElement = xdoc.CreateElement("stats");
+                                        this.addElement(xdoc, statsElement, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalSpeed", this.stats[0].TotalSpeed.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalPulse", this.stats[0].TotalPulse.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalPower", this.stats[0].TotalPower.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalDistance", this.stats[0].TotalDistance.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalTime", this.stats[0].TotalTime.ToString(), "");
+                                        matches = target.GetElementsByTagName("energyDisplayMode");
+                                        if (matches.Count > 0)
                                         {
-                                            target.InsertAfter(element2, list3[0]);
+                                            target.InsertAfter(statsElement, matches[0]);
                                         }
                                         else
                                         {
-                                            target.AppendChild(element2);
+                                            target.AppendChild(statsElement);
                                         }
                                     }
                                 }
                                 XmlNodeList programNodes = target.GetElementsByTagName("program");
                                 for (int i = 0; i < this.programs.Count; i++)
                                 {
-                                    XmlElement element3 = null;
+                                    XmlElement programElement = null;
                                     for (int j = 0; j < programNodes.Count; j++)
                                     {
-                                        XmlElement element4 = (XmlElement)programNodes[j];
+                                        XmlElement existing = (XmlElement)programNodes[j];
                                         // Programs are matched to existing elements by comparing
                                         // the id attribute as a string, so every existing program
                                         // element needs an id attribute. An id with no element
                                         // gets a new element appended at the end of the root.
-                                        if (element4.Attributes["id"].Value == this.programs[i].ID.ToString())
+                                        if (existing.Attributes["id"].Value == this.programs[i].ID.ToString())
                                         {
-                                            element3 = element4;
+                                            programElement = existing;
                                             break;
                                         }
                                     }
-                                    if (element3 == null)
+                                    if (programElement == null)
                                     {
-                                        element3 = xdoc.CreateElement("program");
-                                        XmlAttribute attribute = xdoc.CreateAttribute("id");
-                                        attribute.Value = this.programs[i].ID.ToString();
-                                        element3.Attributes.Append(attribute);
-                                        this.addElement(xdoc, element3, "scaledStages", this.programs[i].ScaledStages.ToString(), "");
-                                        this.addElement(xdoc, element3, "warmUpStages", this.programs[i].WarmUpStages.ToString(), "");
-                                        this.addElement(xdoc, element3, "coolDownStages", this.programs[i].CoolDownStages.ToString(), "");
+                                        programElement = xdoc.CreateElement("program");
+                                        XmlAttribute idAttribute = xdoc.CreateAttribute("id");
+                                        idAttribute.Value = this.programs[i].ID.ToString();
+                                        programElement.Attributes.Append(idAttribute);
+                                        this.addElement(xdoc, programElement, "scaledStages", this.programs[i].ScaledStages.ToString(), "");
+                                        this.addElement(xdoc, programElement, "warmUpStages", this.programs[i].WarmUpStages.ToString(), "");
+                                        this.addElement(xdoc, programElement, "coolDownStages", this.programs[i].CoolDownStages.ToString(), "");
                                         // Exactly 120 stages are written here, numbered from 0, so
                                         // every program needs at least 120 stages or the indexer
                                         // throws and the save returns false.
                                         for (int k = 0; k < 120; k++)
                                         {
-                                            XmlElement element5 = xdoc.CreateElement("stage");
-                                            XmlAttribute attribute2 = xdoc.CreateAttribute("index");
-                                            attribute2.Value = k.ToString();
-                                            element5.Attributes.Append(attribute2);
+                                            XmlElement stageElement = xdoc.CreateElement("stage");
+                                            XmlAttribute indexAttribute = xdoc.CreateAttribute("index");
+                                            indexAttribute.Value = k.ToString();
+                                            stageElement.Attributes.Append(indexAttribute);
                                             Stage stage = this.programs[i].Stages[k];
-                                            this.addElement(xdoc, element5, "level", stage.Level.ToString(), "");
+                                            this.addElement(xdoc, stageElement, "level", stage.Level.ToString(), "");
                                             stage = this.programs[i].Stages[k];
-                                            this.addElement(xdoc, element5, "elevation", stage.Elevation.ToString(), "");
-                                            element3.AppendChild(element5);
+                                            this.addElement(xdoc, stageElement, "elevation", stage.Elevation.ToString(), "");
+                                            programElement.AppendChild(stageElement);
                                         }
-                                        target.AppendChild(element3);
+                                        target.AppendChild(programElement);
                                     }
                                     else
                                     {
-                                        this.setElementValue(xdoc, element3, "scaledStages", this.programs[i].ScaledStages.ToString(), "id");
-                                        this.setElementValue(xdoc, element3, "warmUpStages", this.programs[i].WarmUpStages.ToString(), "scaledStages");
-                                        this.setElementValue(xdoc, element3, "coolDownStages", this.programs[i].CoolDownStages.ToString(), "coolDownStages");
-                                        XmlNodeList list4 = element3.GetElementsByTagName("stage");
+                                        this.setElementValue(xdoc, programElement, "scaledStages", this.programs[i].ScaledStages.ToString(), "id");
+                                        this.setElementValue(xdoc, programElement, "warmUpStages", this.programs[i].WarmUpStages.ToString(), "scaledStages");
+                                        this.setElementValue(xdoc, programElement, "coolDownStages", this.programs[i].CoolDownStages.ToString(), "coolDownStages");
+                                        XmlNodeList stageNodes = programElement.GetElementsByTagName("stage");
                                         // Old stages are removed from the end backwards because
                                         // GetElementsByTagName returns a live list. Removing from
                                         // the front would shift the later entries down under the
                                         // index.
-                                        int num3 = list4.Count - 1;
-                                        while (num3 >= 0)
+                                        int nodeIndex = stageNodes.Count - 1;
+                                        while (nodeIndex >= 0)
                                         {
-                                            element3.RemoveChild(list4[num3]);
-                                            num3--;
+                                            programElement.RemoveChild(stageNodes[nodeIndex]);
+                                            nodeIndex--;
                                         }
                                         for (int k = 0; k < 120; k++)
                                         {
-                                            XmlElement element6 = xdoc.CreateElement("stage");
-                                            XmlAttribute attribute3 = xdoc.CreateAttribute("index");
-                                            attribute3.Value = k.ToString();
-                                            element6.Attributes.Append(attribute3);
-                                            Stage stage2 = this.programs[i].Stages[k];
-                                            this.addElement(xdoc, element6, "level", stage2.Level.ToString(), "");
-                                            stage2 = this.programs[i].Stages[k];
-                                            this.addElement(xdoc, element6, "elevation", stage2.Elevation.ToString(), "");
-                                            element3.AppendChild(element6);
+                                            XmlElement stageElement = xdoc.CreateElement("stage");
+                                            XmlAttribute indexAttribute = xdoc.CreateAttribute("index");
+                                            indexAttribute.Value = k.ToString();
+                                            stageElement.Attributes.Append(indexAttribute);
+                                            Stage stage = this.programs[i].Stages[k];
+                                            this.addElement(xdoc, stageElement, "level", stage.Level.ToString(), "");
+                                            stage = this.programs[i].Stages[k];
+                                            this.addElement(xdoc, stageElement, "elevation", stage.Elevation.ToString(), "");
+                                            programElement.AppendChild(stageElement);
                                         }
                                     }
                                 }
@@ -992,38 +992,38 @@ namespace ZendaNix.ErgoStick
                         this.addElement(xdoc, newChild, "energyDisplayMode", this.energyDisplayMode.ToString(), "");
                         if (this.stats.Count > 0)
                         {
-                            XmlElement element8 = xdoc.CreateElement("stats");
-                            this.addElement(xdoc, element8, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
-                            this.addElement(xdoc, element8, "totalSpeed", this.stats[0].TotalSpeed.ToString(), "");
-                            this.addElement(xdoc, element8, "totalPulse", this.stats[0].TotalPulse.ToString(), "");
-                            this.addElement(xdoc, element8, "totalPower", this.stats[0].TotalPower.ToString(), "");
-                            this.addElement(xdoc, element8, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "");
-                            this.addElement(xdoc, element8, "totalDistance", this.stats[0].TotalDistance.ToString(), "");
-                            this.addElement(xdoc, element8, "totalTime", this.stats[0].TotalTime.ToString(), "");
-                            newChild.AppendChild(element8);
+                            XmlElement statsElement = xdoc.CreateElement("stats");
+                            this.addElement(xdoc, statsElement, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
+                            this.addElement(xdoc, statsElement, "totalSpeed", this.stats[0].TotalSpeed.ToString(), "");
+                            this.addElement(xdoc, statsElement, "totalPulse", this.stats[0].TotalPulse.ToString(), "");
+                            this.addElement(xdoc, statsElement, "totalPower", this.stats[0].TotalPower.ToString(), "");
+                            this.addElement(xdoc, statsElement, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "");
+                            this.addElement(xdoc, statsElement, "totalDistance", this.stats[0].TotalDistance.ToString(), "");
+                            this.addElement(xdoc, statsElement, "totalTime", this.stats[0].TotalTime.ToString(), "");
+                            newChild.AppendChild(statsElement);
                         }
                         for (int i = 0; i < this.programs.Count; i++)
                         {
-                            XmlElement element9 = xdoc.CreateElement("program");
-                            XmlAttribute attribute4 = xdoc.CreateAttribute("id");
-                            attribute4.Value = this.programs[i].ID.ToString();
-                            element9.Attributes.Append(attribute4);
-                            this.addElement(xdoc, element9, "scaledStages", this.programs[i].ScaledStages.ToString(), "");
-                            this.addElement(xdoc, element9, "warmUpStages", this.programs[i].WarmUpStages.ToString(), "");
-                            this.addElement(xdoc, element9, "coolDownStages", this.programs[i].CoolDownStages.ToString(), "");
+                            XmlElement programElement = xdoc.CreateElement("program");
+                            XmlAttribute idAttribute = xdoc.CreateAttribute("id");
+                            idAttribute.Value = this.programs[i].ID.ToString();
+                            programElement.Attributes.Append(idAttribute);
+                            this.addElement(xdoc, programElement, "scaledStages", this.programs[i].ScaledStages.ToString(), "");
+                            this.addElement(xdoc, programElement, "warmUpStages", this.programs[i].WarmUpStages.ToString(), "");
+                            this.addElement(xdoc, programElement, "coolDownStages", this.programs[i].CoolDownStages.ToString(), "");
                             // The rebuild writes every stage in the list, unlike the in-place
                             // path. A program padded to 121 stages is stored with 121.
                             for (int k = 0; k < this.programs[i].Stages.Count; k++)
                             {
-                                XmlElement element10 = xdoc.CreateElement("stage");
-                                XmlAttribute attribute5 = xdoc.CreateAttribute("index");
-                                attribute5.Value = k.ToString();
-                                element10.Attributes.Append(attribute5);
-                                this.addElement(xdoc, element10, "level", this.programs[i].Stages[k].Level.ToString(), "");
-                                this.addElement(xdoc, element10, "elevation", this.programs[i].Stages[k].Elevation.ToString(), "");
-                                element9.AppendChild(element10);
+                                XmlElement stageElement = xdoc.CreateElement("stage");
+                                XmlAttribute indexAttribute = xdoc.CreateAttribute("index");
+                                indexAttribute.Value = k.ToString();
+                                stageElement.Attributes.Append(indexAttribute);
+                                this.addElement(xdoc, stageElement, "level", this.programs[i].Stages[k].Level.ToString(), "");
+                                this.addElement(xdoc, stageElement, "elevation", this.programs[i].Stages[k].Elevation.ToString(), "");
+                                programElement.AppendChild(stageElement);
                             }
-                            newChild.AppendChild(element9);
+                            newChild.AppendChild(programElement);
                         }
                         xdoc.AppendChild(newChild);
                         xdoc.Save(filename);
@@ -1032,142 +1032,142 @@ namespace ZendaNix.ErgoStick
                     case DataSourceEnum.dsStickV2:
                     {
                         xdoc = new XmlDocument();
-                        FileInfo info2 = new FileInfo(filename);
+                        FileInfo file = new FileInfo(filename);
                         // Stick V2 writes only into a file that already exists. If the profile
                         // file is missing, nothing is written, no program files are saved, and
                         // true is still returned.
-                        if (info2.Exists)
+                        if (file.Exists)
                         {
                             xdoc.Load(filename);
                             if (xdoc.DocumentElement.Name == "user")
                             {
-                                string str;
-                                XmlElement element13 = xdoc.DocumentElement;
-                                this.setElementValue(xdoc, element13, "name", this.name, "");
-                                str = "";
-                                int num5 = this.sex;
+                                string sexText;
+                                XmlElement userElement = xdoc.DocumentElement;
+                                this.setElementValue(xdoc, userElement, "name", this.name, "");
+                                sexText = "";
+                                int sexCode = this.sex;
                                 // Sex values outside 0 to 2 are written as an empty element.
-                                switch (num5)
+                                switch (sexCode)
                                 {
                                     case 0:
-                                        str = "off";
+                                        sexText = "off";
                                         break;
 
                                     case 1:
-                                        str = "male";
+                                        sexText = "male";
                                         break;
 
                                     case 2:
-                                        str = "female";
+                                        sexText = "female";
                                         break;
                                 }
-                                this.setElementValue(xdoc, element13, "sex", str, "name");
-                                this.setElementValue(xdoc, element13, "size", this.size.ToString(), "sex");
-                                this.setElementValue(xdoc, element13, "weight", this.weight.ToString(), "size");
-                                this.setElementValue(xdoc, element13, "fitnessLevel", this.fitnessLevel.ToString(), "weight");
-                                this.setElementValue(xdoc, element13, "idlePulse", this.idlePulse.ToString(), "fitnessLevel");
+                                this.setElementValue(xdoc, userElement, "sex", sexText, "name");
+                                this.setElementValue(xdoc, userElement, "size", this.size.ToString(), "sex");
+                                this.setElementValue(xdoc, userElement, "weight", this.weight.ToString(), "size");
+                                this.setElementValue(xdoc, userElement, "fitnessLevel", this.fitnessLevel.ToString(), "weight");
+                                this.setElementValue(xdoc, userElement, "idlePulse", this.idlePulse.ToString(), "fitnessLevel");
                                 if (!this.birthdate.HasValue)
                                 {
                                     // A null birthdate is written as "off", which the loader reads
                                     // back as no birthdate.
-                                    this.setElementValue(xdoc, element13, "birthdate", "off", "idlePulse");
+                                    this.setElementValue(xdoc, userElement, "birthdate", "off", "idlePulse");
                                 }
                                 else
                                 {
-                                    this.setElementValue(xdoc, element13, "birthdate", this.birthdate.Value.ToString("yyyy-MM-dd"), "idlePulse");
+                                    this.setElementValue(xdoc, userElement, "birthdate", this.birthdate.Value.ToString("yyyy-MM-dd"), "idlePulse");
                                 }
                                 if (!this.fitnessTestDate.HasValue)
                                 {
-                                    this.setElementValue(xdoc, element13, "fitnessTestDate", "2000-0-0", "birthdate");
+                                    this.setElementValue(xdoc, userElement, "fitnessTestDate", "2000-0-0", "birthdate");
                                 }
                                 else
                                 {
-                                    this.setElementValue(xdoc, element13, "fitnessTestDate", this.fitnessTestDate.Value.ToString("yyyy-MM-dd"), "birthdate");
+                                    this.setElementValue(xdoc, userElement, "fitnessTestDate", this.fitnessTestDate.Value.ToString("yyyy-MM-dd"), "birthdate");
                                 }
-                                this.setElementValue(xdoc, element13, "fitnessTestEncumbranceResult", this.fitnessTestEncumbranceResult.ToString(), "fitnessTestDate");
-                                this.setElementValue(xdoc, element13, "fitnessTestPowerResult", this.fitnessTestPowerResult.ToString(), "fitnessTestEncumbranceResult");
-                                this.setElementValue(xdoc, element13, "fitnessTestPulseResult", this.fitnessTestPulseResult.ToString(), "fitnessTestPowerResult");
-                                this.setElementValue(xdoc, element13, "coachScaleFactor", this.coachScaleFactor.ToString(), "fitnessTestPulseResult");
-                                this.setElementValue(xdoc, element13, "coachRandomSeed", this.coachRandomSeed.ToString(), "coachScaleFactor");
-                                this.setElementValue(xdoc, element13, "coachChainPosition", this.coachChainPosition.ToString(), "coachRandomSeed");
-                                this.setElementValue(xdoc, element13, "coachProgramID", this.coachProgramID.ToString(), "coachChainPosition");
-                                this.setElementValue(xdoc, element13, "maxPower", this.maxPower.ToString(), "coachProgramID");
-                                this.setElementValue(xdoc, element13, "hrcPower", this.hrcPower.ToString(), "maxPower");
-                                this.setElementValue(xdoc, element13, "warmUpPower", this.warmUpPower.ToString(), "hrcPower");
-                                this.setElementValue(xdoc, element13, "warmUpTime", this.warmUpTime.ToString(), "warmUpPower");
+                                this.setElementValue(xdoc, userElement, "fitnessTestEncumbranceResult", this.fitnessTestEncumbranceResult.ToString(), "fitnessTestDate");
+                                this.setElementValue(xdoc, userElement, "fitnessTestPowerResult", this.fitnessTestPowerResult.ToString(), "fitnessTestEncumbranceResult");
+                                this.setElementValue(xdoc, userElement, "fitnessTestPulseResult", this.fitnessTestPulseResult.ToString(), "fitnessTestPowerResult");
+                                this.setElementValue(xdoc, userElement, "coachScaleFactor", this.coachScaleFactor.ToString(), "fitnessTestPulseResult");
+                                this.setElementValue(xdoc, userElement, "coachRandomSeed", this.coachRandomSeed.ToString(), "coachScaleFactor");
+                                this.setElementValue(xdoc, userElement, "coachChainPosition", this.coachChainPosition.ToString(), "coachRandomSeed");
+                                this.setElementValue(xdoc, userElement, "coachProgramID", this.coachProgramID.ToString(), "coachChainPosition");
+                                this.setElementValue(xdoc, userElement, "maxPower", this.maxPower.ToString(), "coachProgramID");
+                                this.setElementValue(xdoc, userElement, "hrcPower", this.hrcPower.ToString(), "maxPower");
+                                this.setElementValue(xdoc, userElement, "warmUpPower", this.warmUpPower.ToString(), "hrcPower");
+                                this.setElementValue(xdoc, userElement, "warmUpTime", this.warmUpTime.ToString(), "warmUpPower");
                                 if (this.useCalories != 0)
                                 {
-                                    this.setElementValue(xdoc, element13, "energyUnit", "calories", "warmUpTime");
+                                    this.setElementValue(xdoc, userElement, "energyUnit", "calories", "warmUpTime");
                                 }
                                 else
                                 {
-                                    this.setElementValue(xdoc, element13, "energyUnit", "joule", "warmUpTime");
+                                    this.setElementValue(xdoc, userElement, "energyUnit", "joule", "warmUpTime");
                                 }
                                 if (this.energyDisplayMode == 0)
                                 {
-                                    this.setElementValue(xdoc, element13, "energyDisplayMode", "physical", "energyUnit");
+                                    this.setElementValue(xdoc, userElement, "energyDisplayMode", "physical", "energyUnit");
                                 }
                                 else
                                 {
-                                    this.setElementValue(xdoc, element13, "energyDisplayMode", "realistic", "energyUnit");
+                                    this.setElementValue(xdoc, userElement, "energyDisplayMode", "realistic", "energyUnit");
                                 }
-                                this.setElementValue(xdoc, element13, "maxPulseAlarm", this.maxPulseAlarm.ToString(), "energyDisplayMode");
+                                this.setElementValue(xdoc, userElement, "maxPulseAlarm", this.maxPulseAlarm.ToString(), "energyDisplayMode");
                                 // The anchor is the stats element, so a missing energyUsage is
                                 // placed right after stats, matching the order of a newly built
                                 // document.
-                                this.setElementValue(xdoc, element13, "energyUsage", this.energyUsage.ToString(), "stats");
-                                this.setElementValue(xdoc, element13, "trainTime", this.trainTime.ToString(), "energyUsage");
-                                this.setElementValue(xdoc, element13, "distance", this.distance.ToString(), "trainTime");
-                                this.setElementValue(xdoc, element13, "maxPulse", this.maxPulse.ToString(), "distance");
-                                this.setElementValue(xdoc, element13, "pulseMonitoring", this.pulseMonitoring.ToString(), "maxPulse");
-                                this.setElementValue(xdoc, element13, "targetPulseMode", this.targetPulseMode.ToString(), "pulseMonitoring");
-                                this.setElementValue(xdoc, element13, "targetPulseManualPercent", this.targetPulseManPercent.ToString(), "targetPulseMode");
-                                this.setElementValue(xdoc, element13, "targetPulse", this.targetPulse.ToString(), "targetPulseManualPercent");
+                                this.setElementValue(xdoc, userElement, "energyUsage", this.energyUsage.ToString(), "stats");
+                                this.setElementValue(xdoc, userElement, "trainTime", this.trainTime.ToString(), "energyUsage");
+                                this.setElementValue(xdoc, userElement, "distance", this.distance.ToString(), "trainTime");
+                                this.setElementValue(xdoc, userElement, "maxPulse", this.maxPulse.ToString(), "distance");
+                                this.setElementValue(xdoc, userElement, "pulseMonitoring", this.pulseMonitoring.ToString(), "maxPulse");
+                                this.setElementValue(xdoc, userElement, "targetPulseMode", this.targetPulseMode.ToString(), "pulseMonitoring");
+                                this.setElementValue(xdoc, userElement, "targetPulseManualPercent", this.targetPulseManPercent.ToString(), "targetPulseMode");
+                                this.setElementValue(xdoc, userElement, "targetPulse", this.targetPulse.ToString(), "targetPulseManualPercent");
                                 if (this.stats.Count > 0)
                                 {
-                                    XmlElement element14;
-                                    XmlNodeList elementsByTagName = element13.GetElementsByTagName("stats");
+                                    XmlElement statsElement;
+                                    XmlNodeList elementsByTagName = userElement.GetElementsByTagName("stats");
                                     if (elementsByTagName.Count > 0)
                                     {
-                                        element14 = (XmlElement)elementsByTagName[0];
-                                        this.setElementValue(xdoc, element14, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
-                                        this.setElementValue(xdoc, element14, "totalPower", this.stats[0].TotalPower.ToString(), "totalRPM");
-                                        this.setElementValue(xdoc, element14, "totalPulse", this.stats[0].TotalPulse.ToString(), "totalPower");
-                                        this.setElementValue(xdoc, element14, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "totalPulse");
-                                        this.setElementValue(xdoc, element14, "averageRPM", this.stats[0].AverageRPM.ToString(), "totalPulseCount");
-                                        this.setElementValue(xdoc, element14, "averageSpeed", this.stats[0].AverageSpeed.ToString(), "averageRPM");
-                                        this.setElementValue(xdoc, element14, "averagePower", this.stats[0].AveragePower.ToString(), "averageSpeed");
-                                        this.setElementValue(xdoc, element14, "averagePulse", this.stats[0].AveragePulse.ToString(), "averagePower");
-                                        this.setElementValue(xdoc, element14, "odometer", this.stats[0].Odometer.ToString(), "averagePulse");
-                                        this.setElementValue(xdoc, element14, "totalTime", this.stats[0].TotalTime.ToString(), "odometer");
-                                        this.setElementValue(xdoc, element14, "totalSPM", this.stats[0].TotalSPM.ToString(), "totalTime");
-                                        this.setElementValue(xdoc, element14, "totalSPMCount", this.stats[0].TotalSPM_count.ToString(), "totalSPM");
+                                        statsElement = (XmlElement)elementsByTagName[0];
+                                        this.setElementValue(xdoc, statsElement, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
+                                        this.setElementValue(xdoc, statsElement, "totalPower", this.stats[0].TotalPower.ToString(), "totalRPM");
+                                        this.setElementValue(xdoc, statsElement, "totalPulse", this.stats[0].TotalPulse.ToString(), "totalPower");
+                                        this.setElementValue(xdoc, statsElement, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "totalPulse");
+                                        this.setElementValue(xdoc, statsElement, "averageRPM", this.stats[0].AverageRPM.ToString(), "totalPulseCount");
+                                        this.setElementValue(xdoc, statsElement, "averageSpeed", this.stats[0].AverageSpeed.ToString(), "averageRPM");
+                                        this.setElementValue(xdoc, statsElement, "averagePower", this.stats[0].AveragePower.ToString(), "averageSpeed");
+                                        this.setElementValue(xdoc, statsElement, "averagePulse", this.stats[0].AveragePulse.ToString(), "averagePower");
+                                        this.setElementValue(xdoc, statsElement, "odometer", this.stats[0].Odometer.ToString(), "averagePulse");
+                                        this.setElementValue(xdoc, statsElement, "totalTime", this.stats[0].TotalTime.ToString(), "odometer");
+                                        this.setElementValue(xdoc, statsElement, "totalSPM", this.stats[0].TotalSPM.ToString(), "totalTime");
+                                        this.setElementValue(xdoc, statsElement, "totalSPMCount", this.stats[0].TotalSPM_count.ToString(), "totalSPM");
                                     }
                                     else
                                     {
-                                        element14 = xdoc.CreateElement("stats");
-                                        this.addElement(xdoc, element14, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
-                                        this.addElement(xdoc, element14, "totalPower", this.stats[0].TotalPower.ToString(), "");
-                                        this.addElement(xdoc, element14, "totalPulse", this.stats[0].TotalPulse.ToString(), "");
-                                        this.addElement(xdoc, element14, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "");
-                                        this.addElement(xdoc, element14, "averageRPM", this.stats[0].AverageRPM.ToString(), "");
-                                        this.addElement(xdoc, element14, "averageSpeed", this.stats[0].AverageSpeed.ToString(), "");
-                                        this.addElement(xdoc, element14, "averagePower", this.stats[0].AveragePower.ToString(), "");
-                                        this.addElement(xdoc, element14, "averagePulse", this.stats[0].AveragePulse.ToString(), "");
-                                        this.addElement(xdoc, element14, "odometer", this.stats[0].Odometer.ToString(), "");
-                                        this.addElement(xdoc, element14, "totalTime", this.stats[0].TotalTime.ToString(), "");
-                                        this.addElement(xdoc, element14, "totalSPM", this.stats[0].TotalSPM.ToString(), "");
-                                        this.addElement(xdoc, element14, "totalSPMCount", this.stats[0].TotalSPM_count.ToString(), "");
+                                        statsElement = xdoc.CreateElement("stats");
+                                        this.addElement(xdoc, statsElement, "totalRPM", this.stats[0].TotalRPM.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalPower", this.stats[0].TotalPower.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalPulse", this.stats[0].TotalPulse.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalPulseCount", this.stats[0].TotalPulseCount.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "averageRPM", this.stats[0].AverageRPM.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "averageSpeed", this.stats[0].AverageSpeed.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "averagePower", this.stats[0].AveragePower.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "averagePulse", this.stats[0].AveragePulse.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "odometer", this.stats[0].Odometer.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalTime", this.stats[0].TotalTime.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalSPM", this.stats[0].TotalSPM.ToString(), "");
+                                        this.addElement(xdoc, statsElement, "totalSPMCount", this.stats[0].TotalSPM_count.ToString(), "");
                                         // A new stats element goes after defaultProgram if there
                                         // is one, otherwise at the end of the root.
-                                        elementsByTagName = element13.GetElementsByTagName("defaultProgram");
+                                        elementsByTagName = userElement.GetElementsByTagName("defaultProgram");
                                         if (elementsByTagName.Count > 0)
                                         {
-                                            element13.InsertAfter(element14, elementsByTagName[0]);
+                                            userElement.InsertAfter(statsElement, elementsByTagName[0]);
                                         }
                                         else
                                         {
-                                            element13.AppendChild(element14);
+                                            userElement.AppendChild(statsElement);
                                         }
                                     }
                                 }
@@ -1181,92 +1181,92 @@ namespace ZendaNix.ErgoStick
                                 // Later saves into this document update the test, coach and stats
                                 // values from the profile.
                                 xdoc = new XmlDocument();
-                                XmlElement element16 = xdoc.CreateElement("user");
-                                this.addElement(xdoc, element16, "name", this.name, "");
+                                XmlElement userElement = xdoc.CreateElement("user");
+                                this.addElement(xdoc, userElement, "name", this.name, "");
                                 switch (this.sex)
                                 {
                                     case 0:
-                                        this.addElement(xdoc, element16, "sex", "off", "");
+                                        this.addElement(xdoc, userElement, "sex", "off", "");
                                         break;
 
                                     case 1:
-                                        this.addElement(xdoc, element16, "sex", "male", "");
+                                        this.addElement(xdoc, userElement, "sex", "male", "");
                                         break;
 
                                     case 2:
-                                        this.addElement(xdoc, element16, "sex", "female", "");
+                                        this.addElement(xdoc, userElement, "sex", "female", "");
                                         break;
                                 }
-                                this.addElement(xdoc, element16, "size", this.size.ToString(), "");
-                                this.addElement(xdoc, element16, "weight", this.weight.ToString(), "");
-                                this.addElement(xdoc, element16, "fitnessLevel", this.fitnessLevel.ToString(), "");
-                                this.addElement(xdoc, element16, "idlePulse", this.idlePulse.ToString(), "");
+                                this.addElement(xdoc, userElement, "size", this.size.ToString(), "");
+                                this.addElement(xdoc, userElement, "weight", this.weight.ToString(), "");
+                                this.addElement(xdoc, userElement, "fitnessLevel", this.fitnessLevel.ToString(), "");
+                                this.addElement(xdoc, userElement, "idlePulse", this.idlePulse.ToString(), "");
                                 if (this.birthdate.HasValue)
                                 {
-                                    this.addElement(xdoc, element16, "birthdate", this.birthdate.Value.ToString("yyyy-MM-dd"), "");
+                                    this.addElement(xdoc, userElement, "birthdate", this.birthdate.Value.ToString("yyyy-MM-dd"), "");
                                 }
                                 else
                                 {
-                                    this.addElement(xdoc, element16, "birthdate", "off", "");
+                                    this.addElement(xdoc, userElement, "birthdate", "off", "");
                                 }
-                                this.addElement(xdoc, element16, "fitnessTestDate", "2000-0-0", "");
-                                this.addElement(xdoc, element16, "fitnessTestEncumbranceResult", "0", "");
-                                this.addElement(xdoc, element16, "fitnessTestPowerResult", "0", "");
-                                this.addElement(xdoc, element16, "fitnessTestPulseResult", "0", "");
-                                this.addElement(xdoc, element16, "coachScaleFactor", "0", "");
-                                this.addElement(xdoc, element16, "coachRandomSeed", "0", "");
-                                this.addElement(xdoc, element16, "coachChainPosition", "0", "");
-                                this.addElement(xdoc, element16, "coachProgramID", "0", "");
-                                this.addElement(xdoc, element16, "transmissionErgo", "0", "");
-                                this.addElement(xdoc, element16, "transmissionXtrainer", "0", "");
-                                this.addElement(xdoc, element16, "transmissionRacer", "0", "");
-                                this.addElement(xdoc, element16, "transmissionRower", "0", "");
-                                this.addElement(xdoc, element16, "maxPower", this.maxPower.ToString(), "");
-                                this.addElement(xdoc, element16, "hrcPower", this.hrcPower.ToString(), "");
-                                this.addElement(xdoc, element16, "warmUpPower", this.warmUpPower.ToString(), "");
-                                this.addElement(xdoc, element16, "warmUpTime", this.warmUpTime.ToString(), "");
-                                this.addElement(xdoc, element16, "temperatureUnit", "celsius", "");
+                                this.addElement(xdoc, userElement, "fitnessTestDate", "2000-0-0", "");
+                                this.addElement(xdoc, userElement, "fitnessTestEncumbranceResult", "0", "");
+                                this.addElement(xdoc, userElement, "fitnessTestPowerResult", "0", "");
+                                this.addElement(xdoc, userElement, "fitnessTestPulseResult", "0", "");
+                                this.addElement(xdoc, userElement, "coachScaleFactor", "0", "");
+                                this.addElement(xdoc, userElement, "coachRandomSeed", "0", "");
+                                this.addElement(xdoc, userElement, "coachChainPosition", "0", "");
+                                this.addElement(xdoc, userElement, "coachProgramID", "0", "");
+                                this.addElement(xdoc, userElement, "transmissionErgo", "0", "");
+                                this.addElement(xdoc, userElement, "transmissionXtrainer", "0", "");
+                                this.addElement(xdoc, userElement, "transmissionRacer", "0", "");
+                                this.addElement(xdoc, userElement, "transmissionRower", "0", "");
+                                this.addElement(xdoc, userElement, "maxPower", this.maxPower.ToString(), "");
+                                this.addElement(xdoc, userElement, "hrcPower", this.hrcPower.ToString(), "");
+                                this.addElement(xdoc, userElement, "warmUpPower", this.warmUpPower.ToString(), "");
+                                this.addElement(xdoc, userElement, "warmUpTime", this.warmUpTime.ToString(), "");
+                                this.addElement(xdoc, userElement, "temperatureUnit", "celsius", "");
                                 if (this.useCalories != 0)
                                 {
-                                    this.addElement(xdoc, element16, "energyUnit", "calories", "");
+                                    this.addElement(xdoc, userElement, "energyUnit", "calories", "");
                                 }
                                 else
                                 {
-                                    this.addElement(xdoc, element16, "energyUnit", "joule", "");
+                                    this.addElement(xdoc, userElement, "energyUnit", "joule", "");
                                 }
                                 if (this.energyDisplayMode == 0)
                                 {
-                                    this.addElement(xdoc, element16, "energyDisplayMode", "physical", "");
+                                    this.addElement(xdoc, userElement, "energyDisplayMode", "physical", "");
                                 }
                                 else
                                 {
-                                    this.addElement(xdoc, element16, "energyDisplayMode", "realistic", "");
+                                    this.addElement(xdoc, userElement, "energyDisplayMode", "realistic", "");
                                 }
-                                this.addElement(xdoc, element16, "maxPulseAlarm", this.maxPulseAlarm.ToString(), "");
-                                this.addElement(xdoc, element16, "defaultProgram", "MP0", "");
-                                XmlElement element17 = xdoc.CreateElement("stats");
-                                this.addElement(xdoc, element17, "totalRPM", "0", "");
-                                this.addElement(xdoc, element17, "totalPower", "0", "");
-                                this.addElement(xdoc, element17, "totalPulse", "0", "");
-                                this.addElement(xdoc, element17, "totalPulseCount", "0", "");
-                                this.addElement(xdoc, element17, "averageRPM", "0", "");
-                                this.addElement(xdoc, element17, "averageSpeed", "0", "");
-                                this.addElement(xdoc, element17, "averagePower", "0", "");
-                                this.addElement(xdoc, element17, "averagePulse", "0", "");
-                                this.addElement(xdoc, element17, "odometer", "0", "");
-                                this.addElement(xdoc, element17, "totalTime", "0", "");
-                                this.addElement(xdoc, element17, "totalSPM", "0", "");
-                                this.addElement(xdoc, element17, "totalSPMCount", "0", "");
-                                element16.AppendChild(element17);
-                                this.addElement(xdoc, element16, "energyUsage", this.energyUsage.ToString(), "");
-                                this.addElement(xdoc, element16, "trainTime", this.trainTime.ToString(), "");
-                                this.addElement(xdoc, element16, "distance", this.distance.ToString(), "");
-                                this.addElement(xdoc, element16, "maxPulse", this.maxPulse.ToString(), "");
-                                this.addElement(xdoc, element16, "pulseMonitoring", this.pulseMonitoring.ToString(), "");
-                                this.addElement(xdoc, element16, "targetPulseMode", this.targetPulseMode.ToString(), "");
-                                this.addElement(xdoc, element16, "targetPulseManualPercent", this.targetPulseManPercent.ToString(), "");
-                                this.addElement(xdoc, element16, "targetPulse", this.targetPulse.ToString(), "");
-                                xdoc.AppendChild(element16);
+                                this.addElement(xdoc, userElement, "maxPulseAlarm", this.maxPulseAlarm.ToString(), "");
+                                this.addElement(xdoc, userElement, "defaultProgram", "MP0", "");
+                                XmlElement statsElement = xdoc.CreateElement("stats");
+                                this.addElement(xdoc, statsElement, "totalRPM", "0", "");
+                                this.addElement(xdoc, statsElement, "totalPower", "0", "");
+                                this.addElement(xdoc, statsElement, "totalPulse", "0", "");
+                                this.addElement(xdoc, statsElement, "totalPulseCount", "0", "");
+                                this.addElement(xdoc, statsElement, "averageRPM", "0", "");
+                                this.addElement(xdoc, statsElement, "averageSpeed", "0", "");
+                                this.addElement(xdoc, statsElement, "averagePower", "0", "");
+                                this.addElement(xdoc, statsElement, "averagePulse", "0", "");
+                                this.addElement(xdoc, statsElement, "odometer", "0", "");
+                                this.addElement(xdoc, statsElement, "totalTime", "0", "");
+                                this.addElement(xdoc, statsElement, "totalSPM", "0", "");
+                                this.addElement(xdoc, statsElement, "totalSPMCount", "0", "");
+                                userElement.AppendChild(statsElement);
+                                this.addElement(xdoc, userElement, "energyUsage", this.energyUsage.ToString(), "");
+                                this.addElement(xdoc, userElement, "trainTime", this.trainTime.ToString(), "");
+                                this.addElement(xdoc, userElement, "distance", this.distance.ToString(), "");
+                                this.addElement(xdoc, userElement, "maxPulse", this.maxPulse.ToString(), "");
+                                this.addElement(xdoc, userElement, "pulseMonitoring", this.pulseMonitoring.ToString(), "");
+                                this.addElement(xdoc, userElement, "targetPulseMode", this.targetPulseMode.ToString(), "");
+                                this.addElement(xdoc, userElement, "targetPulseManualPercent", this.targetPulseManPercent.ToString(), "");
+                                this.addElement(xdoc, userElement, "targetPulse", this.targetPulse.ToString(), "");
+                                xdoc.AppendChild(userElement);
                             }
                             xdoc.Save(filename);
                             // Program files are written after the profile itself. If one fails,
@@ -1304,11 +1304,11 @@ namespace ZendaNix.ErgoStick
         {
             for (int i = 0; i < programs.Count; i++)
             {
-                Program program3 = programs[i];
-                if (program3.ID == id)
+                Program program = programs[i];
+                if (program.ID == id)
                 {
-                    Program program4 = programs[i];
-                    if (program4.DeviceType == devType)
+                    Program idMatch = programs[i];
+                    if (idMatch.DeviceType == devType)
                     {
                         return programs[i];
                     }
@@ -1323,15 +1323,15 @@ namespace ZendaNix.ErgoStick
         /// </summary>
         public void setProgram(Program p)
         {
-            for (int num = 0; num < this.programs.Count; num++)
+            for (int i = 0; i < this.programs.Count; i++)
             {
-                Program program = this.programs[num];
+                Program program = this.programs[i];
                 if (program.ID == p.ID)
                 {
-                    Program program2 = this.programs[num];
-                    if (program2.DeviceType == p.DeviceType)
+                    Program idMatch = this.programs[i];
+                    if (idMatch.DeviceType == p.DeviceType)
                     {
-                        this.programs[num] = p;
+                        this.programs[i] = p;
                         return;
                     }
                 }
@@ -1345,16 +1345,16 @@ namespace ZendaNix.ErgoStick
         /// </summary>
         public int programCount()
         {
-            int num = 0;
+            int validCount = 0;
             for (int i = 0; i < this.programs.Count; i++)
             {
                 Program program = this.programs[i];
                 if (program.Valid)
                 {
-                    num++;
+                    validCount++;
                 }
             }
-            return num;
+            return validCount;
         }
 
         /// <summary>
@@ -1362,17 +1362,17 @@ namespace ZendaNix.ErgoStick
         /// </summary>
         public List<ProgramDeviceType> getDeviceTypes()
         {
-            List<ProgramDeviceType> list = new List<ProgramDeviceType>();
+            List<ProgramDeviceType> deviceTypes = new List<ProgramDeviceType>();
             for (int i = 0; i < this.programs.Count; i++)
             {
                 Program program = this.programs[i];
-                if (!list.Contains(program.DeviceType))
+                if (!deviceTypes.Contains(program.DeviceType))
                 {
-                    Program program2 = this.programs[i];
-                    list.Add(program2.DeviceType);
+                    Program entry = this.programs[i];
+                    deviceTypes.Add(entry.DeviceType);
                 }
             }
-            return list;
+            return deviceTypes;
         }
 
         /// <summary>
@@ -1905,19 +1905,19 @@ namespace ZendaNix.ErgoStick
         {
             get
             {
-                int num = 0;
+                int age = 0;
                 if (birthdate.HasValue)
                 {
-                    num = DateTime.Now.Year - birthdate.Value.Year;
+                    age = DateTime.Now.Year - birthdate.Value.Year;
                     int day = Math.Min(birthdate.Value.Day, DateTime.DaysInMonth(DateTime.Now.Year, birthdate.Value.Month));
                     DateTime time = new DateTime(DateTime.Now.Year, birthdate.Value.Month, day);
                     TimeSpan span = DateTime.Today - time;
                     if (span.Days < 0)
                     {
-                        num--;
+                        age--;
                     }
                 }
-                return num;
+                return age;
             }
         }
     }
