@@ -10,16 +10,16 @@ namespace GARVATRO.Device {
 		/// "12" and leaves "34".
 		/// </summary>
 		public static string Get1Parameter(ref string sges, char cTRENN = ',') {
-			int num = sges.IndexOf(cTRENN);
-			if (num == -1) {
-				num = sges.Length;
+			int separatorIndex = sges.IndexOf(cTRENN);
+			if (separatorIndex == -1) {
+				separatorIndex = sges.Length;
 			}
-			var retval = sges.Substring(0, num);
-			if (num + 1 >= sges.Length) {
+			var retval = sges.Substring(0, separatorIndex);
+			if (separatorIndex + 1 >= sges.Length) {
 				sges = "";
 				return retval;
 			}
-			sges = sges.Substring(num + 1, sges.Length - num - 1);
+			sges = sges.Substring(separatorIndex + 1, sges.Length - separatorIndex - 1);
 			return retval;
 		}
 
@@ -30,8 +30,8 @@ namespace GARVATRO.Device {
 		/// failure and the result is then 0.
 		/// </summary>
 		public static int ExtractIntegerValue(ref int Start, ref string s) {
-			int num = 0;
-			bool flag = false;
+			int value = 0;
+			bool negative = false;
 			if (Start < 0) {
 				Start = -1;
 			}
@@ -48,23 +48,23 @@ namespace GARVATRO.Device {
 					}
 					else if (s[Start] == '-') {
 						Start++;
-						flag = true;
+						negative = true;
 					}
 					if ((Start >= s.Length) || (s[Start] < '0') || (s[Start] > '9')) {
 						Start = -Start;
 					}
 					else {
 						while ((Start < s.Length) && ((s[Start] >= '0') && (s[Start] <= '9'))) {
-							num = (num * 10) + (s[Start] - '0');
+							value = (value * 10) + (s[Start] - '0');
 							Start++;
 						}
 					}
 				}
 			}
-			if (flag) {
-				num = -num;
+			if (negative) {
+				value = -value;
 			}
-			return num;
+			return value;
 		}
 		/// <summary>
 		/// Rounds half away from zero at the given decimal place, e.g. Round(2.345, 2) gives 2.35
@@ -86,13 +86,13 @@ namespace GARVATRO.Device {
 		/// gives 12. There is no overflow check.
 		/// </summary>
 		public static int StringToIntBin(string numText) {
-			int num = 0;
-			bool num2 = false;
+			int value = 0;
+			bool negative = false;
 			int length = numText.Length;
 			for (int i = 0; i < length; i++) {
 				char c = numText[i];
 				if ((i == 0) && (c == '-')) {
-					num2 = true;
+					negative = true;
 				}
 				else {
 					if (c == ' ') {
@@ -101,14 +101,14 @@ namespace GARVATRO.Device {
 					if ((c < '0') || (c > '9')) {
 						break;
 					}
-					num *= 10;
-					num += c - '0';
+					value *= 10;
+					value += c - '0';
 				}
 			}
-			if (!num2) {
-				return num;
+			if (!negative) {
+				return value;
 			}
-			return num * -1;
+			return value * -1;
 		}
 		/// <summary>
 		/// Empty text or text containing "ERROR" gives 0, and any negative value is reported as -1.
@@ -117,11 +117,11 @@ namespace GARVATRO.Device {
 			if (((s == "") || (s.IndexOf("ERROR") > -1))) {
 				return 0;
 			}
-			int num = StringToIntBin(s);
-			if (num < 0) {
-				num = -1;
+			int value = StringToIntBin(s);
+			if (value < 0) {
+				value = -1;
 			}
-			return num;
+			return value;
 		}
 		public static int iExtractCAwert(string s) {
 			if (((s == "") || (s.IndexOf("ERROR") > -1))) {
@@ -147,13 +147,13 @@ namespace GARVATRO.Device {
 			return (uint)((DateTime.UtcNow.Ticks - firstTickCount) / 10000);
 		}
 		public static int GetTickCountDiff(uint dwStart) {
-			uint num = GetTickCount();
-			if (num >= dwStart) {
+			uint now = GetTickCount();
+			if (now >= dwStart) {
 				// The 0x0fffffff mask keeps the difference positive and limits it to roughly 3.1
 				// days.
-				return (int)(num - dwStart) & 0x0fffffff;
+				return (int)(now - dwStart) & 0x0fffffff;
 			}
-			return -((int)(dwStart - num) & 0x0fffffff);
+			return -((int)(dwStart - now) & 0x0fffffff);
 		}
 
 
