@@ -70,8 +70,8 @@ namespace GARVATRO.DataModel
 			set
 			{
 				// Notifies only on a real change, so setting the same value raises no events.
-				bool flag = value != this._visibleByTraining;
-				if (flag)
+				bool changed = value != this._visibleByTraining;
+				if (changed)
 				{
 					this._visibleByTraining = value;
 					this.OnPropertyChanged("VisibleByTraining");
@@ -87,8 +87,8 @@ namespace GARVATRO.DataModel
 			}
 			set
 			{
-				bool flag = value != this._visibleBySettings;
-				if (flag)
+				bool changed = value != this._visibleBySettings;
+				if (changed)
 				{
 					this._visibleBySettings = value;
 					this.OnPropertyChanged("VisibleBySettings");
@@ -104,8 +104,8 @@ namespace GARVATRO.DataModel
 			}
 			set
 			{
-				bool flag = value != this._caption;
-				if (flag)
+				bool changed = value != this._caption;
+				if (changed)
 				{
 					this._caption = value;
 					this.OnPropertyChanged("Caption");
@@ -168,8 +168,8 @@ namespace GARVATRO.DataModel
 			// Rebuilds the list from scratch, dropping ghost entries as well. A count of 0 or less
 			// leaves it empty.
 			this._userValues.Clear();
-			int num = count - 1;
-			for (int i = 0; i <= num; i++)
+			int lastIndex = count - 1;
+			for (int i = 0; i <= lastIndex; i++)
 			{
 				this._userValues.Add(new TrainingUserValue(this, false));
 			}
@@ -243,15 +243,15 @@ namespace GARVATRO.DataModel
 				try
 				{
 					int currentCameraPlayer = GARVATRODataModel.Instance.CurrentCameraPlayer;
-					bool flag = currentCameraPlayer >= 0 && currentCameraPlayer < GARVATRODataModel.Instance.UserPositions.Count;
-					if (flag)
+					bool playerInRange = currentCameraPlayer >= 0 && currentCameraPlayer < GARVATRODataModel.Instance.UserPositions.Count;
+					if (playerInRange)
 					{
 						// Two-step mapping: camera player index selects a position, whose
 						// ValueIndex selects the entry here. Either index out of range yields
 						// null, never an exception; e.g. 3 entries and ValueIndex 3 gives null.
 						int valueIndex = GARVATRODataModel.Instance.UserPositions[currentCameraPlayer].ValueIndex;
-						bool flag2 = valueIndex >= 0 && valueIndex < this._userValues.Count;
-						if (flag2)
+						bool valueInRange = valueIndex >= 0 && valueIndex < this._userValues.Count;
+						if (valueInRange)
 						{
 							result = this._userValues[valueIndex];
 						}
@@ -272,9 +272,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 0;
+				bool hasEntry = this._userValues.Count > 0;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[0];
 				}
@@ -289,9 +289,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 1;
+				bool hasEntry = this._userValues.Count > 1;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[1];
 				}
@@ -306,9 +306,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 2;
+				bool hasEntry = this._userValues.Count > 2;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[2];
 				}
@@ -323,9 +323,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 3;
+				bool hasEntry = this._userValues.Count > 3;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[3];
 				}
@@ -340,9 +340,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 4;
+				bool hasEntry = this._userValues.Count > 4;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[4];
 				}
@@ -357,9 +357,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 5;
+				bool hasEntry = this._userValues.Count > 5;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[5];
 				}
@@ -374,9 +374,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 6;
+				bool hasEntry = this._userValues.Count > 6;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[6];
 				}
@@ -391,9 +391,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 7;
+				bool hasEntry = this._userValues.Count > 7;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[7];
 				}
@@ -408,9 +408,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 8;
+				bool hasEntry = this._userValues.Count > 8;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[8];
 				}
@@ -425,9 +425,9 @@ namespace GARVATRO.DataModel
 		{
 			get
 			{
-				bool flag = this._userValues.Count > 9;
+				bool hasEntry = this._userValues.Count > 9;
 				TrainingUserValue result;
-				if (flag)
+				if (hasEntry)
 				{
 					result = this._userValues[9];
 				}
@@ -477,8 +477,8 @@ namespace GARVATRO.DataModel
 		{
 			// Camera changes arrive on the singleton, not on this object, so CurrentUser is
 			// re-raised here for bindings on this value.
-			bool flag = e.PropertyName == "CurrentCameraPlayer";
-			if (flag)
+			bool cameraChanged = e.PropertyName == "CurrentCameraPlayer";
+			if (cameraChanged)
 			{
 				this.OnPropertyChanged("CurrentUser");
 			}
