@@ -23,27 +23,27 @@ namespace GARVATRO.BingView
                 // class, so only fields visible on the runtime type can match.
                 FieldInfo[] fields = source.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
                 EventHandler eventHandler = null;
-                FieldInfo info = null;
-                foreach (FieldInfo info2 in fields)
+                FieldInfo handlerField = null;
+                foreach (FieldInfo field in fields)
                 {
-                    if (info2.Name == HandlerName)
+                    if (field.Name == HandlerName)
                     {
-                        eventHandler = (EventHandler) info2.GetValue(source);
-                        info = info2;
+                        eventHandler = (EventHandler) field.GetValue(source);
+                        handlerField = field;
                     }
                 }
                 if (eventHandler != null)
                 {
                     Delegate[] invocationList = eventHandler.GetInvocationList();
-                    List<Delegate> list = new List<Delegate>();
-                    foreach (Delegate delegate2 in invocationList)
+                    List<Delegate> toRemove = new List<Delegate>();
+                    foreach (Delegate handler in invocationList)
                     {
-                        if (delegate2.Target == target)
+                        if (handler.Target == target)
                         {
-                            list.Add(delegate2);
+                            toRemove.Add(handler);
                         }
                     }
-                    using (List<Delegate>.Enumerator enumerator = list.GetEnumerator())
+                    using (List<Delegate>.Enumerator enumerator = toRemove.GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {
@@ -53,8 +53,8 @@ namespace GARVATRO.BingView
                             eventHandler = (EventHandler) Delegate.Remove(eventHandler, value);
                         }
                     }
-                    list.Clear();
-                    info.SetValue(source, eventHandler);
+                    toRemove.Clear();
+                    handlerField.SetValue(source, eventHandler);
                 }
             }
             catch (Exception exception)
@@ -69,14 +69,14 @@ namespace GARVATRO.BingView
         /// </summary>
         public static object getFieldValue(object source, string fieldName)
         {
-            object obj2 = null;
+            object value = null;
             try
             {
                 foreach (FieldInfo info in source.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
                 {
                     if (info.Name == fieldName)
                     {
-                        obj2 = info.GetValue(source);
+                        value = info.GetValue(source);
                     }
                 }
             }
@@ -84,7 +84,7 @@ namespace GARVATRO.BingView
             {
                 Trace.WriteLine("removeDelegate: " + exception.Message);
             }
-            return obj2;
+            return value;
         }
     }
 }
