@@ -49,18 +49,18 @@ namespace GARVATRO.BingView
         /// </summary>
         private double getHeightByIndex(TileId mpTile, int x, int y)
         {
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile;
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile2;
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile3;
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile4;
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile5;
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile6;
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile7;
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile8;
-            object obj2;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile northWestTile;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile southWestTile;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile westTile;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile northEastTile;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile southEastTile;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile eastTile;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile northTile;
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile southTile;
+            object quadKey;
             // The centre tile must be available even when only a neighbour's sample is read.
-            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile17 = this.getTile(mpTile.GetRequestCode());
-            if (tile17 == null)
+            Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile centreTile = this.getTile(mpTile.GetRequestCode());
+            if (centreTile == null)
             {
                 return 0.0;
             }
@@ -68,83 +68,83 @@ namespace GARVATRO.BingView
             {
                 if (y < 0)
                 {
-                    obj2 = mpTile.GetWest().GetNorth().GetRequestCode();
-                    tile = this.getTile((string) obj2);
-                    if (tile == null)
+                    quadKey = mpTile.GetWest().GetNorth().GetRequestCode();
+                    northWestTile = this.getTile((string) quadKey);
+                    if (northWestTile == null)
                     {
                         return 0.0;
                     }
-                    return tile.AltitudeInMeters(0x100, 0x100);
+                    return northWestTile.AltitudeInMeters(0x100, 0x100);
                 }
                 if (y > 0x100)
                 {
-                    obj2 = mpTile.GetWest().GetSouth().GetRequestCode();
-                    tile2 = this.getTile((string) obj2);
-                    if (tile2 == null)
+                    quadKey = mpTile.GetWest().GetSouth().GetRequestCode();
+                    southWestTile = this.getTile((string) quadKey);
+                    if (southWestTile == null)
                     {
                         return 0.0;
                     }
-                    return tile2.AltitudeInMeters(0, 0x100);
+                    return southWestTile.AltitudeInMeters(0, 0x100);
                 }
-                obj2 = mpTile.GetWest().GetRequestCode();
-                tile3 = this.getTile((string) obj2);
-                if (tile3 == null)
+                quadKey = mpTile.GetWest().GetRequestCode();
+                westTile = this.getTile((string) quadKey);
+                if (westTile == null)
                 {
                     return 0.0;
                 }
-                return tile3.AltitudeInMeters(y, 0x100);
+                return westTile.AltitudeInMeters(y, 0x100);
             }
             if (x > 0x100)
             {
                 if (y < 0)
                 {
-                    obj2 = mpTile.GetEast().GetNorth().GetRequestCode();
-                    tile4 = this.getTile((string) obj2);
-                    if (tile4 == null)
+                    quadKey = mpTile.GetEast().GetNorth().GetRequestCode();
+                    northEastTile = this.getTile((string) quadKey);
+                    if (northEastTile == null)
                     {
                         return 0.0;
                     }
-                    return tile4.AltitudeInMeters(0x100, 0);
+                    return northEastTile.AltitudeInMeters(0x100, 0);
                 }
                 if (y > 0x100)
                 {
-                    obj2 = mpTile.GetEast().GetSouth().GetRequestCode();
-                    tile5 = this.getTile((string) obj2);
-                    if (tile5 == null)
+                    quadKey = mpTile.GetEast().GetSouth().GetRequestCode();
+                    southEastTile = this.getTile((string) quadKey);
+                    if (southEastTile == null)
                     {
                         return 0.0;
                     }
-                    return tile5.AltitudeInMeters(0, 0);
+                    return southEastTile.AltitudeInMeters(0, 0);
                 }
-                obj2 = mpTile.GetEast().GetRequestCode();
-                tile6 = this.getTile((string) obj2);
-                if (tile6 == null)
+                quadKey = mpTile.GetEast().GetRequestCode();
+                eastTile = this.getTile((string) quadKey);
+                if (eastTile == null)
                 {
                     return 0.0;
                 }
-                return tile6.AltitudeInMeters(y, 0);
+                return eastTile.AltitudeInMeters(y, 0);
             }
             if (y < 0)
             {
-                obj2 = mpTile.GetNorth().GetRequestCode();
-                tile7 = this.getTile((string) obj2);
-                if (tile7 == null)
+                quadKey = mpTile.GetNorth().GetRequestCode();
+                northTile = this.getTile((string) quadKey);
+                if (northTile == null)
                 {
                     return 0.0;
                 }
-                return tile7.AltitudeInMeters(0x100, x);
+                return northTile.AltitudeInMeters(0x100, x);
             }
             if (y > 0x100)
             {
-                obj2 = mpTile.GetSouth().GetRequestCode();
-                tile8 = this.getTile((string) obj2);
-                if (tile8 == null)
+                quadKey = mpTile.GetSouth().GetRequestCode();
+                southTile = this.getTile((string) quadKey);
+                if (southTile == null)
                 {
                     return 0.0;
                 }
-                return tile8.AltitudeInMeters(0, x);
+                return southTile.AltitudeInMeters(0, x);
             }
-            return tile17.AltitudeInMeters(y, x);
+            return centreTile.AltitudeInMeters(y, x);
         }
 
         /// <summary>
@@ -206,45 +206,45 @@ namespace GARVATRO.BingView
         public double? getHeightValue(LatLon ll, int level)
         {
             double? nullable = null;
-            PointLL ll2 = new PointLL(ll.LatitudeDegrees, ll.LongitudeDegrees);
-            string quadKey = VETS.TileToQuadKey(VETS.LLToTile(ll2, level), level);
+            PointLL llPoint = new PointLL(ll.LatitudeDegrees, ll.LongitudeDegrees);
+            string quadKey = VETS.TileToQuadKey(VETS.LLToTile(llPoint, level), level);
             Microsoft.MapPoint.Data.VirtualEarthTileDataStore.ElevationData.DemTile tile = this.getTile(quadKey);
             if (tile != null)
             {
                 TileId tileId = new TileId(quadKey);
                 Box2 latLongBoundingBox = tileId.GetLatLongBoundingBox();
                 PointLL mercLatLong = new PointLL(ll.LatitudeDegrees, ll.LongitudeDegrees);
-                PointD tiled2 = VETS.LLToMeters(mercLatLong);
+                PointD pointMeters = VETS.LLToMeters(mercLatLong);
                 Coordinate2D minCoordinate = latLongBoundingBox.MinCoordinate;
-                double x1 = minCoordinate.X;
-                Coordinate2D coordinate2 = latLongBoundingBox.MinCoordinate;
-                PointLL latLon = new PointLL(coordinate2.Y, x1);
-                PointD tiled3 = VETS.LLToMeters(latLon);
+                double minLongitude = minCoordinate.X;
+                Coordinate2D minCorner = latLongBoundingBox.MinCoordinate;
+                PointLL latLon = new PointLL(minCorner.Y, minLongitude);
+                PointD minMeters = VETS.LLToMeters(latLon);
                 Coordinate2D maxCoordinate = latLongBoundingBox.MaxCoordinate;
-                double x2 = maxCoordinate.X;
-                Coordinate2D coordinate4 = latLongBoundingBox.MaxCoordinate;
-                PointLL tll3 = new PointLL(coordinate4.Y, x2);
-                PointD tiled4 = VETS.LLToMeters(tll3);
-                double d = tiled3.X;
+                double maxLongitude = maxCoordinate.X;
+                Coordinate2D maxCorner = latLongBoundingBox.MaxCoordinate;
+                PointLL maxLatLon = new PointLL(maxCorner.Y, maxLongitude);
+                PointD maxMeters = VETS.LLToMeters(maxLatLon);
+                double d = minMeters.X;
                 // Fractional column measured in Mercator metres from the west edge. Example: with
                 // Width 257, a point a quarter of the way east gives xf = 256 * 0.25 = 64.0.
-                double xf = (double) (tile.Width - 1) * ((tiled2.X - d) / (tiled4.X - d));
-                double y = tiled4.Y;
+                double xf = (double) (tile.Width - 1) * ((pointMeters.X - d) / (maxMeters.X - d));
+                double y = maxMeters.Y;
                 // Rows count down from the north edge (the Max corner), so a point at the northern
                 // boundary gives yf = 0.
-                double yf = (((double) (tile.Height - 1)) * (y - tiled2.Y)) / (y - tiled3.Y);
+                double yf = (((double) (tile.Height - 1)) * (y - pointMeters.Y)) / (y - minMeters.Y);
                 int x = (int) Math.Floor(xf);
-                int num5 = (int) Math.Floor(yf);
-                double height = this.getHeightByIndex(tileId, x, num5);
-                double num7 = this.getHeightByIndex(tileId, x, num5 + 1);
-                double num8 = this.getHeightByIndex(tileId, x + 1, num5 + 1);
+                int row = (int) Math.Floor(yf);
+                double height = this.getHeightByIndex(tileId, x, row);
+                double lowerLeftHeight = this.getHeightByIndex(tileId, x, row + 1);
+                double lowerRightHeight = this.getHeightByIndex(tileId, x + 1, row + 1);
                 double xfrac = xf - ((double) x);
-                double yfrac = yf - ((double) num5);
+                double yfrac = yf - ((double) row);
                 double yfracn = 1.0 - yfrac;
-                double num11 = (this.getHeightByIndex(tileId, x + 1, num5) * yfracn) + (yfrac * num8);
+                double rightHeight = (this.getHeightByIndex(tileId, x + 1, row) * yfracn) + (yfrac * lowerRightHeight);
                 // Example: with xfrac 0.25 and yfrac 0.5, the two left samples each weigh 0.375
                 // and the two right samples each weigh 0.125.
-                return new double?(((height * yfracn) + (yfrac * num7)) * (((double) 1) - xfrac) + (num11 * xfrac));
+                return new double?(((height * yfracn) + (yfrac * lowerLeftHeight)) * (((double) 1) - xfrac) + (rightHeight * xfrac));
             }
             return nullable;
         }
