@@ -136,9 +136,9 @@ namespace GARVATRO.BingView
                 {
                     lineActor.MaxSegmentVisibility = maxSegmentVisibility;
                 }
-                foreach (LineActor lineActor2 in secondaryLineActors)
+                foreach (LineActor secondaryActor in secondaryLineActors)
                 {
-                    lineActor2.MaxSegmentVisibility = maxSegmentVisibility;
+                    secondaryActor.MaxSegmentVisibility = maxSegmentVisibility;
                 }
             }
         }
@@ -163,33 +163,33 @@ namespace GARVATRO.BingView
                 return double.NaN;
             }
             double distance = 0.0;
-            var num = double.MinValue;
+            var previousAltitude = double.MinValue;
             for (var i = 0; i < lineActors[index].Points.Count; i++)
             {
                 if (lineActors[index].Points[i].RenderPoint)
                 {
                     var distanceFromStart = lineActors[index].Points[i].DistanceFromStart;
                     var altitude = lineActors[index].Points[i].Position.Altitude;
-                    if (num == double.MinValue)
+                    if (previousAltitude == double.MinValue)
                     {
                         distance = distanceFromStart;
-                        num = altitude;
+                        previousAltitude = altitude;
                     }
                     // If the first rendered point already lies beyond dist, distance equals
-                    // distanceFromStart and num3 is zero, so the division yields NaN.
+                    // distanceFromStart and span is zero, so the division yields NaN.
                     if (distanceFromStart > dist)
                     {
                         // The loop stops at the first rendered point whose distance passes dist,
-                        // so num3 is the gap between two neighbouring rendered points. Both
+                        // so span is the gap between two neighbouring rendered points. Both
                         // branches give the same linear interpolation. Example: points at 100 m /
                         // 10 m and 200 m / 30 m with dist 150 give 20 m.
-                        var num3 = distanceFromStart - distance;
-                        return altitude > num
-                            ? (altitude - num) * (dist - distance) / num3 + num
-                            : (num - altitude) * (distanceFromStart - dist) / num3 + altitude;
+                        var span = distanceFromStart - distance;
+                        return altitude > previousAltitude
+                            ? (altitude - previousAltitude) * (dist - distance) / span + previousAltitude
+                            : (previousAltitude - altitude) * (distanceFromStart - dist) / span + altitude;
                     }
                     distance = distanceFromStart;
-                    num = altitude;
+                    previousAltitude = altitude;
                 }
             }
             // A dist at or past the last rendered point, or a line with no rendered points,
@@ -208,29 +208,29 @@ namespace GARVATRO.BingView
                 return double.NaN;
             }
             var distance = 0.0;
-            var num = double.MinValue;
+            var previousAltitude = double.MinValue;
             for (var i = 0; i < lineActors[0].Points.Count; i++)
             {
                 if (lineActors[0].Points[i].RenderPoint)
                 {
                     var distanceFromStart = lineActors[0].Points[i].DistanceFromStart;
                     var altitude = lineActors[0].Points[i].Position.Altitude;
-                    if (num == double.MinValue)
+                    if (previousAltitude == double.MinValue)
                     {
                         distance = distanceFromStart;
-                        num = altitude;
+                        previousAltitude = altitude;
                     }
                     if (distanceFromStart > dist)
                     {
-                        var num3 = distanceFromStart - distance;
-                        // The assignments to num only affect the value being returned; each branch
+                        var span = distanceFromStart - distance;
+                        // The assignments to previousAltitude only affect the value being returned; each branch
                         // evaluates to the interpolated height.
-                        return (altitude > num)
-                            ? (num = (altitude - num) * (dist - distance) / num3 + num)
-                            : (num = (num - altitude) * (distanceFromStart - dist) / num3 + altitude);
+                        return (altitude > previousAltitude)
+                            ? (previousAltitude = (altitude - previousAltitude) * (dist - distance) / span + previousAltitude)
+                            : (previousAltitude = (previousAltitude - altitude) * (distanceFromStart - dist) / span + altitude);
                     }
                     distance = distanceFromStart;
-                    num = altitude;
+                    previousAltitude = altitude;
                 }
             }
             return 0.0;
@@ -246,10 +246,10 @@ namespace GARVATRO.BingView
             {
                 lineActors[i].remove();
                 Host.Actors.Remove(lineActors[i]);
-                var obj = lineActors[i] as IDisposable;
-                if (obj != null)
+                var disposable = lineActors[i] as IDisposable;
+                if (disposable != null)
                 {
-                    obj.Dispose();
+                    disposable.Dispose();
                 }
             }
             lineActors.Clear();
@@ -265,10 +265,10 @@ namespace GARVATRO.BingView
             {
                 secondaryLineActors[i].remove();
                 Host.Actors.Remove(secondaryLineActors[i]);
-                var obj = secondaryLineActors[i] as IDisposable;
-                if (obj != null)
+                var disposable = secondaryLineActors[i] as IDisposable;
+                if (disposable != null)
                 {
-                    obj.Dispose();
+                    disposable.Dispose();
                 }
             }
             secondaryLineActors.Clear();
@@ -285,10 +285,10 @@ namespace GARVATRO.BingView
             {
                 lineActors[index].remove();
                 Host.Actors.Remove(lineActors[index]);
-                var obj = lineActors[index] as IDisposable;
-                if (obj != null)
+                var disposable = lineActors[index] as IDisposable;
+                if (disposable != null)
                 {
-                    obj.Dispose();
+                    disposable.Dispose();
                 }
             }
             // Line width 2.0, against 1.0 for secondary lines. Edit points follow UseEditPoints as
@@ -334,7 +334,7 @@ namespace GARVATRO.BingView
         /// </summary>
         public void loadTXTFile(string filename)
         {
-            var num3 = 0.0;
+            var elevation = 0.0;
 
             var reader = File.OpenText(filename);
 
@@ -343,23 +343,23 @@ namespace GARVATRO.BingView
                 NumberDecimalSeparator = "."
             };
             var list = new List<LatLonAlt>();
-            string str;
+            string line;
 
             do
             {
-                str = reader.ReadLine();
-                if (str != null)
+                line = reader.ReadLine();
+                if (line != null)
                 {
-                    var num = Convert.ToDouble(str.Substring(0, str.IndexOf(',')), info);
-                    var num2 = Convert.ToDouble(str.Substring(str.IndexOf(',') + 1), info);
-                    var latLon = LatLon.CreateUsingDegrees(num, num2);
-                    num3 = Host.WorldEngine.GetSurfaceElevation(latLon);
+                    var latitude = Convert.ToDouble(line.Substring(0, line.IndexOf(',')), info);
+                    var longitude = Convert.ToDouble(line.Substring(line.IndexOf(',') + 1), info);
+                    var latLon = LatLon.CreateUsingDegrees(latitude, longitude);
+                    elevation = Host.WorldEngine.GetSurfaceElevation(latLon);
                     // Points are put 5 m above the sampled terrain so the track is drawn over the
                     // surface rather than inside it.
-                    var item = LatLonAlt.CreateUsingDegrees(num, num2, num3 + 5.0);
+                    var item = LatLonAlt.CreateUsingDegrees(latitude, longitude, elevation + 5.0);
                     list.Add(item);
                 }
-            } while (str != null);
+            } while (line != null);
             reader.Close();
             var points = new Vector3D[list.Count];
             for (var i = 0; i < list.Count; i++)
@@ -392,24 +392,24 @@ namespace GARVATRO.BingView
                 var elementsByTagName = document.DocumentElement.GetElementsByTagName("trk");
                 if (elementsByTagName.Count > 0)
                 {
-                    var local = (XmlElement)elementsByTagName[0];
-                    elementsByTagName = local.GetElementsByTagName("name");
+                    var element = (XmlElement)elementsByTagName[0];
+                    elementsByTagName = element.GetElementsByTagName("name");
                     string name = "";
                     if (elementsByTagName.Count > 0)
                         name = ((XmlElement)elementsByTagName[0]).InnerText;
-                    elementsByTagName = local.GetElementsByTagName("trkseg");
-                    local = (XmlElement)elementsByTagName[0];
+                    elementsByTagName = element.GetElementsByTagName("trkseg");
+                    element = (XmlElement)elementsByTagName[0];
                     var list = new List<LatLonAlt>();
-                    for (var i = 0; i < local.ChildNodes.Count; i++)
+                    for (var i = 0; i < element.ChildNodes.Count; i++)
                     {
-                        var newChild = local.ChildNodes[i];
+                        var trackPoint = element.ChildNodes[i];
 
-                        var num2 = Convert.ToDouble(newChild.Attributes["lat"].Value, info);
-                        var num = Convert.ToDouble(newChild.Attributes["lon"].Value, info);
+                        var latitude = Convert.ToDouble(trackPoint.Attributes["lat"].Value, info);
+                        var longitude = Convert.ToDouble(trackPoint.Attributes["lon"].Value, info);
 
-                        var latLon = LatLon.CreateUsingDegrees(num2, num);
-                        var num3 = Host.WorldEngine.GetSurfaceElevation(latLon);
-                        var item = LatLonAlt.CreateUsingDegrees(num2, num, num3 + 5.0);
+                        var latLon = LatLon.CreateUsingDegrees(latitude, longitude);
+                        var elevation = Host.WorldEngine.GetSurfaceElevation(latLon);
+                        var item = LatLonAlt.CreateUsingDegrees(latitude, longitude, elevation + 5.0);
                         list.Add(item);
                     }
                     var points = new Vector3D[list.Count];
@@ -443,71 +443,71 @@ namespace GARVATRO.BingView
 
                     XmlDocument doc;
                     XmlAttribute attribute;
-                    XmlElement newChild, newChild2, newChild3, newChild4;
+                    XmlElement element, gpx, trackSegment, section;
 
                     // init and version
                     doc = new XmlDocument();
                     XmlProcessingInstruction xpi = doc.CreateProcessingInstruction("xml", "version=\"1.0\" encoding=\"utf-8\"");
                     doc.AppendChild(xpi);
 
-                    newChild2 = doc.CreateElement("gpx");
+                    gpx = doc.CreateElement("gpx");
                     attribute = doc.CreateAttribute("xmlns");
                     attribute.Value = "http://www.topografix.com/GPX/1/1";
-                    newChild2.Attributes.Append(attribute);
+                    gpx.Attributes.Append(attribute);
                     attribute = doc.CreateAttribute("creator");
                     attribute.Value = "GARVATRO";
-                    newChild2.Attributes.Append(attribute);
+                    gpx.Attributes.Append(attribute);
                     attribute = doc.CreateAttribute("version");
                     attribute.Value = "1.1";
-                    newChild2.Attributes.Append(attribute);
+                    gpx.Attributes.Append(attribute);
 
                     // metadata
-                    newChild4 = doc.CreateElement("metadata");
+                    section = doc.CreateElement("metadata");
 
-                    newChild = doc.CreateElement("name");
+                    element = doc.CreateElement("name");
                     // Name is the plug-in name "LinePlugIn", not the name of the line.
-                    newChild.AppendChild(doc.CreateTextNode(Name));
-                    newChild4.AppendChild(newChild);
+                    element.AppendChild(doc.CreateTextNode(Name));
+                    section.AppendChild(element);
 
-                    newChild = doc.CreateElement("copyright");
+                    element = doc.CreateElement("copyright");
                     attribute = doc.CreateAttribute("author");
                     attribute.Value = "GARVATRO";
-                    newChild.Attributes.Append(attribute);
-                    newChild4.AppendChild(newChild);
+                    element.Attributes.Append(attribute);
+                    section.AppendChild(element);
 
-                    newChild2.AppendChild(newChild4);
+                    gpx.AppendChild(section);
 
                     // path
-                    newChild4 = doc.CreateElement("trk");
+                    section = doc.CreateElement("trk");
 
-                    newChild = doc.CreateElement("name");
-                    newChild.AppendChild(doc.CreateTextNode(Name));
-                    newChild4.AppendChild(newChild);
+                    element = doc.CreateElement("name");
+                    element.AppendChild(doc.CreateTextNode(Name));
+                    section.AppendChild(element);
 
-                    newChild3 = doc.CreateElement("trkseg");
+                    trackSegment = doc.CreateElement("trkseg");
                     for (var i = 0; i < lineActors[0].Points.Count; i++)
                     {
                         var latLon = lineActors[0].Points[i].Position;
-                        newChild = doc.CreateElement("trkpt");
+                        element = doc.CreateElement("trkpt");
                         attribute = doc.CreateAttribute("lat");
                         attribute.Value = latLon.LatitudeDegrees.ToString(info);
-                        newChild.Attributes.Append(attribute);
+                        element.Attributes.Append(attribute);
                         attribute = doc.CreateAttribute("lon");
                         attribute.Value = latLon.LongitudeDegrees.ToString(info);
-                        newChild.Attributes.Append(attribute);
+                        element.Attributes.Append(attribute);
 
                         var elevation = doc.CreateElement("ele");
                         // The altitude written includes the 5 m lift added on load, so each save
                         // and reload cycle does not strip it back off.
                         elevation.AppendChild(doc.CreateTextNode(latLon.AltitudeAboveSeaLevel.ToString(info)));
-                        newChild.AppendChild(elevation);
-                        newChild3.AppendChild(newChild);
+                        element.AppendChild(elevation);
+                        trackSegment.AppendChild(element);
                     }
-                    newChild4.AppendChild(newChild3);
+                    section.AppendChild(trackSegment);
 
-                    newChild2.AppendChild(newChild4);
+                    gpx.AppendChild(section);
 
-                    doc.AppendChild(newChild2);
+                    doc.AppendChild(gpx);
                     doc.Save(filename);
                 }
             }
@@ -524,9 +524,9 @@ namespace GARVATRO.BingView
         public LinePlugIn(Host host)
             : base(host)
         {
-            // flag stays false only if an initializer throws; in that case the finally block
+            // initialized stays false only if an initializer throws; in that case the finally block
             // disposes the partially built plug-in.
-            var flag = false;
+            var initialized = false;
             try
             {
                 useEditPoints = false;
@@ -542,11 +542,11 @@ namespace GARVATRO.BingView
                 // A value of -1 is passed unchanged to every LineActor created afterwards.
                 maxSegmentVisibility = -1.0;
 
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     Dispose(true);
                 }
