@@ -93,14 +93,14 @@ namespace GARVATRO.BingView
 
                 // Looks 1% further along the path to get the direction of travel at this point.
                 Microsoft.MapPoint.Rendering3D.LatLonAlt pos = path.GetPosition(percentComplete + 0.01);
-                Vector3D vct3 = ((Microsoft.MapPoint.Geometry.VectorMath.Position)viewpoint.Position).Vector;
-                forward = pos.GetVector() - vct3;
+                Vector3D cameraVector = ((Microsoft.MapPoint.Geometry.VectorMath.Position)viewpoint.Position).Vector;
+                forward = pos.GetVector() - cameraVector;
                 // Near the end of the path the point 1% ahead can coincide with the current one,
                 // giving a near-zero direction; the point 1% behind is used instead.
                 if (forward.Length() < 0.01)
                 {
-                    Microsoft.MapPoint.Rendering3D.LatLonAlt pos2 = path.GetPosition(percentComplete - 0.01);
-                    forward = ((Microsoft.MapPoint.Geometry.VectorMath.Position)viewpoint.Position).Vector - pos2.GetVector();
+                    Microsoft.MapPoint.Rendering3D.LatLonAlt behind = path.GetPosition(percentComplete - 0.01);
+                    forward = ((Microsoft.MapPoint.Geometry.VectorMath.Position)viewpoint.Position).Vector - behind.GetVector();
                 }
                 // The ellipsoid normal at the camera's location serves as "up", so the camera
                 // stays level with the ground.
@@ -125,47 +125,47 @@ namespace GARVATRO.BingView
             // the new leg.
             GeodeticViewpoint lastPointVP = path.GetPoint(path.PointCount - 1);
             GeodeticViewpoint startPointVP;
-            double num;
+            double viewDistance;
             GeodeticViewpoint endPointVP;
             RollPitchYaw captureRPY;
-            Vector3D vector3d;
-            RollPitchYaw rpy2;
+            Vector3D minVector;
+            RollPitchYaw endRPY;
             Vector3D forward;
             Vector3D up;
-            Vector3D vector3;
-            Vector3D vector2;
+            Vector3D farVector;
+            Vector3D maxVector;
             double fovY = base.Camera.FieldOfViewY;
             double aspectRatio = base.Camera.AspectRatio;
-            Coordinate2D coordinate2 = box.MinCoordinate;
-            Microsoft.MapPoint.Rendering3D.LatLonAlt lla3 = new Microsoft.MapPoint.Rendering3D.LatLonAlt(coordinate2);
-            Coordinate2D coordinate2D2 = box.MaxCoordinate;
-            Microsoft.MapPoint.Rendering3D.LatLonAlt lla4 = new Microsoft.MapPoint.Rendering3D.LatLonAlt(coordinate2D2);
+            Coordinate2D minCoordinate = box.MinCoordinate;
+            Microsoft.MapPoint.Rendering3D.LatLonAlt minCorner = new Microsoft.MapPoint.Rendering3D.LatLonAlt(minCoordinate);
+            Coordinate2D maxCoordinate = box.MaxCoordinate;
+            Microsoft.MapPoint.Rendering3D.LatLonAlt maxCorner = new Microsoft.MapPoint.Rendering3D.LatLonAlt(maxCoordinate);
             // Box centre at ground level; this is both the final target and the "up" reference
             // vector.
-            Microsoft.MapPoint.Rendering3D.LatLonAlt latLonAlt = Microsoft.MapPoint.Rendering3D.LatLonAlt.CreateUsingDegrees((lla4.LatitudeDegrees + lla3.LatitudeDegrees) * 0.5, (lla4.LongitudeDegrees + lla3.LongitudeDegrees) * 0.5, 0.0);
+            Microsoft.MapPoint.Rendering3D.LatLonAlt latLonAlt = Microsoft.MapPoint.Rendering3D.LatLonAlt.CreateUsingDegrees((maxCorner.LatitudeDegrees + minCorner.LatitudeDegrees) * 0.5, (maxCorner.LongitudeDegrees + minCorner.LongitudeDegrees) * 0.5, 0.0);
             // Corner at the box's max latitude and min longitude, used to measure the box's width
             // and height.
-            Microsoft.MapPoint.Rendering3D.LatLonAlt farPoint = Microsoft.MapPoint.Rendering3D.LatLonAlt.CreateUsingDegrees(lla4.LatitudeDegrees, lla3.LongitudeDegrees, 0.0);
+            Microsoft.MapPoint.Rendering3D.LatLonAlt farPoint = Microsoft.MapPoint.Rendering3D.LatLonAlt.CreateUsingDegrees(maxCorner.LatitudeDegrees, minCorner.LongitudeDegrees, 0.0);
 
-            vector3 = farPoint.GetVector();
-            vector3d = lla3.GetVector();
-            vector2 = lla4.GetVector();
+            farVector = farPoint.GetVector();
+            minVector = minCorner.GetVector();
+            maxVector = maxCorner.GetVector();
             up = latLonAlt.GetVector();
-            double num4 = Vector3D.Distance(vector3, vector2);
-            double num5 = Vector3D.Distance(vector3, vector3d);
+            double boxWidth = Vector3D.Distance(farVector, maxVector);
+            double frameHeight = Vector3D.Distance(farVector, minVector);
             // If the box is wider than the screen's aspect ratio, the width decides the height
             // needed. For example, with an aspect of 1.5, a box 3000 m wide and 1000 m tall needs
             // a frame height of 2000 m.
-            if ((num4 / num5) > aspectRatio)
+            if ((boxWidth / frameHeight) > aspectRatio)
             {
-                num5 = num4 / aspectRatio;
+                frameHeight = boxWidth / aspectRatio;
             }
             // Distance needed to see the frame height with 10% margin: half of it divided by
             // tan(fovY/2).
-            num = (((num5 * 1.1) * 0.5) / System.Math.Tan(fovY * 0.5));
-            if (num < 0.0)
+            viewDistance = (((frameHeight * 1.1) * 0.5) / System.Math.Tan(fovY * 0.5));
+            if (viewDistance < 0.0)
             {
-                num = -num;
+                viewDistance = -viewDistance;
             }
             startPointVP = new GeodeticViewpoint();
             Vector3D a = ((Microsoft.MapPoint.Geometry.VectorMath.Position)lastPointVP.Position).Vector;
@@ -173,21 +173,21 @@ namespace GARVATRO.BingView
             // lies halfway along it.
             forward = up - a;
             forward.Normalize();
-            double num6 = Vector3D.Distance(((Microsoft.MapPoint.Geometry.VectorMath.Position)lastPointVP.Position).Vector, up);
-            Vector3D v = forward * (num6 * 0.5);
-            Vector3D vector9 = a + v;
-            Microsoft.MapPoint.Rendering3D.LatLonAlt alt = new Microsoft.MapPoint.Rendering3D.LatLonAlt(vector9);
+            double flightDistance = Vector3D.Distance(((Microsoft.MapPoint.Geometry.VectorMath.Position)lastPointVP.Position).Vector, up);
+            Vector3D v = forward * (flightDistance * 0.5);
+            Vector3D midpoint = a + v;
+            Microsoft.MapPoint.Rendering3D.LatLonAlt alt = new Microsoft.MapPoint.Rendering3D.LatLonAlt(midpoint);
             // The mid-flight altitude grows in steps with the length of the flight, so longer
             // flights rise higher and show more of the globe.
-            if (num6 < 100000.0)
+            if (flightDistance < 100000.0)
             {
                 alt.Altitude = 100000.0;
             }
-            else if (num6 < 500000.0)
+            else if (flightDistance < 500000.0)
             {
                 alt.Altitude = 500000.0;
             }
-            else if (num6 < 1000000.0)
+            else if (flightDistance < 1000000.0)
             {
                 alt.Altitude = 1000000.0;
             }
@@ -204,10 +204,10 @@ namespace GARVATRO.BingView
             endPointVP = new GeodeticViewpoint();
             // A further 10% margin is added, and the altitude is lifted by baseheight above the
             // ground.
-            latLonAlt.Altitude = (num * 1.1) + baseheight;            
+            latLonAlt.Altitude = (viewDistance * 1.1) + baseheight;            
             endPointVP.Position.Location = latLonAlt;
-            rpy2 = new RollPitchYaw(0.0, -System.Math.PI * 0.5, 0.0);
-            endPointVP.LocalOrientation.RollPitchYaw = rpy2;
+            endRPY = new RollPitchYaw(0.0, -System.Math.PI * 0.5, 0.0);
+            endPointVP.LocalOrientation.RollPitchYaw = endRPY;
             path.AddPoint(endPointVP);
         }
 
