@@ -52,17 +52,17 @@ namespace GARVATRO.BingView
             this.graphicsObject = null;
             if (texture != null)
             {
-                Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject obj2 = new Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject();
-                this.graphicsObject = obj2;
-                obj2.AlphaEnabled = true;
+                Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject icon = new Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject();
+                this.graphicsObject = icon;
+                icon.AlphaEnabled = true;
                 this.graphicsObject.ZBufferEnabled = true;
                 this.graphicsObject.Animation = false;
                 this.graphicsObject.Texture = texture;
-                Vector3D vd = startPosition.GetVector();
-                this.graphicsObject.Position = vd;
-                double num = this.texSize;
-                Vector2D vd2 = new Vector2D(num, num);
-                this.graphicsObject.Scale = vd2;
+                Vector3D iconPosition = startPosition.GetVector();
+                this.graphicsObject.Position = iconPosition;
+                double iconSize = this.texSize;
+                Vector2D iconScale = new Vector2D(iconSize, iconSize);
+                this.graphicsObject.Scale = iconScale;
                 // The cast value 2 selects a camera-facing mode; the rotation is still set each
                 // frame in Render.
                 this.graphicsObject.FaceCamera = (Microsoft.MapPoint.Rendering3D.GraphicsProxy.FaceCamera) 2;
@@ -71,16 +71,16 @@ namespace GARVATRO.BingView
             this.graphicsObjectText = null;
             if (name != null)
             {
-                Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject obj3 = new Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject();
-                this.graphicsObjectText = obj3;
-                obj3.AlphaEnabled = true;
+                Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject label = new Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject();
+                this.graphicsObjectText = label;
+                label.AlphaEnabled = true;
                 this.graphicsObjectText.ZBufferEnabled = true;
                 this.graphicsObjectText.Animation = false;
                 this.graphicsObjectText.Texture = name;
-                Vector3D vd3 = startPosition.GetVector();
-                this.graphicsObjectText.Position = vd3;
-                Vector2D vd4 = new Vector2D((double) name.Width, (double) name.Width);
-                this.graphicsObjectText.Scale = vd4;
+                Vector3D labelPosition = startPosition.GetVector();
+                this.graphicsObjectText.Position = labelPosition;
+                Vector2D labelScale = new Vector2D((double) name.Width, (double) name.Width);
+                this.graphicsObjectText.Scale = labelScale;
                 this.graphicsObjectText.FaceCamera = (Microsoft.MapPoint.Rendering3D.GraphicsProxy.FaceCamera) 2;
                 this.graphicsObjectText.ProjectionEnabled = true;
             }
@@ -118,18 +118,18 @@ namespace GARVATRO.BingView
             Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject graphicsObjectText = this.graphicsObjectText;
             if (graphicsObjectText != null)
             {
-                Microsoft.MapPoint.Rendering3D.GraphicsProxy.Texture texture2 = graphicsObjectText.Texture;
+                Microsoft.MapPoint.Rendering3D.GraphicsProxy.Texture labelTexture = graphicsObjectText.Texture;
                 this.graphicsObjectText.Texture = null;
                 Helper.removeDelegate(device, this.graphicsObjectText, "Graphics3DDeviceLost");
                 Helper.removeDelegate(device, this.graphicsObjectText, "Graphics3DDeviceReset");
-                IDisposable disposable2 = this.graphicsObjectText as IDisposable;
-                if (disposable2 != null)
+                IDisposable labelDisposable = this.graphicsObjectText as IDisposable;
+                if (labelDisposable != null)
                 {
-                    disposable2.Dispose();
+                    labelDisposable.Dispose();
                 }
-                if (texture2 != null)
+                if (labelTexture != null)
                 {
-                    texture2.Dispose();
+                    labelTexture.Dispose();
                 }
             }
             this.graphicsObjectText = null;
@@ -159,8 +159,8 @@ namespace GARVATRO.BingView
             }
             if (this.graphicsObject != null)
             {
-                Vector3D vd = this.position.GetVector();
-                this.graphicsObject.Position = vd;
+                Vector3D iconVector = this.position.GetVector();
+                this.graphicsObject.Position = iconVector;
             }
             if (this.graphicsObjectText != null)
             {
@@ -168,8 +168,8 @@ namespace GARVATRO.BingView
                 // The label sits above the icon: half the label size plus half the icon size above
                 // the icon's center.
                 position.Altitude += (this.oldTextScale * 0.5) + (this.oldScale * 0.5);
-                Vector3D vd2 = position.GetVector();
-                this.graphicsObjectText.Position = vd2;
+                Vector3D labelVector = position.GetVector();
+                this.graphicsObjectText.Position = labelVector;
             }
         }
 
@@ -177,66 +177,66 @@ namespace GARVATRO.BingView
         {
             // This assumes an icon texture was given at construction; otherwise graphicsObject is
             // null here. The old texture is disposed because the actor owns it.
-            Microsoft.MapPoint.Rendering3D.GraphicsProxy.Texture texture2 = this.graphicsObject.Texture;
+            Microsoft.MapPoint.Rendering3D.GraphicsProxy.Texture oldTexture = this.graphicsObject.Texture;
             this.graphicsObject.Texture = texture;
-            if (texture2 != null)
+            if (oldTexture != null)
             {
-                texture2.Dispose();
+                oldTexture.Dispose();
             }
         }
 
         public override void Render(SceneState sceneState)
         {
             RenderQueues data = sceneState.GetData<RenderQueues>();
-            CameraData data2 = sceneState.GetData<CameraData>();
+            CameraData cameraData = sceneState.GetData<CameraData>();
             if (this.graphicsObject != null)
             {
-                Vector3D vector = data2.Snapshot.Position.Vector;
+                Vector3D vector = cameraData.Snapshot.Position.Vector;
                 Vector3D position = this.graphicsObject.Position;
-                RollPitchYaw yaw = data2.Snapshot.LocalOrientation.RollPitchYaw;
+                RollPitchYaw yaw = cameraData.Snapshot.LocalOrientation.RollPitchYaw;
                 // Adding half a turn to the camera yaw makes the billboard's front face the
                 // camera.
-                RollPitchYaw yaw2 = new RollPitchYaw(0.0, 0.0, yaw.Yaw + 3.1415926535897931);
-                this.graphicsObject.RollPitchYaw = yaw2;
-                double num = Vector3D.Distance(vector, position);
+                RollPitchYaw facing = new RollPitchYaw(0.0, 0.0, yaw.Yaw + 3.1415926535897931);
+                this.graphicsObject.RollPitchYaw = facing;
+                double distance = Vector3D.Distance(vector, position);
                 // Beyond 20,000 units from the camera, neither the icon nor the label is drawn or
                 // rescaled. The label is only drawn when an icon exists.
-                if (num < 20000.0)
+                if (distance < 20000.0)
                 {
-                    this.SetScale(num);
+                    this.SetScale(distance);
                     int key;
-                    RollPitchYaw yaw3 = data2.Snapshot.LocalOrientation.RollPitchYaw;
+                    RollPitchYaw cameraRpy = cameraData.Snapshot.LocalOrientation.RollPitchYaw;
                     // Once the camera looks down steeper than 70 degrees (-1.2217 rad), the
                     // billboards are tipped a quarter turn so they lie flat and stay readable from
                     // above.
-                    if (yaw3.Pitch >= -1.2217304763960306)
+                    if (cameraRpy.Pitch >= -1.2217304763960306)
                     {
-                        RollPitchYaw yaw5 = data2.Snapshot.LocalOrientation.RollPitchYaw;
-                        RollPitchYaw yaw6 = new RollPitchYaw(0.0, 0.0, yaw5.Yaw + 3.1415926535897931);
-                        this.graphicsObject.RollPitchYaw = yaw6;
+                        RollPitchYaw uprightCameraRpy = cameraData.Snapshot.LocalOrientation.RollPitchYaw;
+                        RollPitchYaw upright = new RollPitchYaw(0.0, 0.0, uprightCameraRpy.Yaw + 3.1415926535897931);
+                        this.graphicsObject.RollPitchYaw = upright;
                         // The distance, truncated to int, is the sort key for the alpha queue, so
                         // farther transparent objects order correctly.
-                        key = (int) num;
+                        key = (int) distance;
                         data.AddAlphaRenderable(key, this.graphicsObject);
                         if (this.graphicsObjectText != null)
                         {
-                            RollPitchYaw yaw7 = data2.Snapshot.LocalOrientation.RollPitchYaw;
-                            RollPitchYaw yaw8 = new RollPitchYaw(0.0, 0.0, yaw7.Yaw + 3.1415926535897931);
-                            this.graphicsObjectText.RollPitchYaw = yaw8;
+                            RollPitchYaw uprightLabelCameraRpy = cameraData.Snapshot.LocalOrientation.RollPitchYaw;
+                            RollPitchYaw labelUpright = new RollPitchYaw(0.0, 0.0, uprightLabelCameraRpy.Yaw + 3.1415926535897931);
+                            this.graphicsObjectText.RollPitchYaw = labelUpright;
                         }
                     }
                     else
                     {
-                        RollPitchYaw yaw9 = data2.Snapshot.LocalOrientation.RollPitchYaw;
-                        RollPitchYaw yaw10 = new RollPitchYaw(0.0, 1.5707963267948966, yaw9.Yaw + 3.1415926535897931);
-                        this.graphicsObject.RollPitchYaw = yaw10;
-                        key = (int) num;
+                        RollPitchYaw flatCameraRpy = cameraData.Snapshot.LocalOrientation.RollPitchYaw;
+                        RollPitchYaw flat = new RollPitchYaw(0.0, 1.5707963267948966, flatCameraRpy.Yaw + 3.1415926535897931);
+                        this.graphicsObject.RollPitchYaw = flat;
+                        key = (int) distance;
                         data.AddAlphaRenderable(key, this.graphicsObject);
                         if (this.graphicsObjectText != null)
                         {
-                            RollPitchYaw yaw11 = data2.Snapshot.LocalOrientation.RollPitchYaw;
-                            RollPitchYaw yaw12 = new RollPitchYaw(0.0, 1.5707963267948966, yaw11.Yaw + 3.1415926535897931);
-                            this.graphicsObjectText.RollPitchYaw = yaw12;
+                            RollPitchYaw flatLabelCameraRpy = cameraData.Snapshot.LocalOrientation.RollPitchYaw;
+                            RollPitchYaw labelFlat = new RollPitchYaw(0.0, 1.5707963267948966, flatLabelCameraRpy.Yaw + 3.1415926535897931);
+                            this.graphicsObjectText.RollPitchYaw = labelFlat;
                         }
                     }
                     Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject graphicsObjectText = this.graphicsObjectText;
@@ -283,15 +283,15 @@ namespace GARVATRO.BingView
         {
             // The icon scale grows linearly with distance, so its on-screen size stays constant.
             // For example, at 1000 units away the scale is 80.
-            double num = distance * 0.08;
+            double scale = distance * 0.08;
             // Exact comparison just skips redundant updates when the distance has not changed.
-            if (num != this.oldScale)
+            if (scale != this.oldScale)
             {
                 Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject graphicsObject = this.graphicsObject;
                 if (graphicsObject != null)
                 {
-                    Vector2D vd = new Vector2D(num, num);
-                    graphicsObject.Scale = vd;
+                    Vector2D iconScale = new Vector2D(scale, scale);
+                    graphicsObject.Scale = iconScale;
                 }
                 Microsoft.MapPoint.Rendering3D.GraphicsProxy.BillboardGraphicsObject graphicsObjectText = this.graphicsObjectText;
                 if (graphicsObjectText != null)
@@ -299,12 +299,12 @@ namespace GARVATRO.BingView
                     double width = graphicsObjectText.Texture.Width;
                     // The label scale is its texture width as a fraction of the control width
                     // times the distance, so its on-screen size also stays roughly constant.
-                    double num2 = (width / this.fhost.Control.Width) * distance;
-                    this.oldTextScale = num2;
-                    Vector2D vd2 = new Vector2D(num2, num2);
-                    graphicsObjectText.Scale = vd2;
+                    double textScale = (width / this.fhost.Control.Width) * distance;
+                    this.oldTextScale = textScale;
+                    Vector2D labelScale = new Vector2D(textScale, textScale);
+                    graphicsObjectText.Scale = labelScale;
                 }
-                this.oldScale = num;
+                this.oldScale = scale;
             }
         }
 
@@ -328,15 +328,15 @@ namespace GARVATRO.BingView
                 this.position.Altitude = (this.oldScale * 0.5) + objectElevation + 2.0;
                 if (this.graphicsObject != null)
                 {
-                    Vector3D vd = this.position.GetVector();
-                    this.graphicsObject.Position = vd;
+                    Vector3D iconVector = this.position.GetVector();
+                    this.graphicsObject.Position = iconVector;
                 }
                 if (this.graphicsObjectText != null)
                 {
                     LatLonAlt position = this.position;
                     position.Altitude += (this.oldTextScale * 0.5) + (this.oldScale * 0.5);
-                    Vector3D vd2 = position.GetVector();
-                    this.graphicsObjectText.Position = vd2;
+                    Vector3D labelVector = position.GetVector();
+                    this.graphicsObjectText.Position = labelVector;
                 }
                 this.needheight = false;
             }
