@@ -140,45 +140,45 @@ namespace GARVATRO.BingView
         public void updateSegments(int progressIndex, LatLonAlt? progressPosition, bool useTwoColors)
         {
             this.useTwoColors = useTwoColors;
-            int num;
+            int mode;
             if (useTwoColors)
             {
                 // With a single colour, every segment is drawn in mode 1.
                 if (progressIndex < segmentIndex * LineSegment.SegmentPointCount)
                 {
-                    num = 1;
+                    mode = 1;
                 }
                 else if (progressIndex > this.SegmentEnd)
                 {
-                    num = 2;
+                    mode = 2;
                 }               
                 else
                 {
-                    num = 3;
+                    mode = 3;
                 }
             }
             else
             {
-                num = 1;
+                mode = 1;
             }
             // The strips are only rebuilt when the mode changes, except in the split mode, where
             // the split point moves each time.
-            if (num != status || num == 3)
+            if (mode != status || mode == 3)
             {
                 line1.Points.Clear();
                 line2.Points.Clear();
-                if (num == 1)
+                if (mode == 1)
                 {
                     foreach (LineActorPoint current in points)
                     {
                         line2.Points.Add(new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(current.Position.GetVector()));
                     }
                 }
-                else if (num == 2)
+                else if (mode == 2)
                 {
-                    foreach (LineActorPoint current2 in points)
+                    foreach (LineActorPoint current in points)
                     {
-                        line1.Points.Add(new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(current2.Position.GetVector()));
+                        line1.Points.Add(new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(current.Position.GetVector()));
                     }
                 }
                 else
@@ -199,7 +199,7 @@ namespace GARVATRO.BingView
                         line2.Points.Add(new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[k].Position.GetVector()));
                     }
                 }
-                status = num;
+                status = mode;
             }
         }
         /// <summary>
@@ -208,30 +208,30 @@ namespace GARVATRO.BingView
         /// </summary>
         public void updatePoint(int index)
         {
-            int num = index - segmentIndex * LineSegment.SegmentPointCount;
-            int num2 = status;
-            if (num2 != 1)
+            int localIndex = index - segmentIndex * LineSegment.SegmentPointCount;
+            int mode = status;
+            if (mode != 1)
             {
-                if (num2 != 2)
+                if (mode != 2)
                 {
-                    if (num2 == 3)
+                    if (mode == 3)
                     {
-                        if (num >= 0 && num < points.Count)
+                        if (localIndex >= 0 && localIndex < points.Count)
                         {
                             // In the split mode, the last vertex of line1 can be the inserted
                             // progress position, so only the earlier vertices are mapped one to
                             // one.
-                            if (num < line1.Points.Count - 1)
+                            if (localIndex < line1.Points.Count - 1)
                             {
-                                line1.Points[num] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[num].Position.GetVector());
+                                line1.Points[localIndex] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[localIndex].Position.GetVector());
                             }
                             else
                             {
-                                int num3 = num - line1.Points.Count + 2;
-                                num3 = ((num3 >= 0) ? num3 : 0);
-                                if (num3 < line2.Points.Count)
+                                int line2Index = localIndex - line1.Points.Count + 2;
+                                line2Index = ((line2Index >= 0) ? line2Index : 0);
+                                if (line2Index < line2.Points.Count)
                                 {
-                                    line2.Points[num3] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[num].Position.GetVector());
+                                    line2.Points[line2Index] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[localIndex].Position.GetVector());
                                 }
                             }
                         }
@@ -239,17 +239,17 @@ namespace GARVATRO.BingView
                 }
                 else
                 {
-                    if (num >= 0 && num < line1.Points.Count)
+                    if (localIndex >= 0 && localIndex < line1.Points.Count)
                     {
-                        line1.Points[num] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[num].Position.GetVector());
+                        line1.Points[localIndex] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[localIndex].Position.GetVector());
                     }
                 }
             }
             else
             {
-                if (num >= 0 && num < line2.Points.Count)
+                if (localIndex >= 0 && localIndex < line2.Points.Count)
                 {
-                    line2.Points[num] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[num].Position.GetVector());
+                    line2.Points[localIndex] = new Microsoft.MapPoint.Geometry.VectorMath.Vector3F(points[localIndex].Position.GetVector());
                 }
             }
         }
