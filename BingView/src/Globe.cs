@@ -24,7 +24,7 @@ namespace GARVATRO.BingView
 
         public Globe(GlobeControlInitializationOptions options) : base(options)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.overrideLoadingScreen = false;
@@ -32,13 +32,13 @@ namespace GARVATRO.BingView
                 // With delayed render thread creation, OnUIThreadYield skips the base yield and
                 // InitRenderEngine starts rendering.
                 this.manualRender = options.DelayRenderThreadCreation;
-                flag = true;
+                initialized = true;
             }
             finally
             {
                 // If field setup throws, the base control is disposed so a half-built control does
                 // not keep its resources.
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -47,16 +47,16 @@ namespace GARVATRO.BingView
 
         public Globe()
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.overrideLoadingScreen = false;
                 this.showOwnLoadingScreen = false;
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -176,23 +176,23 @@ namespace GARVATRO.BingView
                 e.Graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
                 Point point = new Point((base.Width - bitmap.Width) / 2, (base.Height - bitmap.Height) / 4);
                 e.Graphics.DrawImageUnscaled(bitmap, point);
-                int num = (base.Height - bitmap.Height) / 4;
-                int num2 = bitmap.Height + num;
+                int bitmapTop = (base.Height - bitmap.Height) / 4;
+                int bitmapBottom = bitmap.Height + bitmapTop;
                 Font font = new Font("Arial", 12f, FontStyle.Bold);
                 SizeF size = e.Graphics.MeasureString(text, font);
-                double num3 = base.Width;
-                e.Graphics.DrawString(text, font, Brushes.DarkBlue, (float) ((num3 - size.Width) * 0.5), (float) (num2 + 10));
-                float num4 = num2 + 10;
+                double textAreaWidth = base.Width;
+                e.Graphics.DrawString(text, font, Brushes.DarkBlue, (float) ((textAreaWidth - size.Width) * 0.5), (float) (bitmapBottom + 10));
+                float textTop = bitmapBottom + 10;
                 // progressPercent is treated as a 0..1 fraction of the bitmap width. Example: a
                 // 200-pixel bitmap at 0.5 fills 100 pixels of the 20-pixel-high bar.
-                e.Graphics.FillRectangle(Brushes.LightBlue, (base.Width - bitmap.Width) / 2, (int) (((double) size.Height) + ((double) num4) + 10.0), (int) (((float) bitmap.Width) * progressPercent), 20);
+                e.Graphics.FillRectangle(Brushes.LightBlue, (base.Width - bitmap.Width) / 2, (int) (((double) size.Height) + ((double) textTop) + 10.0), (int) (((float) bitmap.Width) * progressPercent), 20);
                 // The outline is 2 pixels larger than the bar on each side, hence the 24-pixel
                 // height.
-                e.Graphics.DrawRectangle(Pens.Black, (base.Width - bitmap.Width) / 2 - 2, (int) ((((double) size.Height) + ((double) num4)) + 8.0), bitmap.Width + 4, 0x18);
-                Font font2 = new Font("Arial", 10f, FontStyle.Regular);
-                SizeF ef3 = e.Graphics.MeasureString(progessMessage, font2);
-                double num5 = base.Width;
-                e.Graphics.DrawString(progessMessage, font2, Brushes.DarkBlue, (float) ((num5 - ef3.Width) * 0.5), (float) ((((size.Height + num4) + 10f) + 20.0) + 10.0));
+                e.Graphics.DrawRectangle(Pens.Black, (base.Width - bitmap.Width) / 2 - 2, (int) ((((double) size.Height) + ((double) textTop)) + 8.0), bitmap.Width + 4, 0x18);
+                Font messageFont = new Font("Arial", 10f, FontStyle.Regular);
+                SizeF messageSize = e.Graphics.MeasureString(progessMessage, messageFont);
+                double messageAreaWidth = base.Width;
+                e.Graphics.DrawString(progessMessage, messageFont, Brushes.DarkBlue, (float) ((messageAreaWidth - messageSize.Width) * 0.5), (float) ((((size.Height + textTop) + 10f) + 20.0) + 10.0));
             }
         }
 
