@@ -314,9 +314,9 @@ namespace GARVATRO.BingView
         /// </summary>
         public void loadSecondaryLine(Vector3D[] points)
         {
-            System.Drawing.Color dstBitmap = System.Drawing.Color.FromArgb(50, 0, 0, 255);
-            System.Drawing.Color srcBitmap = System.Drawing.Color.FromArgb(50, 255, 0, 0);
-            var actor = new LineActor(Host, points, null, null, false, 1.0, srcBitmap, dstBitmap, BindingsSource)
+            System.Drawing.Color progressColor = System.Drawing.Color.FromArgb(50, 0, 0, 255);
+            System.Drawing.Color lineColor = System.Drawing.Color.FromArgb(50, 255, 0, 0);
+            var actor = new LineActor(Host, points, null, null, false, 1.0, lineColor, progressColor, BindingsSource)
             {
                 MaxSegmentVisibility = maxSegmentVisibility,
                 Name = "SecondaryLine"
