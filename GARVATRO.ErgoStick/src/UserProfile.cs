@@ -150,7 +150,7 @@ namespace ZendaNix.ErgoStick
             // The file name uses the decimal id, so 128 maps to Program128.xml, the same name
             // saveProgram writes.
             string path = Path.Combine(this.basePath, "Program" + id + ".xml");
-            Program error = new Program
+            Program loaded = new Program
             {
                 Valid = false,
                 Stages = new List<Stage>()
@@ -162,7 +162,7 @@ namespace ZendaNix.ErgoStick
                     StreamReader reader = new FileInfo(path).OpenText();
                     string rest = reader.ReadToEnd();
                     reader.Close();
-                    error.Filename = path;
+                    loaded.Filename = path;
                     int totalStages = 0;
                     int scaledStages = 0;
                     int offset = 0;
@@ -186,7 +186,7 @@ namespace ZendaNix.ErgoStick
                             // sits at 16, giving a length of 16 - 9 - 4 = 3, which is "128".
                             int negValueStart = -4 - line.IndexOf("id=\"");
                             string s = line.Substring(line.IndexOf("id=\"") + 4, line.IndexOf("\">") + negValueStart);
-                            error.ID = Convert.ToInt32(s);
+                            loaded.ID = Convert.ToInt32(s);
                         }
                         else if (line.Contains("<totalStages>"))
                         {
@@ -269,41 +269,41 @@ namespace ZendaNix.ErgoStick
                                 Level = level,
                                 Elevation = elevation
                             };
-                            error.Stages.Add(item);
+                            loaded.Stages.Add(item);
                         }
                     }
                     // Pads short programs with empty stages. The loop runs from the current count
                     // up to and including 120, so it adds 121 - count stages: 100 parsed stages
                     // become 121. A program with 120 or more stages is left as it is.
-                    if (error.Stages.Count < 120)
+                    if (loaded.Stages.Count < 120)
                     {
-                        int padIndex = error.Stages.Count;
+                        int padIndex = loaded.Stages.Count;
                         while (padIndex <= 120)
                         {
                             Stage emptyStage = new Stage(0, 0);
-                            error.Stages.Add(emptyStage);
+                            loaded.Stages.Add(emptyStage);
                             padIndex++;
                         }
                     }
-                    error.WarmUpStages = warmUpStages;
-                    error.CoolDownStages = coolDownStages;
-                    error.TotalStages = totalStages;
-                    error.ScaledStages = scaledStages;
-                    error.Offset = offset;
+                    loaded.WarmUpStages = warmUpStages;
+                    loaded.CoolDownStages = coolDownStages;
+                    loaded.TotalStages = totalStages;
+                    loaded.ScaledStages = scaledStages;
+                    loaded.Offset = offset;
                     // Stick program files hold no device type, so every loaded program is marked
                     // pdtNone. getProgram returns it only when asked for pdtNone and builds a
                     // default for any other type.
-                    error.DeviceType = ProgramDeviceType.pdtNone;
+                    loaded.DeviceType = ProgramDeviceType.pdtNone;
                     // Valid becomes true only once the whole file has parsed. A missing file
                     // returns the placeholder with no stages. A parse failure returns it with
                     // whatever stages were read so far, still with Valid false.
-                    error.Valid = true;
+                    loaded.Valid = true;
                 }
-                return error;
+                return loaded;
             }
             catch (Exception)
             {
-                return error;
+                return loaded;
             }
         }
 
