@@ -16,7 +16,7 @@ using static GARVATRO.Tests.TestDB;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// The training controller (015) on the data model of DataModelFixture, a database on a
+    /// The training controller on the data model of DataModelFixture, a database on a
     /// temporary file and simulated ergometers (stubs/Ergometer) on COM3 and COM6. The devices'
     /// clocks run 6 times faster than real time: the device layer takes a new time only when it
     /// moved on by 1 to 4 s since the last poll (every 0.5 s).
@@ -492,6 +492,34 @@ namespace GARVATRO.Tests
             Assert.False(controller.IsRunning);
             Assert.False(dev.isTrainingStarted());
             Assert.Empty(db.getUserTrainings(u.ID));
+        }
+
+        [Fact]
+        public void MinusKey_WithThe3DMapOff_GoesBackToThe2DMap()
+        {
+            DeviceErgoMeter dev = Connect(3);
+            User u = NewUser("Nina", 70);
+            Assert.Equal(1, controller.startSingleUserTraining(u, dev, HillCourse(100, 100, 100), -1, -1, false, -1, -1));
+            controller.stopTraining(true);
+            GARVATRODataModel.Instance.HasVideo = false;
+            GARVATRODataModel.Instance.CurrentCamera = -1;
+            List<CameraPosition> cameras = new List<CameraPosition>(Config.Instance.CameraPositions);
+            Config.Instance.CameraPositions.Add(new CameraPosition());
+            Config.Instance.CameraPositions.Add(new CameraPosition());
+            Config.Instance.EnableBingMaps3D = false;
+            try
+            {
+                // all cameras are 3D ones: none is left, the 2D map stays
+                System.Threading.Tasks.Task press = System.Threading.Tasks.Task.Run(() => controller.ButtonMinusPressed(false));
+                Assert.True(press.Wait(5000));
+                Assert.Equal(-1, GARVATRODataModel.Instance.CurrentCamera);
+            }
+            finally
+            {
+                Config.Instance.EnableBingMaps3D = true;
+                Config.Instance.CameraPositions.Clear();
+                Config.Instance.CameraPositions.AddRange(cameras);
+            }
         }
 
         [Fact]

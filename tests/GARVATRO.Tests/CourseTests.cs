@@ -15,7 +15,7 @@ using static GARVATRO.Tests.TestDB;
 namespace GARVATRO.Tests
 {
     /// <summary>
-    /// The course library (010) on a temporary data folder and a temporary DB.Instance.
+    /// The course library on a temporary data folder and a temporary DB.Instance.
     /// </summary>
     [Collection("DB.Instance")]
     public class CourseTests : IDisposable
@@ -270,7 +270,7 @@ namespace GARVATRO.Tests
                 "</trkseg></trk></gpx>");
             ImportTrack t = Assert.Single(Import.importGPX(file).Tracks);
 
-            // MapEditor's GPX/FIT import with a video (001 MapEditor.cs)
+            // MapEditor's GPX/FIT import with a video (ELLATOR MapEditor.cs)
             List<object> filteredPoints = new List<object>();
             foreach (ImportTrackPoint it in t.Points)
                 filteredPoints.Add(it);
@@ -429,6 +429,33 @@ namespace GARVATRO.Tests
             RLVCourse rlv = new RLVCourse();
             rlv.load(WriteRlv(1000000));
             Assert.False(rlv.Valid);
+        }
+
+        [Fact]
+        public void VideoCourseSkipsUnknownBlocksAndInfoBoxesWaitForTheirFrame()
+        {
+            string file = Path.Combine(dir, "boxes.rlv");
+            using (BinaryWriter w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write((short)2000);
+                w.Write((short)100);
+                w.Write(2);
+                Block(w, 2050, 2, 4);
+                w.Write(1); w.Write(2);
+                Block(w, 2030, 1, 8);
+                w.Write(100); w.Write(0);
+            }
+            RLVCourse rlv = new RLVCourse();
+            rlv.load(file);
+
+            Assert.True(rlv.Valid);
+            Assert.Single(rlv.InfoBoxes);
+            int index, frame, command;
+            float distance;
+            rlv.getInfoBox(0f, 10, out index, out frame, out distance, out command);
+            Assert.Equal(-1, index);
+            rlv.getInfoBox(0f, 100, out index, out frame, out distance, out command);
+            Assert.Equal(0, index);
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace GARVATRO.Tests
     /// The platform the data model gets in the tests: the portable one, but with only the loopback
     /// interface (so the remote control's UDP services listen on 127.0.0.1 only), with timers
     /// that run only when a test ticks them, and with the test coder (DataModelTestCryptor) in
-    /// place of the program's coder (001's Win32PlatformImpl.Encrypt/Decrypt).
+    /// place of the program's coder (ELLATOR's Win32PlatformImpl.Encrypt/Decrypt).
     /// </summary>
     public class DataModelTestPlatform : DispatchProxy
     {
@@ -68,7 +68,7 @@ namespace GARVATRO.Tests
     }
 
     /// <summary>
-    /// The program's native provider (001's NativeProvider_Windows) for the tests: deflate for zip,
+    /// The program's native provider (ELLATOR's NativeProvider_Windows) for the tests: deflate for zip,
     /// coders that leave the data as it is.
     /// </summary>
     public class DataModelNativeProvider : INativeProvider
@@ -99,7 +99,7 @@ namespace GARVATRO.Tests
     }
 
     /// <summary>
-    /// The remote control's coder (001's RemoteControlCryptor) for the tests: xor with one byte.
+    /// The remote control's coder (ELLATOR's RemoteControlCryptor) for the tests: xor with one byte.
     /// </summary>
     public class DataModelTestCryptor : PELLERIX.BinaryPCL.ICryptor
     {
@@ -976,6 +976,23 @@ namespace GARVATRO.Tests
             }
         }
 
+        [Fact]
+        public void Download_EmptyTargetFile_IsRequestedFromTheStart()
+        {
+            byte[] video = new byte[1000];
+            string target = Path.Combine(dir, "empty.rlv");
+            File.WriteAllBytes(target, new byte[0]);
+            using (FileServer server = new FileServer(video, video.Length))
+            {
+                DownloadTask task = new DownloadTask("rlv-2", server.Address, target, video.Length);
+                task.DownloadFailed += (s, e) => { };
+                task.DownloadFinished += (s, e) => { };
+                Assert.True(task.Start());
+                WaitFor(() => server.Ranges.Count > 0, "nothing requested");
+                Assert.Equal("bytes=0-1000", server.Ranges[0]);
+            }
+        }
+
         #endregion
 
         #region voice
@@ -1272,6 +1289,29 @@ namespace GARVATRO.Tests
             }
         }
 
+        [Fact]
+        public void Settings_OfAUserWithoutStoredOnes_AreTheDefaultsNotThePreviousUsers()
+        {
+            GARVATRODataModel dm = GARVATRODataModel.Instance;
+            User ann = NewUser("Ann");
+            ann.TrainingSettings = new UserTrainingSettings();
+            ann.TrainingSettings.MaxPulseValue = 175;
+            ann.updateTrainingSettings();
+            Drain(db);
+            User bob = NewUser("Bob");
+            try
+            {
+                dm.CurrentUser = ann;
+                Assert.Equal(175, dm.Settings.MaxPulseValue);
+                dm.CurrentUser = bob;
+                Assert.Equal(0, dm.Settings.MaxPulseValue);
+            }
+            finally
+            {
+                dm.CurrentUser = null;
+            }
+        }
+
         #endregion
 
         #region course selection
@@ -1299,7 +1339,7 @@ namespace GARVATRO.Tests
         [Fact]
         public void SelectingACourseType_BuildsTheCourseTreeOfThatType()
         {
-            // what the panel menu and the course selection (001) do: set the type, then list it
+            // what the panel menu and the course selection do: set the type, then list it
             SavedCourse("Alpe", DBCommon.CourseType.ctHeightProfile);
             SavedCourse("Intervals", DBCommon.CourseType.ctFitness);
             Manager.Instance.ReloadCourseInformations();

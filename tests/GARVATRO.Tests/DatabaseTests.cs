@@ -338,6 +338,28 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void AFailingQueuedWriteKeepsTheOthersOfItsBatch()
+        {
+            PortalTrack lake = new PortalTrack();
+            lake.CourseID = 1;
+            lake.Title = "Lake";
+            db.insertPortalTrackAsync(lake);
+            Drain(db);
+
+            // queued together: the second insert of course 1 fails, the insert of course 2 does not
+            PortalTrack again = new PortalTrack();
+            again.CourseID = 1;
+            again.Title = "Lake";
+            PortalTrack hill = new PortalTrack();
+            hill.CourseID = 2;
+            hill.Title = "Hill";
+            db.insertPortalTrackAsync(again);
+            db.insertPortalTrackAsync(hill);
+            Drain(db);
+            Assert.Contains(db.getPortalTracks(), t => t.Title == "Hill");
+        }
+
+        [Fact]
         public void Themes()
         {
             Theme theme = new Theme();
@@ -433,6 +455,56 @@ namespace GARVATRO.Tests
             Assert.IsType<XmlException>(e.InnerException);
             Drain(db);
             Assert.DoesNotContain(db.getAllUsers(), u => u.Name == "Cut");
+        }
+
+        [Fact]
+        public void UserWithZonesFromXml()
+        {
+            User u = NewUser("Zoned");
+            for (int i = 0; i < 5; i++)
+                u.Zones.Add(new UserZone { Number = i, Name = "Z" + i, Minimum = i * 10, Maximum = i * 10 + 9, Show = true });
+            u.updateZones();
+            StringBuilder sb = new StringBuilder();
+            using (XmlWriter w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("User");
+                u.toXml(w);
+                w.WriteEndElement();
+            }
+
+            u.deleteUser();
+            Drain(db);
+            User back = new User();
+            System.Threading.Tasks.Task<bool> read = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
+                {
+                    r.ReadToFollowing("User");
+                    return back.fromXML(r.ReadSubtree());
+                }
+            });
+            Assert.True(read.Wait(10000));
+            Assert.True(read.Result);
+            Assert.Equal(5, back.Zones.Count);
+            Assert.Equal("Z4", back.Zones[4].Name);
+        }
+
+        [Fact]
+        public void AnonymizedUserXmlLeavesOutTheAddress()
+        {
+            User u = NewUser("Private");
+            u.City = "Bern";
+            u.Street = "Marktgasse 1";
+            u.update();
+            StringBuilder sb = new StringBuilder();
+            using (XmlWriter w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("User");
+                u.toXml(w, null, true, true);
+                w.WriteEndElement();
+            }
+            Assert.DoesNotContain("Bern", sb.ToString());
+            Assert.DoesNotContain("Marktgasse", sb.ToString());
         }
 
         [Fact]
