@@ -796,23 +796,7 @@ namespace GARVATRO.Database
                                 {
                                     for (int i = 0; i < ownqueue.Count; i++)
                                     {
-                                        if (ownqueue[i].Operation == QueueObject.QueueOperation.qoDelete)
-                                        {
-                                            ownqueue[i].deleteObject();
-                                        }
-                                        else if (ownqueue[i].Operation == QueueObject.QueueOperation.qoInsert)
-                                        {
-                                            ownqueue[i].insert();
-                                        }
-                                        else if (ownqueue[i].Operation == QueueObject.QueueOperation.qoUpdate)
-                                        {
-                                            ownqueue[i].update();
-                                        }
-                                        else if (ownqueue[i].Operation == QueueObject.QueueOperation.qoQuery)
-                                        {
-                                            ownqueue[i].execute();
-                                        }
-
+                                        runQueueObject(ownqueue[i]);
                                     }
 
                                     t.Commit();
