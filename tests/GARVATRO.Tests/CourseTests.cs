@@ -230,6 +230,25 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void ProgramTreeListsEachUsersOwnPulseTrainings()
+        {
+            User ann = NewUser("Ann");
+            User bob = NewUser("Bob");
+            foreach (User u in new[] { ann, bob })
+            {
+                Course c = Program(100, 150);
+                c.Name = "Of " + u.ToString();
+                c.CourseType = CourseType.ctBrakeLevel;
+                Manager.Instance.SaveUserCourse(c, u);
+            }
+
+            CourseTree tree = new CourseTree(ann.ID, CourseType.Program, PulseType.ptByNone, false, false, false, false, true);
+            CourseTreeFolder users = tree.RootFolder[0].Folders.Find(f => f.Name == Manager.COURSE_USER);
+            foreach (User u in new[] { ann, bob })
+                Assert.Equal("Of " + u.ToString(), Assert.Single(users.Folders.Find(f => f.Name == u.ToString()).Courses).Name);
+        }
+
+        [Fact]
         public void ImportsAGpxTrackAndWaypoint()
         {
             string file = Path.Combine(dir, "loop.gpx");

@@ -448,9 +448,8 @@ namespace GARVATRO.CourseManager
                             switch (ctype)
                             {
                                 case CourseType.CrossInterval: case CourseType.Graviton: case CourseType.Program:
-                                    // These headers are read for the current user, not for u, even
-                                    // while listing another user.
-                                    foreach (CourseHeader h in Manager.Instance.getUserCourses(CourseType.ctBrakeLevel, user, ptype))
+                                    // These headers are read for u, the user this folder lists.
+                                    foreach (CourseHeader h in Manager.Instance.getUserCourses(CourseType.ctBrakeLevel, u, ptype))
                                         if (h.CourseObj.AllPointsWithPulse || h.CourseObj.FixTargetPulse)
                                         {
                                             loadContinuable(h, user);
