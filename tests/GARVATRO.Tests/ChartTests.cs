@@ -145,6 +145,28 @@ namespace GARVATRO.Tests
             Assert.Equal(new[] { 2.0, 5.0, 90.0, 110.0 }, new[] { minX, maxX, minY, maxY });
         }
 
+        // A query (whose enumerator cannot be reset) binds like a list, and a first item that
+        // cannot be read still gives the data lock back.
+        [Fact]
+        public void Series_QueryData_ResolvesMembersAndFreesTheLock()
+        {
+            var points = new List<TrainingPoint> { new TrainingPoint { Time = 0, Power = 100 }, new TrainingPoint { Time = 60, Power = 300 } };
+            var dataLock = new System.Threading.ReaderWriterLock();
+            var line = new LineSeries { XMember = "Time", YMember = "Power", DataMutex = dataLock, Data = points.Where(p => p.Power > 0) };
+            Assert.True(line.CheckPropertyInfo());
+            Assert.False(dataLock.IsReaderLockHeld);
+
+            Assert.Throws<NullReferenceException>(() => line.Data = new List<TrainingPoint> { null });
+            Assert.False(dataLock.IsReaderLockHeld);
+
+            var steps = new List<ProgramStep> { new ProgramStep { StepLength = 100, Watt = 100 } };
+            var bars = new MultiBarSeries { DataMutex = dataLock, Data = steps.Select(s => s), LengthMember = "StepLength", XAxis = new Axis { Orientation = AxisOrientation.Bottom, Maximum = 100, Width = 100 } };
+            bars.Bars.Add(new Bar { YAxis = new Axis { Orientation = AxisOrientation.Left, Maximum = 200, Height = 200 }, BarWidth = 1, ValueMember = "Watt" });
+            Assert.True(bars.CheckPropertyInfo());
+            Assert.Equal(100.0, bars.getHeightAt(50));
+            Assert.False(dataLock.IsReaderLockHeld);
+        }
+
         public class ProgramStep
         {
             public double StepLength { get; set; }

@@ -49,8 +49,9 @@ namespace PELLERIX.Chart.DX
       if (Data != null)
       {
         LockData();
+        try
+        {
         var en = Data.GetEnumerator();
-        en.Reset();
         // The x and y members are reset before the lookup, but lengthProp is not, so a length
         // member found earlier stays set when no match is found.
         _xMemberProperty = null;
@@ -71,7 +72,11 @@ namespace PELLERIX.Chart.DX
             if (p.Name == LengthMember) lengthProp = p;
           }
         }
-        ReleaseData();
+        }
+        finally
+        {
+          ReleaseData();
+        }
       }
     }
 

@@ -273,7 +273,6 @@ namespace PELLERIX.Chart.DX
             // released.
             LockData();
             IEnumerator enumerator = Data.GetEnumerator();
-            enumerator.Reset();
             PropertyInfo lengthProperty = null;
             // Property lookups are taken from the first item's type only, so all items must share
             // the members named by LengthMember and the bars' ValueMember.
@@ -383,8 +382,9 @@ namespace PELLERIX.Chart.DX
         protected override void updatePropertyInfos()
         {
             LockData();
+            try
+            {
             IEnumerator enumerator = Data.GetEnumerator();
-            enumerator.Reset();
             LengthProp = null;
             if (enumerator.MoveNext())
             {
@@ -405,7 +405,11 @@ namespace PELLERIX.Chart.DX
                     }
                 }
             }
-            ReleaseData();
+            }
+            finally
+            {
+                ReleaseData();
+            }
         }
 
         /// <summary>

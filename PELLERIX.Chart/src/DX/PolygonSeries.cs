@@ -111,8 +111,9 @@ namespace PELLERIX.Chart.DX
             if (Data != null)
             {
                 LockData();
+                try
+                {
                 IEnumerator enumerator = Data.GetEnumerator();
-                enumerator.Reset();
                 _xMemberProperty = null;
                 _yMemberProperty = null;
                 _y2MemberProperty = null;
@@ -130,7 +131,11 @@ namespace PELLERIX.Chart.DX
                             _y2MemberProperty = pi;
                     }
                 }
-                ReleaseData();
+                }
+                finally
+                {
+                    ReleaseData();
+                }
             }
         }
 

@@ -218,9 +218,10 @@ namespace PELLERIX.Chart.DX
 			if(Data != null)
 			{
 				LockData();
+				try
+				{
 
 				var e = Data.GetEnumerator();
-				e.Reset();
 				// Clear both properties first so a renamed member that no longer matches leaves
 				// null rather than the old property.
 				_xMemberProperty = null;
@@ -245,8 +246,11 @@ namespace PELLERIX.Chart.DX
 						}
 					}
 				}
-
-				ReleaseData();
+				}
+				finally
+				{
+					ReleaseData();
+				}
 			}
 		}
 

@@ -148,8 +148,9 @@ namespace PELLERIX.Chart.DX
             {
                 // Data stays locked while it is enumerated.
                 LockData();
+                try
+                {
                 IEnumerator i = Data.GetEnumerator();
-                i.Reset();
 
                 // Cleared first so that a renamed or absent member ends up null instead of keeping
                 // an old match.
@@ -179,7 +180,11 @@ namespace PELLERIX.Chart.DX
                             maxProp = item;
                     }
                 }
-                ReleaseData();
+                }
+                finally
+                {
+                    ReleaseData();
+                }
             }
         }
 
