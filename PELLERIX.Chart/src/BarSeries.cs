@@ -125,7 +125,6 @@ namespace PELLERIX.Chart
                 {
 
                 System.Collections.IEnumerator iter = this.Data.GetEnumerator();
-                iter.Reset();
                 PropertyInfo xMemberPI = null;
                 PropertyInfo yMemberPI = null;
                 // Member lookup uses only the first item's type, so every item is expected to

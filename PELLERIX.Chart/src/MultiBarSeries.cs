@@ -359,7 +359,6 @@ namespace PELLERIX.Chart
             try
             {
             IEnumerator e = Data.GetEnumerator();
-            e.Reset();
             PropertyInfo x = null;
 
             // Properties are resolved from the first record only, so all records are assumed to
@@ -577,7 +576,6 @@ namespace PELLERIX.Chart
                 try
                 {
                     IEnumerator e = Data.GetEnumerator();
-                    e.Reset();
                     PropertyInfo x = null;
 
                     if (e.MoveNext())

@@ -129,8 +129,9 @@ namespace PELLERIX.Chart
       {
         // The data stays locked while its enumerator is in use.
         this.LockData();
+        try
+        {
         var enumerator = this.Data.GetEnumerator();
-        enumerator.Reset();
         this._xMemberProperty = null;
         this._yMemberProperty = null;
         this._y2MemberProperty = null;
@@ -152,7 +153,11 @@ namespace PELLERIX.Chart
             }
           }
         }
-        this.ReleaseData();
+        }
+        finally
+        {
+          this.ReleaseData();
+        }
       }
     }
 

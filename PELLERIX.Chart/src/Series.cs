@@ -172,11 +172,10 @@ namespace PELLERIX.Chart
                 return;
 
             LockData();
+            try
+            {
 
             IEnumerator enm = Data.GetEnumerator();
-            // Reset is called on a fresh enumerator; some enumerators throw NotSupportedException
-            // from Reset.
-            enm.Reset();
             _xMemberProperty = null;
             _yMemberProperty = null;
 
@@ -190,8 +189,11 @@ namespace PELLERIX.Chart
                     if (pi.Name == XMember) _xMemberProperty = pi; else if (pi.Name == YMember) _yMemberProperty = pi;
                 }
             }
-
-            ReleaseData();
+            }
+            finally
+            {
+                ReleaseData();
+            }
         }
 
         /// <summary>

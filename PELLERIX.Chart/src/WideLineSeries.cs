@@ -311,8 +311,6 @@ namespace PELLERIX.Chart
 					try
 					{
 					var enumerator = Data.GetEnumerator();
-					// Data's enumerator must support Reset.
-					enumerator.Reset();
 					if (enumerator.MoveNext())
 					{
 						// Members are resolved from the first record's type only, so all records
