@@ -58,8 +58,9 @@ namespace PELLERIX.Chart.Helix
             {
                 // The data is locked while it is enumerated and released after.
                 LockData();
+                try
+                {
                 IEnumerator dataEnumerator = Data.GetEnumerator();
-                dataEnumerator.Reset();
 
                 // lengthProp is not cleared here, so a previous match stays when no property
                 // matches LengthMember.
@@ -87,7 +88,11 @@ namespace PELLERIX.Chart.Helix
                         }
                     }
                 }
-                ReleaseData();
+                }
+                finally
+                {
+                    ReleaseData();
+                }
             }
         }
 

@@ -269,7 +269,6 @@ namespace PELLERIX.Chart.Helix
             // ReleaseData first.
             LockData();
             IEnumerator iter = Data.GetEnumerator();
-            iter.Reset();
             PropertyInfo lengthProp = null;
             // Property lookup reads only the first row, so every row is expected to have the same
             // type as that one.
@@ -363,8 +362,9 @@ namespace PELLERIX.Chart.Helix
         protected override void updatePropertyInfos()
         {
             LockData();
+            try
+            {
             IEnumerator iter = Data.GetEnumerator();
-            iter.Reset();
             LengthProp = null;
             if (iter.MoveNext())
             {
@@ -386,7 +386,11 @@ namespace PELLERIX.Chart.Helix
                     }
                 }
             }
-            ReleaseData();
+            }
+            finally
+            {
+                ReleaseData();
+            }
         }
 
         /// <summary>

@@ -113,8 +113,9 @@ namespace PELLERIX.Chart.Helix
             if (this.Data != null)
             {
                 LockData();
+                try
+                {
                 System.Collections.IEnumerator iter = this.Data.GetEnumerator();
-                iter.Reset();
                 this._xMemberProperty = null;
                 this._yMemberProperty = null;
                 this._y2MemberProperty = null;
@@ -132,7 +133,11 @@ namespace PELLERIX.Chart.Helix
                             _y2MemberProperty = prop;
                     }
                 }
-                ReleaseData();
+                }
+                finally
+                {
+                    ReleaseData();
+                }
             }
         }
 

@@ -145,12 +145,11 @@ namespace PELLERIX.Chart.Helix
         {
             if (Data != null)
             {
-                // If enumeration or reflection throws here, ReleaseData is never reached and the
-                // lock stays held.
                 LockData();
+                try
+                {
                 // read property info for x and y only once per series
                 IEnumerator etor = Data.GetEnumerator();
-                etor.Reset();
                 _xMemberProperty = null;
                 _yMemberProperty = null;
                 if (etor.MoveNext())
@@ -166,7 +165,11 @@ namespace PELLERIX.Chart.Helix
                             _yMemberProperty = pi;
                     }
                 }
-                ReleaseData();
+                }
+                finally
+                {
+                    ReleaseData();
+                }
             }
         }
 

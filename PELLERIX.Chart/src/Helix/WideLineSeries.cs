@@ -205,8 +205,9 @@ namespace PELLERIX.Chart.Helix
             {
                 // The data stays locked for the whole enumeration and is released afterwards.
                 LockData();
+                try
+                {
                 System.Collections.IEnumerator ie = Data.GetEnumerator();
-                ie.Reset();
                 // The old results are cleared first, so empty data leaves every property null.
                 _yMemberProperty = null;
                 LengthProp = null;
@@ -236,7 +237,11 @@ namespace PELLERIX.Chart.Helix
                         }
                     }
                 }
-                ReleaseData();
+                }
+                finally
+                {
+                    ReleaseData();
+                }
             }
         }
     }
