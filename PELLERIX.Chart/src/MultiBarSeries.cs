@@ -263,8 +263,8 @@ namespace PELLERIX.Chart
 
                     object objData = _rectangles[internMouseOverBarIndex].Tag;
                     double val = getValue(objData, bar.Property);
-                    // The value is converted before being stored back, so with a converter the
-                    // record receives the converted number.
+                    // The drag works in the converted units the bar is drawn in; the result is
+                    // converted back before it is stored in the record.
                     if (bar.ValueMemberConverter != null)
                         val = (double)bar.ValueMemberConverter.Convert(val, typeof(double), null, null);
                     if (start)
@@ -273,6 +273,8 @@ namespace PELLERIX.Chart
                         startValue = val;
                     }
                     val = startValue + valdif;
+                    if (bar.ValueMemberConverter != null)
+                        val = (double)bar.ValueMemberConverter.ConvertBack(val, typeof(double), null, null);
                     bar.Property.SetValue(objData, val, null);
                     Refresh();
                 }
