@@ -243,16 +243,16 @@ namespace GARVATRO.Controls
 			double pulse = getValue(mi, originalData[0]);
 			int count = 1;
 			int lastTime = originalData[0].PointInTime;
-			for (int i = 1; i < _tdata.Count; i++)
+			for (int i = 1; i < originalData.Count; i++)
 			{
 				// Samples sharing one PointInTime are averaged into one value per second, so the
 				// shares count seconds, not raw samples.
-				if (_tdata[i].PointInTime != lastTime)
+				if (originalData[i].PointInTime != lastTime)
 				{
 					smoothedPulse.Add(pulse / count);
 					pulse = getValue(mi, originalData[i]);
 					count = 1;
-					lastTime = _tdata[i].PointInTime;
+					lastTime = originalData[i].PointInTime;
 				}
 				else
 				{

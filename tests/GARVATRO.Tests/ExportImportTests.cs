@@ -367,6 +367,35 @@ namespace GARVATRO.Tests
             }
         }
 
+        // Pulse zones count seconds: the two samples of each second are averaged into one value,
+        // so seconds 0 and 1 (100 and 150 bpm, max pulse 170) fall half in each zone; second 2
+        // has no pulse and counts in none.
+        [Fact]
+        public void ChartDataZonesGroupRawSamplesBySecond()
+        {
+            Training t = new Training();
+            t.DeviceID = 7;
+            t.import("Zones", new DateTime(2021, 3, 5, 18, 30, 0), user);
+            int[] pulses = { 100, 100, 150, 150, 0, 0 };
+            for (int i = 0; i < pulses.Length; i++)
+                t.addPoint(new TrainingData { PointInTime = i / 2, Power = 100, Distance = 0.01 * i, Pulse = pulses[i] });
+            Drain();
+
+            List<GARVATRO.DataModel.ZoneConfig> zones = ControlsModel.Instance.ZoneConfig;
+            zones.Add(new GARVATRO.DataModel.ZoneConfig { Name = "Easy", ZonePulseMin = 0, ZonePulseMax = 0.7 });
+            zones.Add(new GARVATRO.DataModel.ZoneConfig { Name = "Hard", ZonePulseMin = 0.7, ZonePulseMax = 1 });
+            try
+            {
+                ChartData data = new ChartData(t);
+                data.calculateZones();
+                Assert.Equal(new[] { "Easy (50.0 %)", "Hard (50.0 %)" }, data.TrainingZones.Select(z => z.Label));
+            }
+            finally
+            {
+                zones.Clear();
+            }
+        }
+
         /// <summary>
         /// A V2 stick in a folder (as ErgoStickTests writes one) with one session of three samples
         /// at 1 s on device SH1X (factor 4), imported as TrainingSessionControl does.
