@@ -240,7 +240,7 @@ namespace GARVATRO.Controls
         private ReportAvMinMax avPower = new ReportAvMinMax();
         private ReportAvMinMax maxPower = new ReportAvMinMax();
         private ReportAvMinMax spm = new ReportAvMinMax();
-        private double sumHeightUp = -1;
+        private double sumHeightUp = 0;
 
 
         public ReportTrainingData(Training t)

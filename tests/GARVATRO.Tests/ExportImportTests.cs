@@ -367,6 +367,23 @@ namespace GARVATRO.Tests
             }
         }
 
+        // The report's climb sums only the rises between height samples: 100, 105, 103, 110
+        // gives 5 + 7.
+        [Fact]
+        public void ReportTrainingDataSumsClimbFromZero()
+        {
+            Training t = new Training();
+            t.DeviceID = 7;
+            t.CourseType = GARVATRO.Database.Common.CourseType.ctHeightProfile;
+            t.import("Climb", new DateTime(2021, 3, 5, 18, 30, 0), user);
+            double[] heights = { 100, 105, 103, 110 };
+            for (int i = 0; i < heights.Length; i++)
+                t.addPoint(new TrainingData { PointInTime = i, Power = 100, Distance = 0.01 * i, Height = heights[i] });
+            Drain();
+
+            Assert.Equal(12, new ReportTrainingData(t).SumHeightUp, 6);
+        }
+
         // Pulse zones count seconds: the two samples of each second are averaged into one value,
         // so seconds 0 and 1 (100 and 150 bpm, max pulse 170) fall half in each zone; second 2
         // has no pulse and counts in none.
