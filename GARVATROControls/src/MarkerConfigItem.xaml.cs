@@ -325,7 +325,9 @@ namespace GARVATRO.Controls
                         System.Windows.Forms.Application.DoEvents();
                     proc.Close();
 
-                    System.Drawing.Bitmap b = new System.Drawing.Bitmap(tmpFile);
+                    // Read from a copy in memory, so the kept bitmap does not hold the temp file
+                    // open and the next edit can delete it.
+                    System.Drawing.Bitmap b = new System.Drawing.Bitmap(new MemoryStream(File.ReadAllBytes(tmpFile)));
                     if (b.Width != w || b.Height != h)
                     {
                         System.Drawing.Bitmap b1 = new System.Drawing.Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
