@@ -323,8 +323,10 @@ namespace GARVATRO.Device
                         if (((_elnerioDevice != null) && foundDeviceinformation) || (_fecDevice != null)) 
                         {
                             DeviceFactory.Instance.emitCommunicationLog("", _portAddress, true, "Init BLE Device done");
-                            // Seeds the write timestamp at connect time.
+                            // Seeds the write and read timestamps at connect time, so the 10 s
+                            // read timeout counts from the connection.
                             _lastWrite = DateTime.Now.Ticks;
+                            _lastRead = _lastWrite;
                             initDone = true;
                         }
                         else

@@ -462,5 +462,119 @@ namespace GARVATRO.Tests
             Assert.Equal(new byte[] { 0x46, 0xFF, 0xFF, 0xFF, 0xFF, 0x02, 0x07, 0x01 }, request.Encode());
             Assert.Null(HRDataPage.DecodePage(new byte[] { 0x10, 0, 0, 0, 0, 0, 0, 0 }));
         }
+
+        private static FakeBLEService Service(string uuid, params FakeBLECharacteristic[] characteristics)
+        {
+            return new FakeBLEService(Guid.Parse(uuid), characteristics);
+        }
+
+        private FakeBLECharacteristic Characteristic(ushort shortId, string value)
+        {
+            return new FakeBLECharacteristic(ports.ConvertShortIdToUuid(shortId), System.Text.Encoding.UTF8.GetBytes(value));
+        }
+
+        // An ergometer on BLE that sends no notification after connecting keeps its connection
+        // until 10 s pass without one.
+        [Fact]
+        public void ABLEErgometerIsNotDroppedRightAfterConnecting()
+        {
+            var elnerio = new List<FakeBLECharacteristic>();
+            for (int n = 1; n <= 13; n++)
+                elnerio.Add(new FakeBLECharacteristic(Guid.Parse(string.Format("638af{0:x3}-7bde-3e25-ffc5-9de9b2a0197a", n)), System.Text.Encoding.UTF8.GetBytes(n == 2 ? "E" : "Ergo")));
+            var ble = new BLEConnections(ports, () => new List<IBLEServiceDevice> {
+                Service("638af000-7bde-3e25-ffc5-9de9b2a0197a", elnerio.ToArray()),
+                Service("0000180a-0000-1000-8000-00805f9b34fb", Characteristic(0x2a24, "E"), Characteristic(0x2a25, "000321"), Characteristic(0x2a27, "SE1X"), Characteristic(0x2a28, "01.02.03.04")) });
+            DeviceFactory.ConnectionInterfaces = ble;
+            var log = new List<string>();
+            DeviceFactory.Instance.OnCommunicationLog += (port, address, output, text) => { lock (log) log.Add(text); };
+            BTSmartDevice machine = new BTSmartDevice(0x1234);
+            try
+            {
+                Assert.True(WaitFor(() => { lock (log) return log.Contains("Init BLE Device done"); }));
+                Thread.Sleep(500);
+                lock (log)
+                    Assert.DoesNotContain(log, text => text.StartsWith("Error"));
+                Assert.Single(ble.Created);
+            }
+            finally
+            {
+                machine.Dispose();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The serial ports of ErgometerConnections, and a BLE device per connect whose services
+    /// come from services; every device handed out is kept in Created.
+    /// </summary>
+    public class BLEConnections : IConnectionInterfaces
+    {
+        private readonly ErgometerConnections ports;
+        private readonly Func<List<IBLEServiceDevice>> services;
+        public readonly List<FakeBLEDevice> Created = new List<FakeBLEDevice>();
+
+        public BLEConnections(ErgometerConnections ports, Func<List<IBLEServiceDevice>> services)
+        {
+            this.ports = ports;
+            this.services = services;
+        }
+
+        public IBLEDevice CreateBLEDevice(ulong addr)
+        {
+            FakeBLEDevice device = new FakeBLEDevice(services());
+            lock (Created)
+                Created.Add(device);
+            return device;
+        }
+
+        public ISerialPort CreateSerialPort(string portname, int baudrate, Parity parity, int dataBits, StopBits stopBits) { return ports.CreateSerialPort(portname, baudrate, parity, dataBits, stopBits); }
+        public IBTPort CreateBTPort(ulong btPortAddress) { return ports.CreateBTPort(btPortAddress); }
+        public IANTDevice CreateFECANTDevice(ushort deviceNumber = 0) { return ports.CreateFECANTDevice(deviceNumber); }
+        public IANTDevice CreateHRANTDevice(ushort deviceNumber = 0) { return ports.CreateHRANTDevice(deviceNumber); }
+        public IANTDevice CreateCADANTDevice(ushort deviceNumber = 0) { return ports.CreateCADANTDevice(deviceNumber); }
+        public List<string> GetSerialPorts() { return ports.GetSerialPorts(); }
+        public List<string> GetBTSerialPorts() { return ports.GetBTSerialPorts(); }
+        public List<int> GetSerialPortNumbers() { return ports.GetSerialPortNumbers(); }
+        public List<string> GetBlueToothPort(ulong btAddr) { return ports.GetBlueToothPort(btAddr); }
+        public System.Threading.Tasks.Task<List<BluetoothDeviceInfo>> GetBluetoothDevicesAsync() { return ports.GetBluetoothDevicesAsync(); }
+        public System.Threading.Tasks.Task<List<BluetoothDeviceInfo>> GetBluetoothSmartFitnessDevicesAsync() { return ports.GetBluetoothSmartFitnessDevicesAsync(); }
+        public Guid ConvertShortIdToUuid(ushort shortId) { return ports.ConvertShortIdToUuid(shortId); }
+        public MemoryStream GetGeraeteINIContent(string filename) { return ports.GetGeraeteINIContent(filename); }
+    }
+
+    public class FakeBLEDevice : IBLEDevice
+    {
+        public FakeBLEDevice(List<IBLEServiceDevice> services) { GattServices = services; }
+        public bool Connected { get { return !Disposed; } }
+        public List<IBLEServiceDevice> GattServices { get; }
+        public bool Disposed { get; private set; }
+        public void Dispose() { Disposed = true; }
+    }
+
+    public class FakeBLEService : IBLEServiceDevice
+    {
+        private readonly List<IBLECharacteristic> characteristics;
+        public FakeBLEService(Guid uuid, params IBLECharacteristic[] characteristics) { Uuid = uuid; this.characteristics = new List<IBLECharacteristic>(characteristics); }
+        public Guid Uuid { get; }
+        public List<IBLECharacteristic> GetAllCharacteristics() { return characteristics; }
+        public IBLECharacteristic GetCharacteristic(Guid characteristicUuid) { return characteristics.Find(c => c.Uuid == characteristicUuid); }
+        public void Dispose() { }
+    }
+
+    /// <summary>
+    /// Readable and notifiable; writes and subscriptions succeed, and no notification is sent.
+    /// </summary>
+    public class FakeBLECharacteristic : IBLECharacteristic
+    {
+        private readonly byte[] value;
+        public FakeBLECharacteristic(Guid uuid, byte[] value) { Uuid = uuid; this.value = value; }
+        public Guid Uuid { get; }
+        public bool IsReadable { get { return true; } }
+        public bool IsNotifiable { get { return true; } }
+        public byte[] GetValue(bool forceReadFromDevice) { return value; }
+        public int Write(byte[] msg) { return 0; }
+        public int WriteWithoutResponse(byte[] msg) { return 0; }
+        public bool AddNotification() { return true; }
+        public event BLEGattValueChangedEventHandler Notification { add { } remove { } }
     }
 }
