@@ -88,6 +88,8 @@ namespace GARVATRO.Device {
 					lastCall = DateTime.UtcNow;
 
 					if ((DeviceType == HeartRateDeviceType.BluetoothSmart)) {
+						// Releases the device object of a failed try before the next one.
+						Cleanup();
 						hrDevice = DeviceFactory.ConnectionInterfaces.CreateBLEDevice(Convert.ToUInt64(_id));
 						// Reads the Heart Rate, Device Information and Battery services. The Heart
 						// Rate service is kept open for notifications, and the others are disposed

@@ -501,6 +501,24 @@ namespace GARVATRO.Tests
                 machine.Dispose();
             }
         }
+
+        // A heart rate sensor without the heart rate service is tried again on the next call,
+        // and the device object of the failed try is released.
+        [Fact]
+        public void AHeartRateSensorReleasesTheDeviceOfAFailedTry()
+        {
+            var ble = new BLEConnections(ports, () => new List<IBLEServiceDevice> {
+                Service("0000180f-0000-1000-8000-00805f9b34fb", new FakeBLECharacteristic(ports.ConvertShortIdToUuid(0x2a19), new byte[] { 80 })) });
+            DeviceFactory.ConnectionInterfaces = ble;
+            HeartRateDetail sensor = new HeartRateDetail("123456");
+            sensor.DoWork();
+            sensor.DoWork();
+            Assert.Equal(0, sensor.State);
+            Assert.Equal(80, sensor.BatteryLevel.Value);
+            Assert.Equal(2, ble.Created.Count);
+            Assert.True(ble.Created[0].Disposed);
+            Assert.False(ble.Created[1].Disposed);
+        }
     }
 
     /// <summary>
