@@ -2482,9 +2482,9 @@ namespace GARVATRO.ZalvevexIF
         }
 
         /// <summary>
-        /// Only records the request; the worker runs it on a later pass and reports through
-        /// ProgressEvent and OnUpdateDone. Accepted only while connected, and only with protocol
-        /// version 4376 or above or a device already waiting for firmware.
+        /// Reads the file and records the request; the worker runs it on a later pass and reports
+        /// through ProgressEvent and OnUpdateDone. Accepted only while connected, and only with
+        /// protocol version 4376 or above or a device already waiting for firmware.
         /// </summary>
         public bool updateFirmware(string firmwareFile, string comPort)
         {
@@ -2492,7 +2492,7 @@ namespace GARVATRO.ZalvevexIF
             {
                 if ((_pv >= 4376) || inkonsistentState)
                 {
-                    updateFileBlob = null;
+                    updateFileBlob = System.IO.File.ReadAllBytes(firmwareFile);
                     updateFilename = firmwareFile;
                     updateComPort = comPort;
                     doUpdate = true;
