@@ -31,8 +31,9 @@ namespace GARVATRO.BingView {
     Microsoft.MapPoint.Rendering3D.Host fhost;
     List<LineSegment> segments;
     /// <summary>
-    /// Guards segments and the chunk lists inside each segment, which the background init task,
-    /// progress updates, point edits and Render all touch.
+    /// Guards segments, the chunk lists inside each segment and evaluationSegments, which the
+    /// background init task, progress updates, point edits, AddEvaluationSegment and Render all
+    /// touch.
     /// </summary>
     System.Threading.Mutex segmentsMutex;
     List<LineActorPoint> linePoints, _renderPoints;
@@ -574,23 +575,22 @@ namespace GARVATRO.BingView {
       queues = sceneState.GetData<WMGraphics.RenderQueues>();
       // Camera position is read once and used for the distance sort of every alpha renderable.
       WMVec.Vector3D cameraPosition = sceneState.GetData<WMRender.State.CameraData>().Snapshot.Position.Vector;
-      foreach(EvaluationSegment e in evaluationSegments){
-        eva = (EvaluationSegment)e;    
-        if((eva.Position != null)){
-          WMRender.LatLonAlt pos = (WMRender.LatLonAlt)eva.Position;
-          or = pos.GetVector();
-          dist = WMVec.Vector3D.Distance(cameraPosition, or);
-          // A negative MaxSegmentVisibility turns the distance cutoff off.
-          if(!((MaxSegmentVisibility >= 0)&&(dist >= MaxSegmentVisibility))){
-            if(eva.Line.Points.Count > 0){
-              // Evaluation segments are drawn without taking the mutex.
-              queues.AddAlphaRenderable(dist, eva.Line);
-            }  
-          }
-        }        
-      }      
       try{
         segmentsMutex.WaitOne();
+        foreach(EvaluationSegment e in evaluationSegments){
+          eva = (EvaluationSegment)e;    
+          if((eva.Position != null)){
+            WMRender.LatLonAlt pos = (WMRender.LatLonAlt)eva.Position;
+            or = pos.GetVector();
+            dist = WMVec.Vector3D.Distance(cameraPosition, or);
+            // A negative MaxSegmentVisibility turns the distance cutoff off.
+            if(!((MaxSegmentVisibility >= 0)&&(dist >= MaxSegmentVisibility))){
+              if(eva.Line.Points.Count > 0){
+                queues.AddAlphaRenderable(dist, eva.Line);
+              }  
+            }
+          }        
+        }      
         foreach(LineSegment segment in segments){
           s = (LineSegment)segment;
           if((s.Position != null)){
@@ -635,11 +635,11 @@ namespace GARVATRO.BingView {
       }
       int __index = idx;
       if(idx < _renderPoints.Count){
-        foreach(EvaluationSegment e in evaluationSegments){
-          ((EvaluationSegment)e).updatePoint(idx);
-        }
         try{
           segmentsMutex.WaitOne();
+          foreach(EvaluationSegment e in evaluationSegments){
+            ((EvaluationSegment)e).updatePoint(idx);
+          }
           foreach(LineSegment ls in segments){
             ls.updatePoint(__index);
           }
@@ -665,22 +665,28 @@ namespace GARVATRO.BingView {
       int i;
       EvaluationSegment evaSegment;
       evaSegment = new EvaluationSegment(c, start, end);
-      // Before init finishes the points do not exist yet, so only the index range is stored and
-      // initSegments fills it later.
-      if((tmpInitPoints == null)&&(linePoints.Count > 0)){
-        i = start;
-        if(start < linePoints.Count){
-          for(; i <= end; ++i){
-            evaSegment.Points.Add(linePoints[i]);
-            // Stops at the last point so an end index past the line does not throw.
-            if(i + 1 >= linePoints.Count){
-              break;  
+      try{
+        segmentsMutex.WaitOne();
+        // Before init finishes the points do not exist yet, so only the index range is stored and
+        // initSegments fills it later.
+        if((tmpInitPoints == null)&&(linePoints.Count > 0)){
+          i = start;
+          if(start < linePoints.Count){
+            for(; i <= end; ++i){
+              evaSegment.Points.Add(linePoints[i]);
+              // Stops at the last point so an end index past the line does not throw.
+              if(i + 1 >= linePoints.Count){
+                break;  
+              }
             }
           }
-        }
-        evaSegment.updateLine();                
-      }      
-      evaluationSegments.Add(evaSegment);
+          evaSegment.updateLine();                
+        }      
+        evaluationSegments.Add(evaSegment);
+      }
+      finally{
+        segmentsMutex.ReleaseMutex();
+      }
     }
   }
 }

@@ -297,6 +297,42 @@ namespace GARVATRO.Tests
             }
         }
 
+        // Evaluation segments added while the line is being built and right after get their
+        // points once, from the build or from AddEvaluationSegment, and all of them are drawn.
+        [Fact]
+        public void EvaluationSegmentsAddedDuringLoadGetTheirPointsOnce()
+        {
+            var plugin = new LinePlugIn(new Host());
+            var points = new MPVector3D[2000];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = Vector(47.0, 11.0 + i * 0.0001, 600);
+            plugin.loadLine(0, points, null, null, "Route");
+            LineActor actor = plugin.Actors[0];
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            long built = -1;
+            int added = 0;
+            for (; watch.ElapsedMilliseconds < 5000 && (built < 0 || watch.ElapsedMilliseconds < built + 50); added++)
+            {
+                actor.AddEvaluationSegment(System.Drawing.Color.Green, 0, 9);
+                if (built < 0 && actor.Points.Count == points.Length)
+                    built = watch.ElapsedMilliseconds;
+            }
+
+            var drawn = new List<Microsoft.MapPoint.Rendering3D.GraphicsProxy.LineGraphicsObject>();
+            for (int i = 0; i < 100 && drawn.Count < added; i++)
+            {
+                if (i > 0)
+                    Thread.Sleep(10);
+                var scene = new Microsoft.MapPoint.Rendering3D.Scene.SceneState();
+                actor.Render(scene);
+                drawn = scene.GetData<Microsoft.MapPoint.Rendering3D.GraphicsProxy.RenderQueues>().AlphaRenderables
+                    .ConvertAll(r => (Microsoft.MapPoint.Rendering3D.GraphicsProxy.LineGraphicsObject)r.Value)
+                    .FindAll(line => line.Color == System.Drawing.Color.Green);
+            }
+            Assert.Equal(added, drawn.Count);
+            Assert.All(drawn, line => Assert.Equal(10, line.Points.Count));
+        }
+
         [Fact]
         public void HeightAlongLineInterpolatesBetweenRenderPoints()
         {
