@@ -202,13 +202,13 @@ namespace GARVATRO.Controls
         /// <summary>
         /// Writes the edited rows back into dataSource.Course according to programType, and marks
         /// the course as changed. Only the value that belongs to the course type is copied to each
-        /// point. The inclination of power courses is copied only when the current device is a
-        /// cross ergometer with inclination.
+        /// point. The inclination of power courses is copied when the editor shows it (hasPitch), or
+        /// when the current device is a cross ergometer with inclination.
         /// </summary>
         private void saveCourse()
         {
             dataSource.Course.IsChanged = true;
-            bool hasWattProgram = false;
+            bool hasWattProgram = hasPitch;
             if (!this.dataSource.Course.IsDeviceCourse &&
               GARVATROModel.Instance.DataModel.CurrentDevice != null)
             {
