@@ -1522,12 +1522,13 @@ namespace GARVATRO.Controls
                         this.dataSource.Course.VirtualDirectory = pf.Header.VirtualFolder;
                         this.dataSource.Course.CourseType = pf.Header.CourseType;
                         this.dataSource.CourseType = this.dataSource.Course.CourseType;
+                        // Loading the still empty course sets the step limits of its type, as the
+                        // conversion does, so that the clamp below does not use the limits of the
+                        // course that was loaded before.
+                        this.loadCourse(dataSource.Course);
                         foreach (GARVATRO.CourseManager.ProgramData pd in pf.Data)
                         {
                             CoursePoint p = new CoursePoint();
-                            // The step length is clamped with the limits of the course that was
-                            // loaded before, because loadCourse only sets the new limits
-                            // afterwards.
                             p.StepLength = (float)(System.Math.Min(System.Math.Max(pd.StepLength, EditDataPoint.MinStepLength), EditDataPoint.MaxStepLength));
                             switch (dataSource.Course.CourseType)
                             {
