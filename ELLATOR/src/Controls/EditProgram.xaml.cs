@@ -1011,6 +1011,10 @@ namespace GARVATRO.Controls
                 this.dgValues.FieldLayouts[0].Fields["RPM"].Visibility = Visibility.Collapsed;
                 this._yAxis3.Visibility = Visibility.Collapsed;
             }
+            // fillDataSource made the rows before the step limits of this type were set above, so
+            // they take its minimum step length only now, and their distances follow.
+            foreach (EditDataPoint edp in dataSource) edp.MinimumStepLength = EditDataPoint.MinStepLength;
+            dataSource.recalculateDistance();
 
             this.mainGraph.Series.Add(this._series);
             this.previewGraph.Series.Add(previewSeries);
