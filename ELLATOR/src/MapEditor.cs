@@ -1230,9 +1230,16 @@ namespace GARVATRO
                                     line.addPoint(pm);
                                 }
 
+                                // The ranges count the imported points, of which simplifyShape keeps
+                                // some (the same boxed objects, in order): a start moves to the kept point
+                                // at or before it, an end to the kept point at or after it.
+                                List<int> keptIndex = new List<int>();
+                                for (int i = 0; i < filteredPoints.Count && keptIndex.Count < simplifiedPoints.Count; i++)
+                                    if (filteredPoints[i] == simplifiedPoints[keptIndex.Count]) keptIndex.Add(i);
                                 foreach (GARVATRO.CourseManager.ImportTrack.Bridge br in t.Bridges)
                                 {
-                                    line.addRange(new LineRange((int)br.beginIndex, (int)br.endIndex, br.type, br.markerColor.HasValue ? new SolidColorBrush(Helper.UInt32ToColor(br.markerColor.Value)) : Brushes.Blue));
+                                    int begin = keptIndex.BinarySearch((int)br.beginIndex), end = keptIndex.BinarySearch((int)br.endIndex);
+                                    line.addRange(new LineRange(begin < 0 ? ~begin - 1 : begin, end < 0 ? ~end : end, br.type, br.markerColor.HasValue ? new SolidColorBrush(Helper.UInt32ToColor(br.markerColor.Value)) : Brushes.Blue));
                                 }
 
                                 // The track's own legs take precedence. RLV segment infos, given
@@ -1334,9 +1341,16 @@ namespace GARVATRO
                                         r.addPoint(pm);
                                     }
 
+                                    // The ranges count the imported points, of which simplifyShape keeps
+                                    // some (the same boxed objects, in order): a start moves to the kept point
+                                    // at or before it, an end to the kept point at or after it.
+                                    List<int> keptIndex = new List<int>();
+                                    for (int i = 0; i < filteredPoints.Count && keptIndex.Count < simplifiedPoints.Count; i++)
+                                        if (filteredPoints[i] == simplifiedPoints[keptIndex.Count]) keptIndex.Add(i);
                                     foreach (GARVATRO.CourseManager.ImportTrack.Bridge br in s.Bridges)
                                     {
-                                        r.addRange(new LineRange((int)br.beginIndex, (int)br.endIndex, br.type, br.markerColor.HasValue ? new SolidColorBrush(Helper.UInt32ToColor(br.markerColor.Value)) : Brushes.Blue));
+                                        int begin = keptIndex.BinarySearch((int)br.beginIndex), end = keptIndex.BinarySearch((int)br.endIndex);
+                                        r.addRange(new LineRange(begin < 0 ? ~begin - 1 : begin, end < 0 ? ~end : end, br.type, br.markerColor.HasValue ? new SolidColorBrush(Helper.UInt32ToColor(br.markerColor.Value)) : Brushes.Blue));
                                     }
 
                                     if (s.HasTimeData)
