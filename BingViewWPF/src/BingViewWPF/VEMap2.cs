@@ -1832,13 +1832,15 @@ namespace BingViewWPF
         /// unmanaged resources.</param>
         protected virtual void Dispose(bool disposing)
         {
-            // Stops presenting, shuts the globe down synchronously on the render thread, then ends
-            // that thread's dispatcher loop, which lets executer return. Later calls do nothing.
+            // Stops presenting and shuts the globe down, both synchronously on the render thread,
+            // then ends that thread's dispatcher loop, which lets executer return. Later calls do
+            // nothing.
             if (disposed)
                 return;
             if (disposing)
             {
-                StopVERendering();                
+                if (threadDispatcher != null)
+                    threadDispatcher.Invoke(new Action(StopVERendering), DispatcherPriority.Normal);
                 if (globeControl != null && threadDispatcher != null)
                 {
                     // Invoke rather than BeginInvoke, because InvokeShutdown must come after
