@@ -560,7 +560,7 @@ namespace BingViewWPF
 
         /// <summary>
         /// Replaces the Texture layer. Styles without a case here have no Texture layer after the
-        /// removal. CUSTOM_1 imagery is added only by _setCustomMapStyle.
+        /// removal. CUSTOM_1 imagery comes from _CustomUrl, as in _setCustomMapStyle.
         /// </summary>
         private void _UpdateMapStyle(MapStyleEnum value)
         {
@@ -606,6 +606,10 @@ namespace BingViewWPF
 
                 case MapStyleEnum.msCustomAerialMap:
                     ds = new DataSourceLayerData("Texture", "Texture", new QuadDataSource(globeControl.Host, "http://ecn.t{1}.tiles.virtualearth.net/tiles/a{0}.jpeg?g=15384", 4), DataSourceUsage.Imagery);
+                    break;
+
+                case MapStyleEnum.msCustom:
+                    ds = new DataSourceLayerData("Texture", "Texture", new MMDataSource(globeControl.Host, _CustomUrl), DataSourceUsage.Imagery);
                     break;
             }
             if (ds != null)
