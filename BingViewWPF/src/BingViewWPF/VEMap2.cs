@@ -712,9 +712,8 @@ namespace BingViewWPF
             }
 
             // UpdateMapStyle only queues work once doneLoading is true, and the line plug-in sets
-            // that later in PlugInLoaded. Until then this assignment only stores the style and
-            // raises PropertyChanged.
-            MapStyle = currentMapStyle;
+            // that later in PlugInLoaded, so the stored style is added here directly.
+            _UpdateMapStyle(currentMapStyle);
 
             if (!useProxy)
             {
@@ -821,7 +820,7 @@ namespace BingViewWPF
             globeControl.Host.WorldEngine.BaseCopyrightText = "© " + DateTime.Now.Year.ToString() + " Microsoft Corporation";            
 
             if (curWeather != WeatherEnum.wClear)
-                Weather = curWeather;
+                _SetWeather();
 
                        
             WorldMemoryDataSource WorldMemDataSource = Host.GetWorldMemoryDataSource(globeControl.Host);
