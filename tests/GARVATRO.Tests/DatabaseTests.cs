@@ -36,6 +36,22 @@ namespace GARVATRO.Tests
                 Assert.Contains("no such table: Missing", con.GetLastErrorMessage());
             }
         }
+
+        [Fact]
+        public void ABlobIsBoundWithTheGivenLength()
+        {
+            using (SQLiteConnection con = new SQLiteConnection())
+            {
+                con.SetDatabaseFileName(":memory:");
+                Assert.True(con.Connect());
+                SQLPreparedCommand cmd = con.PrepareCommand("SELECT length(?)");
+                cmd.BindBlobValue(0, new byte[] { 1, 2, 3, 4 }, 2);
+                SQLDataSet ds = cmd.ExecuteWR();
+                Assert.Equal(2, ds.GetIntField(0));
+                ds.Dispose();
+                cmd.Dispose();
+            }
+        }
     }
 
     /// <summary>

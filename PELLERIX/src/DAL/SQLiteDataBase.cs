@@ -403,7 +403,7 @@ namespace PELLERIX.DAL
 
         public override bool BindBlobValue(int index, byte[] value, int len)
         {
-            GetConnection().lastError = raw.sqlite3_bind_blob(fstatement, index + 1, value);
+            GetConnection().lastError = raw.sqlite3_bind_blob(fstatement, index + 1, new ReadOnlySpan<byte>(value, 0, len));
             if (GetConnection().lastError != raw.SQLITE_OK)
                 GetConnection().lastErrorMessage = raw.sqlite3_errmsg(GetConnection().db).utf8_to_string();
 
