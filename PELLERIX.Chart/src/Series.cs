@@ -221,8 +221,8 @@ namespace PELLERIX.Chart
         }
 
         /// <summary>
-        /// Scans all items without taking the data lock. With empty data the results stay at the
-        /// start values, for example minX = double.MaxValue and maxX = double.MinValue, so callers
+        /// Scans all items without taking the data lock. With empty or null data the results stay at
+        /// the start values, for example minX = double.MaxValue and maxX = double.MinValue, so callers
         /// must check that min is not above max.
         /// </summary>
         public void GetMinMax(out double minX, out double maxX, out double minY, out double maxY)
@@ -231,6 +231,7 @@ namespace PELLERIX.Chart
             maxX = double.MinValue;
             minY = double.MaxValue;
             maxY = double.MinValue;
+            if (Data == null) return;
 
             foreach (object o in Data)
             {

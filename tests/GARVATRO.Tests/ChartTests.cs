@@ -145,6 +145,15 @@ namespace GARVATRO.Tests
             Assert.Equal(new[] { 2.0, 5.0, 90.0, 110.0 }, new[] { minX, maxX, minY, maxY });
         }
 
+        // A series not given data yet has no range, as one with empty data.
+        [Fact]
+        public void Series_WithoutData_GetMinMaxGivesNoRange()
+        {
+            double minX, maxX, minY, maxY;
+            new LineSeries { XMember = "Time", YMember = "Power" }.GetMinMax(out minX, out maxX, out minY, out maxY);
+            Assert.Equal(new[] { double.MaxValue, double.MinValue, double.MaxValue, double.MinValue }, new[] { minX, maxX, minY, maxY });
+        }
+
         // A query (whose enumerator cannot be reset) binds like a list, and a first item that
         // cannot be read still gives the data lock back.
         [Fact]

@@ -293,7 +293,7 @@ namespace PELLERIX.Chart.DX
 		}
 
 		/// <summary>
-		/// Data must be non-null. For an empty collection the results stay inverted (minX =
+		/// For a null or empty collection the results stay inverted (minX =
 		/// MaxValue, maxX = MinValue), so callers must check for that. For X values 3, 1, 2 the
 		/// result is minX 1 and maxX 3.
 		/// </summary>
@@ -303,6 +303,8 @@ namespace PELLERIX.Chart.DX
 			maxX = double.MinValue;
 			minY = double.MaxValue;
 			maxY = double.MinValue;
+			if (Data == null)
+				return;
 			foreach (var o in Data)
 			{
 				double convertedValueX = (double)getValue(o, _xMemberProperty);

@@ -211,9 +211,8 @@ namespace PELLERIX.Chart.Helix
 
         #region Public Routines
         /// <summary>
-        /// With empty Data the results stay inverted, for example minX = double.MaxValue and maxX =
-        /// double.MinValue, so callers must check for that. The data lock is not taken here, and a
-        /// null Data throws.
+        /// With empty or null Data the results stay inverted, for example minX = double.MaxValue and
+        /// maxX = double.MinValue, so callers must check for that. The data lock is not taken here.
         /// </summary>
         public void GetMinMax(out double minX, out double maxX, out double minY, out double maxY)
         {
@@ -221,6 +220,7 @@ namespace PELLERIX.Chart.Helix
             maxX = double.MinValue;
             minY = double.MaxValue;
             maxY = double.MinValue;
+            if (Data == null) return;
 
             foreach (Object o in Data)
             {
