@@ -126,7 +126,8 @@ namespace GARVATRO.Controls
                 {
                     if (pSmall != "")
                         File.Delete(pSmall);
-                    File.Move(pathSmall, pSmall);
+                    if (pathSmall != "")
+                        File.Move(pathSmall, pSmall);
                 }
                 if (newBitmap2D != null)
                     newBitmap2D.Save(p2D, System.Drawing.Imaging.ImageFormat.Tiff);
@@ -134,7 +135,8 @@ namespace GARVATRO.Controls
                 {
                     if (p2D != "")
                         File.Delete(p2D);
-                    File.Move(path2D, p2D);
+                    if (path2D != "")
+                        File.Move(path2D, p2D);
                 }
             }
             catch (Exception exc)
