@@ -68,7 +68,7 @@ namespace GARVATRO.Controls
                         // Distance is shown in the current user's unit when there is a user.
                         tc.Distance = (ControlsModel.Instance.CurrentUser == null) ? data.Distance : ControlsModel.Instance.CurrentUser.getDistance(data.Distance);
                         bool isMulti = (ControlsModel.Instance.Users.Count > 1);
-                        tc.DistanceUnit = isMulti ? (String)Application.Current.Resources["DataUnit_Distance"] : (ControlsModel.Instance.CurrentUser.RouteUnit == Database.Common.RouteUnit.ruKM) ? (String)Application.Current.Resources["DataUnit_Distance"] : (String)Application.Current.Resources["DataUnit_Distance_Miles"];
+                        tc.DistanceUnit = isMulti ? (String)Application.Current.Resources["DataUnit_Distance"] : (ControlsModel.Instance.CurrentUser == null || ControlsModel.Instance.CurrentUser.RouteUnit == Database.Common.RouteUnit.ruKM) ? (String)Application.Current.Resources["DataUnit_Distance"] : (String)Application.Current.Resources["DataUnit_Distance_Miles"];
                         tc.PointInTime = data.PointInTime;
                         break;
                     }

@@ -413,6 +413,28 @@ namespace GARVATRO.Tests
             }
         }
 
+        // Without any user the continuation keeps the stored distance, in km.
+        [Fact]
+        public void ChartDataPlacesContinuationWithoutUser()
+        {
+            Training t = new Training();
+            t.DeviceID = 7;
+            t.import("Continued", new DateTime(2021, 3, 5, 18, 30, 0), user);
+            for (int i = 0; i < 6; i++)
+            {
+                t.addPoint(new TrainingData { PointInTime = i, Power = 100, Distance = 0.01 * i });
+                if (i == 3)
+                {
+                    Drain();
+                    t.addContinues();
+                }
+            }
+            Drain();
+
+            TrainingContinuation c = Assert.Single(new ChartData(t).Continuations);
+            Assert.Equal((3.0, "km"), (c.PointInTime, c.DistanceUnit));
+        }
+
         /// <summary>
         /// A V2 stick in a folder (as ErgoStickTests writes one) with one session of three samples
         /// at 1 s on device SH1X (factor 4), imported as TrainingSessionControl does.
