@@ -261,6 +261,8 @@ namespace GARVATRO.Controls
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine("TrainingSessionControl::btImport_Click: " + ex.Message);
+                MessageBoxControl.ShowError(string.Format((string)Resources["Msg_ErrorImportingTrainingData"], ex.Message));
+                LoadTrainingSessions();
             }
         }
 

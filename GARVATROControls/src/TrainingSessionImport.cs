@@ -21,6 +21,8 @@ namespace GARVATRO.Controls
         /// the current source when there is one.</param>
         public static void ImportTrainings(List<TrainingSession> trainings, User user, string trainingName, UserProfile profile)
         {
+            try
+            {
                 GARVATRO.DeviceList.DeviceList dList = DeviceFactory.DeviceList;
 
                 // SoftwareVersion records which source the training came from: stick, stick V2 or
@@ -182,9 +184,13 @@ namespace GARVATRO.Controls
                         }
                     }
                 }
-                // Statistics are recalculated once, after all selected sessions are imported, not
-                // once per training.
+            }
+            finally
+            {
+                // Statistics are recalculated once, after all selected sessions are imported or
+                // the import stopped on one of them, not once per training.
                 DB.Instance.calculateStatistics(false);
+            }
         }
     }
 }
