@@ -88,7 +88,7 @@ namespace GARVATRO.Controls
             if (pathSmall != "")
                 try
                 {
-                    return new System.Drawing.Bitmap(pathSmall);
+                    return new System.Drawing.Bitmap(new MemoryStream(File.ReadAllBytes(pathSmall)));
                 }
                 catch (Exception) { }
             
@@ -103,7 +103,7 @@ namespace GARVATRO.Controls
             if (path2D != "")
                 try
                 {
-                    return new System.Drawing.Bitmap(path2D);
+                    return new System.Drawing.Bitmap(new MemoryStream(File.ReadAllBytes(path2D)));
                 }
                 catch (Exception) 
                 { }
@@ -163,9 +163,9 @@ namespace GARVATRO.Controls
                 }
                 else if (pathSmall != "")
                 {
-                    // A BitmapImage built from a file URI shows the file's contents when it loads,
-                    // not later changes.
-                    BitmapImage bi = new BitmapImage(new Uri(pathSmall, UriKind.Absolute));
+                    // The image is read whole from the file when it loads, so it shows the file's
+                    // contents then, not later changes, and does not hold the file open for Save.
+                    BitmapFrame bi = BitmapFrame.Create(new Uri(pathSmall, UriKind.Absolute), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     imThumb.Source = bi;
                 }
             }
@@ -186,7 +186,7 @@ namespace GARVATRO.Controls
                 }
                 else if (pathSmall != "")
                 {
-                    BitmapImage bi = new BitmapImage(new Uri(pathSmall, UriKind.Absolute));
+                    BitmapFrame bi = BitmapFrame.Create(new Uri(pathSmall, UriKind.Absolute), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     imSmall.Source = bi;
                 }
             }
@@ -207,7 +207,7 @@ namespace GARVATRO.Controls
                 }
                 else if (path2D != "")
                 {
-                    BitmapImage bi = new BitmapImage(new Uri(path2D, UriKind.Absolute));
+                    BitmapFrame bi = BitmapFrame.Create(new Uri(path2D, UriKind.Absolute), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     im2D.Source = bi;
                 }
             }
