@@ -294,7 +294,7 @@ namespace GARVATRO.Controls
             List<TrainingSession> selected = new List<TrainingSession>();
 
             // Whole-record selection takes precedence. Cell selection is used only when no record
-            // is selected.
+            // is selected; a record with several selected cells gives its session once.
             if (dgTrainingSessions.SelectedItems.Records.Count > 0)
             {
                 foreach (Record item in dgTrainingSessions.SelectedItems.Records)
@@ -309,7 +309,7 @@ namespace GARVATRO.Controls
             {
                 foreach (Cell item in dgTrainingSessions.SelectedItems.Cells)
                 {
-                    if (item.Record != null && item.Record.DataItem is TSession)
+                    if (item.Record != null && item.Record.DataItem is TSession && !selected.Contains(((TSession)item.Record.DataItem).Session))
                     {
                         selected.Add(((TSession)item.Record.DataItem).Session);
                     }
