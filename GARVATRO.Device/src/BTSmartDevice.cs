@@ -277,11 +277,10 @@ namespace GARVATRO.Device
                                         _id = Encoding.UTF8.GetString(firmwareRevision, 0, firmwareRevision.Length);
                                         c = serviceDevice.GetCharacteristic(DeviceFactory.ConnectionInterfaces.ConvertShortIdToUuid(0x2a28));
                                         firmwareRevision = c.GetValue(false);
-                                        // Dots are removed and the result is cut to its first 8
-                                        // characters. A string shorter than 8 after removing the
-                                        // dots makes Substring throw, which ends the worker
-                                        // through the outer catch.
-                                        _ve = Encoding.UTF8.GetString(firmwareRevision, 0, firmwareRevision.Length).Replace(".", "").Substring(0,8);
+                                        // Dots are removed and the result is cut to at most its
+                                        // first 8 characters; a shorter one is kept whole.
+                                        string ve = Encoding.UTF8.GetString(firmwareRevision, 0, firmwareRevision.Length).Replace(".", "");
+                                        _ve = ve.Substring(0, Math.Min(8, ve.Length));
 
                                         foundDeviceinformation = true;
                                         serviceDevice.Dispose();

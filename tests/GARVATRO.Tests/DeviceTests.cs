@@ -473,18 +473,28 @@ namespace GARVATRO.Tests
             return new FakeBLECharacteristic(ports.ConvertShortIdToUuid(shortId), System.Text.Encoding.UTF8.GetBytes(value));
         }
 
-        // An ergometer on BLE that sends no notification after connecting keeps its connection
-        // until 10 s pass without one.
-        [Fact]
-        public void ABLEErgometerIsNotDroppedRightAfterConnecting()
+        /// <summary>
+        /// Sets as the connection layer a BLE ergometer with the ELNERIO and Device Information
+        /// services and the given firmware revision.
+        /// </summary>
+        private BLEConnections BLEErgometer(string firmwareRevision)
         {
             var elnerio = new List<FakeBLECharacteristic>();
             for (int n = 1; n <= 13; n++)
                 elnerio.Add(new FakeBLECharacteristic(Guid.Parse(string.Format("638af{0:x3}-7bde-3e25-ffc5-9de9b2a0197a", n)), System.Text.Encoding.UTF8.GetBytes(n == 2 ? "E" : "Ergo")));
             var ble = new BLEConnections(ports, () => new List<IBLEServiceDevice> {
                 Service("638af000-7bde-3e25-ffc5-9de9b2a0197a", elnerio.ToArray()),
-                Service("0000180a-0000-1000-8000-00805f9b34fb", Characteristic(0x2a24, "E"), Characteristic(0x2a25, "000321"), Characteristic(0x2a27, "SE1X"), Characteristic(0x2a28, "01.02.03.04")) });
+                Service("0000180a-0000-1000-8000-00805f9b34fb", Characteristic(0x2a24, "E"), Characteristic(0x2a25, "000321"), Characteristic(0x2a27, "SE1X"), Characteristic(0x2a28, firmwareRevision)) });
             DeviceFactory.ConnectionInterfaces = ble;
+            return ble;
+        }
+
+        // An ergometer on BLE that sends no notification after connecting keeps its connection
+        // until 10 s pass without one.
+        [Fact]
+        public void ABLEErgometerIsNotDroppedRightAfterConnecting()
+        {
+            var ble = BLEErgometer("01.02.03.04");
             var log = new List<string>();
             DeviceFactory.Instance.OnCommunicationLog += (port, address, output, text) => { lock (log) log.Add(text); };
             BTSmartDevice machine = new BTSmartDevice(0x1234);
@@ -495,6 +505,24 @@ namespace GARVATRO.Tests
                 lock (log)
                     Assert.DoesNotContain(log, text => text.StartsWith("Error"));
                 Assert.Single(ble.Created);
+            }
+            finally
+            {
+                machine.Dispose();
+            }
+        }
+
+        // A firmware revision of fewer than 8 digits is kept whole, and the connection is made.
+        [Fact]
+        public void ABLEErgometerWithAShortFirmwareRevisionConnects()
+        {
+            BLEErgometer("1.2.3");
+            var log = new List<string>();
+            DeviceFactory.Instance.OnCommunicationLog += (port, address, output, text) => { lock (log) log.Add(text); };
+            BTSmartDevice machine = new BTSmartDevice(0x1234);
+            try
+            {
+                Assert.True(WaitFor(() => { lock (log) return log.Contains("Init BLE Device done"); }));
             }
             finally
             {
