@@ -130,6 +130,11 @@ namespace GARVATRO.ZalvevexIF
         private long _portAddress;
 
         private Packet packet;
+        /// <summary>
+        /// Held by the worker while it serves EE20R and by updateDisplay, so that packet and port
+        /// are used by one thread at a time.
+        /// </summary>
+        private readonly object packetLock = new object();
 
         private bool standby;
 
@@ -1092,7 +1097,7 @@ namespace GARVATRO.ZalvevexIF
                                     }
                                     else
                                     {
-                                        handleSFITCoachS();
+                                        lock (packetLock) handleSFITCoachS();
                                     }
                                 }
                                
@@ -1982,6 +1987,8 @@ namespace GARVATRO.ZalvevexIF
         /// </summary>
         internal void updateDisplay()
         {
+            // Callers on other threads wait for the worker's pass.
+            lock (packetLock)
             if ((_id == "EE20R") && initDone)
             {
                 int outLen = 0;
