@@ -336,7 +336,7 @@ namespace GARVATRO.TrainingController
                     UserPosition upos = new UserPosition(i, race.UserList[i].Username, race.UserList[i].TeamID, race.UserList[i].TeamShortName, startGeoPosition, -1, startPosition, users[0].Device.getType(), null);
                     upos.OnlineUserID = race.UserList[i].id;
                     upos.AvatarFilename = race.UserList[i].Avatar;
-                    upos.Distance = userStartPos;
+                    upos.Distance = userStartPos * 1000;
                     upos.LastCourseIndex = lastCourseIndex; // Set index for calculation guessing at beginning
                     if (ownUserIndex.Contains(i))
                     {
@@ -701,7 +701,7 @@ namespace GARVATRO.TrainingController
                     upos.OnlineUserID = race.UserList[i].id;
                     upos.AvatarFilename = race.UserList[i].Avatar;
                     upos.LastCourseIndex = lastCourseIndex;
-                    upos.Distance = userStartPos;
+                    upos.Distance = userStartPos * 1000;
                     if (ownUserIndex.Contains(i))
                     {
                         upos.MarkAsOwnUser = true;

@@ -520,8 +520,8 @@ namespace GARVATRO.TrainingController
                     userPos.LastCourseIndex = pointIndex;
                     userPos.MarkAsOwnUser = true;
 
-                    // Unlike the single-user path, Distance here is not multiplied by 1000.
-                    userPos.Distance = distance;
+                    // As in the single-user path, the course-unit distance is multiplied by 1000.
+                    userPos.Distance = distance * 1000;
 
                     trainingUser.AlternateLineIndex = alternateLine;
                     userPos.AlternateLineIndex = alternateLine;

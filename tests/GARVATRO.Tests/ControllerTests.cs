@@ -300,6 +300,15 @@ namespace GARVATRO.Tests
         }
 
         [Fact]
+        public void MultiUserTraining_PlacesTheRidersAtTheStartPositionInMetres()
+        {
+            UserToDeviceList users = new UserToDeviceList();
+            users.Add(new UserToDevice(Connect(3), NewUser("Gus", 70), ""));
+            Assert.Equal(1, controller.startMultiUserTraining(users, HillCourse(100, 110, 120, 130), 0.25, -1, false, -1, -1));
+            Assert.InRange(GARVATRODataModel.Instance.UserPositions[0].Distance, 250, 260);
+        }
+
+        [Fact]
         public void Pacer_RidesAnEarlierTrainingBesideTheUser_AndStoresNothing()
         {
             ergo.TimeFactor = 6;
