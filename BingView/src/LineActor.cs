@@ -62,53 +62,54 @@ namespace GARVATRO.BingView {
       double dist;
       
       tmp = null;
-      if(useTwoColor){
-        for(i = 0; i < _renderPoints.Count; ++i){
-          // The tmp == null test is always true here, so the loop simply stops at the first point
-          // whose distance reaches progressValue.
-          if((tmp == null)&&(_renderPoints[i].DistanceFromStart >= progressValue)){
-            break;
+      try{
+        // The init task adds render points under the mutex, so they are only read under it.
+        segmentsMutex.WaitOne();
+        if(useTwoColor){
+          for(i = 0; i < _renderPoints.Count; ++i){
+            // The tmp == null test is always true here, so the loop simply stops at the first point
+            // whose distance reaches progressValue.
+            if((tmp == null)&&(_renderPoints[i].DistanceFromStart >= progressValue)){
+              break;
+            }
           }
-        }
-        // Nothing is updated when progress is before the second point (i == 0) or beyond the last
-        // point (i == Count).
-        if((i < _renderPoints.Count)&&(i > 0)){
-          p2 = _renderPoints[i];
-          p1 = _renderPoints[i - 1];
+          // Nothing is updated when progress is before the second point (i == 0) or beyond the last
+          // point (i == Count).
+          if((i < _renderPoints.Count)&&(i > 0)){
+            p2 = _renderPoints[i];
+            p1 = _renderPoints[i - 1];
           
-          dist = p2.DistanceFromStart - p1.DistanceFromStart;
-          // Two points at the same distance would divide by zero, so the split is skipped.
-          if(dist > 0){
-            WMGeo.Vector3D vec;
-            WMGeo.Point3D p;
-            double t = progressValue - p1.DistanceFromStart;
+            dist = p2.DistanceFromStart - p1.DistanceFromStart;
+            // Two points at the same distance would divide by zero, so the split is skipped.
+            if(dist > 0){
+              WMGeo.Vector3D vec;
+              WMGeo.Point3D p;
+              double t = progressValue - p1.DistanceFromStart;
       
-            rp = new WMGeo.Point3D(p1.Position.Longitude, p1.Position.Latitude, p1.Position.Altitude);
-            p = new WMGeo.Point3D(p2.Position.Longitude, p2.Position.Latitude, p2.Position.Altitude);
-            // Linear interpolation in longitude/latitude/altitude: with distances 100 and 200 and
-            // progress 150, t/dist is 0.5 and the split lies halfway.
-            vec = (p - rp) * (t/dist);
-            rp = rp + vec;
+              rp = new WMGeo.Point3D(p1.Position.Longitude, p1.Position.Latitude, p1.Position.Altitude);
+              p = new WMGeo.Point3D(p2.Position.Longitude, p2.Position.Latitude, p2.Position.Altitude);
+              // Linear interpolation in longitude/latitude/altitude: with distances 100 and 200 and
+              // progress 150, t/dist is 0.5 and the split lies halfway.
+              vec = (p - rp) * (t/dist);
+              rp = rp + vec;
             
-            // X holds longitude and Y latitude, so the arguments are swapped back into latitude,
-            // longitude order.
-            tmp = Microsoft.MapPoint.Rendering3D.LatLonAlt.CreateUsingRadians(rp.Y, rp.X, rp.Z);
-            int _index = i;
-            if(_index > -1){
-              if(tmp != null){
-                try{
-                  segmentsMutex.WaitOne();
+              // X holds longitude and Y latitude, so the arguments are swapped back into latitude,
+              // longitude order.
+              tmp = Microsoft.MapPoint.Rendering3D.LatLonAlt.CreateUsingRadians(rp.Y, rp.X, rp.Z);
+              int _index = i;
+              if(_index > -1){
+                if(tmp != null){
                   foreach(LineSegment segment in segments){
                     segment.updateSegments(_index, tmp, useTwoColor);
                   }
-                }
-                finally{
-                  segmentsMutex.ReleaseMutex();
                 }
               }
             }
           }
         }
+      }
+      finally{
+        segmentsMutex.ReleaseMutex();
       }
     }
     /// <summary>

@@ -333,6 +333,27 @@ namespace GARVATRO.Tests
             Assert.All(drawn, line => Assert.Equal(10, line.Points.Count));
         }
 
+        // The progress is moved while long lines are still being built; a few threads moving it
+        // make the reads of points that are being added frequent enough to be seen.
+        [Fact]
+        public void ProgressMovesWhileTheLineIsBuilt()
+        {
+            var plugin = new LinePlugIn(new Host());
+            var points = new MPVector3D[20000];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = Vector(47.0, 11.0 + i * 0.0001, 600);
+            for (int run = 0; run < 10; run++)
+            {
+                plugin.loadLine(run, points, null, null, "Route");
+                LineActor actor = plugin.Actors[run];
+                System.Threading.Tasks.Parallel.For(0, 4, k =>
+                {
+                    for (int i = 0; actor.Points.Count < points.Length; i++)
+                        actor.ProgressValue = 1e9 + i % 2;
+                });
+            }
+        }
+
         [Fact]
         public void HeightAlongLineInterpolatesBetweenRenderPoints()
         {
