@@ -160,6 +160,10 @@ namespace GARVATRO.BingView {
       zone = -255;
       try{
         segmentsMutex.WaitOne();
+        // A line removed before this task started is not built.
+        if(tmpInitPoints == null){
+          return;
+        }
         s = new LineSegment(lineColor, progressColor);
         s.SegmentIndex = 0;
         i = 0;
@@ -532,38 +536,47 @@ namespace GARVATRO.BingView {
       locProcessor = WMRender.Host.GetWorldMemoryDataSource(fhost).LocationProcessor;
       pendingListeners = (WMUS.ReusableList<WMTypes.ILocationListener>)Helper.getFieldValue(locProcessor, "pendingListeners");
       pendingListenersLookup = (Dictionary<WMTypes.ILocationListener, WMTypes.IMultipleLocationListener>)Helper.getFieldValue(locProcessor, "pendingListenersLookup");
-      listenerPoints.Clear();
-      fhost.WorldEngine.RemoveLocationListener(this);
-      i = 0;
-      // Runs the loop body only when there are points, like a while loop.
-      if(i < linePoints.Count){
-        do{
-          if(linePoints[i].RenderPoint){
-            fhost.WorldEngine.RemoveLocationListener(linePoints[i]);
-            locProcessor.Remove(linePoints[i]);
-            if(pendingListeners != null){
-              pendingListeners.Remove(linePoints[i]);
+      try{
+        // Waits for a running init task; one that has not taken the mutex yet finds no points left
+        // to build and registers nothing.
+        segmentsMutex.WaitOne();
+        tmpInitPoints = null;
+        listenerPoints.Clear();
+        fhost.WorldEngine.RemoveLocationListener(this);
+        i = 0;
+        // Runs the loop body only when there are points, like a while loop.
+        if(i < linePoints.Count){
+          do{
+            if(linePoints[i].RenderPoint){
+              fhost.WorldEngine.RemoveLocationListener(linePoints[i]);
+              locProcessor.Remove(linePoints[i]);
+              if(pendingListeners != null){
+                pendingListeners.Remove(linePoints[i]);
+              }
+              if(pendingListenersLookup != null){
+                pendingListenersLookup.Remove(linePoints[i]);
+              }
             }
-            if(pendingListenersLookup != null){
-              pendingListenersLookup.Remove(linePoints[i]);
+            IDisposable dis = linePoints[i] as IDisposable;
+            if(dis != null){
+              dis.Dispose();
             }
-          }
-          IDisposable dis = linePoints[i] as IDisposable;
-          if(dis != null){
-            dis.Dispose();
-          }
-          ++i;
-        }while(i < linePoints.Count);
-      }      
-      locProcessor.Remove(this);
-      if(pendingListenersLookup != null){
-        pendingListenersLookup.Remove(this);
+            ++i;
+          }while(i < linePoints.Count);
+        }      
+        locProcessor.Remove(this);
+        if(pendingListenersLookup != null){
+          pendingListenersLookup.Remove(this);
+        }
+        if(pendingListeners != null){
+          pendingListeners.Remove(this);
+        }
+        linePoints.Clear();
+        _renderPoints.Clear();
       }
-      if(pendingListeners != null){
-        pendingListeners.Remove(this);
+      finally{
+        segmentsMutex.ReleaseMutex();
       }
-      linePoints.Clear();
-      _renderPoints.Clear();
     }
     public override void Render(WMScene.SceneState sceneState){
       WMGraphics.RenderQueues queues;

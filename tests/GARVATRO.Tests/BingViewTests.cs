@@ -354,6 +354,24 @@ namespace GARVATRO.Tests
             }
         }
 
+        // A line cleared while it is still being built is left out of the world engine.
+        [Fact]
+        public void LineClearedWhileBuiltStaysUnregistered()
+        {
+            var host = new Host();
+            var plugin = new LinePlugIn(host);
+            var points = new MPVector3D[20000];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = Vector(47.0, 11.0 + i * 0.0001, 600);
+            plugin.loadLine(0, points, null, null, "Route");
+            LineActor actor = plugin.Actors[0];
+            plugin.Clear();
+            // The build takes well under a second here.
+            for (int i = 0; i < 100 && !host.WorldEngine.LocationListeners.Contains(actor); i++)
+                Thread.Sleep(10);
+            Assert.DoesNotContain(actor, host.WorldEngine.LocationListeners);
+        }
+
         [Fact]
         public void HeightAlongLineInterpolatesBetweenRenderPoints()
         {
