@@ -73,8 +73,8 @@ namespace GARVATRO.BingView {
               break;
             }
           }
-          // Nothing is updated when progress is before the second point (i == 0) or beyond the last
-          // point (i == Count).
+          // Progress before the second point (i == 0) or beyond the last point (i == Count) has no
+          // span to split: the whole line is drawn untravelled or travelled.
           if((i < _renderPoints.Count)&&(i > 0)){
             p2 = _renderPoints[i];
             p1 = _renderPoints[i - 1];
@@ -104,6 +104,11 @@ namespace GARVATRO.BingView {
                   }
                 }
               }
+            }
+          }
+          else{
+            foreach(LineSegment segment in segments){
+              segment.updateSegments(i == 0 ? -1 : i, null, useTwoColor);
             }
           }
         }

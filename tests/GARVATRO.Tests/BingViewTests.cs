@@ -215,6 +215,14 @@ namespace GARVATRO.Tests
             return plugin.Actors[0];
         }
 
+        private static List<System.Drawing.Color> DrawnColours(LineActor actor)
+        {
+            var scene = new Microsoft.MapPoint.Rendering3D.Scene.SceneState();
+            actor.Render(scene);
+            return scene.GetData<Microsoft.MapPoint.Rendering3D.GraphicsProxy.RenderQueues>().AlphaRenderables
+                .ConvertAll(r => ((Microsoft.MapPoint.Rendering3D.GraphicsProxy.LineGraphicsObject)r.Value).Color);
+        }
+
         [Fact]
         public void LoadedLineHoldsItsPointsAndUtmDistances()
         {
@@ -370,6 +378,20 @@ namespace GARVATRO.Tests
             for (int i = 0; i < 100 && !host.WorldEngine.LocationListeners.Contains(actor); i++)
                 Thread.Sleep(10);
             Assert.DoesNotContain(actor, host.WorldEngine.LocationListeners);
+        }
+
+        // Progress past the last point draws the whole line travelled, progress back at the start
+        // the whole line untravelled.
+        [Fact]
+        public void ProgressPastTheEndOrAtTheStartColoursTheWholeLine()
+        {
+            var plugin = new LinePlugIn(new Host());
+            LineActor actor = Load(plugin, new[] { Vector(47.0, 11.0, 600), Vector(47.0, 11.01, 610), Vector(47.01, 11.01, 620) }, null, null);
+            actor.ProgressValue = 1000.0;
+            actor.ProgressValue = 5000.0;
+            Assert.Equal(new[] { actor.ProgressColor }, DrawnColours(actor));
+            actor.ProgressValue = 0.0;
+            Assert.Equal(new[] { actor.LineColor }, DrawnColours(actor));
         }
 
         [Fact]
