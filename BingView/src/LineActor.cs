@@ -112,6 +112,12 @@ namespace GARVATRO.BingView {
             }
           }
         }
+        else{
+          // One colour: every segment is drawn in the line colour.
+          foreach(LineSegment segment in segments){
+            segment.updateSegments(-1, null, useTwoColor);
+          }
+        }
       }
       finally{
         segmentsMutex.ReleaseMutex();

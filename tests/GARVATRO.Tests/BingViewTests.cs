@@ -394,6 +394,17 @@ namespace GARVATRO.Tests
             Assert.Equal(new[] { actor.LineColor }, DrawnColours(actor));
         }
 
+        // Switched to one colour, a line split by its progress is drawn in the line colour alone.
+        [Fact]
+        public void OneColourLineDropsTheTravelledPart()
+        {
+            var plugin = new LinePlugIn(new Host());
+            LineActor actor = Load(plugin, new[] { Vector(47.0, 11.0, 600), Vector(47.0, 11.01, 610), Vector(47.01, 11.01, 620) }, null, null);
+            actor.ProgressValue = 1000.0;
+            actor.UseTwoColor = false;
+            Assert.Equal(new[] { actor.LineColor }, DrawnColours(actor));
+        }
+
         [Fact]
         public void HeightAlongLineInterpolatesBetweenRenderPoints()
         {
