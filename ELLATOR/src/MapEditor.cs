@@ -688,6 +688,19 @@ namespace GARVATRO
         }
 
         /// <summary>
+        /// The indices in points of the points that simplifyShape kept (the same boxed objects, in
+        /// order). A range counted on the imported points moves its start to the kept point at or
+        /// before it and its end to the kept point at or after it.
+        /// </summary>
+        private static List<int> keptIndices(List<object> points, List<object> kept)
+        {
+            List<int> keptIndex = new List<int>();
+            for (int i = 0; i < points.Count && keptIndex.Count < kept.Count; i++)
+                if (points[i] == kept[keptIndex.Count]) keptIndex.Add(i);
+            return keptIndex;
+        }
+
+        /// <summary>
         /// Loads the choice made in the load dialog. The editor is cleared first, so a failed or
         /// rejected load leaves it empty. Any exception resets it to a new-course state with
         /// smoothing on and heights editable.
@@ -1230,12 +1243,8 @@ namespace GARVATRO
                                     line.addPoint(pm);
                                 }
 
-                                // The ranges count the imported points, of which simplifyShape keeps
-                                // some (the same boxed objects, in order): a start moves to the kept point
-                                // at or before it, an end to the kept point at or after it.
-                                List<int> keptIndex = new List<int>();
-                                for (int i = 0; i < filteredPoints.Count && keptIndex.Count < simplifiedPoints.Count; i++)
-                                    if (filteredPoints[i] == simplifiedPoints[keptIndex.Count]) keptIndex.Add(i);
+                                // The ranges count the imported points and are moved onto the kept ones.
+                                List<int> keptIndex = keptIndices(filteredPoints, simplifiedPoints);
                                 foreach (GARVATRO.CourseManager.ImportTrack.Bridge br in t.Bridges)
                                 {
                                     int begin = keptIndex.BinarySearch((int)br.beginIndex), end = keptIndex.BinarySearch((int)br.endIndex);
@@ -1341,12 +1350,8 @@ namespace GARVATRO
                                         r.addPoint(pm);
                                     }
 
-                                    // The ranges count the imported points, of which simplifyShape keeps
-                                    // some (the same boxed objects, in order): a start moves to the kept point
-                                    // at or before it, an end to the kept point at or after it.
-                                    List<int> keptIndex = new List<int>();
-                                    for (int i = 0; i < filteredPoints.Count && keptIndex.Count < simplifiedPoints.Count; i++)
-                                        if (filteredPoints[i] == simplifiedPoints[keptIndex.Count]) keptIndex.Add(i);
+                                    // The ranges count the imported points and are moved onto the kept ones.
+                                    List<int> keptIndex = keptIndices(filteredPoints, simplifiedPoints);
                                     foreach (GARVATRO.CourseManager.ImportTrack.Bridge br in s.Bridges)
                                     {
                                         int begin = keptIndex.BinarySearch((int)br.beginIndex), end = keptIndex.BinarySearch((int)br.endIndex);
