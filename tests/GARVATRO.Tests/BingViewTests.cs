@@ -200,6 +200,15 @@ namespace GARVATRO.Tests
             return LatLonAlt.CreateUsingDegrees(lat, lon, alt).GetVector();
         }
 
+        // A straight line eastwards, one point every 0.0001 degrees.
+        private static MPVector3D[] StraightLine(int count)
+        {
+            var points = new MPVector3D[count];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = Vector(47.0, 11.0 + i * 0.0001, 600);
+            return points;
+        }
+
         private static LineActor Load(LinePlugIn plugin, MPVector3D[] points, bool[] render, double[] distances)
         {
             plugin.loadLine(0, points, render, distances, "Route");
@@ -311,9 +320,7 @@ namespace GARVATRO.Tests
         public void EvaluationSegmentsAddedDuringLoadGetTheirPointsOnce()
         {
             var plugin = new LinePlugIn(new Host());
-            var points = new MPVector3D[2000];
-            for (int i = 0; i < points.Length; i++)
-                points[i] = Vector(47.0, 11.0 + i * 0.0001, 600);
+            var points = StraightLine(2000);
             plugin.loadLine(0, points, null, null, "Route");
             LineActor actor = plugin.Actors[0];
             var watch = System.Diagnostics.Stopwatch.StartNew();
@@ -347,9 +354,7 @@ namespace GARVATRO.Tests
         public void ProgressMovesWhileTheLineIsBuilt()
         {
             var plugin = new LinePlugIn(new Host());
-            var points = new MPVector3D[20000];
-            for (int i = 0; i < points.Length; i++)
-                points[i] = Vector(47.0, 11.0 + i * 0.0001, 600);
+            var points = StraightLine(20000);
             for (int run = 0; run < 10; run++)
             {
                 plugin.loadLine(run, points, null, null, "Route");
@@ -368,9 +373,7 @@ namespace GARVATRO.Tests
         {
             var host = new Host();
             var plugin = new LinePlugIn(host);
-            var points = new MPVector3D[20000];
-            for (int i = 0; i < points.Length; i++)
-                points[i] = Vector(47.0, 11.0 + i * 0.0001, 600);
+            var points = StraightLine(20000);
             plugin.loadLine(0, points, null, null, "Route");
             LineActor actor = plugin.Actors[0];
             plugin.Clear();
